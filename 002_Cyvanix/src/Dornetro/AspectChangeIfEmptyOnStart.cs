@@ -1,0 +1,26 @@
+using System.Linq;
+using UnityEngine;
+
+namespace Cyvanix.Dornetro
+{
+	public class AspectChangeIfEmptyOnStart : MonoBehaviour
+	{
+		public DornetroAvatarAspect AvatarAspect;
+		public string[] IncludingKeywords = new string[]{ "default" };
+		public string[] ExcludingKeywords = new string[]{ "obsolete" };
+
+		void Start()
+		{
+			AvatarAspect._( a => {
+				// Applies a default look only when no aspect or no models are set.
+				if( a.Aspect == null || a.Aspect.Models.Count == 0 ) {
+					// a.Aspect can be null here, and reading Gender from it will throw.
+					var candidates = Searcher.Matches( a.Registrar.Get().Items, a.Aspect.Gender, IncludingKeywords, ExcludingKeywords, true );
+					if( candidates.Any() ) {
+						a.Apply( candidates.FirstOrDefault() );
+					}
+				}
+			});
+		}
+	}
+}

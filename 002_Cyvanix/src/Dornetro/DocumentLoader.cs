@@ -1,0 +1,105 @@
+using UnityEngine;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Cyvanix.Dornetro
+{
+	/// <summary>
+	/// Fetches aspect model documents and caches them by Id so repeated loads reuse earlier
+	/// results.
+	/// </summary>
+	public class DocumentLoader
+	{
+		readonly MonoBehaviour behaviour;
+		Dictionary<Guid, Document> cachedItems = new Dictionary<Guid, Document>();
+
+		public DocumentLoader(MonoBehaviour behaviour)
+		{
+			this.behaviour = behaviour;
+		}
+
+		public void Clear()
+		{
+			cachedItems.Clear();
+		}
+
+		public void Load(string type, Guid id, Action<Document> result)
+		{
+			PagedAssetsHelper.ReadPagedDocument(behaviour, DornetroDocument.DornetroPagedAssetsUri, PagedAssetsHelper.GetPath(type, id), result);
+		}
+
+		void Compact(List<DocumentLink> keepModels)
+		{
+			// Keeps only cached documents still listed in keepModels, so the cache does not grow
+			// across aspects.
+			cachedItems = keepModels.Where(i => i != null && i.Id != Guid.Empty)
+				.Select(i => i.Id)
+				.Where(id => cachedItems.ContainsKey(id))
+				.Select(id => cachedItems[id])
+				.ToDictionary(i => i.Id);
+		}
+
+		/// <summary>
+		/// Calls response once all models have arrived, at once for cached ones and later for
+		/// fetched ones; null Models gives null.
+		/// </summary>
+		public void Load(AvatarAspect aspect, Action<List<Document>> response)
+		{
+			var requested = 0;
+			var responded = 0;
+			IEnumerable<System.Guid> g;
+			Document d;
+
+			if (aspect.Models == null)
+			{
+				response(null);
+				return;
+			}
+
+			Compact(aspect.Models);
+
+			// Deferred query; it is re-run by Count and by the loop, over the same Models list.
+			g = aspect.Models
+				.Where(c => c != null && c.Id != Guid.Empty)
+				.Select(c => c.Id);
+
+			requested = g.Count();
+			// The order of result follows arrival, not the order of aspect.Models.
+			var result = new List<global::Cyvanix.Dornetro.Document>(requested);
+
+			foreach (var i in g)
+			{
+				if (cachedItems.TryGetValue(i, out d))
+				{
+					responded++;
+					result.Add(d);
+					if (requested == responded)
+					{
+						response(result);
+					}
+				}
+				else
+				{
+					Load("aspect", i, b =>
+					{
+						cachedItems[b.Id] = b;
+						responded++;
+						result.Add(b);
+						if (requested == responded)
+						{
+							response(result);
+						}
+					});
+				}
+			}
+
+			// With no valid model ids, the empty result is still delivered.
+			if (requested == 0)
+			{
+				response(result);
+			}
+		}
+	}
+}

@@ -1,0 +1,12 @@
+namespace Cyvanix.Dornetro
+{
+	/// <summary>
+	/// Playback state reported by IMediaPlayer.State.
+	/// </summary>
+	public enum MediaPlayerState
+	{
+		Stopped,
+		Playing,
+		Paused,
+	}
+}
