@@ -1,0 +1,8 @@
+using Xunit;
+
+namespace Cyvanix.Tests
+{
+    public class LauncherTests
+    {
+    }
+}
