@@ -1,0 +1,65 @@
+// Not Unity's: the stand-in's host interface, for the Player and the tests (Unity's native host part: scenes, frames, data).
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+    public static class Host
+    {
+        static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
+
+        public static TextWriter Log { get; set; } = Console.Out;
+
+        // Destroys every object, forgets the scenes, resources, input, time and coroutines; sets the folders and reads
+        // the preferences kept in the new one.
+        public static void Reset(string dataPath, string persistentDataPath)
+        {
+            PlayerLoop.Reset();
+            resources.Clear();
+            Application.Reset(dataPath, persistentDataPath);
+            Time.Reset();
+            Input.Reset();
+            PlayerPrefs.Load();
+        }
+
+        public static RuntimePlatform Platform { get { return Application.platform; } set { Application.platform = value; } }
+        public static void RegisterScene(string name, Action build) => Application.scenes[name] = build;
+
+        public static void Step(float deltaTime) => PlayerLoop.Step(deltaTime);
+        public static void Run(float seconds, float deltaTime = 1f / 30f)
+        {
+            for (float end = Time.unscaledTime + seconds - deltaTime / 2; Time.unscaledTime < end;) Step(deltaTime);
+        }
+
+        public static IEnumerable<GameObject> Roots => PlayerLoop.Roots();
+
+        // "Root/Child/Child" from a root of the loaded scene; inactive objects too.
+        public static GameObject Find(string path)
+        {
+            int i = path.IndexOf('/');
+            string first = i < 0 ? path : path.Substring(0, i);
+            foreach (var root in PlayerLoop.Roots())
+            {
+                if (root.name != first) continue;
+                var t = i < 0 ? root.transform : root.transform.Find(path.Substring(i + 1));
+                if (t != null) return t.gameObject;
+            }
+            return null;
+        }
+
+        // What Resources.Load(path) returns. A GameObject given here becomes a prefab: out of the scene, never active
+        // in it, copied into it by Instantiate.
+        public static void RegisterResource(string path, Object asset)
+        {
+            if (asset is GameObject go)
+            {
+                go.transform.SetParent(null, false);
+                go.isAsset = true;
+                PlayerLoop.RefreshActivation(go);
+            }
+            resources[path] = asset;
+        }
+        internal static Object Resource(string path) => resources.TryGetValue(path, out var o) ? o : null;
+    }
+}

@@ -1,0 +1,163 @@
+// Stand-in for the Unity engine (UnityEngine.Transform): the hierarchy and the local/world placement of a GameObject.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum Space { World, Self }
+
+    public partial class Transform : Component, IEnumerable
+    {
+        internal Vector3 m_LocalPosition, m_LocalScale = Vector3.one;
+        internal Quaternion m_LocalRotation = Quaternion.identity;
+        internal Transform m_Parent;
+        internal readonly List<Transform> children = new List<Transform>();
+
+        public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
+        public Transform root { get { var t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
+        public int childCount => children.Count;
+        public Transform GetChild(int index) => children[index];
+        public IEnumerator GetEnumerator() => new List<Transform>(children).GetEnumerator();
+        public int GetSiblingIndex() => m_Parent != null ? m_Parent.children.IndexOf(this) : 0;
+        public void SetSiblingIndex(int index)
+        {
+            if (m_Parent == null) return;
+            m_Parent.children.Remove(this);
+            m_Parent.children.Insert(Mathf.Clamp(index, 0, m_Parent.children.Count), this);
+        }
+        public void SetAsFirstSibling() => SetSiblingIndex(0);
+        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
+        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.m_Parent) if (t == p) return true; return false; }
+
+        public void SetParent(Transform p) => SetParent(p, true);
+        public void SetParent(Transform p, bool worldPositionStays)
+        {
+            if (p == m_Parent) return;
+            if (p != null && p.IsChildOf(this)) { Debug.LogError("Cannot set the parent: it is a child of the object."); return; }
+            Vector3 pos = position, scale = lossyScale;
+            Quaternion rot = rotation;
+            if (m_Parent != null) m_Parent.children.Remove(this);
+            m_Parent = p;
+            if (p != null) p.children.Add(this);
+            if (worldPositionStays)
+            {
+                position = pos;
+                rotation = rot;
+                var ps = p != null ? p.lossyScale : Vector3.one;
+                m_LocalScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
+            }
+            PlayerLoop.RefreshActivation(gameObject);
+        }
+        static float Div(float a, float b) => b == 0 ? 0 : a / b;
+
+        // Path "a/b/c" below this transform; inactive children too.
+        public Transform Find(string path)
+        {
+            var t = this;
+            foreach (var part in path.Split('/'))
+            {
+                if (part.Length == 0) continue;
+                Transform next = null;
+                foreach (var c in t.children) if (c.name == part) { next = c; break; }
+                if (next == null) return null;
+                t = next;
+            }
+            return t;
+        }
+        public Transform FindChild(string path) => Find(path);
+        public void DetachChildren() { foreach (var c in new List<Transform>(children)) c.SetParent(null, true); }
+
+        public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
+        public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value.normalized; } }
+        public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
+        public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
+
+        public Vector3 position
+        {
+            get { return m_Parent == null ? m_LocalPosition : m_Parent.localToWorldMatrix.MultiplyPoint3x4(m_LocalPosition); }
+            set { m_LocalPosition = m_Parent == null ? value : m_Parent.worldToLocalMatrix.MultiplyPoint3x4(value); }
+        }
+        public Quaternion rotation
+        {
+            get { return m_Parent == null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation; }
+            set { m_LocalRotation = (m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value).normalized; }
+        }
+        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+        public Vector3 lossyScale => m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale);
+
+        public Matrix4x4 localToWorldMatrix
+        {
+            get
+            {
+                var m = Matrix4x4.TRS(m_LocalPosition, m_LocalRotation, m_LocalScale);
+                return m_Parent == null ? m : m_Parent.localToWorldMatrix * m;
+            }
+        }
+        public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
+
+        public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+        public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
+        public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
+
+        public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
+        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
+        public Vector3 InverseTransformPoint(Vector3 p) => worldToLocalMatrix.MultiplyPoint3x4(p);
+        public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
+        public Vector3 TransformDirection(Vector3 d) => rotation * d;
+        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
+        public Vector3 TransformVector(Vector3 v) => localToWorldMatrix.MultiplyVector(v);
+        public Vector3 InverseTransformVector(Vector3 v) => worldToLocalMatrix.MultiplyVector(v);
+
+        public void Translate(Vector3 t) => Translate(t, Space.Self);
+        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z), Space.Self);
+        public void Translate(Vector3 t, Space relativeTo) { position += relativeTo == Space.World ? t : TransformDirection(t); }
+        public void Translate(Vector3 t, Transform relativeTo) { position += relativeTo != null ? relativeTo.TransformDirection(t) : t; }
+
+        public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
+        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z), Space.Self);
+        public void Rotate(float x, float y, float z, Space relativeTo) => Rotate(new Vector3(x, y, z), relativeTo);
+        public void Rotate(Vector3 eulers, Space relativeTo)
+        {
+            var q = Quaternion.Euler(eulers);
+            if (relativeTo == Space.Self) localRotation = m_LocalRotation * q;
+            else rotation = q * rotation;
+        }
+        public void Rotate(Vector3 axis, float angle) => Rotate(axis, angle, Space.Self);
+        public void Rotate(Vector3 axis, float angle, Space relativeTo)
+        {
+            if (relativeTo == Space.Self) localRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis);
+            else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
+        }
+        public void RotateAround(Vector3 point, Vector3 axis, float angle)
+        {
+            var q = Quaternion.AngleAxis(angle, axis);
+            position = point + q * (position - point);
+            rotation = q * rotation;
+        }
+
+        public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
+        public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
+        public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
+        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+        {
+            var d = worldPosition - position;
+            if (d.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(d, worldUp);
+        }
+
+        // AddComponent of a Transform subclass (RectTransform) takes the place of the plain Transform, as in Unity.
+        internal void Replace(Transform old)
+        {
+            m_LocalPosition = old.m_LocalPosition;
+            m_LocalRotation = old.m_LocalRotation;
+            m_LocalScale = old.m_LocalScale;
+            m_Parent = old.m_Parent;
+            if (m_Parent != null) m_Parent.children[m_Parent.children.IndexOf(old)] = this;
+            children.AddRange(old.children);
+            foreach (var c in children) c.m_Parent = this;
+            var list = old.gameObject.components;
+            list[list.IndexOf(old)] = this;
+            old.destroyed = true;
+            PlayerLoop.Unregister(old);
+        }
+    }
+}
