@@ -86,7 +86,6 @@ namespace UnityEngine
             pendingLevel = null;
             foreach (var root in PlayerLoop.Roots()) if (!root.dontDestroyOnLoad) PlayerLoop.DestroyNow(root);
             loadedLevelName = name;
-            Time.levelLoadTime = Time.time;
             scenes[name]();
             if (pendingOperation != null) pendingOperation.m_Done = true;
             pendingOperation = null;

@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine (UnityEngine attributes): the inspector and component attributes the project puts on its classes.
-// RequireComponent is honoured by AddComponent; the others only mark the code.
+// Stand-in for the Unity engine (UnityEngine attributes, UnityEngine.Assertions, LayerMask): the inspector and component
+// attributes the project puts on its classes (RequireComponent is honoured by AddComponent; the others only mark the code).
 using System;
 
 namespace UnityEngine
@@ -58,5 +58,23 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public sealed partial class HideInInspector : Attribute
     {
+    }
+}
+
+namespace UnityEngine.Assertions
+{
+    // The project imports the namespace and calls none of its members.
+    public static partial class Assert
+    {
+    }
+}
+
+namespace UnityEngine
+{
+    public partial struct LayerMask
+    {
+        // Unity's built-in layers; the project's own layers live in its tag manager, which is not here.
+        static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+        public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName);
     }
 }

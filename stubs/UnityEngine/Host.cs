@@ -7,8 +7,6 @@ namespace UnityEngine
 {
     public static class Host
     {
-        static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
-
         public static TextWriter Log { get; set; } = Console.Out;
 
         // Destroys every object, forgets the scenes, resources, input, time and coroutines; sets the folders and reads
@@ -16,7 +14,7 @@ namespace UnityEngine
         public static void Reset(string dataPath, string persistentDataPath)
         {
             PlayerLoop.Reset();
-            resources.Clear();
+            Resources.Reset();
             Application.Reset(dataPath, persistentDataPath);
             Time.Reset();
             Input.Reset();
@@ -58,8 +56,7 @@ namespace UnityEngine
                 go.isAsset = true;
                 PlayerLoop.RefreshActivation(go);
             }
-            resources[path] = asset;
+            Resources.Register(path, asset);
         }
-        internal static Object Resource(string path) => resources.TryGetValue(path, out var o) ? o : null;
     }
 }

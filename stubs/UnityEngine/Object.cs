@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 
@@ -100,6 +101,22 @@ namespace UnityEngine
             foreach (var t in components) AddComponent(t);
         }
         internal GameObject(string name, bool bare) { this.name = name; }
+
+        // A unit primitive: a placeholder mesh (the six points of a sphere of radius 0.5), a renderer and the collider.
+        public static GameObject CreatePrimitive(PrimitiveType type)
+        {
+            var go = new GameObject(type.ToString());
+            var mesh = new Mesh { name = type.ToString() };
+            mesh.vertices = new[] { Vector3.right, Vector3.left, Vector3.up, Vector3.down, Vector3.forward, Vector3.back }.Select(v => v * 0.5f).ToArray();
+            mesh.triangles = new[] { 0, 2, 4, 2, 1, 4, 1, 3, 4, 3, 0, 4, 2, 0, 5, 1, 2, 5, 3, 1, 5, 0, 3, 5 };
+            mesh.RecalculateBounds();
+            go.AddComponent<MeshFilter>().sharedMesh = mesh;
+            go.AddComponent<MeshRenderer>();
+            if (type == PrimitiveType.Sphere) go.AddComponent<SphereCollider>();
+            else if (type == PrimitiveType.Capsule) go.AddComponent<CapsuleCollider>();
+            else if (type != PrimitiveType.Plane && type != PrimitiveType.Quad) go.AddComponent<BoxCollider>();
+            return go;
+        }
 
         public GameObject gameObject => this;
         public Transform transform => m_Transform;
@@ -252,8 +269,6 @@ namespace UnityEngine
 
     public partial class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout { get; set; } = true;
-        public static void print(object message) => Debug.Log(message);
 
         // Runs the routine at once up to its first yield; it goes on in the player loop. Not on an inactive object.
         public Coroutine StartCoroutine(IEnumerator routine)

@@ -8,19 +8,15 @@ namespace UnityEngine
         public static float unscaledTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
-        public static float timeSinceLevelLoad => time - levelLoadTime;
         public static float fixedTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float maximumDeltaTime { get; set; } = 0.3333333f;
-        public static float smoothDeltaTime => deltaTime;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
-        public static int captureFramerate { get; set; }
-        internal static float levelLoadTime;
 
         internal static void Reset()
         {
-            time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = fixedTime = levelLoadTime = 0;
+            time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = fixedTime = 0;
             fixedDeltaTime = 0.02f;
             timeScale = 1f;
             frameCount = 0;
