@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using Cyvanix.AppSteroid.Models;
 using System.Collections.Generic;
-using Ltrace;
-using MiniJSON;
 
 namespace Cyvanix.AppSteroid 
 {

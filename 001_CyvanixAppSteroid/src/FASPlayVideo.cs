@@ -2,16 +2,11 @@ using System;
 using System.IO;
 using UnityEngine;
 using Cyvanix.AppSteroid.Util;
-using Ltrace;
-using MiniJSON;
 using JsonString = System.String;
 
 using Cyvanix.AppSteroid;
 using Cyvanix.AppSteroid.Models;
 using Cyvanix.AppSteroid.Services;
-using Cyvanix.AppSteroid.Services.Resources;
-using Cyvanix.AppSteroid.Network;
-using Cyvanix.AppSteroid.Internal;
 
 namespace Cyvanix.AppSteroid
 {

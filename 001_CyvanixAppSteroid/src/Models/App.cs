@@ -100,7 +100,7 @@ namespace Cyvanix.AppSteroid.Models
 				app = App.ParseAddAppDict(dict, out error);
 				if (error != null)
 				{
-					if(FASConfig.Instance.logLevel <= LogLevel.ERROR)
+					if(FASConfig.Instance.logLevel <= FAS.LogLevels.Error)
 					{
 						// Logs the raw JSON only at ERROR level or lower, which helps trace a body
 						// that failed to parse.
