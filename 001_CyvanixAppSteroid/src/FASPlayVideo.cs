@@ -181,7 +181,7 @@ namespace Cyvanix.AppSteroid
             if (recordingAllowed || GetMicroPhoneAccessPermissionStatus() == 1)
             {
                 // マイク使用許可o
-                var recordingMaxLength = Mathf.Max(RecordingMaxTime - 0.1f, recordingMaxTime);
+                var recordingMaxLength = Mathf.Min(RecordingMaxTime - 0.1f, recordingMaxTime);
                 return FASVideo.StartRecording(copyToCameraRoll, recordingMaxLength
                     , (string videoFileName) =>
                     {
