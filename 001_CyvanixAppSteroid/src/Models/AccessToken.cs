@@ -34,7 +34,6 @@ namespace Cyvanix.AppSteroid.Models
         {
             PlayerPrefs.SetString("AccessToken", token);
             PlayerPrefs.SetString("ExpiresAt", expiresAt.Ticks.ToString(CultureInfo.InvariantCulture));
-            PlayerPrefs.Save();
         }
     }
 }

@@ -1,0 +1,278 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Cyvanix.AppSteroid;
+using Cyvanix.AppSteroid.Gui;
+using Cyvanix.AppSteroid.Models;
+using Cyvanix.Dornetro;
+using Cyvanix.Player;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Server = AppSteroidServer.Server;
+
+namespace Cyvanix.Tests
+{
+    // Issue 10: the AppSteroid SDK started as the Player's "Main" scene starts it, against the server stand-in.
+    [Collection("Unity")]
+    public class AppSteroidTests
+    {
+        static readonly string Root = FindRoot();
+
+        static string FindRoot()
+        {
+            string dir = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "Cyvanix.slnx")))
+            {
+                dir = Path.GetDirectoryName(dir);
+            }
+            return dir;
+        }
+
+        // A fresh Unity, a fresh SDK (its statics outlive a scene) and, unless given, a fresh server; the scene's
+        // AppSteroid object is built as in "Main".
+        internal static Server StartSdk(string stateFolder = null, Server server = null, Action<FASConfig> settings = null)
+        {
+            Host.Reset(Path.Combine(Root, "Assets"), stateFolder ?? Directory.CreateTempSubdirectory("appsteroid").FullName);
+            typeof(FAS).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            typeof(FAS).GetProperty("Initialized").SetValue(null, false);
+            FASConfig.Instance = null;
+            FAS.Host = string.Empty;
+            FAS.OfficialUser = null;
+            Server installed = AppSteroidScene.Install();
+            if (server != null)
+            {
+                AppSteroid.Util.WebClientRunner.Handler = server;
+            }
+            if (settings != null)
+            {
+                settings((FASConfig)Resources.Load(FASConfig.fasSettingAssetName));
+            }
+            AppSteroidScene.Build("Main");
+            return server ?? installed;
+        }
+
+        internal static void StepUntil(Func<bool> done)
+        {
+            for (int frame = 0; frame < 1000 && !done(); frame++)
+            {
+                Host.Step(0.1f);
+            }
+            Assert.True(done());
+        }
+
+        static (T, Error) Call<T>(Action<Action<T, Error>> call)
+        {
+            (T, Error) result = default;
+            bool answered = false;
+            call((item, error) => { result = (item, error); answered = true; });
+            StepUntil(() => answered);
+            return result;
+        }
+
+        static (IList<T>, ListMeta, Error) List<T>(Action<Action<IList<T>, ListMeta, Error>> call)
+        {
+            (IList<T>, ListMeta, Error) result = default;
+            bool answered = false;
+            call((items, meta, error) => { result = (items, meta, error); answered = true; });
+            StepUntil(() => answered);
+            return result;
+        }
+
+        [Fact]
+        public void SdkProvisionsItsHostAndSignsTheDeviceIn()
+        {
+            Server server = StartSdk();
+            StepUntil(FASUser.IsLoggedIn);
+
+            Assert.Equal(server.ApiHost, FAS.Host);
+            Assert.Equal(server.VideoUploadHost, FAS.VideoUploadHost);
+            Assert.Equal(new[] { "GET /provisioning", "POST /users", "POST /sessions" }, server.Log.Select(l => l.Split('?')[0]).Take(3));
+            Assert.Equal(2, server.Users.Count);
+
+            FAS first = FAS.Instance;
+            FAS.Init();
+            Host.Run(1f, 0.1f);
+            Assert.Same(first, FAS.Instance);
+            Assert.Single(server.Log, l => l.StartsWith("GET /provisioning"));
+        }
+
+        [Fact]
+        public void EmptyAppIdLeavesTheSdkUninitialised()
+        {
+            Server server = StartSdk(settings: s => s.appId = string.Empty);
+            Host.Run(2f, 0.1f);
+
+            Assert.Null(FAS.Instance);
+            Assert.False(FAS.Initialized);
+            Assert.Empty(server.Log);
+        }
+
+        [Fact]
+        public void RestartLogsInAsTheSignedUpUserUnlessTheAppIdChanged()
+        {
+            string state = Directory.CreateTempSubdirectory("appsteroid").FullName;
+            Server server = StartSdk(state);
+            StepUntil(FASUser.IsLoggedIn);
+            string userId = FAS.CurrentUser.Id;
+            server.Apps.Add(new AppSteroidServer.AppRecord { Id = "other-app", Title = "Other" });
+
+            PlayerPrefs.DeleteKey("ExpiresAt");
+            server.Log.Clear();
+            StartSdk(state, server);
+            StepUntil(FASUser.IsLoggedIn);
+            Assert.Equal(userId, FAS.CurrentUser.Id);
+            Assert.DoesNotContain("POST /users", server.Log);
+
+            // The stored app id (encrypted with itself) no longer decrypts: the sign-up list is wiped.
+            PlayerPrefs.DeleteKey("ExpiresAt");
+            StartSdk(state, server, s => s.appId = "other-app");
+            StepUntil(FASUser.IsLoggedIn);
+            Assert.NotEqual(userId, FAS.CurrentUser.Id);
+
+            // A server that forgot the device's user signs a new one up.
+            PlayerPrefs.DeleteKey("ExpiresAt");
+            Server fresh = StartSdk(state, null, s => s.appId = "other-app");
+            fresh.Apps.Add(new AppSteroidServer.AppRecord { Id = "other-app", Title = "Other" });
+            StepUntil(FASUser.IsLoggedIn);
+            Assert.Equal(new[] { "POST /sessions", "POST /users", "POST /sessions" }, fresh.Log.Where(l => l.StartsWith("POST")));
+        }
+
+        [Fact]
+        public void LaunchCountAndPlayTimeReachTheServerWithOfficialUserAndPreference()
+        {
+            Server server = StartSdk();
+            StepUntil(() => FAS.OfficialUser != null && server.Users.Values.Any(u => u.LaunchCount == 1));
+
+            AppSteroidServer.UserRecord user = server.Users[FAS.CurrentUser.Id];
+            Assert.Equal(1, user.LaunchCount);
+            Assert.InRange(user.LaunchTime, 1, 10);
+            Assert.Equal(server.OfficialUser.Id, FAS.OfficialUser.Id);
+            StepUntil(() => FAS.AppPreference.DefaultUserName != null);
+            Assert.Equal("Dancer", FAS.AppPreference.DefaultUserName);
+            Assert.Equal("Dancer", FASConfig.Instance.defaultUserName);
+        }
+
+        [Fact]
+        public void ExpiredTokenIsRenewedAndTheCallRetried()
+        {
+            Server server = StartSdk();
+            StepUntil(FASUser.IsLoggedIn);
+            PlayerPrefs.SetString("ExpiresAt", "0");
+            server.Log.Clear();
+
+            (App app, Error error) = Call<App>(cb => FASApps.GetApp(AppSteroidScene.AppId, cb));
+            Assert.Null(error);
+            Assert.Equal("Dance and Music", app.Title);
+            Assert.Equal(new[] { "POST /sessions", "GET /apps/" + AppSteroidScene.AppId }, server.Log);
+
+            // A refused log-in reports NotLogIn with an empty list.
+            PlayerPrefs.SetString("ExpiresAt", "0");
+            server.Users[FAS.CurrentUser.Id].Password = "changed";
+            (IList<App> apps, ListMeta meta, Error refused) = List<App>(cb => FASAdvertisement.GetAppList(10, cb));
+            Assert.Empty(apps);
+            Assert.Equal(Error.ErrorCode.NotLogIn, refused.Code);
+        }
+
+        [Fact]
+        public void AppDirectoryThreadsVideosAndEventsComeBackParsed()
+        {
+            Server server = StartSdk();
+            server.Apps.Add(new AppSteroidServer.AppRecord { Id = "beat-box", Title = "Beat Box", Genre = "Music", Developer = "Studio Nine" });
+            string[] owners = { AppSteroidScene.AppId, AppSteroidScene.AppId, "beat-box" };
+            for (int i = 0; i < owners.Length; i++)
+            {
+                server.Threads.Add(new AppSteroidServer.ContentRecord { Id = "t" + i, AppId = owners[i], Title = "Thread " + i });
+                server.Videos.Add(new AppSteroidServer.ContentRecord { Id = "v" + i, AppId = owners[i], Title = i == 0 ? "Salsa lesson" : "Tango " + i, Url = "https://video/" + i });
+                server.Events.Add(new AppSteroidServer.ContentRecord { Id = "e" + i, AppId = owners[i], Title = "Event " + i, Status = i == 0 ? "open" : "closed" });
+            }
+            StepUntil(FASUser.IsLoggedIn);
+
+            var apps = List<App>(cb => FASAdvertisement.GetAppList(10, cb));
+            Assert.Null(apps.Item3);
+            App other = Assert.Single(apps.Item1);
+            Assert.Equal("Beat Box", other.Title);
+            Assert.Equal("Music", other.GameGenres.Single().Name);
+            Assert.Equal("Studio Nine", other.GameDeveloper.Name);
+            Assert.Equal("t2", Assert.Single(List<Models.Thread>(cb => FASAdvertisement.GetThreadList(10, cb)).Item1).Id);
+            Assert.Equal("v2", Assert.Single(List<Video>(cb => FASAdvertisement.GetVideoList(10, cb)).Item1).Id);
+            Assert.Equal("e2", Assert.Single(List<GameEvent>(cb => FASAdvertisement.GetEventList(10, cb)).Item1).Id);
+
+            var threads = List<Models.Thread>(cb => FASApps.GetThreadList(1, null, AppSteroidScene.AppId, cb));
+            Assert.Equal(new[] { "Thread 0", "Thread 1" }, threads.Item1.Select(t => t.Title));
+            var videos = List<Video>(cb => FASApps.GetVideoList(AppSteroidScene.AppId, 1, null, "Salsa", cb));
+            Assert.Equal("https://video/0", Assert.Single(videos.Item1).VideoUrl);
+            var events = List<GameEvent>(cb => FASApps.GetEventList(2, 1, AppSteroidScene.AppId, cb));
+            Assert.Equal(GameEvent.Status.Closed, Assert.Single(events.Item1).EventStatus);
+            Assert.Equal(2u, events.Item2.TotalCount);
+            Assert.Equal(2u, events.Item2.CurrentPage);
+
+            (App missing, Error error) = Call<App>(cb => FASApps.GetApp("no-such-app", cb));
+            Assert.Null(missing);
+            Assert.Equal(Error.ErrorCode.ServerError, error.Code);
+            Assert.Equal(404, error.StatusCode);
+        }
+
+        [Fact]
+        public void TextsAndThemeColours()
+        {
+            StartSdk();
+            FASText.SetUp(SystemLanguage.English);
+            Assert.Equal("Close", FASText.Get("Close"));
+            Assert.Equal("NoSuchKey", FASText.Get("NoSuchKey"));
+
+            FASTheme.SetUp(FASTheme.Themes.Black);
+            Assert.True(FASTheme.Get(FASTheme.ThemeKey.HeaderKey, out Color key));
+            Assert.Equal(new Color(0x2C / 255f, 0xC2 / 255f, 0x16 / 255f, 1f), key);
+            Assert.True(FASTheme.Get(FASTheme.ThemeKey.FootInputToolBg, out Color lower));
+            Assert.Equal(new Color(0xEF / 255f, 0xF8 / 255f, 0xF3 / 255f, 1f), lower);
+            Assert.False(FASTheme.Get(FASTheme.ThemeKey.FootInputToolOff, out _));
+            FASTheme.SetUp(FASTheme.Themes.Default);
+            Assert.False(FASTheme.Get(FASTheme.ThemeKey.HeaderKey, out _));
+        }
+
+        [Fact]
+        public void TappedDirectMessageShowsItsDialogOnceAndNotInTheCommunityGui()
+        {
+            StartSdk();
+            StepUntil(() => FAS.Instance != null);
+            Host.Step(0.1f);
+
+            FASEvent.TapDirectMessageCreated("{\"id\":\"dm1\",\"subject\":\"Hello\",\"text\":\"Welcome to the floor\"}");
+            FASEvent.TapDirectMessageCreated("{\"id\":\"dm1\",\"subject\":\"Hello\",\"text\":\"Welcome to the floor\"}");
+            GameObject dialog = Host.Find("DialogManager/Dialog");
+            Assert.Equal("Hello", Host.Find("DialogManager/Dialog/Title").GetComponent<Text>().text);
+            Assert.Equal("Welcome to the floor", Host.Find("DialogManager/Dialog/Message").GetComponent<Text>().text);
+            Assert.Equal("OK", Host.Find("DialogManager/Dialog/Decide/Text").GetComponent<Text>().text);
+            Assert.Equal(1, Host.Find("DialogManager").transform.childCount);
+
+            Host.Find("DialogManager/Dialog/Decide").GetComponent<Button>().onClick.Invoke();
+            Host.Step(0.1f);
+            Assert.Null(Host.Find("DialogManager/Dialog"));
+
+            Host.Find("AppSteroid").GetComponent<FASLoader>().Go();
+            Host.Step(0.1f);
+            FASEvent.TapDirectMessageCreated("{\"id\":\"dm2\",\"subject\":\"Again\",\"text\":\"...\"}");
+            Assert.Null(Host.Find("DialogManager/Dialog"));
+        }
+
+        [Fact]
+        public void LoaderOpensTheCommunityGuiWithItsModesAndReturnScene()
+        {
+            StartSdk();
+            StepUntil(FASUser.IsLoggedIn);
+            FASLoader loader = Host.Find("AppSteroid").GetComponent<FASLoader>();
+            loader.LeaderboardsEnabled = true;
+            loader.MyProfileEnabled = false;
+            loader.Go();
+            Host.Step(0.1f);
+
+            Assert.Equal(FASGui.CyvanixGUISceneName, Application.loadedLevelName);
+            Assert.Equal(FASGui.Mode.Forum | FASGui.Mode.Leaderboard | FASGui.Mode.GroupMessage, FASGui.GuiMode);
+            Assert.Equal("Main", FASGui.ReturnSceneName);
+            Assert.Null(Host.Find("AppSteroid"));
+            Assert.True(FASUser.IsLoggedIn());
+        }
+    }
+}
