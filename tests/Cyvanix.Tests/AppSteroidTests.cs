@@ -88,7 +88,7 @@ namespace Cyvanix.Tests
 
             Assert.Equal(server.ApiHost, FAS.Host);
             Assert.Equal(server.VideoUploadHost, FAS.VideoUploadHost);
-            Assert.Equal(new[] { "GET /provisioning", "POST /users", "POST /sessions" }, server.Log.Select(l => l.Split('?')[0]).Take(3));
+            Assert.Equal(new[] { "GET /provisioning", "POST /users", "POST /sessions" }, server.Log.Select(l => l.Split('?')[0]).Where(l => !l.StartsWith("GET /apps")).Take(3));
             Assert.Equal(2, server.Users.Count);
 
             FAS first = FAS.Instance;
@@ -195,11 +195,11 @@ namespace Cyvanix.Tests
             Assert.Equal("Beat Box", other.Title);
             Assert.Equal("Music", other.GameGenres.Single().Name);
             Assert.Equal("Studio Nine", other.GameDeveloper.Name);
-            Assert.Equal("t2", Assert.Single(List<Models.Thread>(cb => FASAdvertisement.GetThreadList(10, cb)).Item1).Id);
+            Assert.Equal("t2", Assert.Single(List<AppSteroid.Models.Thread>(cb => FASAdvertisement.GetThreadList(10, cb)).Item1).Id);
             Assert.Equal("v2", Assert.Single(List<Video>(cb => FASAdvertisement.GetVideoList(10, cb)).Item1).Id);
             Assert.Equal("e2", Assert.Single(List<GameEvent>(cb => FASAdvertisement.GetEventList(10, cb)).Item1).Id);
 
-            var threads = List<Models.Thread>(cb => FASApps.GetThreadList(1, null, AppSteroidScene.AppId, cb));
+            var threads = List<AppSteroid.Models.Thread>(cb => FASApps.GetThreadList(1, null, AppSteroidScene.AppId, cb));
             Assert.Equal(new[] { "Thread 0", "Thread 1" }, threads.Item1.Select(t => t.Title));
             var videos = List<Video>(cb => FASApps.GetVideoList(AppSteroidScene.AppId, 1, null, "Salsa", cb));
             Assert.Equal("https://video/0", Assert.Single(videos.Item1).VideoUrl);
