@@ -2,16 +2,11 @@ using System;
 using System.IO;
 using UnityEngine;
 using Cyvanix.AppSteroid.Util;
-using Ltrace;
-using MiniJSON;
 using JsonString = System.String;
 
 using Cyvanix.AppSteroid;
 using Cyvanix.AppSteroid.Models;
 using Cyvanix.AppSteroid.Services;
-using Cyvanix.AppSteroid.Services.Resources;
-using Cyvanix.AppSteroid.Network;
-using Cyvanix.AppSteroid.Internal;
 
 namespace Cyvanix.AppSteroid
 {
@@ -186,7 +181,7 @@ namespace Cyvanix.AppSteroid
             if (recordingAllowed || GetMicroPhoneAccessPermissionStatus() == 1)
             {
                 // マイク使用許可o
-                var recordingMaxLength = Mathf.Max(RecordingMaxTime - 0.1f, recordingMaxTime);
+                var recordingMaxLength = Mathf.Min(RecordingMaxTime - 0.1f, recordingMaxTime);
                 return FASVideo.StartRecording(copyToCameraRoll, recordingMaxLength
                     , (string videoFileName) =>
                     {
