@@ -105,13 +105,9 @@ namespace Cyvanix.Dornetro
 			return (float)Math.Sqrt((value.x * value.x) + (value.z * value.z));
 		}
 
-		/// <summary>
-		/// Returns the squared length, not the length; callers compare it with other squared values
-		/// only.
-		/// </summary>
 		private static float LengthXZ(ref Vector3 value)
 		{
-			return (value.x * value.x) + (value.z * value.z);
+			return LengthXZ(value);
 		}
 
 		private static void DistanceSquaredXZ(ref Vector3 a, ref Vector3 b, out float result)
@@ -158,8 +154,6 @@ namespace Cyvanix.Dornetro
 		private void AddTurnAndWalk(ref Vector3 targetTranslation, ref int? newAngleIndex)
 		{
 			float targetLengthXZ = LengthXZ(ref targetTranslation);
-			// Compared with minimumWalkDistance, which holds the plain length of WalkStart plus
-			// WalkEnd, while targetLengthXZ is squared, so the two do not share units.
 			if (targetLengthXZ < this.minimumWalkDistance)
 			{
 				// スタート地点に近すぎるので無演算にしておく
