@@ -1,0 +1,57 @@
+using System.Xml.Serialization;
+using UnityEngine;
+
+namespace Cyvanix.Dornetro
+{
+    /// <summary>
+    /// Surface of a mesh. Texture and Normal name images of the document; Validate resolves them
+    /// into TextureImage and NormalImage after Invalidate.
+    /// </summary>
+    public class Material : Element
+    {
+        public string Texture { get; set; }
+        public string Normal { get; set; }
+        public RefVector3 DiffuseColor { get; set; }
+        public RefVector3 AmbientColor { get; set; }
+        public RefVector3 SpecularColor { get; set; }
+        public RefVector3 EmissiveColor { get; set; }
+        public float SpecularPower { get; set; }
+        public float Alpha { get; set; }
+
+        [XmlIgnore]
+        public Image TextureImage { get; set; }
+        [XmlIgnore]
+        public Image NormalImage { get; set; }
+        [XmlIgnore]
+        public bool IsValid { get; set; }
+
+        public Material()
+        {
+            DiffuseColor = Vector3Helper.One;
+            AmbientColor = Vector3Helper.Zero;
+            SpecularColor = Vector3Helper.One;
+            EmissiveColor = Vector3Helper.Zero;
+            SpecularPower = 16;
+            Alpha = 1;
+        }
+
+        public void Invalidate()
+        {
+            IsValid = false;
+        }
+
+        /// <summary>
+        /// An image the document lacks keeps the one already set.
+        /// </summary>
+        public void Validate(RenderingContext context)
+        {
+            if (IsValid || context == null || context.CurrentDocument == null)
+            {
+                return;
+            }
+            TextureImage = Helper.Find(context.CurrentDocument.Images, Texture) ?? TextureImage;
+            NormalImage = Helper.Find(context.CurrentDocument.Images, Normal) ?? NormalImage;
+            IsValid = true;
+        }
+    }
+}
