@@ -203,17 +203,13 @@ namespace Cyvanix.Dornetro
         }
 
         /// <summary>
-        /// Opening the path first makes the save fail when the file does not yet exist; any failure
-        /// is reported as false.
+        /// Any failure is reported as false.
         /// </summary>
         public static bool SetRegistry(string outputPath, DocumentRegistry value)
         {
             try
             {
-                using (var stream = File.OpenRead(outputPath))
-                {
-                    value.Save(outputPath);
-                }
+                value.Save(outputPath);
                 return true;
             }
             catch (Exception)

@@ -138,7 +138,7 @@ namespace Cyvanix.Dornetro
 
         public static void CreateFromAxisAngle(ref Vector3 axis, float angle, out Quaternion result)
         {
-            result = Quaternion.AngleAxis(angle, axis);
+            result = Quaternion.AngleAxis(angle * Mathf.Rad2Deg, axis);
         }
 
         /// <summary>
