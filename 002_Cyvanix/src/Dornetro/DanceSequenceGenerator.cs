@@ -1,6 +1,3 @@
-using Dornetro.UnityFramework;
-using MicroMacroExchanger;
-using Multimedia;
 using System;
 using System.Collections.Generic;
 using System.Linq;

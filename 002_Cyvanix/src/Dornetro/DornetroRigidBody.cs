@@ -1,5 +1,4 @@
 using UnityEngine;
-using Cyvanix.Dornetro.Inside;
 
 namespace Cyvanix.Dornetro
 {

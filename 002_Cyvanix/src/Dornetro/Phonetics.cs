@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Cyvanix.AppSteroid.Unity;
-using Cyvanix.Dornetro.Unity;
 
 
 namespace Cyvanix.Dornetro
