@@ -24,11 +24,11 @@ namespace Cyvanix.Dornetro
 		public AvatarAspect Aspect { get; set; }
 
 		public bool Equipped;
-		public Image ThumbnailImage;
-		public Image SubImage;
-		public Image SelectedImage;
-		public Image EquippedImage;
-		public Image LockedImage;
+		public UnityEngine.UI.Image ThumbnailImage;
+		public UnityEngine.UI.Image SubImage;
+		public UnityEngine.UI.Image SelectedImage;
+		public UnityEngine.UI.Image EquippedImage;
+		public UnityEngine.UI.Image LockedImage;
 		public string Action;
 
 		[Tooltip("If the button is set, the button interactable is handled by Locked property. Interactable is true if unlocked (not Locked).")]

@@ -21,7 +21,7 @@ namespace Cyvanix.Dornetro
 		public float FieldOfView = 10;
 	}
 
-	[RequireComponent (typeof(Camera))]
+	[RequireComponent (typeof(UnityEngine.Camera))]
 	public class AspectCameraController : MonoBehaviour
 	{
 		public DornetroAvatarAspect AvatarAspect;
@@ -41,11 +41,11 @@ namespace Cyvanix.Dornetro
 		public float TransitionSensibility = 0.1f;
 
 		FolderQuery lastFolder;
-		Camera Camera;
+		UnityEngine.Camera Camera;
 
 		public void Awake ()
 		{
-			Camera = GetComponent<Camera> ();
+			Camera = GetComponent<UnityEngine.Camera> ();
 		}
 
 		public void Update ()

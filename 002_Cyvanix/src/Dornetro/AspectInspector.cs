@@ -10,11 +10,11 @@ namespace Cyvanix.Dornetro
 	/// </summary>
 	public class AspectInspector : MonoBehaviour
 	{
-		public			Image					NamePanel;
+		public			UnityEngine.UI.Image					NamePanel;
 		public			Text					Name;
 		public			bool					ForceNameVisible;
 		public			bool					NameVisibleControlsNamePanelVisible = true;
-		public			Animation				Animation;
+		public			UnityEngine.Animation				Animation;
 
 		private			DocumentLink			link;
 		public			DocumentLink			Link

@@ -96,7 +96,7 @@ namespace Cyvanix.Dornetro
 
         public void React(Vector2 screenPoint)
         {
-            if (Document == null || AspectCameraController == null || AspectCameraController.GetComponent<Camera>() == null)
+            if (Document == null || AspectCameraController == null || AspectCameraController.GetComponent<UnityEngine.Camera>() == null)
                 return;
 
             RaycastHit hit;
@@ -121,7 +121,7 @@ namespace Cyvanix.Dornetro
 
         public bool Detect(Vector2 screenPoint, out RaycastHit hit)
         {
-            var cameraRay = RectTransformUtility.ScreenPointToRay(AspectCameraController.GetComponent<Camera>(), screenPoint);
+            var cameraRay = RectTransformUtility.ScreenPointToRay(AspectCameraController.GetComponent<UnityEngine.Camera>(), screenPoint);
             // Only the sensor layer is cast against. For example, layer 5 gives mask 32.
             var hits = Physics.RaycastAll(cameraRay, MaximumDistance, 1 << sensorLayerIndex);
 

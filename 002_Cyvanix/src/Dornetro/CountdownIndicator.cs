@@ -8,7 +8,7 @@ namespace Cyvanix.Dornetro
     /// Shows each sprite in turn for DurationPerSprite seconds, then hides the image; Play returns
     /// an awaiter for the countdown.
     /// </summary>
-    [ RequireComponent ( typeof ( Image ) ) ]
+    [ RequireComponent ( typeof ( UnityEngine.UI.Image ) ) ]
     public class CountdownIndicator : MonoBehaviour {
     public bool PlayOnStart ;
 
@@ -17,11 +17,11 @@ namespace Cyvanix.Dornetro
     public List < Sprite > Sprites ;
     private float elaspedTime ;
 
-    public Image Image { get ; protected set ; }
+    public UnityEngine.UI.Image Image { get ; protected set ; }
 
     void Awake ( )
             {
-                Image = GetComponent < Image > ( ) ;
+                Image = GetComponent < UnityEngine.UI.Image > ( ) ;
                 // An infinite elapsed time marks the countdown as completed until Play is called.
                 elaspedTime = float . PositiveInfinity ;
                 CurrentIndex = Sprites?.Count ?? 0 ;

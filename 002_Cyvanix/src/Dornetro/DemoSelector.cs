@@ -184,7 +184,7 @@ namespace Cyvanix.Dornetro
             KeepSingleActiveEventSystem();
             ShowSelector = true;
             // Requires a Camera on this object; it draws the menu while no demo is shown.
-            GetComponent<Camera>().enabled = true;
+            GetComponent<UnityEngine.Camera>().enabled = true;
             BackButton._(i =>
             {
                 i.gameObject.SetActive(false);
@@ -246,7 +246,7 @@ namespace Cyvanix.Dornetro
             if (Application.loadedLevelName == settings.Level)
             {
                 ShowSelector = false;
-                GetComponent<Camera>().enabled = false;
+                GetComponent<UnityEngine.Camera>().enabled = false;
                 BackButton._(i =>
                 {
                     i.gameObject.SetActive(BackButtonOnScreen);
