@@ -22,8 +22,8 @@ namespace Cyvanix.Dornetro
         public Image TextureImage { get; set; }
         [XmlIgnore]
         public Image NormalImage { get; set; }
-        [XmlIgnore]
-        public bool IsValid { get; set; }
+
+        bool valid;
 
         public Material()
         {
@@ -37,7 +37,7 @@ namespace Cyvanix.Dornetro
 
         public void Invalidate()
         {
-            IsValid = false;
+            valid = false;
         }
 
         /// <summary>
@@ -45,13 +45,13 @@ namespace Cyvanix.Dornetro
         /// </summary>
         public void Validate(RenderingContext context)
         {
-            if (IsValid || context == null || context.CurrentDocument == null)
+            if (valid || context == null || context.CurrentDocument == null)
             {
                 return;
             }
             TextureImage = Helper.Find(context.CurrentDocument.Images, Texture) ?? TextureImage;
             NormalImage = Helper.Find(context.CurrentDocument.Images, Normal) ?? NormalImage;
-            IsValid = true;
+            valid = true;
         }
     }
 }
