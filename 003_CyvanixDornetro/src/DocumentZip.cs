@@ -107,12 +107,13 @@ namespace Cyvanix.Dornetro
                     document.LastUpdated = DateTime.UtcNow;
                 var binStream = writer.Write(xmlStream, document);
                 xmlStream.Position = 0;
-                // This runs before the null check on binStream below, so a null binary stream
-                // throws here.
-                binStream.Position = 0;
                 zip.AddEntry(zipEntryName, xmlStream);
                 // The binary entry is always named "index.bin", which is the name Load expects.
-                if (binStream != null) zip.AddEntry("index.bin", binStream);
+                if (binStream != null)
+                {
+                    binStream.Position = 0;
+                    zip.AddEntry("index.bin", binStream);
+                }
                 zip.Save(stream);
             }
         }
