@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Xml.Serialization;
 
 namespace Cyvanix.Dornetro
 {
@@ -11,7 +10,6 @@ namespace Cyvanix.Dornetro
     /// </summary>
     public class HullLayer
     {
-        [XmlIgnore]
         public Hull Hull { get; set; }
         public int Level { get; set; }
         public HullComponents Components { get; set; }
@@ -49,23 +47,23 @@ namespace Cyvanix.Dornetro
     {
         /// <summary>
         /// A mesh stays visible when, on some hull component it covers, no visible mesh has a
-        /// higher level; a mesh with no hull layers is always visible.
+        /// higher level; a mesh with no hull layers is always visible. Hulls are told apart by name.
         /// </summary>
         public void Validate(Model model)
         {
-            var top = new Dictionary<Tuple<Hull, int>, int>();
+            var top = new Dictionary<Tuple<string, int>, int>();
             foreach (var layer in model.Meshes.Where(i => i.Visible).SelectMany(i => i.HullLayers))
             {
                 foreach (var bit in Bits(layer.Components))
                 {
-                    var key = Tuple.Create(layer.Hull, bit);
+                    var key = Tuple.Create(layer.Name, bit);
                     int level;
                     top[key] = top.TryGetValue(key, out level) ? Math.Max(level, layer.Level) : layer.Level;
                 }
             }
             foreach (var mesh in model.Meshes)
             {
-                mesh.VisibleHull = mesh.HullLayers.Count == 0 || mesh.HullLayers.Any(layer => Bits(layer.Components).Any(bit => top.GetValueOrDefault(Tuple.Create(layer.Hull, bit), int.MinValue) <= layer.Level));
+                mesh.VisibleHull = mesh.HullLayers.Count == 0 || mesh.HullLayers.Any(layer => Bits(layer.Components).Any(bit => top.GetValueOrDefault(Tuple.Create(layer.Name, bit), int.MinValue) <= layer.Level));
             }
         }
 
