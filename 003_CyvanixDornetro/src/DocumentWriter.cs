@@ -129,7 +129,7 @@ namespace Cyvanix.Dornetro
 
         /// <summary>
         /// One Layout per member of an item (one for a number): its byte offset, the item's stride, the
-        /// member name as semantic and the format its type names (Rgba32, the first, for bytes).
+        /// member name as semantic and the format its type names (Rgba32, the first, for others: bytes).
         /// </summary>
         void WriteLayouts(XmlElement element, Type itemType)
         {
@@ -139,7 +139,8 @@ namespace Cyvanix.Dornetro
             {
                 var type = member == null ? itemType : TypeOf(member);
                 Format format;
-                Enum.TryParse(type.Name, out format);
+                // A wrapper (RefVector3) has the format of what it wraps.
+                for (var named = type; !Enum.TryParse(named.Name, out format) && !named.IsPrimitive && Members(named).Length == 1;) named = TypeOf(Members(named)[0]);
                 layouts.Add(new Layout { Offset = stride, Format = format, Semantic = member == null ? string.Empty : member.Name });
                 stride += SizeOf(type);
             }

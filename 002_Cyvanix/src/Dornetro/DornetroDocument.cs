@@ -153,12 +153,11 @@ namespace Cyvanix.Dornetro
         {
             get
             {
-                // StreamingAssets is always synchronous. Resources is synchronous only when
-                // AsynchronousLoadingOnResourcesStyle is false. Any other style loads through the
-                // coroutine.
-                return DornetroAssetSettingsHelper.Style == AssetStyle.StreamingAssets ||
-                       (DornetroAssetSettingsHelper.Style == AssetStyle.Resources &&
-                        !AsynchronousLoadingOnResourcesStyle);
+                // Resources is synchronous only when AsynchronousLoadingOnResourcesStyle is false.
+                // Any other style, StreamingAssets among them, loads through the coroutine, the
+                // only place that reads its file.
+                return DornetroAssetSettingsHelper.Style == AssetStyle.Resources &&
+                       !AsynchronousLoadingOnResourcesStyle;
             }
         }
 
