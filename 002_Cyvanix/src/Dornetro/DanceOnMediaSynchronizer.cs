@@ -331,7 +331,7 @@ namespace Cyvanix.Dornetro
                         var o = Section;
 
                         // A closed media player always counts as Outro, whatever the dance time.
-                        Section = source.State == UniversalMediaPlayer.State.Close
+                        Section = source.State == MediaPlayerState.Close
                             ? MediaTrackSection.Outro
                             : SectionFromDanceTime(destination.Time);
 

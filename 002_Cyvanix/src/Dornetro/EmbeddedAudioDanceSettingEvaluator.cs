@@ -38,7 +38,7 @@ namespace Cyvanix.Dornetro {
 			}
 
 			awaiter = new DanceSettingAwaiter();
-			coroutine = StartCoroutine(Coroutine(item));
+			coroutine = StartCoroutine(Coroutine(item, awaiter));
 
 			return awaiter;
 		}
@@ -49,12 +49,14 @@ namespace Cyvanix.Dornetro {
 			}
 		}
 
-		private System.Collections.IEnumerator Coroutine(EmbeddedAudioItem item) {
+		private System.Collections.IEnumerator Coroutine(EmbeddedAudioItem item, DanceSettingAwaiter awaiter) {
 			// Mathf.Max keeps the buffer at least one frame even if SamplesPerBlock is zero or
 			// negative.
 			Array.Resize(ref samples, Mathf.Max(1, SamplesPerBlock) * item.clip.channels);
 
 			var ticks = item.clip.samples;
+			// The buffer holds interleaved values; a step moves by the frames it holds.
+			var block = samples.Length / item.clip.channels;
 			var ticksToSeconds = 1f / item.clip.frequency;
 
 			Debug.LogFormat("frequency = {0}, samples = {1}, channels = {2}, length = {3}", item.clip.frequency, item.clip.samples, item.clip.channels, item.clip.length);
@@ -66,14 +68,12 @@ namespace Cyvanix.Dornetro {
 
 			var data = new HitTestData { item = item };
 			ClearSamples();
-			// The step is samples.Length, which counts interleaved values, so with two channels
-			// each step skips half a block of frames.
-			for (var i = 0; i < ticks; i += samples.Length) {
+			for (var i = 0; i < ticks; i += block) {
 				if (awaiter.isCanceled) {
 					yield break;
 				}
 				awaiter.progress = i * progressScale;
-				foreach (var x in HitTest(i, data)) yield return x;
+				foreach (var x in HitTest(i, data, false)) yield return x;
 				if (data.ticks >= 0) {
 					result.Start = data.ticks * ticksToSeconds;
 					break;
@@ -85,12 +85,12 @@ namespace Cyvanix.Dornetro {
 			ClearSamples();
 			// If the clip is shorter than the buffer, this loop never runs and End stays at the
 			// clip length.
-			for (var i = ticks - samples.Length; i >= 0; i -= samples.Length) {
+			for (var i = ticks - block; i >= 0; i -= block) {
 				if (awaiter.isCanceled) {
 					yield break;
 				}
 				awaiter.progress = 1f - i * progressScale;
-				foreach (var x in HitTest(i, data)) yield return x;
+				foreach (var x in HitTest(i, data, true)) yield return x;
 				if (data.ticks >= 0) {
 					result.End = data.ticks * ticksToSeconds;
 					break;
@@ -104,14 +104,16 @@ namespace Cyvanix.Dornetro {
 			awaiter.isCompleted = true;
 		}
 
-		private System.Collections.IEnumerable HitTest(int startTicks, HitTestData result) {
+		private System.Collections.IEnumerable HitTest(int startTicks, HitTestData result, bool last) {
 			// The count is limited to the interleaved values still left in the clip, so samples
 			// past the end of the clip are never tested.
 			var length = Mathf.Min(samples.Length, (result.item.clip.samples - startTicks) * result.item.clip.channels);
 
 			result.item.clip.GetData(samples, startTicks);
 
-			for (var x = 0; x < length; x++) {
+			// The backward scan tests the block from its end, so it finds the block's last loud sample.
+			for (var n = 0; n < length; n++) {
+				var x = last ? length - 1 - n : n;
 				if (Mathf.Abs(samples[x]) >= threshold) {
 					// Dividing by channels turns an interleaved index into a frame offset, e.g.
 					// index 7 in stereo is frame 3.

@@ -46,5 +46,10 @@ namespace Cyvanix.Dornetro
 		void GetSpectrumData(float[] samples, int channel);
 
 		IMediaAwaiter<DanceSetting> EvaluateDanceSetting();
+
+		/// <summary>
+		/// True when a listing under way should stop.
+		/// </summary>
+		bool Cancel { get; }
 	}
 }

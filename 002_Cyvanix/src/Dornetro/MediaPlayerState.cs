@@ -8,5 +8,9 @@ namespace Cyvanix.Dornetro
 		Stopped,
 		Playing,
 		Paused,
+		/// <summary>
+		/// No item is open.
+		/// </summary>
+		Close,
 	}
 }

@@ -180,11 +180,11 @@ namespace Cyvanix.Dornetro.DanceAndMusic
 							bool keywordMatch = keywords.Any( i => title.IndexOf( i ) >= 0 || artist.IndexOf( i ) >= 0 );
 							if( !keywordMatch ) {
 								var item = new EmbeddedAudioItem() {
-									Title = title,
-									Uri = Android.Uri.CallStatic<AndroidJavaObject>( "parse", "content://media/external/audio/media/" + id ),
+									title = title,
+									uri = "content://media/external/audio/media/" + id,
 									data = data,
 								};
-								item.player = player;
+								item.Player = player;
 								items.Add( item );
 							}
 							

@@ -36,12 +36,20 @@ namespace Cyvanix.Dornetro.DanceAndMusic
 
 		public void Refresh()
 		{
+			StartCoroutine( CoroutineRefresh() );
+		}
+
+		IEnumerator CoroutineRefresh()
+		{
 			Clear();
 
 			var log = new StringBuilder();
-			// GetItems only queues the request, so GetResult is read here before Update has
-			// started the enumeration.
+			// GetItems only queues the request, so the result is read once the enumeration has
+			// completed.
 			var awaiter = AndroidMediaStore.GetItems( null, null, log );
+			while( !awaiter.IsCompleted ) {
+				yield return null;
+			}
 			
 			foreach( var i in awaiter.GetResult() ) {
 				var item = Instantiate( ItemPrefab );
