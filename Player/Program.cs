@@ -1,14 +1,160 @@
 using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace Cyvanix.Player
 {
-    // The start: does Unity's part (scenes, frames, input) for the app. Filled by issue 2.
+    /// <summary>
+    /// The start: does Unity's part for the app. It sets the data paths, registers the scenes, loads the
+    /// first one and runs frames, taking the touch screen's input as commands on standard input.
+    /// </summary>
     public static class Program
     {
+        public const float FrameTime = 1f / 30f;
+
         public static int Main(string[] args)
         {
-            Console.WriteLine("Cyvanix Player");
+            Start(FindRoot(), Environment.GetEnvironmentVariable("CYVANIX_STATE"));
+            string line;
+            while ((line = Console.In.ReadLine()) != null)
+            {
+                if (!Execute(line, Console.Out))
+                    break;
+            }
+            Application.Quit();
             return 0;
+        }
+
+        /// <summary>The folder that holds Cyvanix.slnx and Assets/.</summary>
+        public static string FindRoot()
+        {
+            foreach (var start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+            {
+                for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
+                {
+                    if (File.Exists(Path.Combine(dir.FullName, "Cyvanix.slnx")))
+                        return dir.FullName;
+                }
+            }
+            return Directory.GetCurrentDirectory();
+        }
+
+        /// <summary>Sets up the engine stand-in and loads the first scene, as the device does at launch.</summary>
+        public static void Start(string root, string stateFolder = null)
+        {
+            var dataPath = Path.Combine(root, "Assets");
+            Host.Reset(dataPath, stateFolder ?? Path.Combine(root, "state"));
+            AppSteroidScene.Install();
+            Scenes.Register();
+            Application.LoadLevel(Scenes.First);
+            Host.Step(FrameTime);
+        }
+
+        /// <summary>Runs one input command; false when the input asks to quit.</summary>
+        public static bool Execute(string line, TextWriter output)
+        {
+            var words = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+                return true;
+            string arg = words.Length > 1 ? words[1] : null;
+            switch (words[0])
+            {
+                case "wait":
+                    Host.Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture), FrameTime);
+                    break;
+                case "click":
+                    Send(arg, output, go => ExecuteEvents.Execute(go, Pointer(), ExecuteEvents.pointerClickHandler));
+                    break;
+                case "drag":
+                    var delta = new Vector2(float.Parse(words[2], System.Globalization.CultureInfo.InvariantCulture),
+                        float.Parse(words[3], System.Globalization.CultureInfo.InvariantCulture));
+                    Send(arg, output, go => Drag(go, delta));
+                    break;
+                case "key":
+                    Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true), true);
+                    Host.Step(FrameTime);
+                    Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true), false);
+                    break;
+                case "load":
+                    Application.LoadLevel(arg);
+                    break;
+                case "show":
+                    output.Write(Show(arg));
+                    return true;
+                case "quit":
+                    return false;
+                default:
+                    output.WriteLine("unknown command: " + words[0]);
+                    return true;
+            }
+            Host.Step(FrameTime);
+            return true;
+        }
+
+        static PointerEventData Pointer()
+        {
+            return new PointerEventData(EventSystem.current);
+        }
+
+        static void Send(string path, TextWriter output, Action<GameObject> action)
+        {
+            var go = Host.Find(path);
+            if (go == null)
+                output.WriteLine("no object at " + path);
+            else
+                action(go);
+        }
+
+        /// <summary>A drag of the pointer across the object, in one move.</summary>
+        public static void Drag(GameObject go, Vector2 delta)
+        {
+            var data = Pointer();
+            ExecuteEvents.Execute(go, data, ExecuteEvents.beginDragHandler);
+            data.delta = delta;
+            data.position += delta;
+            ExecuteEvents.Execute(go, data, ExecuteEvents.dragHandler);
+            Host.Step(FrameTime);
+            data.delta = Vector2.zero;
+            ExecuteEvents.Execute(go, data, ExecuteEvents.endDragHandler);
+        }
+
+        /// <summary>The screen: the active objects below the path, their components, texts and values.</summary>
+        public static string Show(string path)
+        {
+            var text = new StringBuilder();
+            var roots = path == null ? Host.Roots : new[] { Host.Find(path) }.Where(i => i != null);
+            foreach (var root in roots)
+                Show(root.transform, 0, text);
+            return text.ToString();
+        }
+
+        static void Show(Transform t, int depth, StringBuilder text)
+        {
+            if (!t.gameObject.activeSelf)
+                return;
+            text.Append(' ', depth * 2).Append(t.name).Append(" [");
+            text.Append(string.Join(", ", t.GetComponents<Component>().Where(i => !(i is Transform)).Select(Describe)));
+            text.AppendLine("]");
+            foreach (Transform child in t)
+                Show(child, depth + 1, text);
+        }
+
+        static string Describe(Component c)
+        {
+            var name = c.GetType().Name;
+            if (c is Text)
+                return name + " \"" + ((Text)c).text + "\"";
+            if (c is Slider)
+                return name + " " + ((Slider)c).value.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture);
+            if (c is Toggle)
+                return name + " " + (((Toggle)c).isOn ? "on" : "off");
+            if (c is Behaviour && !((Behaviour)c).enabled)
+                return name + " (off)";
+            return name;
         }
     }
 }
