@@ -1,0 +1,230 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Cyvanix.Dornetro;
+using UnityEngine;
+using Xunit;
+using Animation = Cyvanix.Dornetro.Animation;
+
+namespace Cyvanix.Tests
+{
+    /// <summary>
+    /// The Dornetro animation jobs (issue 5): dance generation, sequence playback with cross-fades,
+    /// key sampling and lip-sync, on a small skeleton: a root "Spine" one unit up and a "Head".
+    /// </summary>
+    [Collection("Unity")]
+    public class AnimationTests
+    {
+        static Model CreateModel()
+        {
+            var model = Model.CreateEmpty();
+            model.Bones.Add(new Bone { Names = new Names("Spine", "背骨"), InverseBindPose = DualQuaternion.CreateFromPosition(new Vector3(0, -1, 0)) });
+            model.Bones.Add(new Bone { Names = new Names("Head", null), ParentIndex = 0, InverseBindPose = DualQuaternion.CreateFromPosition(new Vector3(0, -1.5f, 0)) });
+            foreach (var name in new[] { "Mouth_A", "Mouth_I" })
+            {
+                model.Morphs.Add(new Morph { Names = new Names(name, null) });
+            }
+            model.ValidateBones();
+            model.ResetBones();
+            return model;
+        }
+
+        static AnimationPlayer CreatePlayer()
+        {
+            return new AnimationPlayer { Model = CreateModel(), AnimationSampler = new AnimationSampler(), MorphSampler = new MorphSampler(), Sequencer = new AnimationSequencer() };
+        }
+
+        static AnimationKey Key(float time, Vector3 position, float degrees)
+        {
+            return new AnimationKey { Time = time, Spatial = DualQuaternion.CreateFromRotationPosition(Quaternion.AngleAxis(degrees, Vector3.up), position) };
+        }
+
+        /// <summary>
+        /// A clip whose Spine goes from rest to move and a turn of degrees about up.
+        /// </summary>
+        static Animation Clip(string name, float duration, MoveContext context, Vector3 move, float degrees = 0)
+        {
+            return new Animation
+            {
+                Name = name,
+                Duration = duration,
+                MoveContext = context,
+                Items = new List<AnimationTimeline<AnimationKey>>
+                {
+                    new AnimationTimeline<AnimationKey> { Name = "Spine", Items = new List<AnimationKey> { Key(0, Vector3.zero, 0), Key(duration, move, degrees) } },
+                },
+                MorphItems = new List<AnimationTimeline<MorphKey>>(),
+            };
+        }
+
+        /// <summary>
+        /// A dance library: open, close and middle moves, the turns and walks the generator asks
+        /// for (forward is -z), and short steps for homing.
+        /// </summary>
+        static Document CreateDanceDocument(Vector3 openMove, Vector3 danceMove)
+        {
+            var document = Document.CreateEmpty();
+            var a = document.Animations;
+            a.Add(Clip("Open", 2, MoveContext.Open, openMove));
+            a.Add(Clip("Close", 2, MoveContext.Close, Vector3.zero));
+            a.Add(Clip("Dance", 4, MoveContext.Move | MoveContext.Free, danceMove));
+            foreach (var degrees in new[] { 45, 90, 135, 180 })
+            {
+                a.Add(Clip("TurnLeft" + degrees, 1, 0, Vector3.zero, degrees));
+                a.Add(Clip("TurnRight" + degrees, 1, 0, Vector3.zero, -degrees));
+            }
+            a.Add(Clip("WalkStart", 1, 0, new Vector3(0, 0, -0.5f)));
+            a.Add(Clip("WalkForward", 1, 0, new Vector3(0, 0, -0.5f)));
+            a.Add(Clip("WalkEnd", 1, 0, new Vector3(0, 0, -0.5f)));
+            a.Add(Clip("StepForward", 1, MoveContext.Homing | MoveContext.Step, new Vector3(0, 0, -0.25f)));
+            a.Add(Clip("StepBack", 1, MoveContext.Homing | MoveContext.Step, new Vector3(0, 0, 0.25f)));
+            a.Add(Clip("StepLeft", 1, MoveContext.Homing | MoveContext.Step, new Vector3(-0.25f, 0, 0)));
+            a.Add(Clip("StepRight", 1, MoveContext.Homing | MoveContext.Step, new Vector3(0.25f, 0, 0)));
+            return document;
+        }
+
+        static float LengthXZ(Vector3 v)
+        {
+            return (float)Math.Sqrt(v.x * v.x + v.z * v.z);
+        }
+
+        static float Degrees(Quaternion q)
+        {
+            return (float)(2 * Math.Acos(Math.Min(1, Math.Abs(q.w))) * 180 / Math.PI);
+        }
+
+        [Fact]
+        public void GeneratesRoutineForTrackLengthAndWalksHome()
+        {
+            var player = CreatePlayer();
+            var generator = new DanceSequenceGenerator(player, CreateDanceDocument(Vector3.zero, new Vector3(0, 0, -0.5f)), new System.Random(1));
+            generator.TargetDuration = 30;
+
+            var sequence = generator.Generate("Random", new SequenceAwaiter());
+
+            var names = sequence.Notes.Select(i => i.Name).ToList();
+            var close = names.IndexOf("Close");
+            Assert.Equal("Open", names[0]);
+            Assert.All(names.Skip(1).Take(close - 1), i => Assert.Equal("Dance", i));
+            var end = sequence.Notes[close].Offset + sequence.Notes[close].Duration;
+            Assert.InRange(end, 30 - 3.8f, 30);
+            Assert.Equal(sequence.Notes[close].Offset, sequence.RepeatStart);
+            Assert.Equal(sequence.Notes[close].Offset + 1.8f, sequence.RepeatEnd, 4);
+
+            // Six moves of half a unit take the dancer 3 units forward: a half turn, a walk back,
+            // a turn to the front and steps bring it home.
+            var home = names.Skip(close + 1).ToList();
+            Assert.Matches("^Turn(Left|Right)180,WalkStart,(WalkForward,)+WalkEnd,Turn(Left|Right)180(,Step[A-Za-z]+)*$", string.Join(",", home));
+            Assert.True(LengthXZ(Helper.Translation(sequence.Notes[close].Transform.Value.AsMatrix)) > 2.9f);
+            Assert.InRange(LengthXZ(Helper.Translation(sequence.GetSpineLastWorldTransform(player).AsMatrix)), 0, 0.3f);
+            Assert.InRange(sequence.Duration, end, end + home.Count);
+        }
+
+        [Fact]
+        public void NoHomingStepInsideInnerZoneRadius()
+        {
+            // The open move leaves the dancer 1.17 from the start: inside the 1.2 radius, so the
+            // step rate is 0, though 1.17 squared lies beyond the outer radius.
+            var generator = new DanceSequenceGenerator(CreatePlayer(), CreateDanceDocument(new Vector3(0, 0, -1.17f), Vector3.zero), new System.Random(1));
+            new DanceSequenceGeneratorSetting { TargetDuration = 20, MinimumHomingStepZoneRadius = 1.2f, MaximumHomingStepZoneRadius = 1.3f }.ApplyTo(generator);
+
+            var names = generator.Generate("Random", null).Notes.Select(i => i.Name).ToList();
+
+            Assert.All(names.Take(names.IndexOf("Close")), i => Assert.DoesNotMatch("^Step", i));
+        }
+
+        [Fact]
+        public void MissingWalkAnimationFailsGenerate()
+        {
+            var document = CreateDanceDocument(Vector3.zero, Vector3.zero);
+            document.Animations.RemoveAll(i => i.Name == "WalkEnd");
+            var generator = new DanceSequenceGenerator(CreatePlayer(), document, new System.Random(1));
+
+            var e = Assert.Throws<Exception>(() => generator.Generate("Random", null));
+            Assert.Contains("WalkEnd", e.Message);
+        }
+
+        [Fact]
+        public void SequencePosesModelThroughCrossFade()
+        {
+            var document = Document.CreateEmpty();
+            document.Animations.Add(Clip("Stand", 2, MoveContext.Open, Vector3.zero));
+            document.Animations.Add(Clip("Turn", 2, MoveContext.Close, Vector3.zero, 90));
+            document.Animations[1].Items[0].Items[0] = Key(0, Vector3.zero, 90);
+            var sequence = new AnimationSequence { Notes = new ObservableCollection<AnimationNote>() };
+            foreach (var name in new[] { "Stand", "Turn" })
+            {
+                sequence.Notes.Add(new AnimationNote { Name = name, Duration = 2, Fade = new AnimationFade { Duration = 0.5f, Blend = AnimationBlend.Linear } });
+            }
+            var player = CreatePlayer();
+
+            // As DornetroDocument.SetSequence and DornetroModel.SetSequence join it.
+            AnimationSequencer.ResolveAnimations(document, sequence);
+            player.Sequencer.SetAnimationSequnece(sequence, player);
+            player.Sequencer.Enabled = true;
+
+            Assert.Equal(3.5f, sequence.Duration);
+            Assert.Equal(1.5f, sequence.Notes[1].Offset);
+            var spine = player.Model.Bones[0];
+            foreach (var expected in new[] { new[] { 1f, 0 }, new[] { 1.75f, 45 }, new[] { 3f, 90 } })
+            {
+                player.Time = expected[0];
+                player.Update(0, 0);
+                Assert.Equal(expected[1], Degrees(spine.Transform.Value.Real), 1);
+                Assert.Equal(1, Helper.Translation(spine.Transform.Value.AsMatrix).y, 4);
+            }
+        }
+
+        [Fact]
+        public void SamplesMorphAndPositionKeys()
+        {
+            var player = CreatePlayer();
+            player.MorphSampler.Animation = new Animation
+            {
+                Duration = 2,
+                MorphItems = new List<AnimationTimeline<MorphKey>>
+                {
+                    new AnimationTimeline<MorphKey> { Name = "Mouth_A", Items = new List<MorphKey> { new MorphKey { Time = 0.5f, Weight = 0 }, new MorphKey { Time = 1.5f, Weight = 1 } } },
+                },
+            };
+            var timeline = new AnimationTimeline<PositionAnimationKey> { Name = "Point", Items = new List<PositionAnimationKey>() };
+            for (int i = 3; i >= 0; i--)
+            {
+                timeline.Set(i, new PositionAnimationKey { Time = i, Position = new Vector3(i, 2 * i, 0) });
+            }
+            timeline.Set(3.000001f, new PositionAnimationKey { Time = 3, Position = new Vector3(3, 6, 0) });
+
+            var mouth = player.Model.Morphs[0];
+            foreach (var expected in new[] { new[] { 0f, 0 }, new[] { 1.25f, 0.75f }, new[] { 9f, 1 } })
+            {
+                player.Time = expected[0];
+                player.Update(0, 0);
+                Assert.Equal(expected[1], mouth.Weight, 4);
+            }
+            Assert.Equal(new[] { 0f, 1, 2, 3 }, timeline.Items.Select(i => i.Time));
+            Assert.Equal(new Vector3(1.5f, 3, 0), PositionAnimationSampler.Interpolate(timeline, 1.5f));
+            Assert.Equal(new Vector3(3, 6, 0), PositionAnimationSampler.Interpolate(timeline, 7));
+        }
+
+        [Fact]
+        public void BuildsLipSyncFromPhoneticInput()
+        {
+            // "a:i" in X-SAMPA: [a] held long by [ː], then [i].
+            var articulations = new Phonetics().Articulations;
+            var sounds = "a:i".XSampaToIpa().Select(p => articulations.First(a => a.Phones.Contains(p)).Clone());
+            var animation = sounds.ProcessSuprasegmentals().ToMorphAnimation(0.05f);
+            var player = new AnimationPlayer { Model = CreateModel(), MorphSampler = new MorphSampler { Animation = animation } };
+
+            Assert.Equal(0.4f, animation.Duration, 4);
+            var a = player.Model.Morphs[0];
+            var i = player.Model.Morphs[1];
+            foreach (var expected in new[] { new[] { 0.15f, 1, 0 }, new[] { 0.275f, 0.5f, 0.5f }, new[] { 0.35f, 0, 1 } })
+            {
+                player.Time = expected[0];
+                player.Update(0, 0);
+                Assert.Equal(expected[1], a.Weight, 4);
+                Assert.Equal(expected[2], i.Weight, 4);
+            }
+        }
+    }
+}
