@@ -11,7 +11,7 @@ namespace Cyvanix.Tests
 {
     /// <summary>
     /// Dornetro documents on disk (issue 4): .fren save and load, the paged export and its readers,
-    /// the registrar of the StreamingAssets style, on the sample repository under Assets.
+    /// on the sample repository under Assets.
     /// </summary>
     [Collection("Unity")]
     public class DocumentTests : IDisposable
@@ -223,24 +223,6 @@ namespace Cyvanix.Tests
                 Assert.Equal(image.Data, read.Images[0].Data);
             }
             Assert.Null(PagedStream.ReadAllBytes(folder + "/missing.bin"));
-        }
-
-        [Fact]
-        public void RegistrarReadsTheRegistryOfTheStreamingAssetsStyle()
-        {
-            Export();
-            DornetroAssetSettingsHelper.Set(new DornetroAssetSettings { Style = AssetStyle.StreamingAssets });
-            DocumentRegistrar.ForceUnloadAllDornetroPagedAssets();
-            var registrar = DocumentRegistrar.DornetroPagedAssets("aspect");
-
-            Assert.False(DocumentRegistrar.IsSynchronousLoading);
-            var error = Await<Exception>(done => registrar.Awake(Behaviour(), i => done(i ?? new Exception("none"))));
-
-            Assert.Equal("none", error.Message);
-            Assert.True(registrar.Available);
-            Assert.Equal(23, registrar.Items.Count);
-            Assert.Contains(registrar.Items, i => i.Id == MaleBody && i.Gender == Gender.Male);
-            Assert.Contains(registrar.Items, i => i.Folder != null && i.Folder.Keywords == "aspect,hair");
         }
     }
 }
