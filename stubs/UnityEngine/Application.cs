@@ -97,6 +97,7 @@ namespace UnityEngine
             pendingLevel = null;
             pendingOperation = null;
             loadedLevelName = "";
+            platform = RuntimePlatform.Android;
             dataPath = Path.GetFullPath(data);
             persistentDataPath = Path.GetFullPath(persistent);
             Directory.CreateDirectory(persistentDataPath);

@@ -306,6 +306,7 @@ namespace UnityEngine
             Call("Update");
             RunCoroutines(false);
             Call("LateUpdate");
+            Camera.RenderAll();
             Call("OnGUI");
             RunCoroutines(true);
             Input.EndFrame();

@@ -21,7 +21,7 @@ namespace UnityEngine
     public partial class Object
     {
         static int nextId;
-        readonly int instanceId = ++nextId;
+        int instanceId;
         string m_Name = "";
         internal bool destroyed;
 
@@ -32,10 +32,10 @@ namespace UnityEngine
         }
 
         public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() => instanceId;
+        public int GetInstanceID() => instanceId != 0 ? instanceId : instanceId = ++nextId;
         public override string ToString() => name + " (" + GetType().FullName + ")";
         public override bool Equals(object o) => ReferenceEquals(this, o) || (o == null && destroyed);
-        public override int GetHashCode() => instanceId;
+        public override int GetHashCode() => GetInstanceID();
 
         static bool IsNull(Object o) => (object)o == null || o.destroyed;
         public static bool operator ==(Object a, Object b) => IsNull(a) ? IsNull(b) : !IsNull(b) && ReferenceEquals(a, b);
@@ -322,8 +322,11 @@ namespace UnityEngine
             }
             root.name = sourceGo.name + "(Clone)";
             var t = root.transform;
+            bool active = root.m_Active;
+            root.m_Active = false;
             if (parent != null) t.SetParent(parent, worldSpace);
             if (pose != null) { t.position = pose.Item1; t.rotation = pose.Item2; }
+            root.m_Active = active;
             PlayerLoop.RefreshActivation(root);
             return (Object)map[original];
         }
@@ -414,6 +417,13 @@ namespace UnityEngine
                 map[v] = nl;
                 foreach (var e in (IList)v) nl.Add(CopyValue(e, map, stub));
                 return nl;
+            }
+            if (stub && v is IDictionary dict)
+            {
+                var nd = (IDictionary)Activator.CreateInstance(t);
+                map[v] = nd;
+                foreach (DictionaryEntry e in dict) nd.Add(e.Key, CopyValue(e.Value, map, stub));
+                return nd;
             }
             if (t.IsValueType && t.Namespace == "UnityEngine") return v;
             if (t.IsDefined(typeof(SerializableAttribute), false) || typeof(Events.UnityEventBase).IsAssignableFrom(t))

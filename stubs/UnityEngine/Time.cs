@@ -10,7 +10,6 @@ namespace UnityEngine
         public static float realtimeSinceStartup { get; internal set; }
         public static float fixedTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
 
@@ -22,13 +21,13 @@ namespace UnityEngine
             frameCount = 0;
         }
 
-        // One frame: the real step is dt, scaled time moves by dt * timeScale (capped at maximumDeltaTime, as Unity does).
+        // One frame: the real step is dt, scaled time moves by dt * timeScale.
         internal static void Advance(float dt)
         {
             unscaledDeltaTime = dt;
             unscaledTime += dt;
             realtimeSinceStartup += dt;
-            deltaTime = System.Math.Min(dt, maximumDeltaTime) * timeScale;
+            deltaTime = dt * timeScale;
             time += deltaTime;
             frameCount++;
         }
