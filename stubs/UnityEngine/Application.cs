@@ -54,7 +54,8 @@ namespace UnityEngine
         }
 
         // The level loads at the start of the next frame: the scene's objects are destroyed (not those kept by
-        // DontDestroyOnLoad) and the builder the host registered under that name makes the new ones.
+        // DontDestroyOnLoad) and the builder the host registered under that name makes the new ones, which get their
+        // Awake and OnEnable once the builder has set them all up.
         public static void LoadLevel(string name)
         {
             if (!scenes.ContainsKey(name))
@@ -86,7 +87,16 @@ namespace UnityEngine
             pendingLevel = null;
             foreach (var root in PlayerLoop.Roots()) if (!root.dontDestroyOnLoad) PlayerLoop.DestroyNow(root);
             loadedLevelName = name;
-            scenes[name]();
+            PlayerLoop.loading = true;
+            try
+            {
+                scenes[name]();
+            }
+            finally
+            {
+                PlayerLoop.loading = false;
+            }
+            foreach (var root in PlayerLoop.Roots()) PlayerLoop.RefreshActivation(root);
             if (pendingOperation != null) pendingOperation.m_Done = true;
             pendingOperation = null;
         }
@@ -106,7 +116,8 @@ namespace UnityEngine
 
     public static partial class Debug
     {
-        public static bool isDebugBuild => true;
+        // The shipped app is a release build.
+        public static bool isDebugBuild => false;
         static void Write(string prefix, object message) => Host.Log.WriteLine(prefix + (message ?? "Null"));
         public static void Log(object message) => Write("", message);
         public static void Log(object message, Object context) => Write("", message);

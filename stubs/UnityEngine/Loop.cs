@@ -130,9 +130,13 @@ namespace UnityEngine
             Send(c, on ? "OnEnable" : "OnDisable");
         }
 
+        // While a scene builder runs, as while Unity reads a scene: no messages until its objects are all set up.
+        internal static bool loading;
+
         // After SetActive, a new parent or an instantiation: sends the messages to the objects whose activeInHierarchy changed.
         internal static void RefreshActivation(GameObject go)
         {
+            if (loading) return;
             bool now = go.activeInHierarchy;
             if (now != go.activeState)
             {

@@ -97,7 +97,7 @@ namespace UnityEngine
         {
             PlayerLoop.Register(this);
             AddComponent(typeof(Transform));
-            activeState = activeInHierarchy;
+            activeState = !PlayerLoop.loading && activeInHierarchy;
             foreach (var t in components) AddComponent(t);
         }
         internal GameObject(string name, bool bare) { this.name = name; }
