@@ -51,11 +51,6 @@ namespace UnityEngine
             subMeshes[submesh] = triangles ?? new int[0];
         }
 
-        public int[] GetTriangles(int submesh)
-        {
-            return subMeshes[submesh];
-        }
-
         public void MarkDynamic()
         {
         }
@@ -105,7 +100,6 @@ namespace UnityEngine
         }
 
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 
         T Get<T>(string name)
         {
@@ -114,9 +108,7 @@ namespace UnityEngine
         }
 
         public void SetFloat(string name, float value) { properties[name] = value; }
-        public float GetFloat(string name) { return Get<float>(name); }
         public void SetColor(string name, Color value) { properties[name] = value; }
-        public Color GetColor(string name) { return Get<Color>(name); }
         public void SetTexture(string name, Texture value) { properties[name] = value; }
         public Texture GetTexture(string name) { return Get<Texture>(name); }
     }
@@ -190,24 +182,9 @@ namespace UnityEngine
             }
         }
 
-        public Color32[] GetPixels32(int miplevel = 0)
-        {
-            return Array.ConvertAll(mips[miplevel], c => (Color32)c);
-        }
-
         public void SetPixels32(Color32[] colors, int miplevel = 0)
         {
             SetPixels(Array.ConvertAll(colors, c => (Color)c), miplevel);
-        }
-
-        public Color GetPixel(int x, int y)
-        {
-            return mips[0][Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
-        }
-
-        public void SetPixel(int x, int y, Color color)
-        {
-            mips[0][y * width + x] = color;
         }
 
         // Rebuilds the mip chain from level 0 by box filtering when asked.
@@ -342,11 +319,10 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height) };
+            return new Sprite { texture = texture, rect = rect };
         }
     }
 
@@ -419,7 +395,6 @@ namespace UnityEngine
     {
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
         public bool orthographic;
         public float orthographicSize = 5f;
         public int cullingMask = -1;
@@ -439,16 +414,10 @@ namespace UnityEngine
             set { _aspect = value; }
         }
 
-        public void ResetAspect()
-        {
-            _aspect = null;
-        }
-
         public void CopyFrom(Camera other)
         {
             fieldOfView = other.fieldOfView;
             nearClipPlane = other.nearClipPlane;
-            farClipPlane = other.farClipPlane;
             orthographic = other.orthographic;
             orthographicSize = other.orthographicSize;
             cullingMask = other.cullingMask;
@@ -480,11 +449,6 @@ namespace UnityEngine
             return transform.position + transform.rotation * l;
         }
 
-        public Vector3 ScreenToWorldPoint(Vector3 position)
-        {
-            return ViewportToWorldPoint(ScreenToViewport(position));
-        }
-
         public Ray ViewportPointToRay(Vector3 position)
         {
             var near = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
@@ -495,19 +459,6 @@ namespace UnityEngine
         public Ray ScreenPointToRay(Vector3 position)
         {
             return ViewportPointToRay(ScreenToViewport(position));
-        }
-
-        public Vector3 WorldToViewportPoint(Vector3 position)
-        {
-            var l = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-            var h = orthographic ? orthographicSize : Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * l.z;
-            return new Vector3(l.x / (h * aspect) * 0.5f + 0.5f, l.y / h * 0.5f + 0.5f, l.z);
-        }
-
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            var v = WorldToViewportPoint(position);
-            return new Vector3(v.x * pixelWidth + rect.x * Screen.width, v.y * pixelHeight + rect.y * Screen.height, v.z);
         }
 
         public static Camera[] allCameras { get { return Array.FindAll(FindObjectsOfType<Camera>(), c => c.isActiveAndEnabled); } }

@@ -48,12 +48,6 @@ namespace UnityEngine
             set { var a = AnchorReference; localPosition = new Vector3(a.x + value.x, a.y + value.y, localPosition.z); }
         }
 
-        public Vector3 anchoredPosition3D
-        {
-            get { var p = anchoredPosition; return new Vector3(p.x, p.y, localPosition.z); }
-            set { anchoredPosition = new Vector2(value.x, value.y); var l = localPosition; l.z = value.z; localPosition = l; }
-        }
-
         // Changing anchors or pivot keeps anchoredPosition, as Unity does.
         public Vector2 anchorMin { get { return _anchorMin; } set { var p = anchoredPosition; _anchorMin = value; anchoredPosition = p; } }
         public Vector2 anchorMax { get { return _anchorMax; } set { var p = anchoredPosition; _anchorMax = value; anchoredPosition = p; } }
@@ -161,11 +155,7 @@ namespace UnityEngine.UI
     public partial class Graphic : UIBehaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
-        Material _material;
-
-        public virtual Material material { get { return _material; } set { _material = value; } }
-        public RectTransform rectTransform { get { return transform as RectTransform; } }
+        public Material material;
     }
 
     public partial class MaskableGraphic : Graphic
