@@ -66,13 +66,11 @@ namespace UnityEngine
             pendingLevel = name;
         }
 
+        // Null when the level is unknown.
         public static AsyncOperation LoadLevelAsync(string name)
         {
             LoadLevel(name);
-            var op = new AsyncOperation();
-            if (pendingLevel == name) pendingOperation = op;
-            else op.m_Done = true;
-            return op;
+            return pendingLevel == name && scenes.ContainsKey(name) ? pendingOperation = new AsyncOperation() : null;
         }
 
         internal static void LoadPending()
