@@ -9,8 +9,8 @@ namespace UnityEngine
     {
         public static TextWriter Log { get; set; } = Console.Out;
 
-        // Destroys every object, forgets the scenes, resources, input, time and coroutines, sets the platform back to
-        // Android and the folders, and reads the preferences kept in the new one.
+        // Destroys every object, forgets the scenes, resources, input, the Android handlers, time and coroutines, sets
+        // the platform back to Android and the folders, and reads the preferences kept in the new one.
         public static void Reset(string dataPath, string persistentDataPath)
         {
             PlayerLoop.Reset();
@@ -18,6 +18,8 @@ namespace UnityEngine
             Application.Reset(dataPath, persistentDataPath);
             Time.Reset();
             Input.Reset();
+            AndroidJavaObject.ClearClasses();
+            GUILayout.SelectionGridChoice = null;
             PlayerPrefs.Load();
         }
 
