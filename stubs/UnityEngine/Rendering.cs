@@ -187,6 +187,11 @@ namespace UnityEngine
             SetPixels(Array.ConvertAll(colors, c => (Color)c), miplevel);
         }
 
+        public void SetPixel(int x, int y, Color color)
+        {
+            mips[0][y * width + x] = color;
+        }
+
         // Rebuilds the mip chain from level 0 by box filtering when asked.
         public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false)
         {
