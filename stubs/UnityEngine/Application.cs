@@ -66,6 +66,8 @@ namespace UnityEngine
             pendingLevel = name;
         }
 
+        public static void Quit() => PlayerLoop.Quit();
+
         // Null when the level is unknown.
         public static AsyncOperation LoadLevelAsync(string name)
         {

@@ -322,6 +322,13 @@ namespace UnityEngine
             }
         }
 
+        // The app ends: OnApplicationQuit, then every object is destroyed (OnDisable, OnDestroy), as in Unity.
+        internal static void Quit()
+        {
+            foreach (var c in components.ToArray()) if (Live(c)) Send(c, "OnApplicationQuit");
+            foreach (var go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
+        }
+
         internal static void Reset()
         {
             foreach (var go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
