@@ -2,7 +2,6 @@
 // Canvas, the UI components the project uses; nothing is drawn. Setting Slider.value/Toggle.isOn fires
 // onValueChanged as in Unity; Button invokes onClick on a pointer click when active and interactable.
 using System;
-using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
