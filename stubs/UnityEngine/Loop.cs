@@ -57,7 +57,7 @@ namespace UnityEngine
         static readonly List<Component> components = new List<Component>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
-        static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
         internal static object Create(Type type)
         {
@@ -82,7 +82,7 @@ namespace UnityEngine
         // Unity's message: an instance method of that name declared on the type or a base type, public or not.
         static MethodInfo Method(Type type, string name)
         {
-            string key = type.FullName + ":" + name;
+            var key = (type, name);
             if (methods.TryGetValue(key, out var m)) return m;
             for (var t = type; m == null && t != null && t != typeof(Object); t = t.BaseType)
             {
