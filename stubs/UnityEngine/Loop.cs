@@ -57,7 +57,7 @@ namespace UnityEngine
         static readonly List<Component> components = new List<Component>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
-        static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
         internal static object Create(Type type)
         {
@@ -82,7 +82,7 @@ namespace UnityEngine
         // Unity's message: an instance method of that name declared on the type or a base type, public or not.
         static MethodInfo Method(Type type, string name)
         {
-            string key = type.FullName + ":" + name;
+            var key = (type, name);
             if (methods.TryGetValue(key, out var m)) return m;
             for (var t = type; m == null && t != null && t != typeof(Object); t = t.BaseType)
             {
@@ -130,9 +130,13 @@ namespace UnityEngine
             Send(c, on ? "OnEnable" : "OnDisable");
         }
 
+        // While a scene builder runs, as while Unity reads a scene: no messages until its objects are all set up.
+        internal static bool loading;
+
         // After SetActive, a new parent or an instantiation: sends the messages to the objects whose activeInHierarchy changed.
         internal static void RefreshActivation(GameObject go)
         {
+            if (loading) return;
             bool now = go.activeInHierarchy;
             if (now != go.activeState)
             {
@@ -306,6 +310,7 @@ namespace UnityEngine
             Call("Update");
             RunCoroutines(false);
             Call("LateUpdate");
+            Camera.RenderAll();
             Call("OnGUI");
             RunCoroutines(true);
             Input.EndFrame();
@@ -315,6 +320,13 @@ namespace UnityEngine
                 pendingDestroy.Remove(p);
                 DestroyNow(p.Key);
             }
+        }
+
+        // The app ends: OnApplicationQuit, then every object is destroyed (OnDisable, OnDestroy), as in Unity.
+        internal static void Quit()
+        {
+            foreach (var c in components.ToArray()) if (Live(c)) Send(c, "OnApplicationQuit");
+            foreach (var go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
         }
 
         internal static void Reset()
