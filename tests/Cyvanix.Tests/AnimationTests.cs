@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Cyvanix.Dornetro;
 using UnityEngine;
@@ -9,21 +10,50 @@ using Animation = Cyvanix.Dornetro.Animation;
 namespace Cyvanix.Tests
 {
     /// <summary>
-    /// The Dornetro animation jobs (issue 5): dance generation, sequence playback with cross-fades,
-    /// key sampling and lip-sync, on a small skeleton: a root "Spine" one unit up and a "Head".
+    /// The Dornetro animation jobs (issue 5): dance generation and lip-sync on the sample repository,
+    /// and the rules they rest on with a small skeleton made here: a root "Spine" one unit up and a
+    /// "Head".
     /// </summary>
     [Collection("Unity")]
     public class AnimationTests
     {
+        static string Repository(string kind)
+        {
+            var dir = AppContext.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(dir, "Assets", "Dornetro", "Repository"))) dir = Path.GetDirectoryName(dir);
+            return Path.Combine(dir, "Assets", "Dornetro", "Repository", kind);
+        }
+
+        /// <summary>
+        /// The skeleton and mouth morphs of the sample male body.
+        /// </summary>
+        static Model SampleBody()
+        {
+            var model = DocumentZip.Load(Path.Combine(Repository("aspect"), "1f136dd2-5523-6032-338c-3addd3c35bc5.fren"), Repository("aspect")).Models[0];
+            model.ValidateBones();
+            model.ResetBones();
+            return model;
+        }
+
+        /// <summary>
+        /// Every animation of the sample repository, as the automaton loads them for the generator.
+        /// </summary>
+        static Document SampleAnimations()
+        {
+            var document = Document.CreateEmpty();
+            foreach (var item in DocumentRegistryReader.Load(Path.Combine(Repository("animation"), "registry.xml")).Items)
+            {
+                document.Animations.AddRange(DocumentZip.Load(Path.Combine(Repository("animation"), item.Id + Document.Extension), Repository("animation")).Animations);
+            }
+            return document;
+        }
+
         static Model CreateModel()
         {
             var model = Model.CreateEmpty();
             model.Bones.Add(new Bone { Names = new Names("Spine", "背骨"), InverseBindPose = DualQuaternion.CreateFromPosition(new Vector3(0, -1, 0)) });
             model.Bones.Add(new Bone { Names = new Names("Head", null), ParentIndex = 0, InverseBindPose = DualQuaternion.CreateFromPosition(new Vector3(0, -1.5f, 0)) });
-            foreach (var name in new[] { "Mouth_A", "Mouth_I" })
-            {
-                model.Morphs.Add(new Morph { Names = new Names(name, null) });
-            }
+            model.Morphs.Add(new Morph { Names = new Names("Mouth_A", null) });
             model.ValidateBones();
             model.ResetBones();
             return model;
@@ -94,30 +124,44 @@ namespace Cyvanix.Tests
         }
 
         [Fact]
-        public void GeneratesRoutineForTrackLengthAndWalksHome()
+        public void GeneratesRoutineForTrackLength()
         {
+            var player = new AnimationPlayer { Model = SampleBody(), AnimationSampler = new AnimationSampler(), MorphSampler = new MorphSampler() };
+            var animations = SampleAnimations();
+            var generator = new DanceSequenceGenerator(player, animations, new System.Random(1));
+            new DanceSequenceGeneratorSetting { TargetDuration = 60 }.ApplyTo(generator);
+
+            var sequence = generator.Generate("Random", new SequenceAwaiter());
+
+            var notes = sequence.Notes;
+            var close = notes.FindIndex(i => i.MoveContext == MoveContext.Close);
+            Assert.Equal(MoveContext.Open, notes[0].MoveContext);
+            Assert.All(notes.Skip(1).Take(close - 1), i => Assert.Contains(i.MoveContext, new[] { MoveContext.Move, MoveContext.Stop, MoveContext.Start_Move, MoveContext.Free }));
+            var end = notes[close].Offset + notes[close].Duration;
+            Assert.InRange(end, 58, 60);
+            Assert.Equal(notes[close].Offset, sequence.RepeatStart);
+            Assert.Equal(notes[close].Offset + notes[close].MainDuration, sequence.RepeatEnd, 4);
+            Assert.All(notes, i => Assert.Same(animations.Animations.Find(a => a.Name == i.Name), i.Animation));
+            Assert.InRange(sequence.Duration, end, end + 10);
+        }
+
+        [Fact]
+        public void WalksHomeWhenDanceEndsFarAway()
+        {
+            // Six moves of half a unit take the dancer 3 units forward: a half turn, a walk back, a
+            // turn to the front and steps bring it home.
             var player = CreatePlayer();
             var generator = new DanceSequenceGenerator(player, CreateDanceDocument(Vector3.zero, new Vector3(0, 0, -0.5f)), new System.Random(1));
             generator.TargetDuration = 30;
 
-            var sequence = generator.Generate("Random", new SequenceAwaiter());
+            var sequence = generator.Generate("Random", null);
 
             var names = sequence.Notes.Select(i => i.Name).ToList();
             var close = names.IndexOf("Close");
-            Assert.Equal("Open", names[0]);
-            Assert.All(names.Skip(1).Take(close - 1), i => Assert.Equal("Dance", i));
-            var end = sequence.Notes[close].Offset + sequence.Notes[close].Duration;
-            Assert.InRange(end, 30 - 3.8f, 30);
-            Assert.Equal(sequence.Notes[close].Offset, sequence.RepeatStart);
-            Assert.Equal(sequence.Notes[close].Offset + 1.8f, sequence.RepeatEnd, 4);
-
-            // Six moves of half a unit take the dancer 3 units forward: a half turn, a walk back,
-            // a turn to the front and steps bring it home.
-            var home = names.Skip(close + 1).ToList();
-            Assert.Matches("^Turn(Left|Right)180,WalkStart,(WalkForward,)+WalkEnd,Turn(Left|Right)180(,Step[A-Za-z]+)*$", string.Join(",", home));
-            Assert.True(LengthXZ(Helper.Translation(sequence.Notes[close].Transform.Value.AsMatrix)) > 2.9f);
+            Assert.Equal(6, names.Count(i => i == "Dance"));
+            Assert.Matches("^Turn(Left|Right)180,WalkStart,(WalkForward,)+WalkEnd,Turn(Left|Right)180(,Step[A-Za-z]+)*$", string.Join(",", names.Skip(close + 1)));
+            Assert.Equal(3, LengthXZ(Helper.Translation(sequence.Notes[close].Transform.Value.AsMatrix)), 3);
             Assert.InRange(LengthXZ(Helper.Translation(sequence.GetSpineLastWorldTransform(player).AsMatrix)), 0, 0.3f);
-            Assert.InRange(sequence.Duration, end, end + home.Count);
         }
 
         [Fact]
@@ -213,11 +257,11 @@ namespace Cyvanix.Tests
             var articulations = new Phonetics().Articulations;
             var sounds = "a:i".XSampaToIpa().Select(p => articulations.First(a => a.Phones.Contains(p)).Clone());
             var animation = sounds.ProcessSuprasegmentals().ToMorphAnimation(0.05f);
-            var player = new AnimationPlayer { Model = CreateModel(), MorphSampler = new MorphSampler { Animation = animation } };
+            var player = new AnimationPlayer { Model = SampleBody(), MorphSampler = new MorphSampler { Animation = animation } };
 
             Assert.Equal(0.4f, animation.Duration, 4);
-            var a = player.Model.Morphs[0];
-            var i = player.Model.Morphs[1];
+            var a = player.Model.Morphs.Find(m => m.Names.Default == "Mouth_A");
+            var i = player.Model.Morphs.Find(m => m.Names.Default == "Mouth_I");
             foreach (var expected in new[] { new[] { 0.15f, 1, 0 }, new[] { 0.275f, 0.5f, 0.5f }, new[] { 0.35f, 0, 1 } })
             {
                 player.Time = expected[0];
