@@ -90,6 +90,7 @@ namespace Cyvanix.Tests
             Assert.Equal(server.VideoUploadHost, FAS.VideoUploadHost);
             Assert.Equal(new[] { "GET /provisioning", "POST /users", "POST /sessions" }, server.Log.Select(l => l.Split('?')[0]).Where(l => !l.StartsWith("GET /apps")).Take(3));
             Assert.Equal(2, server.Users.Count);
+            Assert.NotNull(FASConfig.Instance.regularFont);
 
             FAS first = FAS.Instance;
             FAS.Init();
