@@ -82,7 +82,7 @@ public class MovieMaker : MonoBehaviour
     {
         recorder = null;
         Directory.CreateDirectory(Path.GetDirectoryName(path));
-        File.WriteAllText(path, string.Format(CultureInfo.InvariantCulture, "seconds={0}\nframes={1}\naudio={2}\n", seconds, frames, withAudio));
+        File.WriteAllText(path, string.Format(CultureInfo.InvariantCulture, "seconds={0:0.###}\nframes={1}\naudio={2}\n", seconds, frames, withAudio));
         if (copyToCameraRoll)
         {
             string cameraRoll = Path.Combine(Application.persistentDataPath, "CameraRoll");

@@ -1,0 +1,158 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using AppSteroidServer;
+using Cyvanix.AppSteroid;
+using Cyvanix.AppSteroid.Models;
+using Xunit;
+
+namespace Cyvanix.Tests
+{
+    // Issue 12: match-making requests, invitations, matches and game contexts through FASMatchMaking; two users
+    // are two devices signed in in turn.
+    [Collection("Unity")]
+    public class MatchMakingTests
+    {
+        Server server;
+        string deviceA = Sdk.NewDevice();
+        string deviceB = Sdk.NewDevice();
+        string userA;
+        string userB;
+
+        void Start()
+        {
+            FASMatchMaking.SetMatchMakingTimeOutSeconds(60f);
+            server = AppSteroidTests.StartSdk();
+            userB = Sdk.SignIn(server, deviceB);
+            userA = Sdk.SignIn(server, deviceA);
+        }
+
+        static MatchMakingRequest Request(Action<Action<MatchMakingRequest, Error>> call)
+        {
+            (MatchMakingRequest request, Error error) = Sdk.Call(call);
+            Assert.Null(error);
+            return request;
+        }
+
+        // A asks for a match, then B does: the match forms on B's request.
+        string NewMatch()
+        {
+            Sdk.SignIn(server, deviceA);
+            Assert.Equal(MatchMakingRequest.RequestStatus.Waiting, Request(FASMatchMaking.CreateMatchMakingRequest).Status);
+            Sdk.SignIn(server, deviceB);
+            MatchMakingRequest matched = Request(FASMatchMaking.CreateMatchMakingRequest);
+            Assert.Equal(MatchMakingRequest.RequestStatus.Matched, matched.Status);
+            return matched.MatchId;
+        }
+
+        [Fact]
+        public void TwoUsersRequestAMatchAndGetOne()
+        {
+            Start();
+            string matchId = NewMatch();
+
+            Sdk.SignIn(server, deviceA);
+            (IList<Match> matches, Error error) = Sdk.Call<IList<Match>>(FASMatchMaking.GetMatchList);
+            Assert.Null(error);
+            Match match = Assert.Single(matches);
+            Assert.Equal((matchId, Match.MatchStatus.Playing), (match.Id, match.Status));
+            Assert.Equal(new[] { userA, userB }, match.PlayerIds);
+            Assert.Equal(matchId, Sdk.Call<Match>(cb => FASMatchMaking.GetMatch(matchId, cb)).Item1.Id);
+        }
+
+        [Fact]
+        public void AnInviteeAcceptsOrDeclines()
+        {
+            Start();
+            string requestId = Request(cb => FASMatchMaking.CreateMatchMakingRequest(new[] { userB }, "Dance with me?", cb)).Id;
+
+            Sdk.SignIn(server, deviceB);
+            MatchMakingRequest invitation = Request(FASMatchMaking.GetMatchMakingRequest);
+            Assert.Equal((requestId, "Dance with me?", userA), (invitation.Id, invitation.InvitationMessage, invitation.UserId));
+            MatchMakingRequest accepted = Request(cb => FASMatchMaking.AcceptMatchMakingInvitation(requestId, cb));
+            Assert.Equal(MatchMakingRequest.RequestStatus.Matched, accepted.Status);
+            Assert.Equal(new[] { userA, userB }, Sdk.Call<Match>(cb => FASMatchMaking.GetMatch(accepted.MatchId, cb)).Item1.PlayerIds);
+
+            Sdk.SignIn(server, deviceA);
+            string declinedId = Request(cb => FASMatchMaking.CreateMatchMakingRequest(new[] { userB }, cb)).Id;
+            Sdk.SignIn(server, deviceB);
+            Assert.Null(Sdk.Done(cb => FASMatchMaking.DeclineMatchMakingInvitation(declinedId, cb)));
+            Assert.Equal(404, Sdk.Call<MatchMakingRequest>(FASMatchMaking.GetMatchMakingRequest).Item2.StatusCode);
+            Assert.Equal(409, Sdk.Call<MatchMakingRequest>(cb => FASMatchMaking.AcceptMatchMakingInvitation(declinedId, cb)).Item2.StatusCode);
+            Assert.Single(server.Matches);
+        }
+
+        [Fact]
+        public void RequestsAndInvitationsAreCancelled()
+        {
+            Start();
+            string openId = Request(FASMatchMaking.CreateMatchMakingRequest).Id;
+            Assert.Null(Sdk.Done(cb => FASMatchMaking.CancelMatchMakingRequest(openId, cb)));
+            string invitationId = Request(cb => FASMatchMaking.CreateMatchMakingRequest(new[] { userB }, cb)).Id;
+            Assert.Null(Sdk.Done(cb => FASMatchMaking.CancelMatchMakingInvitation(invitationId, cb)));
+
+            Sdk.SignIn(server, deviceB);
+            Assert.Equal(404, Sdk.Call<MatchMakingRequest>(FASMatchMaking.GetMatchMakingRequest).Item2.StatusCode);
+            Assert.Equal(MatchMakingRequest.RequestStatus.Waiting, Request(FASMatchMaking.CreateMatchMakingRequest).Status);
+            Assert.Empty(server.Matches);
+        }
+
+        [Fact]
+        public void TheGameContextIsReadAndUpdatedTurnByTurn()
+        {
+            Start();
+            string matchId = NewMatch();
+            Sdk.SignIn(server, deviceA);
+            (GameContext context, Error error) = Sdk.Call<GameContext>(cb => FASMatchMaking.GetGameContext(matchId, cb));
+            Assert.Null(error);
+            Assert.Equal((userA, 0u), (context.NextPlayerId, context.UpdatedCount));
+
+            context = Sdk.Call<GameContext>(cb => FASMatchMaking.UpdateGameContext(matchId, "{\"step\":1}", 1u, cb)).Item1;
+            Assert.Equal(("{\"step\":1}", userB, 1u), (context.Json, context.NextPlayerId, context.UpdatedCount));
+            // A second update naming the same count is stale and changes nothing.
+            Assert.Equal(409, Sdk.Call<GameContext>(cb => FASMatchMaking.UpdateGameContext(matchId, "{\"step\":9}", 1u, cb)).Item2.StatusCode);
+
+            Sdk.SignIn(server, deviceB);
+            Assert.Equal("{\"step\":1}", Sdk.Call<GameContext>(cb => FASMatchMaking.GetGameContext(matchId, cb)).Item1.Json);
+            context = Sdk.Call<GameContext>(cb => FASMatchMaking.UpdateGameContext(matchId, "{\"step\":2}", cb)).Item1;
+            Assert.Equal((userA, 2u), (context.NextPlayerId, context.UpdatedCount));
+            context = Sdk.Call<GameContext>(cb => FASMatchMaking.UpdateGameContext(matchId, "{\"step\":3}", userB, 3u, cb)).Item1;
+            Assert.Equal(("{\"step\":3}", userB, 3u), (context.Json, context.NextPlayerId, context.UpdatedCount));
+        }
+
+        [Fact]
+        public void AMatchIsDisposedOrForceCompleted()
+        {
+            Start();
+            string disposedId = NewMatch();
+            (Match disposed, Error error) = Sdk.Call<Match>(cb => FASMatchMaking.DisposeMatch(disposedId, cb));
+            Assert.Null(error);
+            Assert.Equal(Match.MatchStatus.Disposed, disposed.Status);
+            Assert.Equal(409, Sdk.Call<GameContext>(cb => FASMatchMaking.UpdateGameContext(disposedId, "{}", cb)).Item2.StatusCode);
+
+            string completedId = NewMatch();
+            Assert.Equal(Match.MatchStatus.Completed, Sdk.Call<Match>(cb => FASMatchMaking.ForceCompleteMatch(completedId, cb)).Item1.Status);
+            Assert.Equal(409, Sdk.Call<Match>(cb => FASMatchMaking.DisposeMatch(completedId, cb)).Item2.StatusCode);
+        }
+
+        [Fact]
+        public void TheRequestTimeoutSettingIsKept()
+        {
+            Start();
+            FASMatchMaking.SetMatchMakingTimeOutSeconds(300f);
+            Assert.Equal(300f, FASMatchMaking.GetMatchMakingTimeOutSeconds());
+            DateTime before = DateTime.UtcNow;
+            MatchMakingRequest request = Request(FASMatchMaking.CreateMatchMakingRequest);
+            Assert.InRange(request.ExpiresAt, before.AddSeconds(299), DateTime.UtcNow.AddSeconds(301));
+            Assert.Null(Sdk.Done(cb => FASMatchMaking.CancelMatchMakingRequest(request.Id, cb)));
+
+            // With no time to wait, a request expires at once and no later request matches it.
+            FASMatchMaking.SetMatchMakingTimeOutSeconds(0f);
+            Request(FASMatchMaking.CreateMatchMakingRequest);
+            Sdk.SignIn(server, deviceB);
+            FASMatchMaking.SetMatchMakingTimeOutSeconds(60f);
+            Assert.Equal(MatchMakingRequest.RequestStatus.Waiting, Request(FASMatchMaking.CreateMatchMakingRequest).Status);
+            Assert.Equal(new[] { "cancelled", "expired", "waiting" }, server.MatchMakingRequests.Select(r => r.Status));
+        }
+    }
+}
