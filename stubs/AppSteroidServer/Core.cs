@@ -71,7 +71,13 @@ namespace AppSteroidServer
 
     public partial class Server
     {
-        public string ApiHost = "api.appsteroid.local";
+        static int instances;
+
+        /// <summary>
+        /// Each server made is another server, so its API host differs: a client holding a session of
+        /// an earlier one sees the host change at provisioning and drops it.
+        /// </summary>
+        public string ApiHost = "api" + (++instances) + ".appsteroid.local";
         public string SipHost = "sip.appsteroid.local";
         public string VideoUploadHost = "video.appsteroid.local";
         public TimeSpan SessionLifetime = TimeSpan.FromDays(1);

@@ -132,8 +132,8 @@ namespace Cyvanix.Tests
             StepUntil(FASUser.IsLoggedIn);
             Assert.NotEqual(userId, FAS.CurrentUser.Id);
 
-            // A server that forgot the device's user signs a new one up.
-            PlayerPrefs.DeleteKey("ExpiresAt");
+            // Another server (another host): the session is dropped, and as it does not know the device's user,
+            // a new one is signed up.
             Server fresh = StartSdk(state, null, s => s.appId = "other-app");
             fresh.Apps.Add(new AppSteroidServer.AppRecord { Id = "other-app", Title = "Other" });
             StepUntil(FASUser.IsLoggedIn);
