@@ -19,7 +19,7 @@ namespace Cyvanix.AppSteroid
             GroupMessage = 8
         }
 
-        public static string CyvanixGUISceneName = "CyvanixAppSteroidGUI";
+        public static readonly string CyvanixGUISceneName = "CyvanixAppSteroidGUI";
 
         public static string ReturnSceneName;
 
