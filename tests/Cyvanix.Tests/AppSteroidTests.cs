@@ -236,13 +236,11 @@ namespace Cyvanix.Tests
         [Fact]
         public void TappedDirectMessageShowsItsDialogOnceAndNotInTheCommunityGui()
         {
-            StartSdk();
-            StepUntil(() => FAS.Instance != null);
-            Host.Step(0.1f);
+            Server server = StartSdk();
+            StepUntil(FASUser.IsLoggedIn);
 
             FASEvent.TapDirectMessageCreated("{\"id\":\"dm1\",\"subject\":\"Hello\",\"text\":\"Welcome to the floor\"}");
             FASEvent.TapDirectMessageCreated("{\"id\":\"dm1\",\"subject\":\"Hello\",\"text\":\"Welcome to the floor\"}");
-            GameObject dialog = Host.Find("DialogManager/Dialog");
             Assert.Equal("Hello", Host.Find("DialogManager/Dialog/Title").GetComponent<Text>().text);
             Assert.Equal("Welcome to the floor", Host.Find("DialogManager/Dialog/Message").GetComponent<Text>().text);
             Assert.Equal("OK", Host.Find("DialogManager/Dialog/Decide/Text").GetComponent<Text>().text);
@@ -251,6 +249,16 @@ namespace Cyvanix.Tests
             Host.Find("DialogManager/Dialog/Decide").GetComponent<Button>().onClick.Invoke();
             Host.Step(0.1f);
             Assert.Null(Host.Find("DialogManager/Dialog"));
+
+            // On iOS the message is fetched by its id first.
+            server.DirectMessages.Add(new AppSteroidServer.DirectMessageRecord { Id = "dm3", AppId = AppSteroidScene.AppId, UserId = FAS.CurrentUser.Id, Subject = "Stored", Text = "From the server" });
+            Host.Platform = RuntimePlatform.IPhonePlayer;
+            FASEvent.TapDirectMessageCreated("{\"id\":\"dm3\"}");
+            StepUntil(() => Host.Find("DialogManager/Dialog") != null);
+            Assert.Equal("From the server", Host.Find("DialogManager/Dialog/Message").GetComponent<Text>().text);
+            Host.Find("DialogManager/Dialog/Cancel").GetComponent<Button>().onClick.Invoke();
+            Host.Platform = RuntimePlatform.Android;
+            Host.Step(0.1f);
 
             Host.Find("AppSteroid").GetComponent<FASLoader>().Go();
             Host.Step(0.1f);
