@@ -24,6 +24,7 @@ namespace Cyvanix.Dornetro
         private EmbeddedAudioItem current;
         private MediaPlayerState state = MediaPlayerState.Close;
         private IMediaAwaiter<IEnumerable<IMediaItem>> listing;
+        private bool stateChanged;
 
         public event Action StateChanged;
         public event Action CaptionChanged;
@@ -53,16 +54,25 @@ namespace Cyvanix.Dornetro
             }
         }
 
+        /// <summary>
+        /// StateChanged is raised on the frame after a change, so a pointer handler that pauses and then seeks is
+        /// not interrupted by the listeners.
+        /// </summary>
         private void Update()
         {
             // A clip that has played to its end stops the source by itself.
             if (state == MediaPlayerState.Playing && !source.isPlaying) SetState(MediaPlayerState.Stopped);
+            if (stateChanged)
+            {
+                stateChanged = false;
+                if (StateChanged != null) StateChanged();
+            }
         }
 
         private void SetState(MediaPlayerState value)
         {
             state = value;
-            if (StateChanged != null) StateChanged();
+            stateChanged = true;
         }
 
         public IMediaAwaiter<IEnumerable<IMediaItem>> GetItems(MediaSearchOption option)

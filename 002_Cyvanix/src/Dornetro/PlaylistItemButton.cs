@@ -29,7 +29,7 @@ namespace Cyvanix.Dornetro
 		/// <summary>
 		/// サムネイル。
 		/// </summary>
-		public Image Thumbnail;
+		public UnityEngine.UI.Image Thumbnail;
 
 		/// <summary>
 		/// キャプションパネル。

@@ -108,24 +108,24 @@ namespace Cyvanix.Dornetro
 			if (!CanMove)
 				return;
 
-			// When skipFolder is true, only non-folder items are counted, but the index still runs
-			// over all Items.
-			var count = Items.Where(i => !skipFolder || !i.IsFolder).Count();
+			// When skipFolder is true, the move runs over the positions of the non-folder items only.
+			var indices = Enumerable.Range(0, Items.Count).Where(i => !skipFolder || !Items[i].IsFolder).ToList();
+			var count = indices.Count;
 			if (count <= 0)
 				return;
 
-			// Reducing the step modulo count lets a single wrap correct the index. For example,
-			// with count 5, index 1 and step -7, the step becomes -2, the index -1, and after
+			// Reducing the step modulo count lets a single wrap correct the position. For example,
+			// with count 5, position 1 and step -7, the step becomes -2, the position -1, and after
 			// wrapping 4.
 			step %= count;
 
-			var index = CurrentIndex + (step % count);
+			var index = indices.IndexOf(CurrentIndex) + (step % count);
 			if (index < 0)
 				index += count;
-			else if (index >= Items.Count)
+			else if (index >= count)
 				index -= count;
 
-			CurrentIndex = index;
+			CurrentIndex = indices[index];
 		}
 	}
 }

@@ -29,7 +29,7 @@ namespace Cyvanix.Dornetro
 		/// <summary>
 		/// イメージのリスト。
 		/// </summary>
-		private List<Image> images;
+		private List<UnityEngine.UI.Image> images;
 
 		/// <summary>
 		/// 振幅比（倍率）。
@@ -111,7 +111,7 @@ namespace Cyvanix.Dornetro
 			sourceSamples = new float[Samples];
 
 			sliders = new List<Slider>(DisplaySamples);
-			images = new List<Image>(DisplaySamples);
+			images = new List<UnityEngine.UI.Image>(DisplaySamples);
 
 			for (int i = 0; i < DisplaySamples; i++)
 			{
@@ -123,7 +123,7 @@ namespace Cyvanix.Dornetro
 				sliders.Add(slider);
 				// This expects the prefab to follow the standard UI Slider layout, with a "Fill
 				// Area/Fill" child holding an Image.
-				images.Add(slider.transform.FindChild("Fill Area/Fill").GetComponent<Image>());
+				images.Add(slider.transform.FindChild("Fill Area/Fill").GetComponent<UnityEngine.UI.Image>());
 			}
 		}
 

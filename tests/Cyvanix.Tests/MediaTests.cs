@@ -1,0 +1,326 @@
+using System;
+using System.IO;
+using System.Linq;
+using Cyvanix.Dornetro;
+using Cyvanix.Dornetro.DanceAndMusic;
+using Cyvanix.Player;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Image = UnityEngine.UI.Image;
+using Xunit;
+
+namespace Cyvanix.Tests
+{
+    // The music player of the "Main" scene, built by the Player's Scenes.BuildMedia, over the device stand-in's
+    // music (three WAV tones, sorted by title: Midday, Sunrise, Sunset) and the app's embedded jingle.
+    [Collection("Unity")]
+    public class MediaTests
+    {
+        const string Ui = "Canvas/MediaPanel/";
+        const string Controls = Ui + "Player/Maximized/";
+
+        internal static string Assets
+        {
+            get
+            {
+                var dir = AppContext.BaseDirectory;
+                while (!File.Exists(Path.Combine(dir, "Cyvanix.csproj"))) dir = Path.GetDirectoryName(dir);
+                return Path.Combine(dir, "Assets");
+            }
+        }
+
+        static UniversalMediaPlayer player;
+
+        // A fresh device and state folder, the scene built, and frames run until the first track plays. The user's
+        // finger stays on the screen (so the controls don't shrink) unless the test is about idling.
+        static void Start(bool waitForPlay = true, string state = null, bool idle = false)
+        {
+            Host.Reset(Assets, state ?? Directory.CreateTempSubdirectory("cyvanix-media").FullName);
+            Input.SetMouseButton(0, !idle);
+            AndroidMediaDevice.Install();
+            Scenes.BuildMedia(new GameObject("Canvas", typeof(RectTransform), typeof(Canvas)).transform);
+            player = Host.Find("MediaPlayer").GetComponent<UniversalMediaPlayer>();
+            if (waitForPlay) Until(() => player.State == MediaPlayerState.Playing);
+        }
+
+        static void Until(Func<bool> done, float seconds = 10)
+        {
+            for (var t = 0f; !done() && t < seconds; t += 1f / 30) Host.Step(1f / 30);
+            Assert.True(done());
+        }
+
+        static void Click(string path)
+        {
+            Click(Host.Find(path));
+        }
+
+        static void Click(GameObject target)
+        {
+            ExecuteEvents.Execute(target, new PointerEventData(null), ExecuteEvents.pointerClickHandler);
+        }
+
+        static PlaylistItemButton Item(string title)
+        {
+            return Host.Find(Ui + "Playlist/Items").GetComponentsInChildren<PlaylistItemButton>().First(b => b.Item.Title == title);
+        }
+
+        static string Title { get { return player.CurrentItem == null ? null : player.CurrentItem.Title; } }
+
+        static T Get<T>(string path) { return Host.Find(path).GetComponent<T>(); }
+
+        // The root lists the folders and the device's music; a folder opens, and back returns to the root.
+        [Fact]
+        public void ListsMusicAndFoldersAndOpensOne()
+        {
+            Start();
+            Click(Controls + "Playlist");
+            Host.Step(0.1f);
+            var buttons = Host.Find(Ui + "Playlist/Items").GetComponentsInChildren<PlaylistItemButton>();
+            Assert.Equal(new[] { "Jingles", "Midday Tone", "Sunrise Tone", "Sunset Tone", "Favorites" }.OrderBy(i => i),
+                buttons.Select(b => b.Item.Title).OrderBy(i => i));
+            Assert.Equal("Sunrise Tone / ", Item("Sunrise Tone").Caption.GetComponent<Text>().text);
+
+            Click(Item("Jingles").gameObject);
+            Until(() => player.Playlist.Items.Count == 1);
+            Assert.True(player.CanGoBackFolder);
+            Assert.Equal("Welcome Jingle", player.Playlist.Items[0].Title);
+            Host.Step(0.1f);
+            Assert.Equal("Welcome Jingle", Host.Find(Ui + "Playlist/Items").GetComponentInChildren<PlaylistItemButton>().Item.Title);
+
+            Click(Ui + "Playlist/Back");
+            Until(() => player.Playlist.Items.Count == 5);
+            Assert.False(player.CanGoBackFolder);
+            Click(Ui + "Playlist/Back");
+            Assert.False(Host.Find(Ui + "Playlist").activeSelf);
+            Assert.True(Host.Find(Ui + "Player").activeSelf);
+        }
+
+        // Play and pause, next and previous, the repeat styles kept in PlayerPrefs and followed at a track's end.
+        [Fact]
+        public void PlaysPausesMovesAndRepeats()
+        {
+            Start();
+            Assert.Equal("Midday Tone", Title);
+            Click(Controls + "Play");
+            Assert.Equal(MediaPlayerState.Paused, player.State);
+            Assert.Equal("Play", Get<Image>(Controls + "Play").sprite.name);
+            var paused = player.Time;
+            Host.Run(0.5f);
+            Assert.Equal(paused, player.Time);
+            Click(Controls + "Play");
+            Assert.Equal(MediaPlayerState.Playing, player.State);
+            Assert.Equal("Pause", Get<Image>(Controls + "Play").sprite.name);
+
+            Click(Controls + "Next");
+            Until(() => player.State == MediaPlayerState.Playing && Title == "Sunrise Tone");
+            Click(Controls + "Previous");
+            Until(() => player.State == MediaPlayerState.Playing && Title == "Midday Tone");
+            Click(Controls + "Previous");
+            Until(() => player.State == MediaPlayerState.Playing && Title == "Sunset Tone");
+
+            Assert.Equal(MediaRepeatStyle.AllTracks, player.Playlist.RepeatStyle);
+            Click(Controls + "Repeat");
+            Assert.Equal(MediaRepeatStyle.OneTrack, player.Playlist.RepeatStyle);
+            Assert.Equal((int)MediaRepeatStyle.OneTrack, PlayerPrefs.GetInt("PlaylistTracker.RepeatStyle"));
+            Assert.Equal("RepeatOne", Get<Image>(Controls + "Repeat").sprite.name);
+            Until(() => player.Time > 3f);
+            Until(() => player.State == MediaPlayerState.Playing && player.Time < 1f);
+            Assert.Equal("Sunset Tone", Title);
+
+            Click(Controls + "Repeat");
+            Assert.Equal(MediaRepeatStyle.Disabled, player.Playlist.RepeatStyle);
+            Until(() => player.State == MediaPlayerState.Close);
+            Assert.Null(player.CurrentItem);
+            Host.Step(1f / 30);
+            Assert.False(Get<Button>(Controls + "Play").interactable);
+
+            Click(Controls + "Repeat");
+            Assert.Equal(MediaRepeatStyle.AllTracks, player.Playlist.RepeatStyle);
+            player.Playlist.CurrentIndex = player.Playlist.Items.FindIndex(i => i.Title == "Sunset Tone");
+            player.Open(player.Playlist.Current);
+            Until(() => player.State == MediaPlayerState.Playing);
+            Until(() => Title == "Midday Tone" && player.State == MediaPlayerState.Playing);
+
+            // The style is read back when the app starts again.
+            Click(Controls + "Repeat");
+            Start(true, Application.persistentDataPath);
+            Assert.Equal(MediaRepeatStyle.OneTrack, player.Playlist.RepeatStyle);
+        }
+
+        // Seeking by the time slider, with the time text and the progress bar following the player.
+        [Fact]
+        public void SeeksAndShowsTimeAndProgress()
+        {
+            Start();
+            var slider = Get<Slider>(Controls + "TimeSliderPanel/TimeSlider");
+            Assert.True(Host.Find(Controls + "TimeSliderPanel").activeSelf);
+            Assert.Equal(3.5f, slider.maxValue, 2);
+            // The finger goes down at the slider's first quarter and drags to its middle.
+            var target = Host.Find(Controls + "TimeSliderPanel/TimeSlider");
+            var corners = new Vector3[4];
+            ((RectTransform)target.transform).GetWorldCorners(corners);
+            var at = new PointerEventData(null) { position = Vector3.Lerp(corners[0], corners[2], 0.25f) };
+            ExecuteEvents.Execute(target, at, ExecuteEvents.pointerDownHandler);
+            Assert.Equal(MediaPlayerState.Paused, player.State);
+            Assert.Equal(3.5f / 4, player.Time, 2);
+            at.position = Vector3.Lerp(corners[0], corners[2], 4f / 7);
+            ExecuteEvents.Execute(target, at, ExecuteEvents.dragHandler);
+            ExecuteEvents.Execute(target, at, ExecuteEvents.pointerUpHandler);
+            Assert.Equal(MediaPlayerState.Playing, player.State);
+            Assert.Equal(2f, player.Time, 2);
+            Host.Step(1f / 30);
+            Assert.Equal("00:02/00:03", Get<Text>(Controls + "Time").text);
+            Assert.Equal(2f / 3.5f, player.Progress, 1);
+
+            Click(Controls + "Play");
+            Host.Step(1f / 30);
+            Assert.False(Host.Find(Controls + "TimeSliderPanel").activeSelf);
+            Click(Controls + "Minimize");
+            Host.Step(1f / 30);
+            Assert.Equal(player.Progress, Get<Slider>(Ui + "Player/Minimized/Progress").value, 3);
+        }
+
+        // The spectrum bars rise while the tone plays and fall once it is paused; the caption names the track.
+        [Fact]
+        public void ShowsSpectrumAndCaption()
+        {
+            Start();
+            Assert.Equal("Midday Tone / ", Get<Text>(Controls + "Caption").text);
+            Until(() => player.Time > 1f);
+            var bars = Host.Find(Controls + "Spectrum").GetComponentsInChildren<Slider>();
+            Assert.Equal(32, bars.Length);
+            Assert.Contains(bars, b => b.value > 0.02f);
+            Click(Controls + "Play");
+            Host.Run(1f);
+            Assert.All(bars, b => Assert.True(b.value < 0.01f));
+
+            Click(Controls + "Next");
+            Until(() => Title == "Sunrise Tone");
+            Assert.Equal("Sunrise Tone / ", Get<Text>(Controls + "Caption").text);
+        }
+
+        // Favourites: added from the list, listed in their folder in the user's order, moved, kept, removed.
+        [Fact]
+        public void AddsRemovesAndMovesFavorites()
+        {
+            Start();
+            Click(Controls + "Playlist");
+            Host.Step(0.1f);
+            foreach (var title in new[] { "Sunset Tone", "Midday Tone" })
+            {
+                Click(Item(title).AddButton.gameObject);
+                Assert.True(player.IsFavored(Item(title).Item));
+                Assert.False(Item(title).AddButton.gameObject.activeSelf);
+                Assert.True(Item(title).RemoveButton.gameObject.activeSelf);
+            }
+            Assert.False(Item("Favorites").MovePanel.gameObject.activeSelf);
+
+            Click(Item("Favorites").gameObject);
+            Until(() => player.Playlist.Items.Count == 2);
+            Host.Step(0.1f);
+            Assert.Equal(new[] { "Sunset Tone", "Midday Tone" }, player.Playlist.Items.Select(i => i.Title));
+            Assert.True(Item("Sunset Tone").MovePanel.gameObject.activeSelf);
+
+            Click(Item("Sunset Tone").MovePanel.Find("Down").gameObject);
+            Until(() => player.Playlist.Items[0].Title == "Midday Tone");
+            Assert.False(player.Move(player.Playlist.Items[1], 1));
+            const string uri = "DeviceMediaPlayer\tcontent://media/external/audio/media/";
+            Assert.Equal(uri + "2\n" + uri + "3", PlayerPrefs.GetString("FavoriteMediaPlayer.Items"));
+            Host.Step(0.1f);
+
+            Click(Item("Midday Tone").RemoveButton.gameObject);
+            Until(() => player.Playlist.Items.Count == 1);
+            Assert.Equal("Sunset Tone", player.Playlist.Items[0].Title);
+            Assert.Equal(uri + "3", PlayerPrefs.GetString("FavoriteMediaPlayer.Items"));
+        }
+
+        // The dance's start and end are where the music starts and stops, on the stereo jingle, whose music
+        // begins in the second block of frames and ends inside the last one.
+        [Fact]
+        public void FindsTheDanceStartAndEndInTheMusic()
+        {
+            Start();
+            Click(Controls + "Playlist");
+            Host.Step(0.1f);
+            player.Open(player.Playlist.Items.First(i => i.Title == "Jingles"));
+            Until(() => player.Playlist.Items.Count == 1);
+            var jingle = player.Playlist.Items[0];
+            Assert.Equal(2, ((AudioClip)jingle.Clip).channels);
+            player.Playlist.CurrentIndex = 0;
+            player.Open(jingle);
+            Assert.True(player.PreprocessingToPlay);
+            Assert.False(Get<Button>(Ui + "AvatarOpen").interactable);
+            Until(() => !player.PreprocessingToPlay);
+            Assert.True(Get<Button>(Ui + "AvatarOpen").interactable);
+            Assert.InRange(jingle.CurrentDanceSetting.Start, 0.6f, 0.62f);
+            Assert.InRange(jingle.CurrentDanceSetting.End, 1.78f, 1.8f);
+            Assert.Equal(MediaPlayerState.Playing, player.State);
+        }
+
+        // The controls shrink after the pointer idles while playing, and come back when it is pressed.
+        [Fact]
+        public void ShrinksTheUiWhenIdleWhilePlaying()
+        {
+            Start(idle: true);
+            Host.Run(2f);
+            Assert.True(Host.Find(Ui + "Player/Maximized").activeSelf);
+            Host.Run(1.5f);
+            Assert.False(Host.Find(Ui + "Player/Maximized").activeSelf);
+            Assert.True(Host.Find(Ui + "Player/Minimized").activeSelf);
+            Click(Ui + "Player/Minimized/Maximize");
+            Assert.True(Host.Find(Ui + "Player/Maximized").activeSelf);
+
+            Click(Controls + "Play");
+            Host.Run(5f);
+            Assert.True(Host.Find(Ui + "Player/Maximized").activeSelf);
+        }
+
+        // The countdown shows its sprites one a second, then hides.
+        [Fact]
+        public void CountsDown()
+        {
+            Start(false);
+            var image = Get<Image>(Ui + "Countdown");
+            Host.Step(0.1f);
+            Assert.Equal("Count3", image.sprite.name);
+            Assert.True(image.enabled);
+            Host.Run(1f);
+            Assert.Equal("Count2", image.sprite.name);
+            Host.Run(1f);
+            Assert.Equal("Count1", image.sprite.name);
+            Host.Run(1f);
+            Assert.False(image.enabled);
+        }
+
+        // The media store's test screen lists the device's music, and plays a track by Android's MediaPlayer
+        // and by Unity.
+        [Fact]
+        public void MediaStoreTestScreenListsAndPlays()
+        {
+            Start(false);
+            var go = new GameObject("MediaStoreTest");
+            go.SetActive(false);
+            var screen = go.AddComponent<AndroidMediaStoreTest>();
+            screen.Text = new GameObject("Text", typeof(RectTransform)).AddComponent<Text>();
+            screen.AudioSource = go.AddComponent<AudioSource>();
+            screen.View = (RectTransform)new GameObject("View", typeof(RectTransform)).transform;
+            var item = Host.Find("Canvas/MediaPanel/Playlist/Items").GetComponent<PlaylistView>().ItemButtonPrefab;
+            item.Player = player;
+            screen.ItemPrefab = (RectTransform)item.transform;
+            go.SetActive(true);
+            Until(() => screen.View.childCount == 3);
+            var items = screen.View.GetComponentsInChildren<PlaylistItemButton>().Select(b => (EmbeddedAudioItem)b.Item).ToList();
+            Assert.Equal(new[] { "Midday Tone", "Sunrise Tone", "Sunset Tone" }, items.Select(i => i.Title));
+
+            screen.Play(items[1]);
+            Assert.Equal(Path.Combine(AndroidMediaDevice.MusicFolder, "01 Sunrise.wav"), AndroidMediaDevice.Playing);
+            Assert.StartsWith("Play by Android: Sunrise Tone / content://media/external/audio/media/", screen.Text.text);
+
+            screen.PlayByUnity(items[2]);
+            Until(() => screen.AudioSource.isPlaying);
+            Assert.Equal(3.5f, screen.AudioSource.clip.length, 2);
+            Assert.EndsWith("03 Sunset.wav", screen.Text.text);
+        }
+    }
+}
