@@ -1,15 +1,13 @@
-// Stand-in for the Google Play OBB Downloader plug-in (GooglePlayDownloader): the Play Store is not rebuilt. The
-// device's external storage is <persistentDataPath>/sdcard; the app's expansion folder is Android/obb/<bundle id>
-// in it, and FetchOBB "downloads" the main expansion file there: a zip of the app's StreamingAssets, which is
-// what the split application binary holds.
+// Stand-in for the Google Play OBB Downloader plug-in: the app's expansion file lives in a folder of the
+// device's state; the Play Store delivers it with the install unless the host says otherwise, and FetchOBB
+// "downloads" it by writing it there.
 using System.IO;
-using System.IO.Compression;
 using UnityEngine;
 
 public static class GooglePlayDownloader
 {
-    // Host setting: whether the device's external storage is mounted.
-    public static bool ExternalStorageAvailable = true;
+    /// <summary>Whether the store delivered the expansion file with the install (the host may clear it).</summary>
+    public static bool DeliveredWithInstall = true;
 
     public static bool RunningOnAndroid()
     {
@@ -18,47 +16,34 @@ public static class GooglePlayDownloader
 
     public static string GetExpansionFilePath()
     {
-        if (!ExternalStorageAvailable)
-        {
-            return null;
-        }
-        return Path.Combine(Application.persistentDataPath, "sdcard", "Android", "obb", Application.bundleIdentifier);
+        var path = Path.Combine(Application.persistentDataPath, "Android", "obb");
+        if (DeliveredWithInstall)
+            Write(path);
+        return path;
     }
 
     public static string GetMainOBBPath(string expansionFilePath)
     {
         if (expansionFilePath == null)
-        {
             return null;
-        }
         var main = MainPath(expansionFilePath);
         return File.Exists(main) ? main : null;
     }
 
-    static string MainPath(string expansionFilePath)
-    {
-        return Path.Combine(expansionFilePath, "main.1." + Application.bundleIdentifier + ".obb");
-    }
-
     public static void FetchOBB()
     {
-        var folder = GetExpansionFilePath();
-        if (folder == null)
-        {
-            return;
-        }
-        Directory.CreateDirectory(folder);
-        var source = Path.Combine(Application.dataPath, "StreamingAssets");
-        using (var zip = ZipFile.Open(MainPath(folder) + ".part", ZipArchiveMode.Create))
-        {
-            if (Directory.Exists(source))
-            {
-                foreach (var f in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
-                {
-                    zip.CreateEntryFromFile(f, Path.Combine("assets", Path.GetRelativePath(source, f)).Replace('\\', '/'));
-                }
-            }
-        }
-        File.Move(MainPath(folder) + ".part", MainPath(folder), true);
+        Write(GetExpansionFilePath());
+    }
+
+    static string MainPath(string expansionFilePath)
+    {
+        return Path.Combine(expansionFilePath, "main.obb");
+    }
+
+    static void Write(string expansionFilePath)
+    {
+        Directory.CreateDirectory(expansionFilePath);
+        if (!File.Exists(MainPath(expansionFilePath)))
+            File.WriteAllBytes(MainPath(expansionFilePath), new byte[0]);
     }
 }
