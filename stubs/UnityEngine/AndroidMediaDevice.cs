@@ -30,7 +30,9 @@ namespace UnityEngine
         public static string Playing { get; private set; }
 
         // The device is there from the start, as the phone is.
+#pragma warning disable CA2255
         [System.Runtime.CompilerServices.ModuleInitializer]
+#pragma warning restore CA2255
         internal static void Boot()
         {
             Install();

@@ -512,7 +512,7 @@ namespace UnityEngine
 
         public static Camera[] allCameras { get { return Array.FindAll(FindObjectsOfType<Camera>(), c => c.isActiveAndEnabled); } }
 
-        // Clears the target to the background colour (nothing else is drawn), then sends OnPostRender.
+        // Clears the target to the background colour (nothing else is drawn), then sends OnPostRender and OnRenderImage.
         public void Render()
         {
             if (targetTexture != null && clearFlags == CameraClearFlags.SolidColor)
@@ -528,6 +528,16 @@ namespace UnityEngine
                 if (m != null)
                 {
                     m.Invoke(b, null);
+                }
+            }
+            // Image effects: OnRenderImage gets the rendered frame (one pixel: nothing is drawn) as source and the
+            // target (null: the screen).
+            foreach (var b in GetComponents<MonoBehaviour>())
+            {
+                var m = b.enabled ? b.GetType().GetMethod("OnRenderImage", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(RenderTexture), typeof(RenderTexture) }, null) : null;
+                if (m != null)
+                {
+                    m.Invoke(b, new object[] { new RenderTexture(1, 1, 24, RenderTextureFormat.Default, RenderTextureReadWrite.Default), targetTexture });
                 }
             }
         }

@@ -37,6 +37,7 @@ namespace Cyvanix.Tests
         static void Start(bool waitForPlay = true, string state = null, bool idle = false)
         {
             Host.Reset(Assets, state ?? Directory.CreateTempSubdirectory("cyvanix-media").FullName);
+            Host.Platform = RuntimePlatform.Android;
             Input.SetMouseButton(0, !idle);
             AndroidMediaDevice.Install();
             Scenes.BuildMedia(new GameObject("Canvas", typeof(RectTransform), typeof(Canvas)).transform);

@@ -56,6 +56,7 @@ namespace Cyvanix.Dornetro.Advertising {
 		}
 
 		private void onInterstitialFailedEvent(IMErrorCode error) {
+			Loading = false;
 			LastShowWatched = false;
 			EndTime = DateTime.Now;
 			LastError = error;

@@ -12,8 +12,8 @@ namespace Cyvanix.Dornetro.Advertising {
 
 		public string Id {
 			get {
-				// The Android ID is returned on every platform; IOSAppId is never read.
-				string result = AndroidAppId;
+				// The game ID of the platform the app runs on.
+				string result = Application.platform == RuntimePlatform.IPhonePlayer ? IOSAppId : AndroidAppId;
 				return result;
 			}
 		}

@@ -1,0 +1,91 @@
+using System.IO;
+using System.Reflection;
+using Cyvanix.Dornetro.Advertising;
+using Cyvanix.Player;
+using UnityEngine;
+using UnityEngine.Advertisements;
+using UnityStandardAssets.ImageEffects;
+using Xunit;
+
+namespace Cyvanix.Tests
+{
+    // The ads and plug-ins of the "Main" scene, built by the Player's Scenes.BuildAds, over the InMobi and Unity Ads
+    // stand-ins, and the image effects.
+    [Collection("Unity")]
+    public class AdsTests
+    {
+        static void Start(RuntimePlatform platform = RuntimePlatform.Android)
+        {
+            Host.Reset(MediaTests.Assets, Directory.CreateTempSubdirectory("cyvanix-ads").FullName);
+            Host.Platform = platform;
+            InMobiAndroid.Reset();
+            Advertisement.Reset();
+        }
+
+        // Both ad SDKs start in Awake, each with the id of the platform the app runs on.
+        [Fact]
+        public void AdSdksStartInAwake()
+        {
+            Start();
+            var blocking = new GameObject("Blocking", typeof(RectTransform));
+            Scenes.BuildAds((RectTransform)blocking.transform);
+            var ads = Host.Find("Ads");
+            Assert.Equal(ads.GetComponent<InMobiController>().AppId, InMobiAndroid.AppId);
+            Assert.True(Advertisement.isInitialized);
+            Assert.Equal(ads.GetComponent<UnityAdsController>().AndroidAppId, Advertisement.GameId);
+
+            Start(RuntimePlatform.IPhonePlayer);
+            Scenes.BuildAds(null);
+            Assert.Null(InMobiAndroid.AppId);
+            Assert.Equal(Host.Find("Ads").GetComponent<UnityAdsController>().IOSAppId, Advertisement.GameId);
+        }
+
+        // The banner shows from the start, is taken down while its blocking panel is up, and when the scene goes.
+        [Fact]
+        public void BannerShowsHidesAndGoes()
+        {
+            Start();
+            var blocking = new GameObject("Blocking", typeof(RectTransform));
+            blocking.SetActive(false);
+            Scenes.BuildAds((RectTransform)blocking.transform);
+            Host.Step(1f / 30);
+            Assert.True(InMobiAndroid.BannerShowing);
+            blocking.SetActive(true);
+            Host.Step(1f / 30);
+            Assert.False(InMobiAndroid.BannerShowing);
+
+            blocking.SetActive(false);
+            var banner = Host.Find("Ads").GetComponent<BannerWithInMobi>();
+            banner.CreateBanner();
+            Assert.True(InMobiAndroid.BannerShowing);
+            Object.Destroy(banner.gameObject);
+            Host.Step(1f / 30);
+            Assert.False(InMobiAndroid.BannerShowing);
+        }
+
+        // The twirl and vortex effects hand their angle, centre and radius to the distortion when the camera renders.
+        [Fact]
+        public void TwirlAndVortexPassTheirSettings()
+        {
+            Start();
+            var camera = new GameObject("Camera", typeof(Camera));
+            var twirl = camera.AddComponent<Twirl>();
+            twirl.shader = Shader.Find("Hidden/Twirt Effect Shader");
+            twirl.angle = 90;
+            twirl.center = new Vector2(0.25f, 0.75f);
+            twirl.radius = new Vector2(0.5f, 0.4f);
+            var vortex = camera.AddComponent<Vortex>();
+            vortex.shader = Shader.Find("Hidden/Twist Effect");
+            Host.Step(1f / 30);
+
+            var material = typeof(ImageEffectBase).GetProperty("material", BindingFlags.Instance | BindingFlags.NonPublic);
+            var m = (Material)material.GetValue(twirl);
+            Assert.Equal(new Vector4(0.25f, 0.75f, 0.5f, 0.4f), m.GetVector("_CenterRadius"));
+            Assert.Equal(Mathf.PI / 2, m.GetFloat("_Angle"), 4);
+            Assert.True((Vector3.up - m.GetMatrix("_RotationMatrix").MultiplyVector(Vector3.right)).magnitude < 1e-5f);
+            m = (Material)material.GetValue(vortex);
+            Assert.Equal(new Vector4(0.5f, 0.5f, 0.4f, 0.4f), m.GetVector("_CenterRadius"));
+            Assert.Equal(50 * Mathf.Deg2Rad, m.GetFloat("_Angle"), 4);
+        }
+    }
+}
