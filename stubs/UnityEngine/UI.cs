@@ -2,7 +2,6 @@
 // Canvas, the UI components the project uses; nothing is drawn. Setting Slider.value/Toggle.isOn fires
 // onValueChanged as in Unity; Button invokes onClick on a pointer click when active and interactable.
 using System;
-using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -46,12 +45,6 @@ namespace UnityEngine
         {
             get { var l = localPosition; var a = AnchorReference; return new Vector2(l.x - a.x, l.y - a.y); }
             set { var a = AnchorReference; localPosition = new Vector3(a.x + value.x, a.y + value.y, localPosition.z); }
-        }
-
-        public Vector3 anchoredPosition3D
-        {
-            get { var p = anchoredPosition; return new Vector3(p.x, p.y, localPosition.z); }
-            set { anchoredPosition = new Vector2(value.x, value.y); var l = localPosition; l.z = value.z; localPosition = l; }
         }
 
         // Changing anchors or pivot keeps anchoredPosition, as Unity does.
@@ -161,11 +154,7 @@ namespace UnityEngine.UI
     public partial class Graphic : UIBehaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
-        Material _material;
-
-        public virtual Material material { get { return _material; } set { _material = value; } }
-        public RectTransform rectTransform { get { return transform as RectTransform; } }
+        public Material material;
     }
 
     public partial class MaskableGraphic : Graphic
