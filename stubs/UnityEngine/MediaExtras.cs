@@ -22,6 +22,7 @@ namespace UnityEngine
 
     public partial class Material
     {
+        public float GetFloat(string name) { return Get<float>(name); }
         public void SetVector(string name, Vector4 value) { properties[name] = value; }
         public Vector4 GetVector(string name) { return Get<Vector4>(name); }
         public void SetMatrix(string name, Matrix4x4 value) { properties[name] = value; }
