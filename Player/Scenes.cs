@@ -29,7 +29,7 @@ namespace Cyvanix.Player
             return go;
         }
 
-        /// <summary>The first scene: the expansion-file check, the splash and the preference reset tool.</summary>
+        /// <summary>The first scene: the expansion-file check, the splash.</summary>
         public static void BuildLauncher()
         {
             var launcher = Create("Launcher", null);
@@ -42,9 +42,6 @@ namespace Cyvanix.Player
             UnityEngine.UI.Button start = downloader.StartDownloadButton.GetComponent<UnityEngine.UI.Button>();
             start.onClick.AddListener(downloader.StartDownload);
             launcher.AddComponent<Splash>();
-            var reset = launcher.AddComponent<ResetPlayerPrefs>();
-            reset.ResetOnStart = false;
-            reset.NextLevel = "Main";
             Create("EventSystem", null, typeof(EventSystem));
             launcher.SetActive(true);
         }
@@ -53,7 +50,7 @@ namespace Cyvanix.Player
         public static void BuildMain()
         {
             Create("EventSystem", null, typeof(EventSystem));
-            Create("Main Camera", null, typeof(UnityEngine.Camera)).tag = "MainCamera";
+            Create("Main Camera", null, typeof(UnityEngine.Camera));
             AppSteroidScene.Build("Main");
         }
     }
