@@ -93,14 +93,12 @@ public static class TextureMipmapsHelper {
 		var sum = new Color(0, 0, 0, 0);
 		var sumId = 0f;
 
-		// The y range starts at y * sx, not y * sy, so it only matches the target row when both
-		// ratios are equal.
-		for (var updatey = y * sx; updatey < y * sx + sy; updatey++) {
+		for (var updatey = y * sy; updatey < y * sy + sy; updatey++) {
 			var dy = Mathf.FloorToInt(updatey);
 			if (dy >= h0) {
 				continue;
 			}
-			var ay = (Mathf.Min(updatey + 1, y * sx + sy) - updatey);
+			var ay = (Mathf.Min(updatey + 1, y * sy + sy) - updatey);
 			var yoff = dy * w0;
 
 			for (var updatex = x * sx; updatex < x * sx + sx; updatex++) {
@@ -117,7 +115,7 @@ public static class TextureMipmapsHelper {
 				try {
 					srcA = colors[index].a;
 				}catch(System.Exception e) {
-					Debug.Log(string.Format("i={0} len={1} x={2}, sx={3}, x*sx={4}, y={5}, sy={6}, y*sy={7}, y1={8}, w0={9}, h0={10}, w={11}, h={12} dx={13}, dy={14}", index, colors.Length, x, sx, x * sx, y, sy, y * sy, y * sx + sy, w0, h0, w, h, dx, dy));
+					Debug.Log(string.Format("i={0} len={1} x={2}, sx={3}, x*sx={4}, y={5}, sy={6}, y*sy={7}, y1={8}, w0={9}, h0={10}, w={11}, h={12} dx={13}, dy={14}", index, colors.Length, x, sx, x * sx, y, sy, y * sy, y * sy + sy, w0, h0, w, h, dx, dy));
 					Debug.Log(e);
 				}
 				sum.a += srcA * a;
@@ -128,12 +126,12 @@ public static class TextureMipmapsHelper {
 		var invA = (sum.a > 0) ? 1f / sum.a : 0f;
 		sum.a /= sumId;
 
-		for (var updatey = y * sx; updatey < y * sx + sy; updatey++) {
+		for (var updatey = y * sy; updatey < y * sy + sy; updatey++) {
 			var dy = Mathf.FloorToInt(updatey);
 			if (dy >= h0) {
 				continue;
 			}
-			var ay = (Mathf.Min(updatey + 1, y * sx + sy) - updatey);
+			var ay = (Mathf.Min(updatey + 1, y * sy + sy) - updatey);
 			var yoff = dy * w0;
 
 			for (var updatex = x * sx; updatex < x * sx + sx; updatex++) {

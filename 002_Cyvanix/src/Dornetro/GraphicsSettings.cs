@@ -84,13 +84,13 @@ foreach ( var setting in Settings )
     public void Apply ( )
             {
                 Log ( ) ;
-                applied = true ;
                 foreach ( var setting in Settings )
                 {
  // The toggle UI is updated after the component, so both show the same stored value.
  setting . Component . _ ( i => { var b = setting . Enabled ; i . enabled = b ; return b ; } ) ;
  setting . Toggle . _ ( i => i . UpdateValue ( setting . Enabled ) ) ;
- } }
+ }
+                applied = true ; }
 
     private bool Get ( string keySuffix , bool defaultValue )
             {

@@ -30,6 +30,7 @@ namespace Cyvanix.Dornetro
             // rather than written back.
             if (!loaded)
                 return;
+            toggle.isOn = value;
             GraphicsSettings.CaptureAndSave(this);
         }
     }

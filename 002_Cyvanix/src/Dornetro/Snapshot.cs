@@ -6,15 +6,15 @@ using UnityEngine.UI;
 
 namespace Cyvanix.Dornetro
 {
-	[RequireComponent (typeof (Camera), typeof (AudioSource), typeof (AndroidGallery))]
+	[RequireComponent (typeof (UnityEngine.Camera), typeof (AudioSource), typeof (AndroidGallery))]
 	public class Snapshot : MonoBehaviour
 	{
 		public int SnapshotWidth = 1024;
 		public int SnapshotHeight = 1024;
-		public Image SnapshotImage;
+		public UnityEngine.UI.Image SnapshotImage;
 		public Transform SnapshotPanel;
-		public Camera SourceCamera;
-		public Camera SnapshotCamera;
+		public UnityEngine.Camera SourceCamera;
+		public UnityEngine.Camera SnapshotCamera;
 		public string DateTimeFormat = "yyyy-MM-dd HH.mm.ss.fff UTCzzz";
 		public string FileNameFormat = "D&M{0}.png";
 		public string ChooserCaption = "Share using";
@@ -36,7 +36,7 @@ namespace Cyvanix.Dornetro
 
 		public void Start ()
 		{
-			SnapshotCamera = GetComponent<Camera> ();
+			SnapshotCamera = GetComponent<UnityEngine.Camera> ();
 			audioSource = GetComponent<AudioSource> ();
 			AndroidGallery = GetComponent<AndroidGallery> ();
 		}
