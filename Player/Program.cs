@@ -48,10 +48,30 @@ namespace Cyvanix.Player
         {
             var dataPath = Path.Combine(root, "Assets");
             Host.Reset(dataPath, stateFolder ?? Path.Combine(root, "state"));
+            ExportPagedAssets(root);
             AppSteroidScene.Install();
             Scenes.Register();
             Application.LoadLevel(Scenes.First);
             Host.Step(FrameTime);
+        }
+
+        /// <summary>
+        /// The editor's export step: the paged form of the Dornetro repository, made by the project's own
+        /// PagedAssets.CreateAsset when it is absent.
+        /// </summary>
+        public static void ExportPagedAssets(string root)
+        {
+            var paged = Path.Combine(root, Cyvanix.Dornetro.PagedAssetsHelper.StreamingAssetsPath, Cyvanix.Dornetro.PagedAssetsHelper.Folder);
+            if (Directory.Exists(paged))
+                return;
+            foreach (var kind in new[] { "aspect", "animation" })
+            {
+                var output = Path.Combine(paged, kind);
+                Directory.CreateDirectory(output);
+                var log = new StringBuilder();
+                Cyvanix.Dornetro.PagedAssets.CreateAsset(log, Path.Combine(root, "Assets", "Dornetro", "Repository", kind, "registry.xml"), Path.Combine(output, "registry.xml"));
+                Debug.Log(log);
+            }
         }
 
         /// <summary>Runs one input command; false when the input asks to quit.</summary>
