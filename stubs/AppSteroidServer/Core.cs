@@ -71,13 +71,11 @@ namespace AppSteroidServer
 
     public partial class Server
     {
-        static int instances;
-
         /// <summary>
-        /// Each server made is another server, so its API host differs: a client holding a session of
-        /// an earlier one sees the host change at provisioning and drops it.
+        /// Each server made is another server, so its API host differs (in this run and the next): a
+        /// client holding a session of an earlier one sees the host change at provisioning and drops it.
         /// </summary>
-        public string ApiHost = "api" + (++instances) + ".appsteroid.local";
+        public string ApiHost = "api-" + Guid.NewGuid().ToString("N").Substring(0, 8) + ".appsteroid.local";
         public string SipHost = "sip.appsteroid.local";
         public string VideoUploadHost = "video.appsteroid.local";
         public TimeSpan SessionLifetime = TimeSpan.FromDays(1);
