@@ -8,16 +8,16 @@ namespace Cyvanix.Player
     /// <summary>
     /// The AppSteroid part of the "Main" scene, as the Player and the tests start it: the server
     /// stand-in installed as the SDK's HTTP handler with this app registered on it, the settings
-    /// asset FASSettings, the SDK's GUI scene (empty: its screens are not in the project), and the
-    /// scene object carrying CyvanixAppSteroid and FASLoader.
+    /// asset FASSettings, the SDK's GUI scene (empty: its screens are not in the project), the
+    /// VideoSharingGUI resource, and the scene object carrying CyvanixAppSteroid and FASLoader.
     /// </summary>
     public static class AppSteroidScene
     {
         public static readonly string AppId = "cyvanix-dance-and-music";
 
         /// <summary>
-        /// Installs a fresh server, the settings and the GUI scene; call once per start, before the
-        /// scene is built.
+        /// Installs a fresh server, the settings, the GUI scene and the video sharing GUI; call once
+        /// per start, before the scene is built.
         /// </summary>
         public static AppSteroidServer.Server Install()
         {
@@ -31,6 +31,7 @@ namespace Cyvanix.Player
             settings.secretKey = "player-secret-key";
             Host.RegisterResource(FASConfig.fasSettingAssetName, settings);
             Host.RegisterScene(FASGui.CyvanixGUISceneName, () => { });
+            VideoSharingGUIPrefab.Register();
             return server;
         }
 

@@ -143,7 +143,6 @@ namespace Cyvanix.Tests
         public void ARecordingStopsWithinItsMaximumLengthAndItsFileIsShared()
         {
             Start(out _);
-            Player.VideoSharingGUIPrefab.Register();
             Assert.True(FASPlayVideo.InitializeRecording());
 
             // The recorder stops by itself at the maximum set.
