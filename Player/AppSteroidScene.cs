@@ -25,7 +25,7 @@ namespace Cyvanix.Player
             server.Apps.Add(new AppSteroidServer.AppRecord { Id = AppId, Title = "Dance and Music", DefaultUserName = "Dancer" });
             WebClientRunner.Handler = server;
 
-            FASConfig settings = new FASConfig();
+            FASConfig settings = ScriptableObject.CreateInstance<FASConfig>();
             settings.appName = "Dance and Music";
             settings.appId = AppId;
             settings.secretKey = "player-secret-key";

@@ -288,9 +288,8 @@ namespace UnityEngine
 
     public partial class ScriptableObject : Object
     {
-        public static ScriptableObject CreateInstance(Type type) { var o = (ScriptableObject)PlayerLoop.Create(type); o.Awake(); return o; }
+        public static ScriptableObject CreateInstance(Type type) { var o = (ScriptableObject)PlayerLoop.Create(type); PlayerLoop.Send(o, "Awake"); return o; }
         public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-        void Awake() => PlayerLoop.Send(this, "Awake");
     }
 
     // Instantiate: a deep copy of a GameObject and its components. Fields are copied as Unity serializes them
