@@ -20,6 +20,7 @@ namespace UnityEngine
             Input.Reset();
             AndroidJavaObject.ClearClasses();
             GUILayout.SelectionGridChoice = null;
+            Handheld.ActivityIndicatorShown = false;
             PlayerPrefs.Load();
         }
 

@@ -103,8 +103,10 @@ namespace UnityEngine
     // The device's busy indicator: there is no screen to show it on.
     public static partial class Handheld
     {
+        /// <summary>Whether the device's activity indicator is on the screen (stand-in only, for the host).</summary>
+        public static bool ActivityIndicatorShown { get; internal set; }
         public static void SetActivityIndicatorStyle(AndroidActivityIndicatorStyle style) { }
-        public static void StartActivityIndicator() { }
-        public static void StopActivityIndicator() { }
+        public static void StartActivityIndicator() { ActivityIndicatorShown = true; }
+        public static void StopActivityIndicator() { ActivityIndicatorShown = false; }
     }
 }

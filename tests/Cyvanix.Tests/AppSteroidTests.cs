@@ -283,5 +283,16 @@ namespace Cyvanix.Tests
             Assert.Null(Host.Find("AppSteroid"));
             Assert.True(FASUser.IsLoggedIn());
         }
+
+        [Fact]
+        public void ActivityIndicatorShowsAndHides()
+        {
+            StartSdk();
+            ActivityIndicator.Show(FAS.Instance);
+            Host.Step(0.1f);
+            Assert.True(Handheld.ActivityIndicatorShown);
+            ActivityIndicator.Hide();
+            Assert.False(Handheld.ActivityIndicatorShown);
+        }
     }
 }
