@@ -90,6 +90,7 @@ namespace Cyvanix.Tests
             Assert.Equal(server.VideoUploadHost, FAS.VideoUploadHost);
             Assert.Equal(new[] { "GET /provisioning", "POST /users", "POST /sessions" }, server.Log.Select(l => l.Split('?')[0]).Where(l => !l.StartsWith("GET /apps")).Take(3));
             Assert.Equal(2, server.Users.Count);
+            Assert.NotNull(FASConfig.Instance.regularFont);
 
             FAS first = FAS.Instance;
             FAS.Init();
@@ -131,8 +132,8 @@ namespace Cyvanix.Tests
             StepUntil(FASUser.IsLoggedIn);
             Assert.NotEqual(userId, FAS.CurrentUser.Id);
 
-            // A server that forgot the device's user signs a new one up.
-            PlayerPrefs.DeleteKey("ExpiresAt");
+            // Another server (another host): the session is dropped, and as it does not know the device's user,
+            // a new one is signed up.
             Server fresh = StartSdk(state, null, s => s.appId = "other-app");
             fresh.Apps.Add(new AppSteroidServer.AppRecord { Id = "other-app", Title = "Other" });
             StepUntil(FASUser.IsLoggedIn);
@@ -235,13 +236,11 @@ namespace Cyvanix.Tests
         [Fact]
         public void TappedDirectMessageShowsItsDialogOnceAndNotInTheCommunityGui()
         {
-            StartSdk();
-            StepUntil(() => FAS.Instance != null);
-            Host.Step(0.1f);
+            Server server = StartSdk();
+            StepUntil(FASUser.IsLoggedIn);
 
             FASEvent.TapDirectMessageCreated("{\"id\":\"dm1\",\"subject\":\"Hello\",\"text\":\"Welcome to the floor\"}");
             FASEvent.TapDirectMessageCreated("{\"id\":\"dm1\",\"subject\":\"Hello\",\"text\":\"Welcome to the floor\"}");
-            GameObject dialog = Host.Find("DialogManager/Dialog");
             Assert.Equal("Hello", Host.Find("DialogManager/Dialog/Title").GetComponent<Text>().text);
             Assert.Equal("Welcome to the floor", Host.Find("DialogManager/Dialog/Message").GetComponent<Text>().text);
             Assert.Equal("OK", Host.Find("DialogManager/Dialog/Decide/Text").GetComponent<Text>().text);
@@ -250,6 +249,16 @@ namespace Cyvanix.Tests
             Host.Find("DialogManager/Dialog/Decide").GetComponent<Button>().onClick.Invoke();
             Host.Step(0.1f);
             Assert.Null(Host.Find("DialogManager/Dialog"));
+
+            // On iOS the message is fetched by its id first.
+            server.DirectMessages.Add(new AppSteroidServer.DirectMessageRecord { Id = "dm3", AppId = AppSteroidScene.AppId, UserId = FAS.CurrentUser.Id, Subject = "Stored", Text = "From the server" });
+            Host.Platform = RuntimePlatform.IPhonePlayer;
+            FASEvent.TapDirectMessageCreated("{\"id\":\"dm3\"}");
+            StepUntil(() => Host.Find("DialogManager/Dialog") != null);
+            Assert.Equal("From the server", Host.Find("DialogManager/Dialog/Message").GetComponent<Text>().text);
+            Host.Find("DialogManager/Dialog/Cancel").GetComponent<Button>().onClick.Invoke();
+            Host.Platform = RuntimePlatform.Android;
+            Host.Step(0.1f);
 
             Host.Find("AppSteroid").GetComponent<FASLoader>().Go();
             Host.Step(0.1f);
