@@ -171,6 +171,18 @@ namespace Cyvanix.Dornetro
                 elseAction();
             }
         }
+        /// <summary>
+        /// The forms called on a component about another object: the action runs on target when it
+        /// is not null, otherwise elseAction runs.
+        /// </summary>
+        public static void _<T>(this object self, T target, Action<T> action)
+        {
+            target._(action);
+        }
+        public static void _<T>(this object self, T target, Action<T> action, Action elseAction)
+        {
+            target._(action, elseAction);
+        }
         public static void ForEach<T>(this T[] source, Action<T> action)
         {
             foreach (var i in source)
@@ -186,6 +198,11 @@ namespace Cyvanix.Dornetro
                 action(component);
             }
             return component;
+        }
+        public static T Apply<T>(T obj, Action<T> action) where T : class
+        {
+            obj._(action);
+            return obj;
         }
         public static T Apply<T>(this Component obj, Action<T> action) where T : Component
         {
