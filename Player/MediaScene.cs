@@ -111,6 +111,18 @@ namespace Cyvanix.Player
 
             MediaButton(panel.transform, "AvatarOpen").gameObject.AddComponent<AvatarOpenButton>().Player = hub;
 
+            // The media store's test screen, a development tool, hidden until something shows it.
+            var storeTest = MediaUi(canvas, "MediaStoreTest");
+            storeTest.SetActive(false);
+            var test = storeTest.AddComponent<AndroidMediaStoreTest>();
+            test.Text = MediaUi(storeTest.transform, "Log").AddComponent<Text>();
+            test.AudioSource = storeTest.AddComponent<AudioSource>();
+            test.AudioSource.playOnAwake = false;
+            test.View = (RectTransform)MediaUi(storeTest.transform, "View").transform;
+            var storeItem = MediaPlaylistItem();
+            storeItem.Player = hub;
+            test.ItemPrefab = (RectTransform)storeItem.transform;
+
             root.SetActive(true);
             panel.SetActive(true);
         }
@@ -128,7 +140,7 @@ namespace Cyvanix.Player
             button.MovePanel = (RectTransform)MediaUi(button.transform, "Move").transform;
             MediaButton(button.MovePanel, "Up").onClick.AddListener(button.MoveUp);
             MediaButton(button.MovePanel, "Down").onClick.AddListener(button.MoveDown);
-            Host.RegisterResource("Media/PlaylistItem", button.gameObject);
+            Host.RegisterResource("Media/PlaylistItem" + button.GetInstanceID(), button.gameObject);
             return button;
         }
 

@@ -300,16 +300,8 @@ namespace Cyvanix.Tests
         public void MediaStoreTestScreenListsAndPlays()
         {
             Start(false);
-            var go = new GameObject("MediaStoreTest");
-            go.SetActive(false);
-            var screen = go.AddComponent<AndroidMediaStoreTest>();
-            screen.Text = new GameObject("Text", typeof(RectTransform)).AddComponent<Text>();
-            screen.AudioSource = go.AddComponent<AudioSource>();
-            screen.View = (RectTransform)new GameObject("View", typeof(RectTransform)).transform;
-            var item = Host.Find("Canvas/MediaPanel/Playlist/Items").GetComponent<PlaylistView>().ItemButtonPrefab;
-            item.Player = player;
-            screen.ItemPrefab = (RectTransform)item.transform;
-            go.SetActive(true);
+            var screen = Get<AndroidMediaStoreTest>("Canvas/MediaStoreTest");
+            screen.gameObject.SetActive(true);
             Until(() => screen.View.childCount == 3);
             var items = screen.View.GetComponentsInChildren<PlaylistItemButton>().Select(b => (EmbeddedAudioItem)b.Item).ToList();
             Assert.Equal(new[] { "Midday Tone", "Sunrise Tone", "Sunset Tone" }, items.Select(i => i.Title));

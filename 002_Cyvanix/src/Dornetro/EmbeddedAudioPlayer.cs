@@ -78,7 +78,7 @@ namespace Cyvanix.Dornetro
         public IMediaAwaiter<IEnumerable<IMediaItem>> GetItems(MediaSearchOption option)
         {
             if (option == MediaSearchOption.None && MediaStore == null) return new MediaItemsAwaiterImmediate(Items.Cast<IMediaItem>().ToList());
-            return GetSubItems(i => Items.Where(x => !x.isFolder).Cast<IMediaItem>().Concat(i).ToList());
+            return GetSubItems(i => Items.Where(x => !x.isFolder).Cast<IMediaItem>().Concat(i ?? Enumerable.Empty<IMediaItem>()).ToList());
         }
 
         public IMediaAwaiter<IEnumerable<IMediaItem>> GetSubItems(Func<IEnumerable<IMediaItem>, IEnumerable<IMediaItem>> postprocess)
