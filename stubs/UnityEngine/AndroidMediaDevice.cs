@@ -17,6 +17,28 @@ namespace UnityEngine
         {
             return new AndroidJavaObject(className, false) { State = state };
         }
+
+        // Stand-in only: adds members to a class's handler; what the new handler doesn't answer goes to the one before.
+        public static void ExtendClass(string className, JavaHandler handler)
+        {
+            JavaHandler before;
+            if (!handlers.TryGetValue(className, out before))
+            {
+                handlers[className] = handler;
+                return;
+            }
+            handlers[className] = (self, m, a) =>
+            {
+                try
+                {
+                    return handler(self, m, a);
+                }
+                catch (MissingMemberException)
+                {
+                    return before(self, m, a);
+                }
+            };
+        }
     }
 
     public static class AndroidMediaDevice
@@ -29,26 +51,17 @@ namespace UnityEngine
         // What the device's speaker plays through android.media.MediaPlayer: the file, or null.
         public static string Playing { get; private set; }
 
-        // The device is there from the start, as the phone is.
-#pragma warning disable CA2255
-        [System.Runtime.CompilerServices.ModuleInitializer]
-#pragma warning restore CA2255
-        internal static void Boot()
-        {
-            Install();
-        }
-
-        // Registers the device's answers with the Java bridge (again: the speaker is silent after it).
+        // Adds the device's answers to the Java bridge (after each Host.Reset, which forgets them); the speaker is silent.
         public static void Install()
         {
             Playing = null;
-            AndroidJavaObject.RegisterClass("com.unity3d.player.UnityPlayer", (self, m, a) => Answer(m == "get:currentActivity", () => AndroidJavaObject.Make("android.app.Activity", null)));
-            AndroidJavaObject.RegisterClass("android.app.Activity", (self, m, a) => Answer(m == "getContentResolver", () => AndroidJavaObject.Make("android.content.ContentResolver", null)));
-            AndroidJavaObject.RegisterClass("android.net.Uri", (self, m, a) => m == "toString" ? self.State : Answer(m == "parse", () => AndroidJavaObject.Make("android.net.Uri", a[0])));
-            AndroidJavaObject.RegisterClass("android.provider.MediaStore$Audio$Media", (self, m, a) => Answer(m == "get:EXTERNAL_CONTENT_URI", () => AndroidJavaObject.Make("android.net.Uri", AudioUri)));
-            AndroidJavaObject.RegisterClass("android.content.ContentResolver", (self, m, a) => Answer(m == "query", () => Query((string)((AndroidJavaObject)a[0]).State, (string[])a[1], (string)a[2], (string)a[4])));
-            AndroidJavaObject.RegisterClass("android.database.Cursor", Cursor);
-            AndroidJavaObject.RegisterClass("android.media.MediaPlayer", MediaPlayer);
+            AndroidJavaObject.ExtendClass("com.unity3d.player.UnityPlayer", (self, m, a) => Answer(m == "get:currentActivity", () => AndroidJavaObject.Make("android.app.Activity", null)));
+            AndroidJavaObject.ExtendClass("android.app.Activity", (self, m, a) => Answer(m == "getContentResolver", () => AndroidJavaObject.Make("android.content.ContentResolver", null)));
+            AndroidJavaObject.ExtendClass("android.net.Uri", (self, m, a) => m == "toString" ? self.State : Answer(m == "parse", () => AndroidJavaObject.Make("android.net.Uri", a[0])));
+            AndroidJavaObject.ExtendClass("android.provider.MediaStore$Audio$Media", (self, m, a) => Answer(m == "get:EXTERNAL_CONTENT_URI", () => AndroidJavaObject.Make("android.net.Uri", AudioUri)));
+            AndroidJavaObject.ExtendClass("android.content.ContentResolver", (self, m, a) => Answer(m == "query", () => Query((string)((AndroidJavaObject)a[0]).State, (string[])a[1], (string)a[2], (string)a[4])));
+            AndroidJavaObject.ExtendClass("android.database.Cursor", Cursor);
+            AndroidJavaObject.ExtendClass("android.media.MediaPlayer", MediaPlayer);
         }
 
         static object Answer(bool known, Func<object> answer)
