@@ -137,12 +137,13 @@ namespace Cyvanix.Dornetro
                 // UpdateInfo.
                 ShowLogException(ex);
 
+                // Published before UpdateInfo, whose DocumentUpdated handlers read it; since
+                // UpdateInfo may run as a coroutine, models may not be rebuilt yet when this is
+                // visible.
+                this.IntegratedModelDocument = document;
+
                 string root = DornetroPagedAssetsUri;
                 this.UpdateInfo(document, root, string.Empty, false);
-
-                // Published after UpdateInfo is started; since UpdateInfo may run as a coroutine,
-                // models may not be rebuilt yet when this is visible.
-                this.IntegratedModelDocument = document;
             });
         }
 

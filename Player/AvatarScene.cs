@@ -1,0 +1,178 @@
+using System;
+using System.Collections.Generic;
+using Cyvanix.Dornetro;
+using UnityEngine;
+using UnityEngine.UI;
+using Image = UnityEngine.UI.Image;
+
+namespace Cyvanix.Player
+{
+    /// <summary>What the other parts of the "Main" scene wire to.</summary>
+    public class AvatarParts
+    {
+        public DornetroDocument Document;
+        public DornetroAvatarAspect AvatarAspect;
+        public AspectListView ListView;
+        public GenderSelector GenderSelector;
+        public DornetroProgressIndicator ProgressIndicator;
+        public DornetroAvatarAspectFollower Follower;
+    }
+
+    public static partial class Scenes
+    {
+        /// <summary>Items the scene holds locked until a reaction unlocks them: Glasses, Male and Female Long Hair.</summary>
+        public static readonly string[] AvatarLockedItems =
+        {
+            "5543f95e-580d-897d-6242-487873aef7d5", "dab9b2a3-1b02-1dbb-ece0-828c2bfeb988", "03a68749-ffa2-184b-328d-858f2757deb7",
+        };
+
+        /// <summary>
+        /// The avatar's part of the "Main" scene: the avatar ("Avatar": its document, outfit, storage, favourites,
+        /// locked items and loading requests), a follower avatar ("Follower") that takes the leader's gender, and under
+        /// the canvas the wardrobe ("Wardrobe": the item list with its buttons, back, close and open, the focused item's
+        /// name), the gender picker ("GenderSelector") and the loading and busy indicators ("Loading", "Busy").
+        /// Fields are set as the inspector would; the objects wake when built.
+        /// </summary>
+        public static AvatarParts BuildAvatar(Transform canvas)
+        {
+            var parts = new AvatarParts();
+            var busy = AvatarUi(canvas, "Busy");
+            busy.AddComponent<Image>();
+            busy.SetActive(false);
+            var loading = AvatarUi(canvas, "Loading");
+            loading.AddComponent<Image>();
+
+            var avatar = new GameObject("Avatar");
+            avatar.SetActive(false);
+            parts.Document = avatar.AddComponent<DornetroDocument>();
+            parts.AvatarAspect = avatar.AddComponent<DornetroAvatarAspect>();
+            parts.AvatarAspect.AspectItems = new List<string>();
+            var locks = avatar.AddComponent<DornetroLockUnlockItems>();
+            foreach (var id in AvatarLockedItems)
+            {
+                locks.LockedItems.Add(new DornetroId(id));
+            }
+            parts.AvatarAspect.LockUnlockItems = locks;
+            avatar.AddComponent<AspectFavorites>();
+            avatar.AddComponent<AspectStorage>().RandomIfEmpty = false;
+            avatar.AddComponent<DornetroDocumentProgressRequest>();
+            avatar.GetComponent<ProgressRequest>().Indicator = busy;
+            parts.ProgressIndicator = avatar.AddComponent<DornetroProgressIndicator>();
+            parts.ProgressIndicator.TargetDocument = parts.Document;
+            parts.ProgressIndicator.Indicator = loading;
+
+            var follower = new GameObject("Follower");
+            follower.SetActive(false);
+            follower.transform.localPosition = new Vector3(1.5f, 0, 0);
+            follower.AddComponent<DornetroAvatarAspect>().AspectItems = new List<string>();
+            parts.Follower = follower.AddComponent<DornetroAvatarAspectFollower>();
+            parts.Follower.Leader = parts.AvatarAspect;
+            parts.Follower.IncludingMachineKeywords = new[] { "default" };
+            parts.Follower.ExcludingMachineKeywords = new[] { "obsolete", "folder" };
+            parts.Follower.MaximumSelectedItemsOnRefresh = 5;
+
+            var wardrobe = AvatarUi(canvas, "Wardrobe");
+            wardrobe.SetActive(false);
+            var expanded = AvatarUi(wardrobe.transform, "Expanded");
+            var foldout = AvatarUi(wardrobe.transform, "Foldout");
+            var scroll = AvatarUi(expanded.transform, "Scroll");
+            var scrollRect = scroll.AddComponent<ScrollRect>();
+            var items = AvatarUi(scroll.transform, "Items");
+            scrollRect.content = (RectTransform)items.transform;
+            scroll.AddComponent<ScrollRectEnsureVisible>().MaskTransform = (RectTransform)scroll.transform;
+
+            var view = items.AddComponent<AspectListView>();
+            parts.ListView = view;
+            view.AvatarAspect = parts.AvatarAspect;
+            view.LockedItemReaction = items.AddComponent<LockedItemReaction>();
+            items.GetComponent<ProgressRequest>().Indicator = busy;
+            view.ExpandedPanel = expanded;
+            view.FoldoutPanel = foldout;
+            view.ButtonPrefab = AvatarAspectButton("AspectButton", null);
+            view.MaleButtonPrefab = AvatarAspectButton("MaleButton", "male");
+            view.FemaleButtonPrefab = AvatarAspectButton("FemaleButton", "female");
+            view.RandomButtonPrefab = AvatarAspectButton("RandomButton", "random");
+            view.FavoritesThumbnail = AvatarSprite("Favorites");
+            view.FavoriteGetThumbnail = AvatarSprite("FavoriteGet");
+            view.FavoriteSetThumbnail = AvatarSprite("FavoriteSet");
+            view.FavoriteClearThumbnail = AvatarSprite("FavoriteClear");
+            view.UnregisteredFavoriteThumbnail = AvatarSprite("UnregisteredFavorite");
+            view.RegisteredFavoriteThumbnail = AvatarSprite("RegisteredFavorite");
+            view.EditThumbnail = AvatarSprite("Edit");
+            view.FavoriteNumberSprites = new List<Sprite>();
+            view.Close = AvatarAspectButton(expanded.transform, "Close");
+            view.Close.GetComponent<Button>().onClick.AddListener(view.CloseView);
+            view.Back = AvatarAspectButton(expanded.transform, "Back");
+            view.Back.GetComponent<Button>().onClick.AddListener(view.BackFolder);
+            AvatarButton(foldout.transform, "Open").onClick.AddListener(view.OpenView);
+
+            var inspector = AvatarUi(expanded.transform, "Inspector").AddComponent<AspectInspector>();
+            inspector.NamePanel = inspector.gameObject.AddComponent<Image>();
+            inspector.Name = AvatarUi(inspector.transform, "Name").AddComponent<Text>();
+
+            var genderObject = AvatarUi(canvas, "GenderSelector");
+            genderObject.SetActive(false);
+            parts.GenderSelector = genderObject.AddComponent<GenderSelector>();
+            parts.GenderSelector.Target = view;
+            var selector = AvatarUi(genderObject.transform, "Selector");
+            selector.SetActive(false);
+            parts.GenderSelector.Selector = (RectTransform)selector.transform;
+            AvatarButton(selector.transform, "Male").onClick.AddListener(parts.GenderSelector.ResetToDefaultMale);
+            AvatarButton(selector.transform, "Female").onClick.AddListener(parts.GenderSelector.ResetToDefaultFemale);
+
+            avatar.SetActive(true);
+            follower.SetActive(true);
+            wardrobe.SetActive(true);
+            genderObject.SetActive(true);
+            return parts;
+        }
+
+        // The wardrobe's item button, a prefab: thumbnail, number, selected, equipped and locked marks, its name.
+        static AspectButton AvatarAspectButton(string name, string action)
+        {
+            var button = AvatarAspectButton((Transform)null, name);
+            button.Action = action;
+            Host.RegisterResource("Avatar/" + name, button.gameObject);
+            return button;
+        }
+
+        static AspectButton AvatarAspectButton(Transform parent, string name)
+        {
+            var button = AvatarButton(parent, name).gameObject.AddComponent<AspectButton>();
+            button.LockableButton = button.GetComponent<Button>();
+            button.ThumbnailImage = AvatarUi(button.transform, "Thumbnail").AddComponent<Image>();
+            button.SubImage = AvatarUi(button.transform, "Number").AddComponent<Image>();
+            button.SubImage.enabled = false;
+            button.SelectedImage = AvatarUi(button.transform, "Selected").AddComponent<Image>();
+            button.EquippedImage = AvatarUi(button.transform, "Equipped").AddComponent<Image>();
+            button.LockedImage = AvatarUi(button.transform, "Locked").AddComponent<Image>();
+            button.Text = AvatarUi(button.transform, "Text").AddComponent<Text>();
+            return button;
+        }
+
+        static GameObject AvatarUi(Transform parent, string name)
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            if (parent != null)
+            {
+                go.transform.SetParent(parent, false);
+            }
+            return go;
+        }
+
+        static Button AvatarButton(Transform parent, string name)
+        {
+            var go = AvatarUi(parent, name);
+            var button = go.AddComponent<Button>();
+            button.targetGraphic = go.AddComponent<Image>();
+            return button;
+        }
+
+        static Sprite AvatarSprite(string name)
+        {
+            var sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
+            sprite.name = name;
+            return sprite;
+        }
+    }
+}
