@@ -45,6 +45,10 @@ namespace Cyvanix.Player
             var avatar = new GameObject("Avatar");
             avatar.SetActive(false);
             parts.Document = avatar.AddComponent<DornetroDocument>();
+            // Before the outfit, so that it hears the first load.
+            parts.ProgressIndicator = avatar.AddComponent<DornetroProgressIndicator>();
+            parts.ProgressIndicator.TargetDocument = parts.Document;
+            parts.ProgressIndicator.Indicator = loading;
             parts.AvatarAspect = avatar.AddComponent<DornetroAvatarAspect>();
             parts.AvatarAspect.AspectItems = new List<string>();
             var locks = avatar.AddComponent<DornetroLockUnlockItems>();
@@ -57,9 +61,6 @@ namespace Cyvanix.Player
             avatar.AddComponent<AspectStorage>().RandomIfEmpty = false;
             avatar.AddComponent<DornetroDocumentProgressRequest>();
             avatar.GetComponent<ProgressRequest>().Indicator = busy;
-            parts.ProgressIndicator = avatar.AddComponent<DornetroProgressIndicator>();
-            parts.ProgressIndicator.TargetDocument = parts.Document;
-            parts.ProgressIndicator.Indicator = loading;
 
             var follower = new GameObject("Follower");
             follower.SetActive(false);

@@ -84,5 +84,183 @@ namespace Cyvanix.Tests
             Assert.True(models.All(i => i.SkinnedMeshRenderer.enabled && i.SkinnedMeshRenderer.sharedMesh.vertices.Length > 0));
             Assert.Contains(models.SelectMany(i => i.SkinnedMeshRenderer.bones), i => i.name == "Head");
         }
+
+        [Fact]
+        public void WardrobeBrowsesEquipsGoesBackAndMarksItsButtons()
+        {
+            Start();
+            Click(Host.Find("Canvas/GenderSelector/Selector/Male"));
+            Assert.True(Host.Find("Canvas/Wardrobe/Expanded").activeSelf);
+            Assert.Equal(new[] { "Favorites", "Male's default", "Female's default", "Random", "Home" }, Buttons.Select(i => i.Link.Name));
+
+            Click(Button("Home").gameObject);
+            Assert.Equal(new[] { "Hair", "Eyes", "Tops", "Bottoms", "Options" }, Buttons.Select(i => i.Link.Name));
+            Click(Button("Hair").gameObject);
+            Assert.Equal(new[] { "Male Short Hair", "Male Long Hair" }, Buttons.Select(i => i.Link.Name));
+            Assert.True(Button("Male Short Hair").Equipped);
+            Assert.True(Button("Male Short Hair").Selected);
+            Assert.Equal("Male Short Hair", Host.Find("Canvas/Wardrobe/Expanded/Inspector/Name").GetComponent<Text>().text);
+            Assert.True(Button("Male Long Hair").Locked);
+            Assert.False(Button("Male Long Hair").LockableButton.interactable);
+
+            Frames(10);
+            Assert.All(Buttons, i => Assert.NotNull(i.ThumbnailImage.sprite));
+
+            var shortHair = Button("Male Short Hair");
+            parts.AvatarAspect.Apply(parts.AvatarAspect.Registrar.Items.Single(i => i.Name == "Male Long Hair"));
+            parts.ListView.UpdateEquippedStates();
+            Assert.False(shortHair.Equipped);
+            Click(shortHair.gameObject);
+            Assert.Contains(MaleShortHair, Worn);
+            Assert.DoesNotContain(MaleLongHair, Worn);
+            Assert.True(shortHair.Equipped);
+
+            Click(Host.Find("Canvas/Wardrobe/Expanded/Back"));
+            Assert.Equal("Hair", Buttons[0].Link.Name);
+            Click(Host.Find("Canvas/Wardrobe/Expanded/Close"));
+            Assert.False(Host.Find("Canvas/Wardrobe/Expanded").activeSelf);
+            Assert.True(Host.Find("Canvas/Wardrobe/Foldout").activeSelf);
+        }
+
+        void Open(params string[] names)
+        {
+            foreach (var name in names) Click(Button(name).gameObject);
+        }
+
+        [Fact]
+        public void LookAndFavouritesAreKeptAcrossARestart()
+        {
+            Start();
+            Click(Host.Find("Canvas/GenderSelector/Selector/Male"));
+            var male = Worn;
+            Open("Favorites", "Register as a favorite", "Register to the fave 1");
+            var favorite = parts.AvatarAspect.GetComponent<AspectFavorites>().Aspects[0];
+            Assert.Equal(male, favorite.Models.Select(i => i.Id));
+            Assert.Equal("RegisteredFavorite", Button("Register to the fave 1").ThumbnailImage.sprite.name);
+
+            parts.ListView.ResetToDefaultFemale();
+            Frames(2);
+            Assert.Contains(FemaleBody, Worn);
+            Open("Favorites", "Apply a favorite", "Apply the fave 1");
+            Assert.Equal(male, Worn);
+            Assert.Equal(Gender.Male, parts.AvatarAspect.Gender);
+            parts.ListView.ResetToDefaultFemale();
+            Frames(2);
+
+            Start();
+            Assert.False(Host.Find("Canvas/GenderSelector/Selector").activeSelf);
+            Assert.True(parts.GenderSelector.AvatarCreated);
+            Assert.Contains(FemaleBody, Worn);
+            Assert.Equal(Gender.Female, parts.Document.IntegratedModelDocument.Tag.Gender);
+            Assert.Single(parts.Document.GetComponentsInChildren<DornetroModel>());
+            Assert.Equal(male, parts.AvatarAspect.GetComponent<AspectFavorites>().Aspects[0].Models.Select(i => i.Id));
+
+            Open("Favorites", "Clear a favorite", "Clear the fave 1");
+            Assert.Empty(parts.AvatarAspect.GetComponent<AspectFavorites>().Aspects[0].Models);
+            Assert.Equal("UnregisteredFavorite", Button("Clear the fave 1").ThumbnailImage.sprite.name);
+        }
+
+        [Fact]
+        public void LockedItemIsUnlockedByTheReactionAndStaysUnlocked()
+        {
+            Start();
+            Click(Host.Find("Canvas/GenderSelector/Selector/Male"));
+            Open("Home", "Hair");
+            Assert.True(Button("Male Long Hair").Locked);
+            Click(Button("Male Long Hair").gameObject);
+            Assert.False(Button("Male Long Hair").Locked);
+            Assert.DoesNotContain(MaleLongHair, Worn);
+            Click(Button("Male Long Hair").gameObject);
+            Assert.Contains(MaleLongHair, Worn);
+
+            Start();
+            Assert.Contains(MaleLongHair, Worn);
+            Open("Home", "Hair");
+            Assert.False(Button("Male Long Hair").Locked);
+            Assert.True(Button("Male Long Hair").Equipped);
+        }
+
+        [Fact]
+        public void RandomOutfitLeavesLockedItemsOut()
+        {
+            Start();
+            Click(Host.Find("Canvas/GenderSelector/Selector/Female"));
+            parts.ListView.Random = new System.Random(3);
+            var locked = Scenes.AvatarLockedItems.Select(i => new Guid(i));
+            for (var i = 0; i < 8; i++)
+            {
+                Click(Button("Random").gameObject);
+                Assert.Contains(FemaleBody, Worn);
+                Assert.Empty(Worn.Intersect(locked));
+                Assert.Equal(parts.Document.IntegratedModelDocument.Models.Count, parts.Document.GetComponentsInChildren<DornetroModel>().Length);
+            }
+        }
+
+        [Fact]
+        public void FollowerTakesTheLeadersGender()
+        {
+            Start();
+            Click(Host.Find("Canvas/GenderSelector/Selector/Female"));
+            var follower = parts.Follower.AvatarAspect;
+            Assert.Equal(Gender.Female, follower.Gender);
+            Assert.Contains(FemaleBody, follower.Aspect.Models.Select(i => i.Id));
+
+            Click(Button("Male's default").gameObject);
+            Assert.Equal(Gender.Male, follower.Gender);
+            Assert.Contains(MaleBody, follower.Aspect.Models.Select(i => i.Id));
+            Assert.DoesNotContain(FemaleBody, follower.Aspect.Models.Select(i => i.Id));
+            Assert.Equal(Gender.Male, follower.DornetroDocument.IntegratedModelDocument.Tag.Gender);
+            Assert.Single(follower.GetComponentsInChildren<DornetroModel>());
+        }
+
+        [Fact]
+        public void LoadingIndicatorsShowWhileADocumentLoads()
+        {
+            Start();
+            var busy = Host.Find("Canvas/Busy");
+            Assert.False(Host.Find("Canvas/Loading").activeSelf);
+            var shown = new List<bool>();
+            parts.Document.DocumentUpdating += () => shown.Add(busy.activeSelf);
+            parts.Document.DocumentUpdated += () => shown.Add(busy.activeSelf);
+
+            ExecuteEvents.Execute(Button("Male's default").gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            Assert.True(busy.activeSelf);
+            Frames(5);
+
+            Assert.Equal(new[] { true, true }, shown);
+            Assert.False(busy.activeSelf);
+        }
+
+        [Fact]
+        public void AspectListingAnItemTwiceLoadsAgainFromTheCache()
+        {
+            Start();
+            var registry = parts.AvatarAspect.Registrar.Items;
+            AvatarAspect Aspect(params Guid[] ids) => new AvatarAspect { Gender = Gender.Male, Models = ids.Select(i => registry.Single(j => j.Id == i)).ToList() };
+            parts.AvatarAspect.Apply(Aspect(MaleBody, MaleShortHair));
+            var first = parts.Document.IntegratedModelDocument;
+
+            parts.AvatarAspect.Apply(Aspect(MaleBody, MaleBody, MaleShortHair));
+            Frames(1);
+            var vertices = parts.Document.IntegratedModelDocument.Models[0].Vertices.Count;
+            Assert.NotSame(first, parts.Document.IntegratedModelDocument);
+            Assert.True(vertices > first.Models[0].Vertices.Count);
+            Assert.Equal(vertices, parts.Document.GetComponentInChildren<DornetroModel>().SkinnedMeshRenderer.sharedMesh.vertices.Length);
+        }
+
+        [Fact]
+        public void EmptyAvatarGetsTheDefaultItemOnStart()
+        {
+            Start();
+            var go = new GameObject("Empty");
+            go.SetActive(false);
+            var aspect = go.AddComponent<DornetroAvatarAspect>();
+            aspect.LoadOnAwake = false;
+            aspect.Gender = Gender.Female;
+            go.AddComponent<AspectChangeIfEmptyOnStart>().AvatarAspect = aspect;
+            go.SetActive(true);
+            Frames(1);
+            Assert.Contains(FemaleBody, aspect.Aspect.Models.Select(i => i.Id));
+        }
     }
 }

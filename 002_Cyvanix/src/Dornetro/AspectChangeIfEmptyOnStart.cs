@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
@@ -14,7 +15,7 @@ namespace Cyvanix.Dornetro
 			AvatarAspect._( a => {
 				// Applies a default look only when no aspect or no models are set.
 				if( a.Aspect == null || a.Aspect.Models.Count == 0 ) {
-					// a.Aspect can be null here, and reading Gender from it will throw.
+					a.Aspect ??= new AvatarAspect{ Gender = a.Gender, Models = new List<DocumentLink>() };
 					var candidates = Searcher.Matches( a.Registrar.Get().Items, a.Aspect.Gender, IncludingKeywords, ExcludingKeywords, true );
 					if( candidates.Any() ) {
 						a.Apply( candidates.FirstOrDefault() );

@@ -56,7 +56,7 @@ namespace Cyvanix.Dornetro
 					var conflictGroups = documents.GroupBy(i => i.Id).Where(g => g.HasTwoOrMore());
 					foreach (var g in conflictGroups)
 					{
-						log.AppendFormat("An identity {0} is conflicted.", g.Key);
+						log?.AppendFormat("An identity {0} is conflicted.", g.Key);
 					}
 
 					document.IntegrateModel(documents);

@@ -36,6 +36,7 @@ namespace Cyvanix.Dornetro
 			// across aspects.
 			cachedItems = keepModels.Where(i => i != null && i.Id != Guid.Empty)
 				.Select(i => i.Id)
+				.Distinct()
 				.Where(id => cachedItems.ContainsKey(id))
 				.Select(id => cachedItems[id])
 				.ToDictionary(i => i.Id);
