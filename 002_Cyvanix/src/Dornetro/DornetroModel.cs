@@ -439,7 +439,6 @@ namespace Cyvanix.Dornetro
 
             var gameObject = this.gameObject;
             var tr = gameObject.transform;
-            tr.parent = this.transform;
 
             var meshRenderer = gameObject.GetComponent<SkinnedMeshRenderer>();
             // Hides the renderer while the mesh is being rebuilt. AutoVisible turns it back on at
