@@ -145,8 +145,10 @@ namespace Cyvanix.Player
             button.SubImage = AvatarUi(button.transform, "Number").AddComponent<Image>();
             button.SubImage.enabled = false;
             button.SelectedImage = AvatarUi(button.transform, "Selected").AddComponent<Image>();
+            button.SelectedImage.enabled = false;
             button.EquippedImage = AvatarUi(button.transform, "Equipped").AddComponent<Image>();
             button.LockedImage = AvatarUi(button.transform, "Locked").AddComponent<Image>();
+            button.LockedImage.enabled = false;
             button.Text = AvatarUi(button.transform, "Text").AddComponent<Text>();
             return button;
         }

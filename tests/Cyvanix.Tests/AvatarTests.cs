@@ -192,7 +192,8 @@ namespace Cyvanix.Tests
                 Click(Button("Random").gameObject);
                 Assert.Contains(FemaleBody, Worn);
                 Assert.Empty(Worn.Intersect(locked));
-                Assert.Equal(parts.Document.IntegratedModelDocument.Models.Count, parts.Document.GetComponentsInChildren<DornetroModel>().Length);
+                Assert.Equal(parts.Document.IntegratedModelDocument.Models.Count, parts.Document.transform.childCount);
+                Assert.Equal(parts.Document.DornetroModels, parts.Document.GetComponentsInChildren<DornetroModel>());
             }
         }
 

@@ -6,8 +6,9 @@ namespace Cyvanix.Dornetro
     public partial class DornetroDocument
     {
         /// <summary>
-        /// Builds one DornetroModel child per model of the document, in place of the previous ones,
-        /// and puts the physics set-up on the new bones.
+        /// Converts each model of the document into a DornetroModel child, reusing in order the
+        /// children of the previous document (DornetroModel.Convert replaces their mesh, materials
+        /// and bones), then puts the physics set-up on the new bones.
         /// </summary>
         IEnumerator Convert(Document document)
         {
@@ -17,13 +18,23 @@ namespace Cyvanix.Dornetro
             {
                 defaultTexture = Color.white.ToTexture2D();
             }
-            RemoveModels();
-
-            foreach (var model in document.Models)
+            while (models.Count > document.Models.Count)
             {
-                var child = new GameObject(model.Name);
-                child.transform.SetParent(transform, false);
-                var dornetroModel = child.AddComponent<DornetroModel>();
+                Unload(models[models.Count - 1].gameObject);
+                models.RemoveAt(models.Count - 1);
+            }
+
+            for (var i = 0; i < document.Models.Count; i++)
+            {
+                if (i == models.Count)
+                {
+                    var child = new GameObject();
+                    child.transform.SetParent(transform, false);
+                    models.Add(child.AddComponent<DornetroModel>());
+                }
+                var model = document.Models[i];
+                var dornetroModel = models[i];
+                dornetroModel.name = model.Name;
                 dornetroModel.defaultShader = defaultShader;
                 dornetroModel.unlitShader = unlitShader;
                 dornetroModel.GammaValue = GammaValue;
@@ -31,11 +42,10 @@ namespace Cyvanix.Dornetro
                 dornetroModel.AutoInvisible = AutoInvisible;
                 dornetroModel.AutoVisible = AutoVisible;
                 dornetroModel.dornetroAnimation = dornetroAnimationForModel;
-                models.Add(dornetroModel);
 
-                foreach (var i in DornetroHelper.Pass(dornetroModel.Convert(document, model, defaultTexture)))
+                foreach (var step in DornetroHelper.Pass(dornetroModel.Convert(document, model, defaultTexture)))
                 {
-                    yield return i;
+                    yield return step;
                 }
             }
 
