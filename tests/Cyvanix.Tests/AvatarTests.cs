@@ -1,0 +1,267 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Cyvanix.Dornetro;
+using Cyvanix.Player;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Cyvanix.Tests
+{
+    /// <summary>
+    /// The avatar in the scene and the wardrobe (issue 6), on the avatar part of the Player's "Main" scene over the
+    /// sample repository.
+    /// </summary>
+    [Collection("Unity")]
+    public class AvatarTests : IDisposable
+    {
+        static readonly Guid MaleBody = new Guid("1f136dd2-5523-6032-338c-3addd3c35bc5");
+        static readonly Guid FemaleBody = new Guid("e3f2a727-9ec6-356b-64c9-69b8f55db6b1");
+        static readonly Guid MaleShortHair = new Guid("5fd2a13d-ba5c-fa26-2745-a660bcf2fe5c");
+        static readonly Guid MaleLongHair = new Guid("dab9b2a3-1b02-1dbb-ece0-828c2bfeb988");
+
+        readonly string state = Path.Combine(Path.GetTempPath(), "cyvanix-avatar-" + Guid.NewGuid().ToString("N"));
+        AvatarParts parts;
+
+        public void Dispose()
+        {
+            if (Directory.Exists(state)) Directory.Delete(state, true);
+        }
+
+        /// <summary>Starts the app's avatar part as the Player does, on the state folder of this test (a restart keeps it).</summary>
+        void Start()
+        {
+            var root = Program.FindRoot();
+            Host.Reset(Path.Combine(root, "Assets"), state);
+            Program.ExportPagedAssets(root);
+            Host.RegisterScene("Avatar", () =>
+            {
+                Scenes.Create("EventSystem", null, typeof(EventSystem));
+                parts = Scenes.BuildAvatar(Scenes.Create("Canvas", null, typeof(RectTransform), typeof(Canvas)).transform);
+            });
+            Application.LoadLevel("Avatar");
+            Frames(2);
+        }
+
+        static void Frames(int count)
+        {
+            for (var i = 0; i < count; i++) Host.Step(1f / 30);
+        }
+
+        static void Click(GameObject go)
+        {
+            ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            Frames(5);
+        }
+
+        AspectButton[] Buttons => parts.ListView.Buttons;
+
+        AspectButton Button(string name) => Buttons.Single(i => i.Link != null && i.Link.Name == name);
+
+        List<Guid> Worn => parts.AvatarAspect.Aspect.Models.Select(i => i.Id).ToList();
+
+        [Fact]
+        public void FirstRunPicksAGenderAndTheDefaultAvatarAppears()
+        {
+            Start();
+            Assert.True(Host.Find("Canvas/GenderSelector/Selector").activeSelf);
+            Document updated = null;
+            parts.Document.DocumentUpdated += () => updated = parts.Document.IntegratedModelDocument;
+
+            Click(Host.Find("Canvas/GenderSelector/Selector/Female"));
+
+            Assert.False(Host.Find("Canvas/GenderSelector/Selector").activeSelf);
+            Assert.True(parts.GenderSelector.AvatarCreated);
+            Assert.Equal(Gender.Female, parts.AvatarAspect.Gender);
+            Assert.Contains(FemaleBody, Worn);
+            Assert.Same(parts.Document.IntegratedModelDocument, updated);
+            Assert.NotEmpty(updated.Models);
+            var models = parts.Document.GetComponentsInChildren<DornetroModel>();
+            Assert.Equal(updated.Models.Count, models.Length);
+            Assert.True(models.All(i => i.SkinnedMeshRenderer.enabled && i.SkinnedMeshRenderer.sharedMesh.vertices.Length > 0));
+            Assert.Contains(models.SelectMany(i => i.SkinnedMeshRenderer.bones), i => i.name == "Head");
+        }
+
+        [Fact]
+        public void WardrobeBrowsesEquipsGoesBackAndMarksItsButtons()
+        {
+            Start();
+            Click(Host.Find("Canvas/GenderSelector/Selector/Male"));
+            Assert.True(Host.Find("Canvas/Wardrobe/Expanded").activeSelf);
+            Assert.Equal(new[] { "Favorites", "Male's default", "Female's default", "Random", "Home" }, Buttons.Select(i => i.Link.Name));
+
+            Click(Button("Home").gameObject);
+            Assert.Equal(new[] { "Hair", "Eyes", "Tops", "Bottoms", "Options" }, Buttons.Select(i => i.Link.Name));
+            Click(Button("Hair").gameObject);
+            Assert.Equal(new[] { "Male Short Hair", "Male Long Hair" }, Buttons.Select(i => i.Link.Name));
+            Assert.True(Button("Male Short Hair").Equipped);
+            Assert.True(Button("Male Short Hair").Selected);
+            Assert.Equal("Male Short Hair", Host.Find("Canvas/Wardrobe/Expanded/Inspector/Name").GetComponent<Text>().text);
+            Assert.True(Button("Male Long Hair").Locked);
+            Assert.False(Button("Male Long Hair").LockableButton.interactable);
+
+            Frames(10);
+            Assert.All(Buttons, i => Assert.NotNull(i.ThumbnailImage.sprite));
+
+            var shortHair = Button("Male Short Hair");
+            parts.AvatarAspect.Apply(parts.AvatarAspect.Registrar.Items.Single(i => i.Name == "Male Long Hair"));
+            parts.ListView.UpdateEquippedStates();
+            Assert.False(shortHair.Equipped);
+            Click(shortHair.gameObject);
+            Assert.Contains(MaleShortHair, Worn);
+            Assert.DoesNotContain(MaleLongHair, Worn);
+            Assert.True(shortHair.Equipped);
+
+            Click(Host.Find("Canvas/Wardrobe/Expanded/Back"));
+            Assert.Equal("Hair", Buttons[0].Link.Name);
+            Click(Host.Find("Canvas/Wardrobe/Expanded/Close"));
+            Assert.False(Host.Find("Canvas/Wardrobe/Expanded").activeSelf);
+            Assert.True(Host.Find("Canvas/Wardrobe/Foldout").activeSelf);
+        }
+
+        void Open(params string[] names)
+        {
+            foreach (var name in names) Click(Button(name).gameObject);
+        }
+
+        [Fact]
+        public void LookAndFavouritesAreKeptAcrossARestart()
+        {
+            Start();
+            Click(Host.Find("Canvas/GenderSelector/Selector/Male"));
+            var male = Worn;
+            Open("Favorites", "Register as a favorite", "Register to the fave 1");
+            var favorite = parts.AvatarAspect.GetComponent<AspectFavorites>().Aspects[0];
+            Assert.Equal(male, favorite.Models.Select(i => i.Id));
+            Assert.Equal("RegisteredFavorite", Button("Register to the fave 1").ThumbnailImage.sprite.name);
+
+            parts.ListView.ResetToDefaultFemale();
+            Frames(2);
+            Assert.Contains(FemaleBody, Worn);
+            Open("Favorites", "Apply a favorite", "Apply the fave 1");
+            Assert.Equal(male, Worn);
+            Assert.Equal(Gender.Male, parts.AvatarAspect.Gender);
+            parts.ListView.ResetToDefaultFemale();
+            Frames(2);
+
+            Start();
+            Assert.False(Host.Find("Canvas/GenderSelector/Selector").activeSelf);
+            Assert.True(parts.GenderSelector.AvatarCreated);
+            Assert.Contains(FemaleBody, Worn);
+            Assert.Equal(Gender.Female, parts.Document.IntegratedModelDocument.Tag.Gender);
+            Assert.Single(parts.Document.GetComponentsInChildren<DornetroModel>());
+            Assert.Equal(male, parts.AvatarAspect.GetComponent<AspectFavorites>().Aspects[0].Models.Select(i => i.Id));
+
+            Open("Favorites", "Clear a favorite", "Clear the fave 1");
+            Assert.Empty(parts.AvatarAspect.GetComponent<AspectFavorites>().Aspects[0].Models);
+            Assert.Equal("UnregisteredFavorite", Button("Clear the fave 1").ThumbnailImage.sprite.name);
+        }
+
+        [Fact]
+        public void LockedItemIsUnlockedByTheReactionAndStaysUnlocked()
+        {
+            Start();
+            Click(Host.Find("Canvas/GenderSelector/Selector/Male"));
+            Open("Home", "Hair");
+            Assert.True(Button("Male Long Hair").Locked);
+            Click(Button("Male Long Hair").gameObject);
+            Assert.False(Button("Male Long Hair").Locked);
+            Assert.DoesNotContain(MaleLongHair, Worn);
+            Click(Button("Male Long Hair").gameObject);
+            Assert.Contains(MaleLongHair, Worn);
+
+            Start();
+            Assert.Contains(MaleLongHair, Worn);
+            Open("Home", "Hair");
+            Assert.False(Button("Male Long Hair").Locked);
+            Assert.True(Button("Male Long Hair").Equipped);
+        }
+
+        [Fact]
+        public void RandomOutfitLeavesLockedItemsOut()
+        {
+            Start();
+            Click(Host.Find("Canvas/GenderSelector/Selector/Female"));
+            parts.ListView.Random = new System.Random(3);
+            var locked = Scenes.AvatarLockedItems.Select(i => new Guid(i));
+            for (var i = 0; i < 8; i++)
+            {
+                Click(Button("Random").gameObject);
+                Assert.Contains(FemaleBody, Worn);
+                Assert.Empty(Worn.Intersect(locked));
+                Assert.Equal(parts.Document.IntegratedModelDocument.Models.Count, parts.Document.transform.childCount);
+                Assert.Equal(parts.Document.DornetroModels, parts.Document.GetComponentsInChildren<DornetroModel>());
+            }
+        }
+
+        [Fact]
+        public void FollowerTakesTheLeadersGender()
+        {
+            Start();
+            Click(Host.Find("Canvas/GenderSelector/Selector/Female"));
+            var follower = parts.Follower.AvatarAspect;
+            Assert.Equal(Gender.Female, follower.Gender);
+            Assert.Contains(FemaleBody, follower.Aspect.Models.Select(i => i.Id));
+
+            Click(Button("Male's default").gameObject);
+            Assert.Equal(Gender.Male, follower.Gender);
+            Assert.Contains(MaleBody, follower.Aspect.Models.Select(i => i.Id));
+            Assert.DoesNotContain(FemaleBody, follower.Aspect.Models.Select(i => i.Id));
+            Assert.Equal(Gender.Male, follower.DornetroDocument.IntegratedModelDocument.Tag.Gender);
+            Assert.Single(follower.GetComponentsInChildren<DornetroModel>());
+        }
+
+        [Fact]
+        public void LoadingIndicatorsShowWhileADocumentLoads()
+        {
+            Start();
+            var busy = Host.Find("Canvas/Busy");
+            Assert.False(Host.Find("Canvas/Loading").activeSelf);
+            var shown = new List<bool>();
+            parts.Document.DocumentUpdating += () => shown.Add(busy.activeSelf);
+            parts.Document.DocumentUpdated += () => shown.Add(busy.activeSelf);
+
+            ExecuteEvents.Execute(Button("Male's default").gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            Assert.True(busy.activeSelf);
+            Frames(5);
+
+            Assert.Equal(new[] { true, true }, shown);
+            Assert.False(busy.activeSelf);
+        }
+
+        [Fact]
+        public void AspectListingAnItemTwiceLoadsAgainFromTheCache()
+        {
+            Start();
+            var registry = parts.AvatarAspect.Registrar.Items;
+            AvatarAspect Aspect(params Guid[] ids) => new AvatarAspect { Gender = Gender.Male, Models = ids.Select(i => registry.Single(j => j.Id == i)).ToList() };
+            parts.AvatarAspect.Apply(Aspect(MaleBody, MaleShortHair));
+            var first = parts.Document.IntegratedModelDocument;
+
+            parts.AvatarAspect.Apply(Aspect(MaleBody, MaleBody, MaleShortHair));
+            Frames(1);
+            var vertices = parts.Document.IntegratedModelDocument.Models[0].Vertices.Count;
+            Assert.NotSame(first, parts.Document.IntegratedModelDocument);
+            Assert.True(vertices > first.Models[0].Vertices.Count);
+            Assert.Equal(vertices, parts.Document.GetComponentInChildren<DornetroModel>().SkinnedMeshRenderer.sharedMesh.vertices.Length);
+        }
+
+        [Fact]
+        public void EmptyAvatarGetsTheDefaultItemOnStart()
+        {
+            Start();
+            var go = new GameObject("Empty");
+            go.SetActive(false);
+            var aspect = go.AddComponent<DornetroAvatarAspect>();
+            aspect.LoadOnAwake = false;
+            aspect.Gender = Gender.Female;
+            go.AddComponent<AspectChangeIfEmptyOnStart>().AvatarAspect = aspect;
+            go.SetActive(true);
+            Frames(1);
+            Assert.Contains(FemaleBody, aspect.Aspect.Models.Select(i => i.Id));
+        }
+    }
+}
