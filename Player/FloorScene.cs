@@ -49,6 +49,13 @@ namespace Cyvanix.Player
                 automaton.Parameters.Add(new AutomatonParameter { Name = name, Type = type });
         }
 
+        static AutomatonTransition FloorTransition(string next, bool dress)
+        {
+            var transition = new AutomatonTransition { Name = next, Next = next, Duration = 0.3f };
+            transition.Conditions.Add(new AutomatonCondition { Type = AutomatonConditionType.Boolean, Parameter = "Dress", Value = dress });
+            return transition;
+        }
+
         static RigidBody FloorBody(string bone, MoveStyle style, string semantics, Shape shape, Vector3 center, Vector3 size)
         {
             return new RigidBody { Name = bone, Bone = bone, MoveStyle = style, Semantics = semantics, Colliders = new List<Dornetro.Collider> { new Dornetro.Collider { Name = bone, Shape = shape, Center = center, Size = size } } };
@@ -64,22 +71,32 @@ namespace Cyvanix.Player
         /// Stage, Background, the snapshot camera, graphics settings, screen orientation), the main camera's framing
         /// and effects, the avatar's walking, physics, ragdoll switch and reparenting, and the UI under the canvas
         /// ("FloorUI": touch panel, headers, menu, snapshot panel, debug log). Fields are set as the inspector
-        /// would. Takes the avatar (its DornetroDocument), the wardrobe and the media player it wires to.
+        /// would. Takes the main camera, the avatar's parts and the media player it wires to.
         /// </summary>
-        public static GameObject BuildFloor(Transform canvas, UnityEngine.Camera mainCamera, DornetroDocument avatar, AspectListView wardrobe, UniversalMediaPlayer player)
+        public static GameObject BuildFloor(Transform canvas, UnityEngine.Camera mainCamera, AvatarParts avatarParts, UniversalMediaPlayer player)
         {
             var floor = Create("Floor", null);
             floor.SetActive(false);
+            var avatar = avatarParts.Document;
             var body = avatar.gameObject;
             var automaton = body.GetComponent<DornetroAutomaton>() ?? body.AddComponent<DornetroAutomaton>();
             FloorParameter(automaton.Automaton, "Horizontal", AutomatonParameterType.Float);
             FloorParameter(automaton.Automaton, "Vertical", AutomatonParameterType.Float);
             FloorParameter(automaton.Automaton, "Movement", AutomatonParameterType.Float);
             FloorParameter(automaton.Automaton, "Dress", AutomatonParameterType.Boolean);
+            // The avatar stands idle in the dressing room while "Dress" is set.
+            if (!automaton.Automaton.States.Exists(i => i.Name == "Dress"))
+            {
+                var standby = automaton.Automaton.DefaultState;
+                var dress = new AutomatonState { Name = "Dress", AnimationLink = new Guid("da561990-facf-7ccb-5aae-9a14dc1cbe62") };
+                dress.Transitions.Add(FloorTransition(standby.Name, false));
+                standby.Transitions.Add(FloorTransition("Dress", true));
+                automaton.Automaton.States.Add(dress);
+            }
 
             // The camera frames the whole body, the face or the floor; double taps on the spine or head sensors pick them.
             var framing = mainCamera.gameObject.AddComponent<AspectCameraController>();
-            framing.AvatarAspect = body.GetComponent<DornetroAvatarAspect>();
+            framing.AvatarAspect = avatarParts.AvatarAspect;
             framing.TransitionSensibility = 5;
             framing.Settings = new List<AspectCameraSetting>
             {
@@ -135,7 +152,7 @@ namespace Cyvanix.Player
             modes.AvatarMover = mover;
             modes.ModeOnStart = DanceAndMusicMode.Dress;
             var controller = floor.AddComponent<DanceAndMusicModeAdvancedController>();
-            controller.AspectListView = wardrobe;
+            controller.AspectListView = avatarParts.ListView;
             controller.DornetroAutomaton = automaton;
             controller.UniversalMediaPlayer = player;
             controller.DanceAndMusicModeController = modes;
