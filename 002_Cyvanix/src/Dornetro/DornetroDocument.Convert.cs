@@ -8,7 +8,7 @@ namespace Cyvanix.Dornetro
         /// <summary>
         /// Converts each model of the document into a DornetroModel child, reusing in order the
         /// children of the previous document (DornetroModel.Convert replaces their mesh, materials
-        /// and bones), then puts the physics set-up on the new bones.
+        /// and bones), then puts the physics set-up on the new bones in place of the previous one.
         /// </summary>
         IEnumerator Convert(Document document)
         {
@@ -49,7 +49,11 @@ namespace Cyvanix.Dornetro
                 }
             }
 
-            Physics._(i => i.Apply(gameObject));
+            Physics._(i =>
+            {
+                gameObject.RemovePhysics();
+                i.Apply(gameObject);
+            });
         }
     }
 }

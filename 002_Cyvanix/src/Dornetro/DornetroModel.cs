@@ -607,10 +607,12 @@ namespace Cyvanix.Dornetro
                 var bindposes = model.Bones.Select(bone => bone.InverseBindPose.Value.AsMatrix.transpose).ToArray();
 
                 // Clears bone objects from a previous conversion before new ones are created. In
-                // play mode Destroy is deferred, so old children still exist during this frame.
-                for (int i = 0; i < tr.childCount; i++)
+                // play mode Destroy is deferred, so they are detached first: until the end of the
+                // frame, lookups by bone name under the model find the new bones only.
+                for (int i = tr.childCount - 1; i >= 0; i--)
                 {
                     var child = tr.GetChild(i).gameObject;
+                    child.transform.SetParent(null);
                     Unload(child);
                 }
 

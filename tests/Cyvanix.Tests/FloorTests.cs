@@ -1,0 +1,224 @@
+using System;
+using System.IO;
+using System.Linq;
+using Cyvanix.Dornetro;
+using Cyvanix.Player;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+using Image = UnityEngine.UI.Image;
+
+namespace Cyvanix.Tests
+{
+    /// <summary>
+    /// The dance floor (issue 7), on the floor's part of the Player's "Main" scene over the avatar's part and the sample
+    /// repository, and the demo selector's and shader tester's scenes.
+    /// </summary>
+    [Collection("Unity")]
+    public class FloorTests : IDisposable
+    {
+        readonly string state = Path.Combine(Path.GetTempPath(), "cyvanix-floor-" + Guid.NewGuid().ToString("N"));
+        AvatarParts avatar;
+        UnityEngine.Camera camera;
+
+        public void Dispose()
+        {
+            if (Directory.Exists(state)) Directory.Delete(state, true);
+        }
+
+        /// <summary>Starts the floor as the Player does, with a male avatar dressed (the state folder survives a restart).</summary>
+        void Start(bool dress = true)
+        {
+            var root = Program.FindRoot();
+            Host.Reset(Path.Combine(root, "Assets"), state);
+            Program.ExportPagedAssets(root);
+            AndroidGalleryDevice.Install();
+            Scenes.RegisterFloorScenes();
+            Host.RegisterScene("Floor", () =>
+            {
+                Scenes.Create("EventSystem", null, typeof(EventSystem));
+                camera = Scenes.Create("Main Camera", null, typeof(UnityEngine.Camera)).GetComponent<UnityEngine.Camera>();
+                var canvas = Scenes.Create("Canvas", null, typeof(RectTransform), typeof(Canvas)).transform;
+                avatar = Scenes.BuildAvatar(canvas);
+                Scenes.BuildFloor(canvas, camera, avatar, null);
+            });
+            Application.LoadLevel("Floor");
+            Frames(2);
+            if (dress && Host.Find("Canvas/GenderSelector/Selector").activeSelf)
+                Click("Canvas/GenderSelector/Selector/Male");
+        }
+
+        static void Frames(int count)
+        {
+            for (var i = 0; i < count; i++) Host.Step(1f / 30);
+        }
+
+        static void Click(string path)
+        {
+            ExecuteEvents.Execute(Host.Find(path), new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            Frames(5);
+        }
+
+        GameObject Body => avatar.Document.gameObject;
+        DornetroAutomaton Automaton => Body.GetComponent<DornetroAutomaton>();
+        AspectCameraController Framing => camera.GetComponent<AspectCameraController>();
+
+        [Fact]
+        public void DressingRoomAndDanceFloorSwitch()
+        {
+            Start();
+            Assert.True(Host.Find("Floor/MyRoom").activeSelf);
+            Assert.False(Host.Find("Floor/Stage").activeSelf);
+            Assert.True(Host.Find("Canvas/FloorUI/TouchPanel").activeSelf);
+            Assert.True(Body.GetComponent<DornetroMover>().enabled);
+            Assert.True(Automaton.Automaton.GetParameter("Dress").BooleanValue);
+            Assert.Equal("Dress", Automaton.Current.Name);
+            Assert.Equal(ScreenOrientation.Portrait, Screen.orientation);
+            Body.transform.localPosition = new Vector3(1, 0, 2);
+
+            Click("Canvas/FloorUI/MyRoomHeader/DanceFloorButton");
+
+            Assert.False(Host.Find("Floor/MyRoom").activeSelf);
+            Assert.True(Host.Find("Floor/Stage").activeSelf);
+            Assert.True(Host.Find("Canvas/FloorUI/DanceFloorHeader").activeSelf);
+            Assert.False(Host.Find("Canvas/FloorUI/MyRoomHeader").activeSelf);
+            Assert.False(Host.Find("Canvas/FloorUI/TouchPanel").activeSelf);
+            Assert.False(Body.GetComponent<DornetroMover>().enabled);
+            Assert.Equal(Vector3.zero, Body.transform.localPosition);
+            Assert.Equal("Floor", Framing.LastSetting.Name);
+            Assert.False(Framing.FollowsFolderChanges);
+            Assert.False(Automaton.Automaton.GetParameter("Dress").BooleanValue);
+            Assert.Equal(ScreenOrientation.AutoRotation, Screen.orientation);
+            Assert.Equal(10f, QualitySettings.shadowDistance);
+            Assert.NotNull(Host.Find("Canvas/FloorUI/DanceFloorHeader/Message").GetComponent<Image>().sprite);
+
+            Click("Canvas/FloorUI/DanceFloorHeader/MyRoomButton");
+
+            Assert.True(Host.Find("Floor/MyRoom").activeSelf);
+            Assert.True(Body.GetComponent<DornetroMover>().enabled);
+            Assert.True(Framing.FollowsFolderChanges);
+            Assert.Equal(ScreenOrientation.Portrait, Screen.orientation);
+        }
+
+        /// <summary>Where the main camera shows a point of the world, in screen pixels.</summary>
+        Vector2 ScreenPoint(Vector3 world)
+        {
+            var d = world - camera.transform.position;
+            var h = Mathf.Tan(camera.fieldOfView * 0.5f * Mathf.Deg2Rad);
+            return new Vector2((0.5f + d.x / d.z / (h * camera.aspect) / 2) * Screen.width, (0.5f + d.y / d.z / h / 2) * Screen.height);
+        }
+
+        void DoubleTap(Vector2 position)
+        {
+            ExecuteEvents.Execute(Host.Find("Canvas/FloorUI/TouchPanel"), new PointerEventData(EventSystem.current) { clickCount = 2, position = position }, ExecuteEvents.pointerClickHandler);
+            Frames(60);
+        }
+
+        Vector3 Bone(string name) => Body.GetComponentsInChildren<Transform>().First(i => i.name == name).position;
+
+        void OpenFolder(string name)
+        {
+            ExecuteEvents.Execute(avatar.ListView.Buttons.Single(i => i.Link != null && i.Link.Name == name).gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            Frames(5);
+        }
+
+        [Fact]
+        public void CameraFramesTheTappedBodyPartAndTheWardrobeFolder()
+        {
+            Start();
+            Frames(60);
+            Assert.Equal("Body", Framing.LastSetting.Name);
+            Assert.Equal(new Vector3(0, 0.9f, -3.5f), camera.transform.localPosition);
+            Assert.Equal(5, Body.GetComponentsInChildren<AvatarBodyPartSensor>().First(i => i.name == "Face").gameObject.layer);
+
+            DoubleTap(ScreenPoint(Bone("Head") + new Vector3(0, 0.1f, 0)));
+            Assert.Equal("Face", Framing.LastSetting.Name);
+            Assert.Equal(25f, camera.fieldOfView, 2);
+            // The same part again goes back to the first setting, as does a tap on no part.
+            DoubleTap(ScreenPoint(Bone("Head") + new Vector3(0, 0.1f, 0)));
+            Assert.Equal("Body", Framing.LastSetting.Name);
+            Framing.Switch(Framing.Settings[1]);
+            DoubleTap(new Vector2(10, 10));
+            Assert.Equal("Body", Framing.LastSetting.Name);
+            // A single tap does nothing.
+            ExecuteEvents.Execute(Host.Find("Canvas/FloorUI/TouchPanel"), new PointerEventData(EventSystem.current) { clickCount = 1, position = ScreenPoint(Bone("Head")) }, ExecuteEvents.pointerClickHandler);
+            Assert.Equal("Body", Framing.LastSetting.Name);
+
+            OpenFolder("Home");
+            Assert.Equal("Body", Framing.LastSetting.Name);
+            OpenFolder("Hair");
+            Assert.Equal("Face", Framing.LastSetting.Name);
+        }
+
+        [Fact]
+        public void AvatarWalksByDragAndTurnsByTouch()
+        {
+            Start();
+            Frames(10);
+            var panel = Host.Find("Canvas/FloorUI/TouchPanel");
+            Program.Drag(panel, new Vector2(0, 100));
+            Assert.True(Automaton.Automaton.GetParameter("Movement").FloatValue > 0);
+            Frames(90);
+            // Negative: the avatar walks towards the camera, and stops by drag.
+            Assert.True(Body.transform.localPosition.z < -0.1f);
+            Assert.Equal(0, Body.GetComponent<DornetroMover>().Velocity, 2);
+            Assert.Equal(0f, Body.transform.localRotation.eulerAngles.y, 2);
+
+            Input.SetTouches(new Touch { deltaPosition = new Vector2(30, 0), tapCount = 1, phase = TouchPhase.Moved });
+            Frames(1);
+            Input.SetTouches();
+            Assert.Equal(30 / 30f, Body.transform.localRotation.eulerAngles.y, 2);
+        }
+
+        [Fact]
+        public void PhysicsIsSetUpAndRagdollModesSwitch()
+        {
+            Start();
+            Frames(10);
+            // A new outfit sets the physics up again on the new document.
+            avatar.AvatarAspect.Apply(avatar.AvatarAspect.Registrar.Items.Single(i => i.Name == "Glasses"));
+            Frames(10);
+            var head = Body.GetComponentsInChildren<DornetroRigidBody>().Single(i => i.name == "Head");
+            var spine = Body.GetComponentsInChildren<DornetroRigidBody>().Single(i => i.name == "Spine");
+            var hand = Body.GetComponentsInChildren<DornetroRigidBody>().Single(i => i.name == "HandLeft");
+            Assert.Equal(6, Body.GetComponentsInChildren<DornetroRigidBody>().Length);
+            Assert.Equal(0.12f, head.GetComponentsInChildren<SphereCollider>().Single(i => i.name == "Collider [Head]").radius);
+            Assert.Same(spine.GetComponent<Rigidbody>(), head.GetComponent<CharacterJoint>().connectedBody);
+            Assert.NotNull(Body.transform.Find("Joints/[Spine]-[Head] Joint"));
+            // Decorative physics with the automaton: only the parts of no kind move by physics.
+            Assert.True(head.GetComponent<Rigidbody>().isKinematic);
+            Assert.True(spine.GetComponent<Rigidbody>().isKinematic);
+            Assert.False(hand.GetComponent<Rigidbody>().isKinematic);
+            Assert.True(Automaton.Alive);
+
+            GUILayout.SelectionGridChoice = (int)RagdollMode.Ragdoll;
+            Frames(1);
+            Assert.False(head.GetComponent<Rigidbody>().isKinematic);
+            Assert.False(spine.GetComponent<Rigidbody>().isKinematic);
+            Assert.False(Automaton.Alive);
+            GUILayout.SelectionGridChoice = (int)RagdollMode.Pause;
+            Frames(1);
+            Assert.True(hand.GetComponent<Rigidbody>().isKinematic);
+            Assert.False(Automaton.Alive);
+
+            Body.RemovePhysics();
+            Frames(1);
+            Assert.Empty(Body.GetComponentsInChildren<DornetroRigidBody>());
+            Assert.Empty(Body.GetComponentsInChildren<Rigidbody>());
+            Assert.Empty(Body.GetComponentsInChildren<CharacterJoint>());
+            Assert.Equal(0, Body.transform.Find("Joints").childCount);
+        }
+
+        [Fact]
+        public void DressStateRestsTheHandOnTheHip()
+        {
+            Start();
+            Frames(10);
+            Assert.Equal("HipLeft", Body.GetComponentsInChildren<Transform>().First(i => i.name == "HandLeft").parent.name);
+            Click("Canvas/FloorUI/MyRoomHeader/DanceFloorButton");
+            Assert.Equal("Default", Automaton.Current.Name);
+            Assert.Equal("WristLeft", Body.GetComponentsInChildren<Transform>().First(i => i.name == "HandLeft").parent.name);
+        }
+    }
+}
