@@ -54,9 +54,11 @@ namespace Cyvanix.Tests
             for (var i = 0; i < count; i++) Host.Step(1f / 30);
         }
 
-        static void Click(string path)
+        static void Click(string path) => Click(Host.Find(path));
+
+        static void Click(GameObject go)
         {
-            ExecuteEvents.Execute(Host.Find(path), new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
             Frames(5);
         }
 
@@ -219,6 +221,184 @@ namespace Cyvanix.Tests
             Click("Canvas/FloorUI/MyRoomHeader/DanceFloorButton");
             Assert.Equal("Default", Automaton.Current.Name);
             Assert.Equal("WristLeft", Body.GetComponentsInChildren<Transform>().First(i => i.name == "HandLeft").parent.name);
+        }
+
+        [Fact]
+        public void SnapshotIsCapturedAndSharedThroughTheGallery()
+        {
+            Start();
+            Click("Canvas/FloorUI/MenuButton");
+            Click("Canvas/FloorUI/TopMenu/SnapshotButton");
+            Assert.False(Host.Find("Canvas/FloorUI/TopMenu").activeSelf);
+            Assert.True(Host.Find("Canvas/FloorUI/SnapshotPanel").activeSelf);
+            var sprite = Host.Find("Canvas/FloorUI/SnapshotPanel/SnapshotImage").GetComponent<Image>().sprite;
+            Assert.Equal(1024, sprite.texture.width);
+            Assert.False(Host.Find("Floor/SnapshotCamera").GetComponent<UnityEngine.Camera>().enabled);
+
+            Click("Canvas/FloorUI/SnapshotPanel/ShareButton");
+
+            Assert.False(Host.Find("Canvas/FloorUI/SnapshotPanel").activeSelf);
+            var file = Directory.GetFiles(Path.Combine(state, "Gallery")).Single();
+            Assert.StartsWith("D&M", Path.GetFileName(file));
+            Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(file).Take(4));
+            Assert.Equal("Share using", AndroidGalleryDevice.Shared["chooser"]);
+            Assert.Equal("image/png", AndroidGalleryDevice.Shared["type"]);
+            Assert.Equal(AndroidGalleryDevice.ImagesUri + "/1", AndroidGalleryDevice.Shared["android.intent.extra.STREAM"]);
+        }
+
+        [Fact]
+        public void SharingBeforeACaptureOrOffTheDeviceSavesNothing()
+        {
+            Start();
+            var snapshot = Host.Find("Floor/SnapshotCamera").GetComponent<Snapshot>();
+            snapshot.Share();
+            Host.Platform = RuntimePlatform.WindowsEditor;
+            snapshot.Capture();
+            Frames(5);
+            snapshot.Share();
+            Assert.False(Directory.Exists(Path.Combine(state, "Gallery")));
+            Assert.Null(AndroidGalleryDevice.Shared);
+        }
+
+        Toggle Effect(string name) => Host.Find("Canvas/FloorUI/TopMenu/" + name + "Toggle").GetComponent<Toggle>();
+
+        [Fact]
+        public void GraphicsSettingsAreSavedAndShownAfterARestart()
+        {
+            Start();
+            Click("Canvas/FloorUI/MenuButton");
+            Assert.False(Effect("Twirl").isOn);
+            Click("Canvas/FloorUI/TopMenu/TwirlToggle");
+            Click("Canvas/FloorUI/TopMenu/VortexToggle");
+            Assert.True(camera.GetComponent<UnityStandardAssets.ImageEffects.Twirl>().enabled);
+            Assert.Equal(1, PlayerPrefs.GetInt("GraphicsSettings.Vortex"));
+
+            Start();
+            // Both loaded values stay, and the toggles show them.
+            Assert.True(camera.GetComponent<UnityStandardAssets.ImageEffects.Twirl>().enabled);
+            Assert.True(camera.GetComponent<UnityStandardAssets.ImageEffects.Vortex>().enabled);
+            Assert.Equal(1, PlayerPrefs.GetInt("GraphicsSettings.Vortex"));
+            Click("Canvas/FloorUI/MenuButton");
+            Assert.True(Effect("Twirl").isOn);
+            Assert.True(Effect("Vortex").isOn);
+            Click("Canvas/FloorUI/TopMenu/TwirlToggle");
+            Assert.False(camera.GetComponent<UnityStandardAssets.ImageEffects.Twirl>().enabled);
+            Assert.Equal(0, PlayerPrefs.GetInt("GraphicsSettings.Twirl"));
+            Assert.Equal(1, PlayerPrefs.GetInt("GraphicsSettings.Vortex"));
+        }
+
+        [Fact]
+        public void DebugLogKeepsTheLastThreeLines()
+        {
+            Start();
+            Assert.False(Host.Find("Canvas/FloorUI/DebugMenu").activeSelf);
+            var logger = Host.Find("Canvas/FloorUI/DebugMenu/Log").GetComponent<Cyvanix.Dornetro.Logger>();
+            foreach (var i in new object[] { "a", "b", 3 })
+                logger.Log(i);
+            logger.LogException(new InvalidOperationException("d"));
+            Frames(1);
+            Assert.Equal(new[] { "b", "3", "d" }, logger.LogPanel.GetComponentsInChildren<Text>(true).Select(i => i.text));
+            logger.ToggleVisible();
+            Assert.False(logger.gameObject.activeSelf);
+            logger.Clear();
+            Frames(1);
+            Assert.Equal(0, logger.LogPanel.childCount);
+        }
+
+        [Fact]
+        public void AudioClipIsDuplicatedAChunkPerFrame()
+        {
+            Start();
+            var source = AudioClip.Create("tone", 1000, 2, 8000, false);
+            source.SetData(Enumerable.Range(0, 2000).Select(i => i / 2000f).ToArray(), 0);
+            AudioClip copy = null;
+            Host.Find("Floor").GetComponent<AudioClipDuplicator>().StartDuplicate(source, "copy", 300, i => copy = i);
+            Frames(3);
+            Assert.Null(copy);
+            Frames(2);
+            var samples = new float[2000];
+            copy.GetData(samples, 0);
+            Assert.Equal(Enumerable.Range(0, 2000).Select(i => i / 2000f), samples);
+            Assert.Equal(2, copy.channels);
+        }
+
+        [Fact]
+        public void MipmapsOfATallTextureAverageTheirOwnRows()
+        {
+            var texture = new Texture2D(1, 4);
+            texture.SetPixels(new[] { Color.red, Color.red, Color.blue, Color.blue });
+            texture.ReplaceMipmaps();
+            Assert.Equal(new[] { Color.red, Color.blue }, texture.GetPixels(1));
+        }
+
+        void StartDemos()
+        {
+            Host.Reset(Path.Combine(Program.FindRoot(), "Assets"), state);
+            Scenes.RegisterFloorScenes();
+            Host.RegisterScene("Demos", () =>
+            {
+                Scenes.BuildDemoSelector();
+                Host.Find("DemoSelector").GetComponent<DemoSelector>().Buttons.Add(new DemoSelector.Button { Name = "Motion Capture", Level = "MotionCapture", Description = "Record a dance." });
+            });
+            Application.LoadLevel("Demos");
+            Frames(2);
+        }
+
+        static GameObject Item(string name) => Host.Find("DemoSelector/Canvas/ItemListView/ItemList").GetComponentsInChildren<SelectorItem>().Single(i => i.Name.text == name).gameObject;
+
+        [Fact]
+        public void DemoSelectorOpensALevelAndGoesBack()
+        {
+            StartDemos();
+            Assert.Equal(new[] { "Dance and Music", "Shader Tester", "Motion Capture" }, Host.Find("DemoSelector/Canvas/ItemListView/ItemList").GetComponentsInChildren<SelectorItem>().Select(i => i.Name.text));
+            Assert.False(Host.Find("DemoSelector/Canvas/BackButton").activeSelf);
+
+            Click(Item("Shader Tester").GetComponent<SelectorItem>().Button.gameObject);
+
+            Assert.Equal("ShaderTester", Application.loadedLevelName);
+            Assert.NotNull(Host.Find("ShaderTester"));
+            Assert.False(Host.Find("DemoSelector/Canvas/ItemListView").activeSelf);
+            Assert.False(Host.Find("DemoSelector/Canvas/ProgressPanel").activeSelf);
+            Assert.True(Host.Find("DemoSelector/Canvas/BackButton").activeSelf);
+            Assert.False(Host.Find("DemoSelector").GetComponent<UnityEngine.Camera>().enabled);
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<EventSystem>());
+
+            Click("DemoSelector/Canvas/BackButton");
+
+            Assert.Null(Host.Find("ShaderTester"));
+            Assert.True(Host.Find("DemoSelector/Canvas/ItemListView").activeSelf);
+            Assert.True(Host.Find("DemoSelector").GetComponent<UnityEngine.Camera>().enabled);
+            Assert.False(Host.Find("DemoSelector/Canvas/BackButton").activeSelf);
+        }
+
+        [Fact]
+        public void DemoSelectorDisablesALevelNotInTheBuild()
+        {
+            StartDemos();
+            var item = Item("Motion Capture").GetComponent<SelectorItem>();
+            Click(item.Button.gameObject);
+            Assert.Equal("Demos", Application.loadedLevelName);
+            Assert.False(item.Button.interactable);
+            Assert.Equal("Not available in this build. This demo is not contained in Build Settings.", item.Descripton.text);
+            Assert.Equal(Color.red, item.Descripton.color);
+            Assert.True(Host.Find("DemoSelector/Canvas/ItemListView").activeSelf);
+        }
+
+        [Fact]
+        public void ShaderTesterPutsTheChosenShaderOnTheModelAndTheImage()
+        {
+            Host.Reset(Path.Combine(Program.FindRoot(), "Assets"), state);
+            Scenes.RegisterFloorScenes();
+            Application.LoadLevel("ShaderTester");
+            Frames(2);
+            var buttons = Host.Find("ShaderTester/Canvas/ListView").GetComponentsInChildren<ShaderButton>();
+            Assert.Equal(new[] { "0: Dornetro/Basic", "1: Dornetro/Unlit", "2: Unlit/Texture", "3: UI/Default", "4: (None)" }, buttons.Select(i => i.Text.text));
+            Assert.Equal(Application.unityVersion, Host.Find("ShaderTester/Canvas/UnityVersion").GetComponent<Text>().text);
+
+            Click(buttons[1].gameObject);
+
+            Assert.Equal("Dornetro/Unlit", Host.Find("ShaderTester").GetComponent<MeshRenderer>().materials[0].shader.name);
+            Assert.Equal("Dornetro/Unlit", Host.Find("ShaderTester/Canvas/Image").GetComponent<Image>().material.shader.name);
         }
     }
 }
