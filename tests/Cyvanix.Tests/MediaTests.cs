@@ -259,6 +259,70 @@ namespace Cyvanix.Tests
             Assert.Equal(MediaPlayerState.Playing, player.State);
         }
 
+        // The avatar dances with the music: intro until the music starts, the sequence through the music (looping
+        // its repeat part while the music goes on), outro after the music ends or when the player closes.
+        [Fact]
+        public void DanceFollowsTheMusic()
+        {
+            var root = Program.FindRoot();
+            Host.Reset(Path.Combine(root, "Assets"), Directory.CreateTempSubdirectory("cyvanix-media").FullName);
+            Input.SetMouseButton(0, true);
+            AndroidMediaDevice.Install();
+            Program.ExportPagedAssets(root);
+            DornetroDanceSequencePlayer dancer = null;
+            DanceOnMediaSynchronizer sync = null;
+            Host.RegisterScene("Main", () =>
+            {
+                Scenes.Create("EventSystem", null, typeof(UnityEngine.EventSystems.EventSystem));
+                var canvas = Scenes.Create("Canvas", null, typeof(RectTransform), typeof(Canvas)).transform;
+                Scenes.BuildMedia(canvas);
+                var avatar = Scenes.BuildAvatar(canvas).Document.gameObject;
+                dancer = avatar.AddComponent<DornetroDanceSequencePlayer>();
+                sync = avatar.AddComponent<DanceOnMediaSynchronizer>();
+                sync.MediaPlayer = Host.Find("MediaPlayer").GetComponent<UniversalMediaPlayer>();
+            });
+            Application.LoadLevel("Main");
+            Host.Step(1f / 30);
+            player = sync.MediaPlayer;
+            dancer.StartSequence(Sequence(1.2f, 0.3f), new Document(), 0f);
+            Until(() => player.State == MediaPlayerState.Playing && player.Time > 0.3f);
+            Assert.Equal(DanceOnMediaSynchronizer.MediaTrackSection.Intro, sync.Section);
+            Assert.False(dancer.Alive);
+            Until(() => player.Time > 0.7f);
+            Assert.Equal(DanceOnMediaSynchronizer.MediaTrackSection.Content, sync.Section);
+            Assert.True(dancer.Alive);
+            Until(() => player.Time > 2.7f);
+            Assert.Equal(DanceOnMediaSynchronizer.MediaTrackSection.Content, sync.Section);
+            Assert.InRange(dancer.Time, 1.2f, 1.5f);
+            Until(() => player.Time > 3.4f);
+            Assert.Equal(DanceOnMediaSynchronizer.MediaTrackSection.Outro, sync.Section);
+            Assert.False(dancer.Alive);
+
+            // A dance longer than the music, on the last track with repeat off: the player closes in the dance.
+            Click(Controls + "Repeat");
+            Click(Controls + "Repeat");
+            Assert.Equal(MediaRepeatStyle.Disabled, player.Playlist.RepeatStyle);
+            dancer.StartSequence(Sequence(60f), new Document(), 0f);
+            Click(Controls + "Previous");
+            Until(() => Title == "Sunset Tone" && player.Time > 1f);
+            Assert.Equal(DanceOnMediaSynchronizer.MediaTrackSection.Content, sync.Section);
+            var changes = 0;
+            sync.SectionChanged += () => changes++;
+            Until(() => player.State == MediaPlayerState.Close);
+            Host.Step(1f / 30);
+            Assert.Equal(DanceOnMediaSynchronizer.MediaTrackSection.Outro, sync.Section);
+            Assert.Equal(1, changes);
+            Assert.False(dancer.Alive);
+        }
+
+        static AnimationSequence Sequence(params float[] durations)
+        {
+            var sequence = new AnimationSequence { Notes = new global::ObservableCollection<AnimationNote>() };
+            foreach (var d in durations) sequence.Notes.Add(new AnimationNote { Name = "Dance", Duration = d });
+            sequence.SetRepeatFromLastNote();
+            return sequence;
+        }
+
         // The controls shrink after the pointer idles while playing, and come back when it is pressed.
         [Fact]
         public void ShrinksTheUiWhenIdleWhilePlaying()

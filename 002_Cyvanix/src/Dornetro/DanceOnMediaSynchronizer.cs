@@ -46,7 +46,7 @@ namespace Cyvanix.Dornetro
 
         /// <summary>
         /// Media time at which dance time zero begins, taken from the current item's dance setting;
-        /// 0 when there is no media player.
+        /// 0 when there is no media player or no item open.
         /// </summary>
         public float TimeOffset
         {
@@ -54,7 +54,7 @@ namespace Cyvanix.Dornetro
             {
                 var result = 0f;
 
-                MediaPlayer._(i => result = i.CurrentItem.CurrentDanceSetting.Start);
+                MediaPlayer._(i => i.CurrentItem._(c => result = c.CurrentDanceSetting.Start));
 
                 return result;
             }
