@@ -1,3 +1,4 @@
+using Cyvanix.Dornetro;
 using Cyvanix.Dornetro.Advertising;
 using UnityEngine;
 
@@ -7,9 +8,11 @@ namespace Cyvanix.Player
     {
         /// <summary>
         /// The ads' part of the "Main" scene ("Ads"): the InMobi SDK with its banner, taken down while
-        /// bannerBlocking is up, and the Unity Ads SDK. Fields are set as the inspector would.
+        /// bannerBlocking is up, and its interstitial that unlocks a locked wardrobe item; under it ("Ads/UnityAds")
+        /// the Unity Ads SDK with its own interstitial and reaction. Returns the InMobi reaction, for the wardrobe's
+        /// AspectListView.LockedItemReaction. Fields are set as the inspector would.
         /// </summary>
-        public static void BuildAds(RectTransform bannerBlocking)
+        public static LockedItemReaction BuildAds(RectTransform bannerBlocking)
         {
             var ads = new GameObject("Ads");
             ads.SetActive(false);
@@ -21,8 +24,15 @@ namespace Cyvanix.Player
             banner.DestroyBannerOnDestroy = true;
             banner.BannerRefreshInterval = 60;
             banner.BannerBlockingTransform = bannerBlocking;
-            ads.AddComponent<UnityAdsController>();
+            var reaction = ads.AddComponent<DanceAndMusicLockedItemReaction>();
+
+            var unityAds = new GameObject("UnityAds");
+            unityAds.transform.SetParent(ads.transform, false);
+            unityAds.AddComponent<UnityAdsController>();
+            unityAds.AddComponent<ProgressRequest>();
+            unityAds.AddComponent<DanceAndMusicLockedItemReactionByUnityAds>();
             ads.SetActive(true);
+            return reaction;
         }
     }
 }

@@ -1,9 +1,14 @@
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using Cyvanix.Dornetro;
 using Cyvanix.Dornetro.Advertising;
 using Cyvanix.Player;
 using UnityEngine;
 using UnityEngine.Advertisements;
+using UnityEngine.EventSystems;
+using Camera = UnityEngine.Camera;
+using Material = UnityEngine.Material;
 using UnityStandardAssets.ImageEffects;
 using Xunit;
 
@@ -32,12 +37,12 @@ namespace Cyvanix.Tests
             var ads = Host.Find("Ads");
             Assert.Equal(ads.GetComponent<InMobiController>().AppId, InMobiAndroid.AppId);
             Assert.True(Advertisement.isInitialized);
-            Assert.Equal(ads.GetComponent<UnityAdsController>().AndroidAppId, Advertisement.GameId);
+            Assert.Equal(Host.Find("Ads/UnityAds").GetComponent<UnityAdsController>().AndroidAppId, Advertisement.GameId);
 
             Start(RuntimePlatform.IPhonePlayer);
             Scenes.BuildAds(null);
             Assert.Null(InMobiAndroid.AppId);
-            Assert.Equal(Host.Find("Ads").GetComponent<UnityAdsController>().IOSAppId, Advertisement.GameId);
+            Assert.Equal(Host.Find("Ads/UnityAds").GetComponent<UnityAdsController>().IOSAppId, Advertisement.GameId);
         }
 
         // The banner shows from the start, is taken down while its blocking panel is up, and when the scene goes.
@@ -61,6 +66,75 @@ namespace Cyvanix.Tests
             Object.Destroy(banner.gameObject);
             Host.Step(1f / 30);
             Assert.False(InMobiAndroid.BannerShowing);
+        }
+
+        // A locked wardrobe item opens an interstitial: the item is unlocked when the user went through the InMobi
+        // ad or the Unity ad finished, and stays locked when the ad failed, was closed at once or was skipped.
+        [Fact]
+        public void LockedItemIsUnlockedByAnAd()
+        {
+            Start();
+            var root = Program.FindRoot();
+            Program.ExportPagedAssets(root);
+            AvatarParts avatar = null;
+            LockedItemReaction inMobi = null;
+            Host.RegisterScene("Main", () =>
+            {
+                Scenes.Create("EventSystem", null, typeof(EventSystem));
+                avatar = Scenes.BuildAvatar(Scenes.Create("Canvas", null, typeof(RectTransform), typeof(Canvas)).transform);
+                inMobi = Scenes.BuildAds(null);
+                avatar.ListView.LockedItemReaction = inMobi;
+            });
+            Application.LoadLevel("Main");
+            Frames(2);
+            Tap(Host.Find("Canvas/GenderSelector/Selector/Male"));
+            foreach (var name in new[] { "Home", "Hair" }) Tap(Item(avatar, name).gameObject);
+            var launcher = inMobi.GetComponent<InterstitialLauncherWithInMobi>();
+
+            InMobiAndroid.LoadError = IMErrorCode.NO_FILL;
+            Tap(Item(avatar, "Male Long Hair").gameObject);
+            Assert.True(Item(avatar, "Male Long Hair").Locked);
+            Assert.Equal(IMErrorCode.NO_FILL, launcher.LastError);
+            Assert.False(launcher.Loading);
+
+            InMobiAndroid.LoadError = null;
+            Tap(Item(avatar, "Male Long Hair").gameObject);
+            Assert.Equal(1, InMobiAndroid.InterstitialsShown);
+            Assert.True(Item(avatar, "Male Long Hair").Locked);
+
+            InMobiAndroid.LeaveApplicationOnShow = true;
+            Tap(Item(avatar, "Male Long Hair").gameObject);
+            Assert.Equal(2, InMobiAndroid.InterstitialsShown);
+            Assert.False(Item(avatar, "Male Long Hair").Locked);
+
+            avatar.ListView.LockedItemReaction = Host.Find("Ads/UnityAds").GetComponent<DanceAndMusicLockedItemReactionByUnityAds>();
+            Tap(Host.Find("Canvas/Wardrobe/Expanded/Back"));
+            Tap(Item(avatar, "Options").gameObject);
+            var glasses = Item(avatar, "Glasses");
+            Assert.True(glasses.Locked);
+            Advertisement.NextResult = ShowResult.Skipped;
+            Tap(glasses.gameObject);
+            Assert.Equal(1, Advertisement.Shown);
+            Assert.True(Item(avatar, "Glasses").Locked);
+            Advertisement.NextResult = ShowResult.Finished;
+            Tap(Item(avatar, "Glasses").gameObject);
+            Assert.False(Item(avatar, "Glasses").Locked);
+        }
+
+        static AspectButton Item(AvatarParts avatar, string name)
+        {
+            return avatar.ListView.Buttons.Single(i => i.Link != null && i.Link.Name == name);
+        }
+
+        static void Frames(int count)
+        {
+            for (var i = 0; i < count; i++) Host.Step(1f / 30);
+        }
+
+        static void Tap(GameObject target)
+        {
+            ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            Frames(5);
         }
 
         // The twirl and vortex effects hand their angle, centre and radius to the distortion when the camera renders.
