@@ -13,9 +13,10 @@ namespace Cyvanix.Player
         /// The media player's part of the "Main" scene: the player ("MediaPlayer": the UniversalMediaPlayer with its
         /// back-ends: the app's embedded music, the device's music through the media store, the favourites) and its
         /// UI under the canvas ("MediaPanel": transport, time, caption, spectrum, playlist, idle minimising,
-        /// countdown, avatar button). Fields are set as the inspector would; the objects wake when built.
+        /// countdown, avatar button). Fields are set as the inspector would; the objects wake when built. Returns the
+        /// player, for the parts that wire to it.
         /// </summary>
-        public static void BuildMedia(Transform canvas)
+        public static UniversalMediaPlayer BuildMedia(Transform canvas)
         {
             var root = new GameObject("MediaPlayer");
             root.SetActive(false);
@@ -125,6 +126,30 @@ namespace Cyvanix.Player
 
             root.SetActive(true);
             panel.SetActive(true);
+            return hub;
+        }
+
+        /// <summary>
+        /// The splash over the "Main" scene ("Splash" under the canvas): its pictures step with the first track's
+        /// progress, and when it is done it shows the dance floor, which waits under it, once the avatar is made.
+        /// </summary>
+        public static void BuildSplash(Transform canvas, UniversalMediaPlayer player, GenderSelector genderSelector, DanceAndMusicModeAdvancedController controller)
+        {
+            var go = MediaUi(canvas, "Splash");
+            go.SetActive(false);
+            var splash = go.AddComponent<DanceAndMusicSplash>();
+            splash.ProgressProvider = player;
+            splash.GenderSelector = genderSelector;
+            splash.Controller = controller;
+            splash.Items = new List<SplashItem>();
+            for (var i = 0; i < 3; i++)
+            {
+                var content = MediaUi(go.transform, "Picture" + (i + 1));
+                content.AddComponent<Image>().sprite = MediaSprite("Splash" + (i + 1));
+                splash.Items.Add(new SplashItem { Content = (RectTransform)content.transform, StartTime = i * 0.5f });
+            }
+            controller.gameObject.SetActive(false);
+            go.SetActive(true);
         }
 
         // The playlist's item button, a prefab: thumbnail, caption, favourite add and remove, and move up and down.

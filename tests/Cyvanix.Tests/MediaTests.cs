@@ -323,6 +323,45 @@ namespace Cyvanix.Tests
             return sequence;
         }
 
+        // The splash's pictures step with the first track's progress; done, it goes and shows the dance floor.
+        [Fact]
+        public void SplashStepsWithThePlayersProgress()
+        {
+            var root = Program.FindRoot();
+            Host.Reset(Path.Combine(root, "Assets"), Directory.CreateTempSubdirectory("cyvanix-media").FullName);
+            Input.SetMouseButton(0, true);
+            AndroidMediaDevice.Install();
+            Program.ExportPagedAssets(root);
+            GameObject floor = null;
+            Host.RegisterScene("Main", () =>
+            {
+                Scenes.Create("EventSystem", null, typeof(UnityEngine.EventSystems.EventSystem));
+                var camera = Scenes.Create("Main Camera", null, typeof(UnityEngine.Camera)).GetComponent<UnityEngine.Camera>();
+                var canvas = Scenes.Create("Canvas", null, typeof(RectTransform), typeof(Canvas)).transform;
+                player = Scenes.BuildMedia(canvas);
+                var avatar = Scenes.BuildAvatar(canvas);
+                floor = Scenes.BuildFloor(canvas, camera, avatar, player);
+                Scenes.BuildSplash(canvas, player, avatar.GenderSelector, floor.GetComponent<DanceAndMusicModeAdvancedController>());
+            });
+            Application.LoadLevel("Main");
+            Host.Step(1f / 30);
+            Click(Host.Find("Canvas/GenderSelector/Selector/Male"));
+            string Shown() => string.Join(",", Enumerable.Range(1, 3).Where(i => Host.Find("Canvas/Splash/Picture" + i).activeSelf));
+
+            Until(() => player.Progress > 0.05f);
+            Assert.Equal("1", Shown());
+            Until(() => player.Progress > 0.3f);
+            Assert.Equal("2", Shown());
+            Until(() => player.Progress > 0.55f);
+            Assert.Equal("3", Shown());
+            Assert.False(floor.activeSelf);
+            Until(() => player.Progress >= 0.75f);
+            Host.Step(1f / 30);
+            Assert.Null(Host.Find("Canvas/Splash").GetComponent<DanceAndMusicSplash>());
+            Assert.Null(Host.Find("Canvas/Splash/Picture3"));
+            Assert.True(floor.activeSelf);
+        }
+
         // The controls shrink after the pointer idles while playing, and come back when it is pressed.
         [Fact]
         public void ShrinksTheUiWhenIdleWhilePlaying()
