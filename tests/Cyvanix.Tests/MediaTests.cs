@@ -360,6 +360,16 @@ namespace Cyvanix.Tests
             Assert.Null(Host.Find("Canvas/Splash").GetComponent<DanceAndMusicSplash>());
             Assert.Null(Host.Find("Canvas/Splash/Picture3"));
             Assert.True(floor.activeSelf);
+
+            // The avatar button opens the dressing room (its Button wired as the Player does), which stops the music.
+            var controller = floor.GetComponent<DanceAndMusicModeAdvancedController>();
+            Get<Button>(Ui + "AvatarOpen").onClick.AddListener(controller.GoToMyRoom);
+            controller.GoToDanceFloor();
+            Host.Step(1f / 30);
+            Assert.False(controller.MyRoom.activeSelf);
+            Click(Ui + "AvatarOpen");
+            Assert.True(controller.MyRoom.activeSelf);
+            Assert.Equal(MediaPlayerState.Stopped, player.State);
         }
 
         // The controls shrink after the pointer idles while playing, and come back when it is pressed.
