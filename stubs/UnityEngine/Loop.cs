@@ -322,10 +322,16 @@ namespace UnityEngine
             }
         }
 
+        // A message of the app's life (pause, quit) to every active and enabled component.
+        internal static void Broadcast(string message, params object[] args)
+        {
+            foreach (var c in components.ToArray()) if (Live(c)) Send(c, message, args);
+        }
+
         // The app ends: OnApplicationQuit, then every object is destroyed (OnDisable, OnDestroy), as in Unity.
         internal static void Quit()
         {
-            foreach (var c in components.ToArray()) if (Live(c)) Send(c, "OnApplicationQuit");
+            Broadcast("OnApplicationQuit");
             foreach (var go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
         }
 
