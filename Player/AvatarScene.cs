@@ -77,9 +77,17 @@ namespace Cyvanix.Player
             var expanded = AvatarUi(wardrobe.transform, "Expanded");
             var foldout = AvatarUi(wardrobe.transform, "Foldout");
             var scroll = AvatarUi(expanded.transform, "Scroll");
+            ((RectTransform)scroll.transform).sizeDelta = new Vector2(320, 120);
             var scrollRect = scroll.AddComponent<ScrollRect>();
+            scrollRect.vertical = false;
+            scrollRect.movementType = ScrollRect.MovementType.Clamped;
             var items = AvatarUi(scroll.transform, "Items");
-            scrollRect.content = (RectTransform)items.transform;
+            var itemsRect = (RectTransform)items.transform;
+            itemsRect.anchorMin = itemsRect.anchorMax = itemsRect.pivot = new Vector2(0, 0.5f);
+            itemsRect.anchoredPosition = Vector2.zero;
+            items.AddComponent<HorizontalLayoutGroup>().spacing = 10;
+            items.AddComponent<ContentSizeFitter>().horizontalFit = ContentSizeFitter.FitMode.PreferredSize;
+            scrollRect.content = itemsRect;
             scroll.AddComponent<ScrollRectEnsureVisible>().MaskTransform = (RectTransform)scroll.transform;
 
             var view = items.AddComponent<AspectListView>();

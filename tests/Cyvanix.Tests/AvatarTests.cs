@@ -263,5 +263,23 @@ namespace Cyvanix.Tests
             Frames(1);
             Assert.Contains(FemaleBody, aspect.Aspect.Models.Select(i => i.Id));
         }
+
+        [Fact]
+        public void SelectingAButtonScrollsItIntoView()
+        {
+            Start();
+            Click(Host.Find("Canvas/GenderSelector/Selector/Male"));
+            Open("Home");
+            var scroll = Host.Find("Canvas/Wardrobe/Expanded/Scroll").GetComponent<ScrollRect>();
+            Assert.Equal(0f, scroll.horizontalNormalizedPosition, 3);
+            var options = Button("Options");
+            ExecuteEvents.Execute(options.gameObject, new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Right }, ExecuteEvents.pointerClickHandler);
+            Frames(1);
+            Assert.True(options.Selected);
+            Assert.Equal(1f, scroll.horizontalNormalizedPosition, 3);
+            var view = (RectTransform)scroll.transform;
+            var right = view.InverseTransformPoint(options.transform.TransformPoint(new Vector3(100, 0, 0))).x;
+            Assert.InRange(right, view.rect.xMin, view.rect.xMax + 0.01f);
+        }
     }
 }
