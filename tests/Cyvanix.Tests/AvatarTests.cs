@@ -120,6 +120,9 @@ namespace Cyvanix.Tests
             Click(Host.Find("Canvas/Wardrobe/Expanded/Close"));
             Assert.False(Host.Find("Canvas/Wardrobe/Expanded").activeSelf);
             Assert.True(Host.Find("Canvas/Wardrobe/Foldout").activeSelf);
+            Click(Host.Find("Canvas/Wardrobe/Foldout/Open"));
+            Assert.True(Host.Find("Canvas/Wardrobe/Expanded").activeSelf);
+            Assert.Equal("Favorites", Buttons[0].Link.Name);
         }
 
         void Open(params string[] names)
