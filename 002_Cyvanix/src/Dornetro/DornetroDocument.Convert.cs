@@ -8,7 +8,7 @@ namespace Cyvanix.Dornetro
         /// <summary>
         /// Converts each model of the document into a DornetroModel child, reusing in order the
         /// children of the previous document (DornetroModel.Convert replaces their mesh, materials
-        /// and bones), then puts the physics set-up on the new bones.
+        /// and bones), then moves the physics set-up onto the new bones.
         /// </summary>
         IEnumerator Convert(Document document)
         {
@@ -49,7 +49,14 @@ namespace Cyvanix.Dornetro
                 }
             }
 
-            Physics._(i => i.Apply(gameObject));
+            if (Physics != null)
+            {
+                // The set-up of the previous bones goes with them at the end of this frame; the new
+                // one is made on the new bones after it.
+                gameObject.RemovePhysics();
+                yield return null;
+                Physics.Apply(gameObject);
+            }
         }
     }
 }
