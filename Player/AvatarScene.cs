@@ -16,6 +16,8 @@ namespace Cyvanix.Player
         public GenderSelector GenderSelector;
         public DornetroProgressIndicator ProgressIndicator;
         public DornetroAvatarAspectFollower Follower;
+        /// <summary>The busy indicator that the ProgressRequests of the scene show (the ad launchers' too).</summary>
+        public GameObject Busy;
     }
 
     public static partial class Scenes
@@ -39,6 +41,7 @@ namespace Cyvanix.Player
             var busy = AvatarUi(canvas, "Busy");
             busy.AddComponent<Image>();
             busy.SetActive(false);
+            parts.Busy = busy;
             var loading = AvatarUi(canvas, "Loading");
             loading.AddComponent<Image>();
 
