@@ -16,6 +16,8 @@ namespace Cyvanix.Player
         public GenderSelector GenderSelector;
         public DornetroProgressIndicator ProgressIndicator;
         public DornetroAvatarAspectFollower Follower;
+        /// <summary>The busy indicator that the ProgressRequests of the scene show (the ad launchers' too).</summary>
+        public GameObject Busy;
     }
 
     public static partial class Scenes
@@ -39,6 +41,7 @@ namespace Cyvanix.Player
             var busy = AvatarUi(canvas, "Busy");
             busy.AddComponent<Image>();
             busy.SetActive(false);
+            parts.Busy = busy;
             var loading = AvatarUi(canvas, "Loading");
             loading.AddComponent<Image>();
 
@@ -77,9 +80,17 @@ namespace Cyvanix.Player
             var expanded = AvatarUi(wardrobe.transform, "Expanded");
             var foldout = AvatarUi(wardrobe.transform, "Foldout");
             var scroll = AvatarUi(expanded.transform, "Scroll");
+            ((RectTransform)scroll.transform).sizeDelta = new Vector2(320, 120);
             var scrollRect = scroll.AddComponent<ScrollRect>();
+            scrollRect.vertical = false;
+            scrollRect.movementType = ScrollRect.MovementType.Clamped;
             var items = AvatarUi(scroll.transform, "Items");
-            scrollRect.content = (RectTransform)items.transform;
+            var itemsRect = (RectTransform)items.transform;
+            itemsRect.anchorMin = itemsRect.anchorMax = itemsRect.pivot = new Vector2(0, 0.5f);
+            itemsRect.anchoredPosition = Vector2.zero;
+            items.AddComponent<HorizontalLayoutGroup>().spacing = 10;
+            items.AddComponent<ContentSizeFitter>().horizontalFit = ContentSizeFitter.FitMode.PreferredSize;
+            scrollRect.content = itemsRect;
             scroll.AddComponent<ScrollRectEnsureVisible>().MaskTransform = (RectTransform)scroll.transform;
 
             var view = items.AddComponent<AspectListView>();
