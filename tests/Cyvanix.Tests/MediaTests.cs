@@ -20,15 +20,7 @@ namespace Cyvanix.Tests
         const string Ui = "Canvas/MediaPanel/";
         const string Controls = Ui + "Player/Maximized/";
 
-        internal static string Assets
-        {
-            get
-            {
-                var dir = AppContext.BaseDirectory;
-                while (!File.Exists(Path.Combine(dir, "Cyvanix.csproj"))) dir = Path.GetDirectoryName(dir);
-                return Path.Combine(dir, "Assets");
-            }
-        }
+        internal static string Assets { get { return Path.Combine(Program.FindRoot(), "Assets"); } }
 
         static UniversalMediaPlayer player;
 
