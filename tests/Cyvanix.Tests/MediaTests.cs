@@ -20,15 +20,7 @@ namespace Cyvanix.Tests
         const string Ui = "Canvas/MediaPanel/";
         const string Controls = Ui + "Player/Maximized/";
 
-        internal static string Assets
-        {
-            get
-            {
-                var dir = AppContext.BaseDirectory;
-                while (!File.Exists(Path.Combine(dir, "Cyvanix.csproj"))) dir = Path.GetDirectoryName(dir);
-                return Path.Combine(dir, "Assets");
-            }
-        }
+        internal static string Assets { get { return Path.Combine(Program.FindRoot(), "Assets"); } }
 
         static UniversalMediaPlayer player;
 
@@ -257,6 +249,119 @@ namespace Cyvanix.Tests
             Assert.InRange(jingle.CurrentDanceSetting.Start, 0.6f, 0.62f);
             Assert.InRange(jingle.CurrentDanceSetting.End, 1.78f, 1.8f);
             Assert.Equal(MediaPlayerState.Playing, player.State);
+        }
+
+        // The avatar dances with the music: intro until the music starts, the sequence through the music (looping
+        // its repeat part while the music goes on), outro after the music ends or when the player closes.
+        [Fact]
+        public void DanceFollowsTheMusic()
+        {
+            var root = Program.FindRoot();
+            Host.Reset(Path.Combine(root, "Assets"), Directory.CreateTempSubdirectory("cyvanix-media").FullName);
+            Input.SetMouseButton(0, true);
+            AndroidMediaDevice.Install();
+            Program.ExportPagedAssets(root);
+            DornetroDanceSequencePlayer dancer = null;
+            DanceOnMediaSynchronizer sync = null;
+            Host.RegisterScene("Main", () =>
+            {
+                Scenes.Create("EventSystem", null, typeof(UnityEngine.EventSystems.EventSystem));
+                var canvas = Scenes.Create("Canvas", null, typeof(RectTransform), typeof(Canvas)).transform;
+                Scenes.BuildMedia(canvas);
+                var avatar = Scenes.BuildAvatar(canvas).Document.gameObject;
+                dancer = avatar.AddComponent<DornetroDanceSequencePlayer>();
+                sync = avatar.AddComponent<DanceOnMediaSynchronizer>();
+                sync.MediaPlayer = Host.Find("MediaPlayer").GetComponent<UniversalMediaPlayer>();
+            });
+            Application.LoadLevel("Main");
+            Host.Step(1f / 30);
+            player = sync.MediaPlayer;
+            dancer.StartSequence(Sequence(1.2f, 0.3f), new Document(), 0f);
+            Until(() => player.State == MediaPlayerState.Playing && player.Time > 0.3f);
+            Assert.Equal(DanceOnMediaSynchronizer.MediaTrackSection.Intro, sync.Section);
+            Assert.False(dancer.Alive);
+            Until(() => player.Time > 0.7f);
+            Assert.Equal(DanceOnMediaSynchronizer.MediaTrackSection.Content, sync.Section);
+            Assert.True(dancer.Alive);
+            Until(() => player.Time > 2.7f);
+            Assert.Equal(DanceOnMediaSynchronizer.MediaTrackSection.Content, sync.Section);
+            Assert.InRange(dancer.Time, 1.2f, 1.5f);
+            Until(() => player.Time > 3.4f);
+            Assert.Equal(DanceOnMediaSynchronizer.MediaTrackSection.Outro, sync.Section);
+            Assert.False(dancer.Alive);
+
+            // A dance longer than the music, on the last track with repeat off: the player closes in the dance.
+            Click(Controls + "Repeat");
+            Click(Controls + "Repeat");
+            Assert.Equal(MediaRepeatStyle.Disabled, player.Playlist.RepeatStyle);
+            dancer.StartSequence(Sequence(60f), new Document(), 0f);
+            Click(Controls + "Previous");
+            Until(() => Title == "Sunset Tone" && player.Time > 1f);
+            Assert.Equal(DanceOnMediaSynchronizer.MediaTrackSection.Content, sync.Section);
+            var changes = 0;
+            sync.SectionChanged += () => changes++;
+            Until(() => player.State == MediaPlayerState.Close);
+            Host.Step(1f / 30);
+            Assert.Equal(DanceOnMediaSynchronizer.MediaTrackSection.Outro, sync.Section);
+            Assert.Equal(1, changes);
+            Assert.False(dancer.Alive);
+        }
+
+        static AnimationSequence Sequence(params float[] durations)
+        {
+            var sequence = new AnimationSequence { Notes = new global::ObservableCollection<AnimationNote>() };
+            foreach (var d in durations) sequence.Notes.Add(new AnimationNote { Name = "Dance", Duration = d });
+            sequence.SetRepeatFromLastNote();
+            return sequence;
+        }
+
+        // The splash's pictures step with the first track's progress; done, it goes and shows the dance floor.
+        [Fact]
+        public void SplashStepsWithThePlayersProgress()
+        {
+            var root = Program.FindRoot();
+            Host.Reset(Path.Combine(root, "Assets"), Directory.CreateTempSubdirectory("cyvanix-media").FullName);
+            Input.SetMouseButton(0, true);
+            AndroidMediaDevice.Install();
+            Program.ExportPagedAssets(root);
+            GameObject floor = null;
+            Host.RegisterScene("Main", () =>
+            {
+                Scenes.Create("EventSystem", null, typeof(UnityEngine.EventSystems.EventSystem));
+                var camera = Scenes.Create("Main Camera", null, typeof(UnityEngine.Camera)).GetComponent<UnityEngine.Camera>();
+                var canvas = Scenes.Create("Canvas", null, typeof(RectTransform), typeof(Canvas)).transform;
+                player = Scenes.BuildMedia(canvas);
+                var avatar = Scenes.BuildAvatar(canvas);
+                floor = Scenes.BuildFloor(canvas, camera, avatar, player);
+                Scenes.BuildSplash(canvas, player, avatar.GenderSelector, floor.GetComponent<DanceAndMusicModeAdvancedController>());
+            });
+            Application.LoadLevel("Main");
+            Host.Step(1f / 30);
+            Click(Host.Find("Canvas/GenderSelector/Selector/Male"));
+            string Shown() => string.Join(",", Enumerable.Range(1, 3).Where(i => Host.Find("Canvas/Splash/Picture" + i).activeSelf));
+
+            Until(() => player.Progress > 0.05f);
+            Assert.Equal("1", Shown());
+            Until(() => player.Progress > 0.3f);
+            Assert.Equal("2", Shown());
+            Until(() => player.Progress > 0.55f);
+            Assert.Equal("3", Shown());
+            Assert.False(floor.activeSelf);
+            Until(() => player.Progress >= 0.75f);
+            Host.Step(1f / 30);
+            Assert.Null(Host.Find("Canvas/Splash").GetComponent<DanceAndMusicSplash>());
+            Assert.Null(Host.Find("Canvas/Splash/Picture3"));
+            Assert.True(floor.activeSelf);
+
+            // The avatar button opens the dressing room (its Button wired as the Player does), which stops the music.
+            var controller = floor.GetComponent<DanceAndMusicModeAdvancedController>();
+            Get<Button>(Ui + "AvatarOpen").onClick.AddListener(controller.GoToMyRoom);
+            controller.GoToDanceFloor();
+            Host.Step(1f / 30);
+            Assert.False(controller.MyRoom.activeSelf);
+            Click(Ui + "AvatarOpen");
+            Assert.True(controller.MyRoom.activeSelf);
+            Assert.Equal(MediaPlayerState.Stopped, player.State);
         }
 
         // The controls shrink after the pointer idles while playing, and come back when it is pressed.
