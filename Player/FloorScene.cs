@@ -71,9 +71,11 @@ namespace Cyvanix.Player
         /// Stage, Background, the snapshot camera, graphics settings, screen orientation), the main camera's framing
         /// and effects, the avatar's walking, physics, ragdoll switch and reparenting, and the UI under the canvas
         /// ("FloorUI": touch panel, headers, menu, snapshot panel, debug log). Fields are set as the inspector
-        /// would. Takes the main camera, the avatar's parts and the media player it wires to.
+        /// would. Takes the main camera, the avatar's parts, the media player and the dance's synchronizer it wires to
+        /// (the dance camera runs through the dance's content). Returns the mode controllers' object ("Floor/Modes"),
+        /// which the splash keeps off until it is done.
         /// </summary>
-        public static GameObject BuildFloor(Transform canvas, UnityEngine.Camera mainCamera, AvatarParts avatarParts, UniversalMediaPlayer player)
+        public static GameObject BuildFloor(Transform canvas, UnityEngine.Camera mainCamera, AvatarParts avatarParts, UniversalMediaPlayer player, DanceOnMediaSynchronizer synchronizer = null)
         {
             var floor = Create("Floor", null);
             floor.SetActive(false);
@@ -148,10 +150,11 @@ namespace Cyvanix.Player
             reparenters.EnterSettings.Add(new Reparenter { WhereAutomatonState = "Dress", Bone = "HandLeft", ParentBone = "HipLeft" });
             reparenters.LeaveSettings.Add(new Reparenter { WhereAutomatonState = "Dress", Bone = "HandLeft", ParentBone = "WristLeft" });
 
-            var modes = floor.AddComponent<DanceAndMusicModeController>();
+            var modesObject = Create("Modes", floor.transform);
+            var modes = modesObject.AddComponent<DanceAndMusicModeController>();
             modes.AvatarMover = mover;
             modes.ModeOnStart = DanceAndMusicMode.Dress;
-            var controller = floor.AddComponent<DanceAndMusicModeAdvancedController>();
+            var controller = modesObject.AddComponent<DanceAndMusicModeAdvancedController>();
             controller.AspectListView = avatarParts.ListView;
             controller.DornetroAutomaton = automaton;
             controller.UniversalMediaPlayer = player;
@@ -174,11 +177,21 @@ namespace Cyvanix.Player
             rotating.Controller = orientation;
             rotating.portraitOnly = false;
             controller.Background = Create("Background", floor.transform);
+            // On the dance floor a camera of its own follows the dancer in random strokes, over the main camera.
+            var danceCamera = Create("DanceCamera", stage.transform, typeof(UnityEngine.Camera));
+            danceCamera.GetComponent<UnityEngine.Camera>().depth = 1;
+            var strokes = danceCamera.AddComponent<DornetroDanceCameraAnimationGenerator>();
+            strokes.Target = avatar;
+            strokes.SectionProvider = synchronizer;
+            strokes.DornetroSkeletonSetting = new DornetroSkeletonSetting();
 
             controller.MyRoomHeader = Ui("MyRoomHeader", ui.transform).transform;
             FloorButton("DanceFloorButton", controller.MyRoomHeader, controller.GoToDanceFloor);
             controller.DanceFloorHeader = Ui("DanceFloorHeader", ui.transform).transform;
             FloorButton("MyRoomButton", controller.DanceFloorHeader, controller.GoToMyRoom);
+            var next = FloorButton("NextCameraButton", controller.DanceFloorHeader).gameObject.AddComponent<NextCameraButton>();
+            next.SectionProvider = synchronizer;
+            next.CameraAnimationGenerator = strokes;
             var message = Ui("Message", controller.DanceFloorHeader, typeof(Image)).AddComponent<MessageSelector>();
             message.Messages = new List<Sprite> { FloorSprite("Let's dance", Color.red), FloorSprite("Shake it", Color.blue), FloorSprite("Show time", Color.yellow) };
 
@@ -225,7 +238,7 @@ namespace Cyvanix.Player
             FloorButton("LogButton", debug.transform, logger.ToggleVisible);
 
             floor.SetActive(true);
-            return floor;
+            return modesObject;
         }
 
         /// <summary>

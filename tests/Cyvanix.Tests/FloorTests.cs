@@ -400,5 +400,26 @@ namespace Cyvanix.Tests
             Assert.Equal("Dornetro/Unlit", Host.Find("ShaderTester").GetComponent<MeshRenderer>().materials[0].shader.name);
             Assert.Equal("Dornetro/Unlit", Host.Find("ShaderTester/Canvas/Image").GetComponent<Image>().material.shader.name);
         }
+
+        bool LooksAtTheDancer(Transform camera) => Body.GetComponentsInChildren<Transform>().Min(i => Vector3.Angle(camera.forward, i.position - camera.position)) < 15;
+
+        [Fact]
+        public void DanceCameraFollowsTheDancerInStrokes()
+        {
+            Start();
+            Click("Canvas/FloorUI/MyRoomHeader/DanceFloorButton");
+            var dance = Host.Find("Floor/Stage/DanceCamera").transform;
+            var start = dance.position;
+            Frames(60);
+            Assert.NotEqual(start, dance.position);
+            Assert.True(LooksAtTheDancer(dance));
+            // With no dance playing the button is on; it starts a new stroke, still looking at the dancer.
+            var next = Host.Find("Canvas/FloorUI/DanceFloorHeader/NextCameraButton");
+            Assert.True(next.GetComponent<Button>().interactable);
+            var before = dance.position;
+            Click(next);
+            Assert.NotEqual(before, dance.position);
+            Assert.True(LooksAtTheDancer(dance));
+        }
     }
 }
