@@ -244,14 +244,22 @@ namespace Cyvanix.Tests
             Assert.Equal("Share using", AndroidGalleryDevice.Shared["chooser"]);
             Assert.Equal("image/png", AndroidGalleryDevice.Shared["type"]);
             Assert.Equal(AndroidGalleryDevice.ImagesUri + "/1", AndroidGalleryDevice.Shared["android.intent.extra.STREAM"]);
+
+            // A picture closed unshared goes nowhere.
+            Click("Canvas/FloorUI/MenuButton");
+            Click("Canvas/FloorUI/TopMenu/SnapshotButton");
+            Click("Canvas/FloorUI/SnapshotPanel/CloseButton");
+            Assert.False(Host.Find("Canvas/FloorUI/SnapshotPanel").activeSelf);
+            Assert.Single(Directory.GetFiles(Path.Combine(state, "Gallery")));
+            Host.Find("Floor/SnapshotCamera").GetComponent<Snapshot>().Share();
+            Assert.Single(Directory.GetFiles(Path.Combine(state, "Gallery")));
         }
 
         [Fact]
-        public void SharingBeforeACaptureOrOffTheDeviceSavesNothing()
+        public void SharingOffTheDeviceSavesNothing()
         {
             Start();
             var snapshot = Host.Find("Floor/SnapshotCamera").GetComponent<Snapshot>();
-            snapshot.Share();
             Host.Platform = RuntimePlatform.WindowsEditor;
             snapshot.Capture();
             Frames(5);
