@@ -22,11 +22,8 @@ namespace Cyvanix.Player
 
     public static partial class Scenes
     {
-        /// <summary>Items the scene holds locked until a reaction unlocks them: Glasses, Male and Female Long Hair.</summary>
-        public static readonly string[] AvatarLockedItems =
-        {
-            "5543f95e-580d-897d-6242-487873aef7d5", "dab9b2a3-1b02-1dbb-ece0-828c2bfeb988", "03a68749-ffa2-184b-328d-858f2757deb7",
-        };
+        /// <summary>Items the scene holds locked until a reaction unlocks them: Glasses and Male Long Hair.</summary>
+        public static readonly string[] AvatarLockedItems = { "5543f95e-580d-897d-6242-487873aef7d5", "dab9b2a3-1b02-1dbb-ece0-828c2bfeb988" };
 
         /// <summary>
         /// The avatar's part of the "Main" scene: the avatar ("Avatar": its document, outfit, storage, favourites,

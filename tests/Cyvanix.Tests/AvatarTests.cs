@@ -21,6 +21,8 @@ namespace Cyvanix.Tests
         static readonly Guid MaleBody = new Guid("1f136dd2-5523-6032-338c-3addd3c35bc5");
         static readonly Guid FemaleBody = new Guid("e3f2a727-9ec6-356b-64c9-69b8f55db6b1");
         static readonly Guid MaleShortHair = new Guid("5fd2a13d-ba5c-fa26-2745-a660bcf2fe5c");
+        static readonly Guid FemaleShortHair = new Guid("199811bc-b0c4-dcc7-b454-72ee73b860ca");
+        static readonly Guid FemaleLongHair = new Guid("03a68749-ffa2-184b-328d-858f2757deb7");
         static readonly Guid MaleLongHair = new Guid("dab9b2a3-1b02-1dbb-ece0-828c2bfeb988");
 
         readonly string state = Path.Combine(Path.GetTempPath(), "cyvanix-avatar-" + Guid.NewGuid().ToString("N"));
@@ -89,32 +91,31 @@ namespace Cyvanix.Tests
         public void WardrobeBrowsesEquipsGoesBackAndMarksItsButtons()
         {
             Start();
-            Click(Host.Find("Canvas/GenderSelector/Selector/Male"));
+            Click(Host.Find("Canvas/GenderSelector/Selector/Female"));
             Assert.True(Host.Find("Canvas/Wardrobe/Expanded").activeSelf);
             Assert.Equal(new[] { "Favorites", "Male's default", "Female's default", "Random", "Home" }, Buttons.Select(i => i.Link.Name));
 
-            Click(Button("Home").gameObject);
+            Open("Home");
             Assert.Equal(new[] { "Hair", "Eyes", "Tops", "Bottoms", "Options" }, Buttons.Select(i => i.Link.Name));
-            Click(Button("Hair").gameObject);
-            Assert.Equal(new[] { "Male Short Hair", "Male Long Hair" }, Buttons.Select(i => i.Link.Name));
-            Assert.True(Button("Male Short Hair").Equipped);
-            Assert.True(Button("Male Short Hair").Selected);
-            Assert.Equal("Male Short Hair", Host.Find("Canvas/Wardrobe/Expanded/Inspector/Name").GetComponent<Text>().text);
-            Assert.True(Button("Male Long Hair").Locked);
-            Assert.False(Button("Male Long Hair").LockableButton.interactable);
-
+            Open("Hair");
+            Assert.Equal(new[] { "Female Short Hair", "Female Long Hair" }, Buttons.Select(i => i.Link.Name));
+            Assert.True(Button("Female Short Hair").Equipped);
+            Assert.True(Button("Female Short Hair").Selected);
+            Assert.False(Button("Female Long Hair").Locked);
+            Assert.Equal("Female Short Hair", Host.Find("Canvas/Wardrobe/Expanded/Inspector/Name").GetComponent<Text>().text);
             Frames(10);
             Assert.All(Buttons, i => Assert.NotNull(i.ThumbnailImage.sprite));
 
-            var shortHair = Button("Male Short Hair");
-            parts.AvatarAspect.Apply(parts.AvatarAspect.Registrar.Items.Single(i => i.Name == "Male Long Hair"));
-            parts.ListView.UpdateEquippedStates();
-            Assert.False(shortHair.Equipped);
-            Click(shortHair.gameObject);
-            Assert.Contains(MaleShortHair, Worn);
-            Assert.DoesNotContain(MaleLongHair, Worn);
-            Assert.True(shortHair.Equipped);
+            Open("Female Long Hair");
+            Assert.Contains(FemaleLongHair, Worn);
+            Assert.DoesNotContain(FemaleShortHair, Worn);
+            Assert.True(Button("Female Long Hair").Equipped);
+            Assert.False(Button("Female Short Hair").Equipped);
 
+            Click(Host.Find("Canvas/Wardrobe/Expanded/Back"));
+            Open("Options");
+            Assert.True(Button("Glasses").Locked);
+            Assert.False(Button("Glasses").LockableButton.interactable);
             Click(Host.Find("Canvas/Wardrobe/Expanded/Back"));
             Assert.Equal("Hair", Buttons[0].Link.Name);
             Click(Host.Find("Canvas/Wardrobe/Expanded/Close"));
