@@ -188,13 +188,13 @@ namespace Cyvanix.Tests
         public void RandomOutfitLeavesLockedItemsOut()
         {
             Start();
-            Click(Host.Find("Canvas/GenderSelector/Selector/Female"));
+            Click(Host.Find("Canvas/GenderSelector/Selector/Male"));
             parts.ListView.Random = new System.Random(3);
             var locked = Scenes.AvatarLockedItems.Select(i => new Guid(i));
             for (var i = 0; i < 8; i++)
             {
                 Click(Button("Random").gameObject);
-                Assert.Contains(FemaleBody, Worn);
+                Assert.Contains(MaleBody, Worn);
                 Assert.Empty(Worn.Intersect(locked));
                 Assert.Equal(parts.Document.IntegratedModelDocument.Models.Count, parts.Document.transform.childCount);
                 Assert.Equal(parts.Document.DornetroModels, parts.Document.GetComponentsInChildren<DornetroModel>());
