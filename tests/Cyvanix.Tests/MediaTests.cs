@@ -20,15 +20,7 @@ namespace Cyvanix.Tests
         const string Ui = "Canvas/MediaPanel/";
         const string Controls = Ui + "Player/Maximized/";
 
-        internal static string Assets
-        {
-            get
-            {
-                var dir = AppContext.BaseDirectory;
-                while (!File.Exists(Path.Combine(dir, "Cyvanix.csproj"))) dir = Path.GetDirectoryName(dir);
-                return Path.Combine(dir, "Assets");
-            }
-        }
+        internal static string Assets { get { return Path.Combine(Program.FindRoot(), "Assets"); } }
 
         static UniversalMediaPlayer player;
 
@@ -321,6 +313,55 @@ namespace Cyvanix.Tests
             foreach (var d in durations) sequence.Notes.Add(new AnimationNote { Name = "Dance", Duration = d });
             sequence.SetRepeatFromLastNote();
             return sequence;
+        }
+
+        // The splash's pictures step with the first track's progress; done, it goes and shows the dance floor.
+        [Fact]
+        public void SplashStepsWithThePlayersProgress()
+        {
+            var root = Program.FindRoot();
+            Host.Reset(Path.Combine(root, "Assets"), Directory.CreateTempSubdirectory("cyvanix-media").FullName);
+            Input.SetMouseButton(0, true);
+            AndroidMediaDevice.Install();
+            Program.ExportPagedAssets(root);
+            GameObject floor = null;
+            Host.RegisterScene("Main", () =>
+            {
+                Scenes.Create("EventSystem", null, typeof(UnityEngine.EventSystems.EventSystem));
+                var camera = Scenes.Create("Main Camera", null, typeof(UnityEngine.Camera)).GetComponent<UnityEngine.Camera>();
+                var canvas = Scenes.Create("Canvas", null, typeof(RectTransform), typeof(Canvas)).transform;
+                player = Scenes.BuildMedia(canvas);
+                var avatar = Scenes.BuildAvatar(canvas);
+                floor = Scenes.BuildFloor(canvas, camera, avatar, player);
+                Scenes.BuildSplash(canvas, player, avatar.GenderSelector, floor.GetComponent<DanceAndMusicModeAdvancedController>());
+            });
+            Application.LoadLevel("Main");
+            Host.Step(1f / 30);
+            Click(Host.Find("Canvas/GenderSelector/Selector/Male"));
+            string Shown() => string.Join(",", Enumerable.Range(1, 3).Where(i => Host.Find("Canvas/Splash/Picture" + i).activeSelf));
+
+            Until(() => player.Progress > 0.05f);
+            Assert.Equal("1", Shown());
+            Until(() => player.Progress > 0.3f);
+            Assert.Equal("2", Shown());
+            Until(() => player.Progress > 0.55f);
+            Assert.Equal("3", Shown());
+            Assert.False(floor.activeSelf);
+            Until(() => player.Progress >= 0.75f);
+            Host.Step(1f / 30);
+            Assert.Null(Host.Find("Canvas/Splash").GetComponent<DanceAndMusicSplash>());
+            Assert.Null(Host.Find("Canvas/Splash/Picture3"));
+            Assert.True(floor.activeSelf);
+
+            // The avatar button opens the dressing room (its Button wired as the Player does), which stops the music.
+            var controller = floor.GetComponent<DanceAndMusicModeAdvancedController>();
+            Get<Button>(Ui + "AvatarOpen").onClick.AddListener(controller.GoToMyRoom);
+            controller.GoToDanceFloor();
+            Host.Step(1f / 30);
+            Assert.False(controller.MyRoom.activeSelf);
+            Click(Ui + "AvatarOpen");
+            Assert.True(controller.MyRoom.activeSelf);
+            Assert.Equal(MediaPlayerState.Stopped, player.State);
         }
 
         // The controls shrink after the pointer idles while playing, and come back when it is pressed.
