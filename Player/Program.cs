@@ -142,7 +142,8 @@ namespace Cyvanix.Player
             ExecuteEvents.Execute(go, data, ExecuteEvents.endDragHandler);
         }
 
-        /// <summary>The screen: the active objects below the path, their components, texts and values.</summary>
+        /// <summary>The screen: the active objects below the path, their components, texts and values; siblings of one name
+        /// are told apart as Name#N, as Host.Find reads them.</summary>
         public static string Show(string path)
         {
             var text = new StringBuilder();
@@ -156,7 +157,12 @@ namespace Cyvanix.Player
         {
             if (!t.gameObject.activeSelf)
                 return;
-            text.Append(' ', depth * 2).Append(t.name).Append(" [");
+            text.Append(' ', depth * 2).Append(t.name);
+            var siblings = t.parent == null ? Host.Roots.Select(i => i.transform) : t.parent.Cast<Transform>();
+            var same = siblings.Where(i => i.name == t.name).ToList();
+            if (same.Count > 1)
+                text.Append('#').Append(same.IndexOf(t) + 1);
+            text.Append(" [");
             text.Append(string.Join(", ", t.GetComponents<Component>().Where(i => !(i is Transform)).Select(Describe)));
             text.AppendLine("]");
             foreach (Transform child in t)

@@ -1,5 +1,6 @@
 // Not Unity's: the stand-in's host interface, for the Player and the tests (Unity's native host part: scenes, frames, data).
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using System.IO;
 
@@ -38,18 +39,22 @@ namespace UnityEngine
 
         public static IEnumerable<GameObject> Roots => PlayerLoop.Roots();
 
-        // "Root/Child/Child" from a root of the loaded scene; inactive objects too.
+        // "Root/Child/Child" from a root of the loaded scene; inactive objects too. "Name#2" is the second of the
+        // siblings so named.
         public static GameObject Find(string path)
         {
-            int i = path.IndexOf('/');
-            string first = i < 0 ? path : path.Substring(0, i);
-            foreach (var root in PlayerLoop.Roots())
+            IEnumerable<Transform> level = PlayerLoop.Roots().Select(r => r.transform);
+            Transform found = null;
+            foreach (var segment in path.Split('/'))
             {
-                if (root.name != first) continue;
-                var t = i < 0 ? root.transform : root.transform.Find(path.Substring(i + 1));
-                if (t != null) return t.gameObject;
+                int hash = segment.LastIndexOf('#');
+                string name = hash < 0 ? segment : segment.Substring(0, hash);
+                int index = hash < 0 ? 1 : int.Parse(segment.Substring(hash + 1));
+                found = level.Where(t => t.name == name).Skip(index - 1).FirstOrDefault();
+                if (found == null) return null;
+                level = found.Cast<Transform>();
             }
-            return null;
+            return found.gameObject;
         }
 
         // What Resources.Load(path) returns. A GameObject given here becomes a prefab: out of the scene, never active
