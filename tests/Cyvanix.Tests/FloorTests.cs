@@ -78,8 +78,18 @@ namespace Cyvanix.Tests
             Assert.Equal("Dress", Automaton.Current.Name);
             Assert.Equal(ScreenOrientation.Portrait, Screen.orientation);
             Body.transform.localPosition = new Vector3(1, 0, 2);
-
-            Click("Canvas/FloorUI/MyRoomHeader/DanceFloorButton");
+            var log = new StringWriter();
+            var console = Host.Log;
+            Host.Log = log;
+            try
+            {
+                Click("Canvas/FloorUI/MyRoomHeader/DanceFloorButton");
+            }
+            finally
+            {
+                Host.Log = console;
+            }
+            Assert.Contains("OnEnable: Stage", log.ToString());
 
             Assert.False(Host.Find("Floor/MyRoom").activeSelf);
             Assert.True(Host.Find("Floor/Stage").activeSelf);
