@@ -49,6 +49,8 @@ namespace Cyvanix.Player
             var dataPath = Path.Combine(root, "Assets");
             Host.Reset(dataPath, stateFolder ?? Path.Combine(root, "state"));
             ExportPagedAssets(root);
+            AndroidMediaDevice.Install();
+            AndroidGalleryDevice.Install();
             AppSteroidScene.Install();
             Scenes.Register();
             Application.LoadLevel(Scenes.First);

@@ -18,6 +18,7 @@ namespace Cyvanix.Player
         {
             Host.RegisterScene(First, BuildLauncher);
             Host.RegisterScene("Main", BuildMain);
+            RegisterFloorScenes();
         }
 
         /// <summary>A GameObject with the given components, under the parent when one is given.</summary>
@@ -29,7 +30,7 @@ namespace Cyvanix.Player
             return go;
         }
 
-        /// <summary>The first scene: the expansion-file check, the splash.</summary>
+        /// <summary>The first scene: the expansion-file check, the splash and the preference reset tool.</summary>
         public static void BuildLauncher()
         {
             var launcher = Create("Launcher", null);
@@ -42,15 +43,37 @@ namespace Cyvanix.Player
             UnityEngine.UI.Button start = downloader.StartDownloadButton.GetComponent<UnityEngine.UI.Button>();
             start.onClick.AddListener(downloader.StartDownload);
             launcher.AddComponent<Splash>();
+            var reset = launcher.AddComponent<ResetPlayerPrefs>();
+            reset.ResetOnStart = false;
+            reset.NextLevel = "Main";
             Create("EventSystem", null, typeof(EventSystem));
             launcher.SetActive(true);
         }
 
-        /// <summary>The dance and music scene.</summary>
+        /// <summary>
+        /// The dance and music scene: the media player, the avatar and its wardrobe, the dance floor, the ads, the splash
+        /// and the AppSteroid SDK, wired to each other as the scene's inspector wires them.
+        /// </summary>
         public static void BuildMain()
         {
             Create("EventSystem", null, typeof(EventSystem));
-            Create("Main Camera", null, typeof(UnityEngine.Camera));
+            var camera = Create("Main Camera", null, typeof(UnityEngine.Camera)).GetComponent<UnityEngine.Camera>();
+            var canvas = Create("Canvas", null, typeof(RectTransform), typeof(Canvas)).transform;
+            var player = BuildMedia(canvas);
+            var avatar = BuildAvatar(canvas);
+            var body = avatar.Document.gameObject;
+            body.AddComponent<DornetroDanceSequencePlayer>();
+            var synchronizer = body.AddComponent<DanceOnMediaSynchronizer>();
+            synchronizer.MediaPlayer = player;
+            var modes = BuildFloor(canvas, camera, avatar, player, synchronizer);
+            var controller = modes.GetComponent<DanceAndMusicModeAdvancedController>();
+            avatar.ProgressIndicator.TargetAutomaton = body.GetComponent<DornetroAutomaton>();
+            avatar.GenderSelector.WillBeStartedOnHideSelector = modes;
+            Host.Find("Canvas/MediaPanel/AvatarOpen").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(controller.GoToMyRoom);
+            avatar.ListView.LockedItemReaction = BuildAds((RectTransform)Host.Find("Canvas/Wardrobe/Expanded").transform);
+            foreach (var request in Host.Find("Ads").GetComponentsInChildren<ProgressRequest>(true))
+                request.Indicator = avatar.Busy;
+            BuildSplash(canvas, player, avatar.GenderSelector, controller);
             AppSteroidScene.Build("Main");
         }
     }
