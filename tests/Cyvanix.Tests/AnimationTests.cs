@@ -3,16 +3,18 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Cyvanix.Dornetro;
+using Cyvanix.Player;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 using Animation = Cyvanix.Dornetro.Animation;
 
 namespace Cyvanix.Tests
 {
     /// <summary>
-    /// The Dornetro animation jobs (issue 5): dance generation and lip-sync on the sample repository,
-    /// and the rules they rest on with a small skeleton made here: a root "Spine" one unit up and a
-    /// "Head".
+    /// The Dornetro animation jobs (issue 5): the automaton and the generated dance on the avatar of the
+    /// Player's "Main" scene, dance generation and lip-sync on the sample repository, and the rules they
+    /// rest on with a small skeleton made here: a root "Spine" one unit up and a "Head".
     /// </summary>
     [Collection("Unity")]
     public class AnimationTests
@@ -269,6 +271,118 @@ namespace Cyvanix.Tests
                 Assert.Equal(expected[1], a.Weight, 4);
                 Assert.Equal(expected[2], i.Weight, 4);
             }
+        }
+
+        static AutomatonTransition MovementTransition(string next, AutomatonFunction function)
+        {
+            var transition = new AutomatonTransition { Name = next, Next = next, Duration = 0.5f };
+            transition.Conditions.Add(new AutomatonCondition { Type = AutomatonConditionType.Float, Function = function, Parameter = "Movement", Value = 0.5f });
+            return transition;
+        }
+
+        [Fact]
+        public void AutomatonChangesStateAndBlendsAnimations()
+        {
+            // The avatar of the Player's "Main" scene, with an automaton that stands idle and walks while Movement is up.
+            var root = Program.FindRoot();
+            Host.Reset(Path.Combine(root, "Assets"), Directory.CreateTempSubdirectory("cyvanix-animation").FullName);
+            Program.ExportPagedAssets(root);
+            AvatarParts parts = null;
+            DornetroAutomaton automaton = null;
+            Host.RegisterScene("Main", () =>
+            {
+                Scenes.Create("EventSystem", null, typeof(EventSystem));
+                parts = Scenes.BuildAvatar(Scenes.Create("Canvas", null, typeof(RectTransform), typeof(Canvas)).transform);
+                automaton = parts.Document.gameObject.AddComponent<DornetroAutomaton>();
+                var idle = new AutomatonState { Name = "Idle", IsDefault = true, AnimationLink = new Guid("da561990-facf-7ccb-5aae-9a14dc1cbe62") };
+                var walk = new AutomatonState { Name = "Walk", AnimationLink = new Guid("254d5285-1234-3ef2-d452-fc30fe367e35"), repeatTranslation = new Vector3(0, 0, -0.6f) };
+                idle.Transitions.Add(MovementTransition("Walk", AutomatonFunction.GreaterThan));
+                walk.Transitions.Add(MovementTransition("Idle", AutomatonFunction.LessEqual));
+                automaton.Automaton.States = new List<AutomatonState> { idle, walk };
+                automaton.Automaton.Parameters.Add(new AutomatonParameter { Name = "Movement", Type = AutomatonParameterType.Float });
+            });
+            Application.LoadLevel("Main");
+            Host.Step(1f / 30);
+            ExecuteEvents.Execute(Host.Find("Canvas/GenderSelector/Selector/Male"), new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            for (var i = 0; i < 300 && !(automaton.LoadedAnimations.Count() == 2 && parts.Document.DornetroModels.Count > 0); i++) Host.Step(1f / 30);
+            Host.Step(1f / 30);
+            var model = parts.Document.DornetroModels[0];
+            var spine = model.Player.Model.Bones.Find(i => i.Names.Default == "Spine");
+            Assert.Equal("Idle", automaton.Current.Name);
+            Assert.Equal("Idle", model.dornetroAnimation.Name);
+
+            // Movement up: the walk fades in over the idle pose, then walks on alone.
+            automaton.Automaton.Set("Movement", 1f);
+            Host.Run(0.25f);
+            Assert.Equal("Walk", automaton.Current.Name);
+            Assert.Equal("WalkForward", model.dornetroAnimation.Name);
+            Assert.Equal("Idle", model.dornetroPreviousAnimation.Name);
+            Assert.True(automaton.TransitionStates.Playing);
+            Assert.InRange(model.dornetroAnimationBlendAmount, 0.2f, 0.6f);
+            Assert.InRange(spine.Transform.Position.z, -0.15f, -0.02f);
+            Host.Run(0.5f);
+            Assert.False(automaton.TransitionStates.Playing);
+            Assert.Null(model.dornetroPreviousAnimation);
+            Assert.InRange(spine.Transform.Position.z, -0.6f, -0.3f);
+
+            // Each finished walk loop moves the avatar on by the state's repeat translation.
+            Host.Run(0.8f);
+            Assert.Equal(-0.6f, automaton.transform.localPosition.z, 3);
+
+            automaton.Automaton.Set("Movement", 0f);
+            Host.Run(0.8f);
+            Assert.Equal("Idle", automaton.Current.Name);
+            Assert.Equal(0, spine.Transform.Position.z, 3);
+        }
+
+        [Fact]
+        public void AvatarDancesTheGeneratedRoutine()
+        {
+            // The avatar of the Player's "Main" scene with the dance parts: the automaton's states hold every sample
+            // animation, which the generator takes as its library once the avatar and the animations are loaded.
+            var root = Program.FindRoot();
+            Host.Reset(Path.Combine(root, "Assets"), Directory.CreateTempSubdirectory("cyvanix-animation").FullName);
+            Program.ExportPagedAssets(root);
+            AvatarParts parts = null;
+            DornetroAutomaton automaton = null;
+            DornetroDanceSequencePlayer dancer = null;
+            Host.RegisterScene("Main", () =>
+            {
+                Scenes.Create("EventSystem", null, typeof(EventSystem));
+                parts = Scenes.BuildAvatar(Scenes.Create("Canvas", null, typeof(RectTransform), typeof(Canvas)).transform);
+                var body = parts.Document.gameObject;
+                body.SetActive(false);
+                automaton = body.AddComponent<DornetroAutomaton>();
+                automaton.Automaton.States = DocumentRegistryReader.Load(Path.Combine(Repository("animation"), "registry.xml")).Items
+                    .Select(i => new AutomatonState { Name = i.Name, IsDefault = i.Name == "Idle", AnimationLink = i.Id }).ToList();
+                dancer = body.AddComponent<DornetroDanceSequencePlayer>();
+                var generator = body.AddComponent<DornetroDanceSequenceGenerator>();
+                generator.DanceSequenceGeneratorSetting = new DanceSequenceGeneratorSetting { TargetDuration = 20 };
+                generator.PlayOnSequenceGenerated = true;
+                body.SetActive(true);
+            });
+            Application.LoadLevel("Main");
+            Host.Step(1f / 30);
+            ExecuteEvents.Execute(Host.Find("Canvas/GenderSelector/Selector/Male"), new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            for (var i = 0; i < 300 && !(automaton.LoadedAnimations.Count() == 22 && parts.Document.DornetroModels.Count > 0); i++) Host.Step(1f / 30);
+            // The generator works on a pool thread; its Update takes the result on a later frame.
+            for (var i = 0; i < 200000 && dancer.Sequence == null; i++)
+            {
+                Host.Step(0);
+                System.Threading.Thread.Yield();
+            }
+            Host.Run(1);
+
+            var notes = dancer.Sequence.Notes;
+            var player = parts.Document.DornetroModels[0].Player;
+            Assert.Equal(MoveContext.Open, notes[0].MoveContext);
+            Assert.Contains(notes, i => i.MoveContext == MoveContext.Close);
+            Assert.All(notes, i => Assert.NotNull(i.Animation));
+            Assert.True(dancer.Alive);
+            Assert.False(automaton.Alive);
+            Assert.True(player.Sequencer.Enabled);
+            Assert.Same(dancer.Sequence, player.Sequencer.SourceSequence);
+            Assert.Equal(1, player.Sequencer.Time, 3);
         }
     }
 }
