@@ -62,9 +62,7 @@ namespace Cyvanix.Player
             var player = BuildMedia(canvas);
             var avatar = BuildAvatar(canvas);
             var body = avatar.Document.gameObject;
-            body.AddComponent<DornetroDanceSequencePlayer>();
-            var synchronizer = body.AddComponent<DanceOnMediaSynchronizer>();
-            synchronizer.MediaPlayer = player;
+            var synchronizer = BuildDance(avatar, player);
             var modes = BuildFloor(canvas, camera, avatar, player, synchronizer);
             var controller = modes.GetComponent<DanceAndMusicModeAdvancedController>();
             avatar.ProgressIndicator.TargetAutomaton = body.GetComponent<DornetroAutomaton>();

@@ -162,6 +162,8 @@ namespace UnityEngine
             if (obj is GameObject go)
             {
                 foreach (var ch in go.transform.children.ToArray()) DestroyNow(ch.gameObject);
+                // As in Unity, every component hears OnDestroy while its siblings can still be reached.
+                foreach (var c in go.components.ToArray()) DestroyComponent(c, false);
                 foreach (var c in go.components.ToArray()) DestroyComponent(c);
                 var p = go.transform.parent;
                 if (p != null) p.children.Remove(go.transform);
@@ -185,12 +187,17 @@ namespace UnityEngine
             }
         }
 
-        static void DestroyComponent(Component c)
+        static void DestroyComponent(Component c, bool mark = true)
         {
             if (c.destroyed) return;
             if (c.enabledState) SetEnabledState(c, false);
             if (c is MonoBehaviour mb) StopCoroutines(mb, co => true);
-            if (c.awoken) Send(c, "OnDestroy");
+            if (c.awoken && !c.destroying)
+            {
+                c.destroying = true;
+                Send(c, "OnDestroy");
+            }
+            if (!mark) return;
             c.destroyed = true;
             components.Remove(c);
         }

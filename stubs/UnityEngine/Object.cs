@@ -24,6 +24,7 @@ namespace UnityEngine
         int instanceId;
         string m_Name = "";
         internal bool destroyed;
+        internal bool destroying;
 
         public string name
         {
