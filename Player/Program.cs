@@ -89,7 +89,7 @@ namespace Cyvanix.Player
                     Host.Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture), FrameTime);
                     break;
                 case "click":
-                    Send(arg, output, go => ExecuteEvents.Execute(go, Pointer(), ExecuteEvents.pointerClickHandler));
+                    Send(arg, output, Click);
                     break;
                 case "drag":
                     var delta = new Vector2(float.Parse(words[2], System.Globalization.CultureInfo.InvariantCulture),
@@ -117,9 +117,19 @@ namespace Cyvanix.Player
             return true;
         }
 
-        static PointerEventData Pointer()
+        /// <summary>A pointer at the middle of the object on the screen (UI objects sit in screen space).</summary>
+        static PointerEventData Pointer(GameObject go)
         {
-            return new PointerEventData(EventSystem.current);
+            var data = new PointerEventData(EventSystem.current);
+            var rect = go.GetComponent<RectTransform>();
+            if (rect != null)
+            {
+                var corners = new Vector3[4];
+                rect.GetWorldCorners(corners);
+                data.position = (corners[0] + corners[2]) / 2;
+            }
+            data.pressPosition = data.position;
+            return data;
         }
 
         static void Send(string path, TextWriter output, Action<GameObject> action)
@@ -131,16 +141,27 @@ namespace Cyvanix.Player
                 action(go);
         }
 
+        /// <summary>A tap on the object: the pointer goes down, up, and the object is clicked.</summary>
+        public static void Click(GameObject go)
+        {
+            var data = Pointer(go);
+            ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.Execute(go, data, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.Execute(go, data, ExecuteEvents.pointerClickHandler);
+        }
+
         /// <summary>A drag of the pointer across the object, in one move.</summary>
         public static void Drag(GameObject go, Vector2 delta)
         {
-            var data = Pointer();
+            var data = Pointer(go);
+            ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler);
             ExecuteEvents.Execute(go, data, ExecuteEvents.beginDragHandler);
             data.delta = delta;
             data.position += delta;
             ExecuteEvents.Execute(go, data, ExecuteEvents.dragHandler);
             Host.Step(FrameTime);
             data.delta = Vector2.zero;
+            ExecuteEvents.Execute(go, data, ExecuteEvents.pointerUpHandler);
             ExecuteEvents.Execute(go, data, ExecuteEvents.endDragHandler);
         }
 
