@@ -224,5 +224,21 @@ namespace Cyvanix.Tests
             }
             Assert.Null(PagedStream.ReadAllBytes(folder + "/missing.bin"));
         }
+
+        [Fact]
+        public void RegistrarReadsTheRegistryOfTheStreamingAssetsStyle()
+        {
+            Export();
+            DornetroAssetSettingsHelper.Set(new DornetroAssetSettings { Style = AssetStyle.StreamingAssets });
+            DocumentRegistrar.ForceUnloadAllDornetroPagedAssets();
+            var registrar = DocumentRegistrar.DornetroPagedAssets("aspect");
+            Assert.False(DocumentRegistrar.IsSynchronousLoading);
+            var error = Await<Exception>(done => registrar.Awake(Behaviour(), i => done(i ?? new Exception("none"))));
+            Assert.Equal("none", error.Message);
+            Assert.True(registrar.Available);
+            Assert.Equal(23, registrar.Items.Count);
+            Assert.Contains(registrar.Items, i => i.Id == MaleBody && i.Gender == Gender.Male);
+            Assert.Contains(registrar.Items, i => i.Folder != null && i.Folder.Keywords == "aspect,hair");
+        }
     }
 }
