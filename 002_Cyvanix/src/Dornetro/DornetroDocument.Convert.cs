@@ -5,6 +5,8 @@ namespace Cyvanix.Dornetro
 {
     public partial class DornetroDocument
     {
+        int conversions;
+
         /// <summary>
         /// Converts each model of the document into a DornetroModel child, reusing in order the
         /// children of the previous document (DornetroModel.Convert replaces their mesh, materials
@@ -52,10 +54,12 @@ namespace Cyvanix.Dornetro
             if (Physics != null)
             {
                 // The set-up of the previous bones goes with them at the end of this frame; the new
-                // one is made on the new bones after it.
+                // one is made on the new bones after it, by the latest of overlapping conversions only.
+                var conversion = ++conversions;
                 gameObject.RemovePhysics();
                 yield return null;
-                Physics.Apply(gameObject);
+                if (conversion == conversions)
+                    Physics.Apply(gameObject);
             }
         }
     }
