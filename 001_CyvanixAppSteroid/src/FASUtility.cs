@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Globalization;
 using Cyvanix.AppSteroid.Models;
+using Cyvanix.AppSteroid.Services;
 using Cyvanix.AppSteroid.Util;
 using UnityEngine;
 
@@ -11,22 +12,12 @@ namespace Cyvanix.AppSteroid
     {
         static readonly string LatestApiHostKey = "FASLatestApiHost";
 
-        static WebClientRequest NewRequest(string url)
-        {
-            WebClientRequest request = new WebClientRequest();
-            request.Headers.Add(FAS.ReqestHeaderFieldAccept, FAS.HeaderAcceptMediaType);
-            request.Headers.Add(FAS.HeaderApplicationId, FASConfig.Instance.appId);
-            request.Headers.Add(FAS.HeaderSDKVersion, FAS.PlatformAndroid + "/" + FAS.Version);
-            request.Url = url;
-            return request;
-        }
-
         /// <summary>
         /// Asks the provisioning server for the hosts this app and environment use.
         /// </summary>
         public static void GetProvisioning(string appId, FAS.ProvisioningEnvironment environment, Action<string, string, string, Error> callback)
         {
-            WebClientRequest request = NewRequest(FAS.ProvisioningEndPoint + "provisioning?app_id=" + Uri.EscapeDataString(appId) + "&environment=" + environment.ToString().ToLowerInvariant());
+            WebClientRequest request = ServiceCall.NewRequest(FAS.ProvisioningEndPoint + "provisioning?app_id=" + Uri.EscapeDataString(appId) + "&environment=" + environment.ToString().ToLowerInvariant(), null);
             WebClientRunner.Get(request, (WebClientResponse response) =>
             {
                 if (response.Status != System.Net.WebExceptionStatus.Success)
@@ -48,7 +39,7 @@ namespace Cyvanix.AppSteroid
 
         public static void GetAppPreference(string appId, Action<AppPreference, Error> callback)
         {
-            WebClientRequest request = NewRequest(FAS.SchemeHttps + "://" + FAS.Host + "/apps/" + appId + "/preference");
+            WebClientRequest request = ServiceCall.NewRequest(FAS.SchemeHttps + "://" + FAS.Host + "/apps/" + appId + "/preference", null);
             WebClientRunner.Get(request, (WebClientResponse response) =>
             {
                 if (response.Status != System.Net.WebExceptionStatus.Success)

@@ -5,8 +5,8 @@ using Cyvanix.AppSteroid.Util;
 namespace Cyvanix.AppSteroid.Services
 {
     /// <summary>
-    /// The steps every call of the leaderboard, match-making, messaging, storage, stats and sticker
-    /// services takes, as AdvertisementService spells them out: an invalid session token is renewed
+    /// The steps every call of the user's account and of the leaderboard, match-making, messaging,
+    /// storage, stats and sticker services takes, as AdvertisementService spells them out: an invalid session token is renewed
     /// first and the same call made again (NotLogIn when that fails); the request carries the SDK's
     /// header fields; a 2xx body goes to done, any other answer to fail as an Error.
     /// </summary>
@@ -30,12 +30,7 @@ namespace Cyvanix.AppSteroid.Services
                 return;
             }
 
-            WebClientRequest request = new WebClientRequest();
-            request.Headers.Add(FAS.ReqestHeaderFieldAccept, FAS.HeaderAcceptMediaType);
-            request.Headers.Add(FAS.HeaderSessionToken, client.AccessToken.Token);
-            request.Headers.Add(FAS.HeaderApplicationId, FASConfig.Instance.appId);
-            request.Headers.Add(FAS.HeaderSDKVersion, FAS.PlatformAndroid + "/" + FAS.Version);
-            request.Url = FAS.SchemeHttps + "://" + FAS.Host + path;
+            WebClientRequest request = NewRequest(FAS.SchemeHttps + "://" + FAS.Host + path, client.AccessToken.Token);
             if (body != null)
             {
                 request.Body = Json.Serialize(body);
@@ -52,6 +47,23 @@ namespace Cyvanix.AppSteroid.Services
                     fail(new Error(response));
                 }
             });
+        }
+
+        /// <summary>
+        /// A request to url with the SDK's header fields, the session token among them unless null.
+        /// </summary>
+        public static WebClientRequest NewRequest(string url, string token)
+        {
+            WebClientRequest request = new WebClientRequest();
+            request.Headers.Add(FAS.ReqestHeaderFieldAccept, FAS.HeaderAcceptMediaType);
+            if (token != null)
+            {
+                request.Headers.Add(FAS.HeaderSessionToken, token);
+            }
+            request.Headers.Add(FAS.HeaderApplicationId, FASConfig.Instance.appId);
+            request.Headers.Add(FAS.HeaderSDKVersion, FAS.PlatformAndroid + "/" + FAS.Version);
+            request.Url = url;
+            return request;
         }
 
         /// <summary>

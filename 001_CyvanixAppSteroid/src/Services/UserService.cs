@@ -40,20 +40,6 @@ namespace Cyvanix.AppSteroid.Services
             return (Json.Deserialize(PlayerPrefs.GetString(SignUpUserListKey, "[]")) as IList) ?? new List<object>();
         }
 
-        static WebClientRequest NewRequest(string path, string token)
-        {
-            WebClientRequest request = new WebClientRequest();
-            request.Headers.Add(FAS.ReqestHeaderFieldAccept, FAS.HeaderAcceptMediaType);
-            if (token != null)
-            {
-                request.Headers.Add(FAS.HeaderSessionToken, token);
-            }
-            request.Headers.Add(FAS.HeaderApplicationId, FASConfig.Instance.appId);
-            request.Headers.Add(FAS.HeaderSDKVersion, FAS.PlatformAndroid + "/" + FAS.Version);
-            request.Url = FAS.SchemeHttps + "://" + FAS.Host + path;
-            return request;
-        }
-
         /// <summary>
         /// Logged in once the host is provisioned and the access token is still valid.
         /// </summary>
@@ -80,7 +66,7 @@ namespace Cyvanix.AppSteroid.Services
         public void SignUp(Action<Error> callback)
         {
             string password = Guid.NewGuid().ToString("N");
-            WebClientRequest request = NewRequest("/users", null);
+            WebClientRequest request = ServiceCall.NewRequest(FAS.SchemeHttps + "://" + FAS.Host + "/users", null);
             request.Body = Json.Serialize(new Dictionary<string, object> { { "name", FASConfig.Instance.defaultUserName }, { "password", password } });
             WebClientRunner.Post(request, (WebClientResponse response) =>
             {
@@ -105,7 +91,7 @@ namespace Cyvanix.AppSteroid.Services
 
         void LogIn(string userId, string password, Action<Error> callback)
         {
-            WebClientRequest request = NewRequest("/sessions", null);
+            WebClientRequest request = ServiceCall.NewRequest(FAS.SchemeHttps + "://" + FAS.Host + "/sessions", null);
             request.Body = Json.Serialize(new Dictionary<string, object> { { "user_id", userId }, { "password", password } });
             WebClientRunner.Post(request, (WebClientResponse response) =>
             {
@@ -162,56 +148,30 @@ namespace Cyvanix.AppSteroid.Services
 
         public void SendStats(uint launchCount, uint launchTime, Action<User, Error> callback)
         {
-            string body = Json.Serialize(new Dictionary<string, object> { { "launch_count", launchCount }, { "launch_time", launchTime } });
+            Dictionary<string, object> body = new Dictionary<string, object> { { "launch_count", launchCount }, { "launch_time", launchTime } };
             Send("/account/stats", body, (User user) => client.User = user, callback);
         }
 
         /// <summary>
-        /// A GET, or a PUT of body, answered by a user; in the pattern of AdvertisementService: an
-        /// invalid token is renewed first and the same call made again.
+        /// A GET, or a PUT of body, answered by a user.
         /// </summary>
-        void Send(string path, string body, Action<User> onUser, Action<User, Error> callback)
+        void Send(string path, object body, Action<User> onUser, Action<User, Error> callback)
         {
-            if (!client.AccessToken.IsValid())
+            Action<WebClientRequest, Action<WebClientResponse>> method = WebClientRunner.Get;
+            if (body != null)
             {
-                ReLogIn((Error loginError) =>
-                {
-                    if (loginError == null)
-                    {
-                        Send(path, body, onUser, callback);
-                    }
-                    else
-                    {
-                        callback(null, new Error(Error.ErrorCode.NotLogIn));
-                    }
-                });
-                return;
+                method = WebClientRunner.Put;
             }
-            WebClientRequest request = NewRequest(path, client.AccessToken.Token);
-            request.Body = body;
-            Action<WebClientResponse> answer = (WebClientResponse response) =>
+            ServiceCall.Send(client, method, path, body, (string text) =>
             {
-                if (response.Status != System.Net.WebExceptionStatus.Success)
-                {
-                    callback(null, new Error(response));
-                    return;
-                }
                 Error error;
-                User user = User.ParseJson(response.Text, out error);
+                User user = User.ParseJson(text, out error);
                 if (error == null && onUser != null)
                 {
                     onUser(user);
                 }
                 callback(user, error);
-            };
-            if (body == null)
-            {
-                WebClientRunner.Get(request, answer);
-            }
-            else
-            {
-                WebClientRunner.Put(request, answer);
-            }
+            }, (Error error) => callback(null, error));
         }
     }
 }
