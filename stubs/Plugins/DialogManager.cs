@@ -11,7 +11,6 @@ public class DialogManager : MonoBehaviour
     static DialogManager instance;
     string decideLabel = "OK";
     string cancelLabel = "Cancel";
-    int lastId;
 
     public static DialogManager Instance
     {
@@ -34,14 +33,13 @@ public class DialogManager : MonoBehaviour
         cancelLabel = cancel;
     }
 
-    public int ShowSubmitDialog(string title, string message, Action<bool> callback)
+    public void ShowSubmitDialog(string title, string message, Action<bool> callback)
     {
         GameObject dialog = AddText(transform, "Dialog", null);
         AddText(dialog.transform, "Title", title);
         AddText(dialog.transform, "Message", message);
         AddButton(dialog, "Decide", decideLabel, true, callback);
         AddButton(dialog, "Cancel", cancelLabel, false, callback);
-        return ++lastId;
     }
 
     static GameObject AddText(Transform parent, string name, string text)
