@@ -17,7 +17,6 @@ namespace Cyvanix.AppSteroid.Models
         }
 
         public string Id { get; protected set; }
-        public string AppId { get; protected set; }
         public string Title { get; protected set; }
         public Status EventStatus { get; protected set; }
 
@@ -39,10 +38,6 @@ namespace Cyvanix.AppSteroid.Models
                 if (dict.Contains("id"))
                 {
                     gameEvent.Id = (string)dict["id"];
-                }
-                if (dict.Contains("app_id"))
-                {
-                    gameEvent.AppId = (string)dict["app_id"];
                 }
                 if (dict.Contains("title"))
                 {

@@ -6,14 +6,13 @@ using Cyvanix.AppSteroid.Util;
 namespace Cyvanix.AppSteroid.Models
 {
     /// <summary>
-    /// The paging of a list answer: the page given, its size and the count over all pages.
+    /// The paging of a list answer: the page given and the count over all pages.
     /// </summary>
     public class ListMeta
     {
         public delegate T ParseDict<T>(IDictionary dict, out Error error);
 
         public uint CurrentPage { get; protected set; }
-        public uint PerPage { get; protected set; }
         public uint TotalCount { get; protected set; }
 
         public static ListMeta ParseMetaDictionary(IDictionary dict, out Error error)
@@ -24,10 +23,6 @@ namespace Cyvanix.AppSteroid.Models
                 if (dict.Contains("current_page"))
                 {
                     meta.CurrentPage = Convert.ToUInt32(dict["current_page"]);
-                }
-                if (dict.Contains("per_page"))
-                {
-                    meta.PerPage = Convert.ToUInt32(dict["per_page"]);
                 }
                 if (dict.Contains("total_count"))
                 {

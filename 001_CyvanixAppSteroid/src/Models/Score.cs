@@ -14,7 +14,6 @@ namespace Cyvanix.AppSteroid.Models
         public string Id { get; protected set; }
         public string LeaderboardId { get; protected set; }
         public string UserId { get; protected set; }
-        public string UserName { get; protected set; }
         public int Value { get; protected set; }
         public uint Rank { get; protected set; }
         public DateTime CreatedAt { get; protected set; }
@@ -45,10 +44,6 @@ namespace Cyvanix.AppSteroid.Models
                 if (dict.Contains("user_id"))
                 {
                     score.UserId = (string)dict["user_id"];
-                }
-                if (dict.Contains("user_name"))
-                {
-                    score.UserName = (string)dict["user_name"];
                 }
                 if (dict.Contains("value"))
                 {

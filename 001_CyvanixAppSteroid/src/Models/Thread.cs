@@ -10,7 +10,6 @@ namespace Cyvanix.AppSteroid.Models
     public class Thread
     {
         public string Id { get; protected set; }
-        public string AppId { get; protected set; }
         public string Title { get; protected set; }
 
         public static bool ParseJsonThreadList(string json, out IList<Thread> threads, out ListMeta meta, out Error error)
@@ -26,10 +25,6 @@ namespace Cyvanix.AppSteroid.Models
                 if (dict.Contains("id"))
                 {
                     thread.Id = (string)dict["id"];
-                }
-                if (dict.Contains("app_id"))
-                {
-                    thread.AppId = (string)dict["app_id"];
                 }
                 if (dict.Contains("title"))
                 {

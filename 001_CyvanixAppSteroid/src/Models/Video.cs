@@ -10,7 +10,6 @@ namespace Cyvanix.AppSteroid.Models
     public class Video
     {
         public string Id { get; protected set; }
-        public string AppId { get; protected set; }
         public string Title { get; protected set; }
         public string VideoUrl { get; protected set; }
 
@@ -27,10 +26,6 @@ namespace Cyvanix.AppSteroid.Models
                 if (dict.Contains("id"))
                 {
                     video.Id = (string)dict["id"];
-                }
-                if (dict.Contains("app_id"))
-                {
-                    video.AppId = (string)dict["app_id"];
                 }
                 if (dict.Contains("title"))
                 {

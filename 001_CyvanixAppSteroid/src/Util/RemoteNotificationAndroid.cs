@@ -6,12 +6,10 @@ namespace Cyvanix.AppSteroid.Util
     public class RemoteNotificationAndroid
     {
         public static string ProjectNumber { get; protected set; }
-        public static string ApiKey { get; protected set; }
 
         public static void SetIdAndApiKey(string projectNumber, string apiKey)
         {
             ProjectNumber = projectNumber;
-            ApiKey = apiKey;
         }
     }
 }
