@@ -212,12 +212,7 @@ namespace AppSteroidServer
             });
             Add("GET", "/account/stats", call => Page(call, new[] { call.User }, "stats", StatJson));
 
-            Add("GET", "/sticker_sets", call =>
-            {
-                string appId = Caller(call);
-                string userId = call.User.Id;
-                return Page(call, StickerSets.Where(s => s.AppId == appId && s.OwnerIds.Contains(userId)), "sticker_sets", s => s.Json());
-            });
+            Add("GET", "/sticker_sets", call => Page(call, OwnedStickerSets(call), "sticker_sets", s => s.Json()));
             Add("GET", "/sticker_sets/{id}", call =>
             {
                 StickerSetRecord stickerSet = OwnedStickerSets(call).FirstOrDefault(s => s.Id == call.Arg("id"));
