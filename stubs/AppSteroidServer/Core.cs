@@ -65,7 +65,7 @@ namespace AppSteroidServer
 
         public object Json()
         {
-            return new { id = Id, app_id = AppId, title = Title, status = Status, video_url = Url };
+            return new { id = Id, title = Title, status = Status, video_url = Url };
         }
     }
 

@@ -201,7 +201,6 @@ namespace AppSteroidServer
                 ["id"] = score.Id,
                 ["leaderboard_id"] = score.LeaderboardId,
                 ["user_id"] = score.UserId,
-                ["user_name"] = Users[score.UserId].Name,
                 ["value"] = score.Value,
                 ["rank"] = rank,
                 ["created_at"] = score.CreatedAt.ToString("o", CultureInfo.InvariantCulture)
