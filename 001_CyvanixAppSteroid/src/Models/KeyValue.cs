@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Globalization;
 
 namespace Cyvanix.AppSteroid.Models
@@ -20,19 +19,6 @@ namespace Cyvanix.AppSteroid.Models
             Key = key;
             Value = value;
             UpdatedAt = updatedAt;
-        }
-
-        /// <summary>
-        /// The entry as the server and the local store write it.
-        /// </summary>
-        public Dictionary<string, object> ToDictionary()
-        {
-            return new Dictionary<string, object>
-            {
-                { "key", Key },
-                { "value", Value },
-                { "updated_at", UpdatedAt.ToString("o", CultureInfo.InvariantCulture) }
-            };
         }
 
         public static KeyValue ParseKeyValueDict(IDictionary dict, out Error error)
