@@ -51,7 +51,7 @@ namespace AppSteroidServer
 
         public object ContextJson()
         {
-            return new { match_id = Id, game_context = GameContext, next_player_id = NextPlayerId, updated_count = UpdatedCount };
+            return new { game_context = GameContext, next_player_id = NextPlayerId, updated_count = UpdatedCount };
         }
     }
 

@@ -9,7 +9,6 @@ namespace Cyvanix.AppSteroid.Models
     /// </summary>
     public class GameContext
     {
-        public string MatchId { get; protected set; }
         public string Json { get; protected set; }
         public string NextPlayerId { get; protected set; }
         public uint UpdatedCount { get; protected set; }
@@ -24,10 +23,6 @@ namespace Cyvanix.AppSteroid.Models
             GameContext context = new GameContext();
             try
             {
-                if (dict.Contains("match_id"))
-                {
-                    context.MatchId = (string)dict["match_id"];
-                }
                 if (dict.Contains("game_context"))
                 {
                     context.Json = (string)dict["game_context"];

@@ -9,7 +9,6 @@ namespace Cyvanix.AppSteroid.Models
     public class User
     {
         public string Id { get; protected set; }
-        public string Name { get; protected set; }
         public uint LaunchCount { get; protected set; }
         public uint LaunchTime { get; protected set; }
 
@@ -26,10 +25,6 @@ namespace Cyvanix.AppSteroid.Models
                 if (dict.Contains("id"))
                 {
                     user.Id = (string)dict["id"];
-                }
-                if (dict.Contains("name"))
-                {
-                    user.Name = (string)dict["name"];
                 }
                 if (dict.Contains("launch_count"))
                 {
