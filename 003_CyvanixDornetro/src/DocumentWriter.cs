@@ -37,7 +37,7 @@ namespace Cyvanix.Dornetro
             var output = UserBinaryBuffer ? new MemoryStream() : null;
             binary = output == null ? null : new BinaryWriter(output);
             var xmlDocument = new XmlDocument();
-            WriteObject(Append(xmlDocument, "Document"), document);
+            WriteObject(xmlDocument.AppendChild("Document"), document);
             using (var writer = XmlWriter.Create(xml, new XmlWriterSettings { Encoding = new UTF8Encoding(false), OmitXmlDeclaration = !UseXmlDeclaration, Indent = true }))
             {
                 xmlDocument.Save(writer);
@@ -48,17 +48,12 @@ namespace Cyvanix.Dornetro
 
         public static void Write(XmlElement parent, FolderQuery folder)
         {
-            new DocumentWriter().WriteObject(Append(parent, "Folder"), folder);
+            new DocumentWriter().WriteObject(parent.AppendChild("Folder"), folder);
         }
 
         public void Dispose()
         {
             // Nothing is held between writes: the buffer returned by Write belongs to the caller.
-        }
-
-        static XmlElement Append(XmlNode parent, string name)
-        {
-            return (XmlElement)parent.AppendChild((parent.OwnerDocument ?? (XmlDocument)parent).CreateElement(name));
         }
 
         void WriteObject(XmlElement element, object value)
@@ -72,7 +67,7 @@ namespace Cyvanix.Dornetro
                 if (IsScalar(TypeOf(member)))
                     element.SetAttribute(member.Name, ToText(item));
                 else
-                    WriteValue(Append(element, member.Name), item, TypeOf(member));
+                    WriteValue(element.AppendChild(member.Name), item, TypeOf(member));
             }
             path.Remove(value);
         }
@@ -98,10 +93,10 @@ namespace Cyvanix.Dornetro
             {
                 if (i == null)
                 {
-                    Append(element, "Null");
+                    element.AppendChild("Null");
                     continue;
                 }
-                var child = Append(element, NameOf(i.GetType()));
+                var child = element.AppendChild(NameOf(i.GetType()));
                 if (IsScalar(i.GetType())) child.InnerText = ToText(i);
                 else WriteValue(child, i, i.GetType());
             }
@@ -147,7 +142,7 @@ namespace Cyvanix.Dornetro
             layouts.ForEach(i => i.Stride = stride);
             var saved = binary;
             binary = null;
-            WriteValue(Append(element, "Layouts"), layouts, typeof(List<Layout>));
+            WriteValue(element.AppendChild("Layouts"), layouts, typeof(List<Layout>));
             binary = saved;
         }
 
