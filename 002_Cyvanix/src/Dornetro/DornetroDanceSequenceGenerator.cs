@@ -62,9 +62,15 @@ namespace Cyvanix.Dornetro
             try
             {
                 stopWatch.Start();
-                // The awaiter carries {awaiter.Cancel()}'s request into Generate, which answers it
-                // through cancelAccepted; isCompleted must not be set just to stop the work.
-                var result = generator.Generate("Random", awaiter);
+                var result = generator.Generate(
+                            name: "Random"
+                            // 処理中の {awaiter.Cancel()} によるキャンセル処理対応用の引数
+                            // ラムダ式の引数内で評価され実行される想定
+                            // 実装は引数の中身を使って {SequenceAwaiter.IsCanceled} プロパティの値を制御する
+                            // {IMediaAwaiter.Cancel()} は非同期処理の完了を待機しないので、
+                            // 実行されなくするがためだけに {awaiter.isCompleted} を {true} にしてはならない
+                            , awaiter: awaiter
+                            );
                 stopWatch.Stop();
 
                 awaiter.result = new ResultSequence { Sequence = result, CompulationTime = stopWatch.Elapsed };
