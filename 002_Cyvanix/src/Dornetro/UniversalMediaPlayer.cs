@@ -81,11 +81,6 @@ namespace Cyvanix.Dornetro
 
         private FavoriteMediaPlayer Favorites { get { return Players.OfType<FavoriteMediaPlayer>().FirstOrDefault(); } }
 
-        private static void Raise(Action e)
-        {
-            if (e != null) e();
-        }
-
         private void Start()
         {
             ListFolder();
@@ -99,7 +94,7 @@ namespace Cyvanix.Dornetro
                 listing = null;
                 Playlist.Items = items;
                 Playlist.CurrentIndex = items.IndexOf(CurrentItem);
-                Raise(PlaylistChanged);
+                PlaylistChanged._(i => i.Invoke());
                 if (PlayOnStart && CurrentItem == null)
                 {
                     PlayOnStart = false;
@@ -112,7 +107,7 @@ namespace Cyvanix.Dornetro
             {
                 CurrentItem.CurrentDanceSetting = preprocess.GetResult();
                 preprocess = null;
-                Raise(PreprocessChanged);
+                PreprocessChanged._(i => i.Invoke());
                 if (playAfterPreprocess) Play();
             }
         }
@@ -172,7 +167,7 @@ namespace Cyvanix.Dornetro
             CurrentPlayer.Open(item);
             playAfterPreprocess = play;
             preprocess = CurrentPlayer.EvaluateDanceSetting();
-            Raise(PreprocessChanged);
+            PreprocessChanged._(i => i.Invoke());
         }
 
         private void CloseTrack()
@@ -181,19 +176,19 @@ namespace Cyvanix.Dornetro
             playing = false;
             CurrentItem = null;
             if (CurrentPlayer != null) CurrentPlayer.Close();
-            Raise(CaptionChanged);
+            CaptionChanged._(i => i.Invoke());
         }
 
         private void OnPlayerCaptionChanged()
         {
-            Raise(CaptionChanged);
+            CaptionChanged._(i => i.Invoke());
         }
 
         private void OnPlayerStateChanged()
         {
             var ended = playing && CurrentPlayer.State == MediaPlayerState.Stopped;
             if (ended) playing = false;
-            Raise(StateChanged);
+            StateChanged._(i => i.Invoke());
             if (ended) MoveTrack(1, true, true);
         }
 
@@ -246,7 +241,7 @@ namespace Cyvanix.Dornetro
             if (preprocess == null) return;
             preprocess.Cancel();
             preprocess = null;
-            Raise(PreprocessChanged);
+            PreprocessChanged._(i => i.Invoke());
         }
 
         public bool IsFavored(IMediaItem item)
