@@ -35,7 +35,7 @@ namespace Cyvanix.Dornetro
         {
             Quaternion rotation;
             QuaternionHelper.CreateFromRotationMatrix(ref matrix, out rotation);
-            return CreateFromRotationPosition(rotation, new Vector3(matrix.m30, matrix.m31, matrix.m32));
+            return CreateFromRotationPosition(rotation, matrix.Translation());
         }
 
         /// <summary>
@@ -88,7 +88,7 @@ namespace Cyvanix.Dornetro
         /// <summary>
         /// The translation, 2·Dual·conjugate(Real).
         /// </summary>
-        static Vector3 Translation(ref DualQuaternion value)
+        internal static Vector3 Translation(ref DualQuaternion value)
         {
             var t = Product(value.Dual, new Quaternion(-value.Real.x, -value.Real.y, -value.Real.z, value.Real.w));
             return new Vector3(t.x * 2, t.y * 2, t.z * 2);

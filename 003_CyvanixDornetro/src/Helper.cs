@@ -135,16 +135,12 @@ namespace Cyvanix.Dornetro
         public static void CreateMatrixFromDualQuaternion(ref DualQuaternion value, out Matrix4x4 result)
         {
             var q = value.Real;
-            var d = value.Dual;
-            // Translation is 2·Dual·conjugate(Real).
-            var tx = 2f * (-d.w * q.x + d.x * q.w - d.y * q.z + d.z * q.y);
-            var ty = 2f * (-d.w * q.y + d.x * q.z + d.y * q.w - d.z * q.x);
-            var tz = 2f * (-d.w * q.z - d.x * q.y + d.y * q.x + d.z * q.w);
+            var t = DualQuaternion.Translation(ref value);
             result = CreateMatrix(
                 1f - 2f * (q.y * q.y + q.z * q.z), 2f * (q.x * q.y + q.z * q.w), 2f * (q.x * q.z - q.y * q.w), 0,
                 2f * (q.x * q.y - q.z * q.w), 1f - 2f * (q.x * q.x + q.z * q.z), 2f * (q.y * q.z + q.x * q.w), 0,
                 2f * (q.x * q.z + q.y * q.w), 2f * (q.y * q.z - q.x * q.w), 1f - 2f * (q.x * q.x + q.y * q.y), 0,
-                tx, ty, tz, 1);
+                t.x, t.y, t.z, 1);
         }
 
         /// <summary>
