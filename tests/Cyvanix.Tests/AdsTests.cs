@@ -21,7 +21,7 @@ namespace Cyvanix.Tests
     {
         static void Start(RuntimePlatform platform = RuntimePlatform.Android)
         {
-            Host.Reset(MediaTests.Assets, Directory.CreateTempSubdirectory("cyvanix-ads").FullName);
+            Host.Reset(Path.Combine(Program.FindRoot(), "Assets"), Play.NewState());
             Host.Platform = platform;
             InMobiAndroid.Reset();
             Advertisement.Reset();
@@ -86,55 +86,44 @@ namespace Cyvanix.Tests
                 avatar.ListView.LockedItemReaction = inMobi;
             });
             Application.LoadLevel("Main");
-            Frames(2);
-            Tap(Host.Find("Canvas/GenderSelector/Selector/Male"));
-            foreach (var name in new[] { "Home", "Hair" }) Tap(Item(avatar, name).gameObject);
+            Play.Frames(2);
+            Play.Tap(Host.Find("Canvas/GenderSelector/Selector/Male"));
+            foreach (var name in new[] { "Home", "Hair" }) Play.Tap(Item(avatar, name).gameObject);
             var launcher = inMobi.GetComponent<InterstitialLauncherWithInMobi>();
 
             InMobiAndroid.LoadError = IMErrorCode.NO_FILL;
-            Tap(Item(avatar, "Male Long Hair").gameObject);
+            Play.Tap(Item(avatar, "Male Long Hair").gameObject);
             Assert.True(Item(avatar, "Male Long Hair").Locked);
             Assert.Equal(IMErrorCode.NO_FILL, launcher.LastError);
             Assert.False(launcher.Loading);
 
             InMobiAndroid.LoadError = null;
-            Tap(Item(avatar, "Male Long Hair").gameObject);
+            Play.Tap(Item(avatar, "Male Long Hair").gameObject);
             Assert.Equal(1, InMobiAndroid.InterstitialsShown);
             Assert.True(Item(avatar, "Male Long Hair").Locked);
 
             InMobiAndroid.LeaveApplicationOnShow = true;
-            Tap(Item(avatar, "Male Long Hair").gameObject);
+            Play.Tap(Item(avatar, "Male Long Hair").gameObject);
             Assert.Equal(2, InMobiAndroid.InterstitialsShown);
             Assert.False(Item(avatar, "Male Long Hair").Locked);
 
             avatar.ListView.LockedItemReaction = Host.Find("Ads/UnityAds").GetComponent<DanceAndMusicLockedItemReactionByUnityAds>();
-            Tap(Host.Find("Canvas/Wardrobe/Expanded/Back"));
-            Tap(Item(avatar, "Options").gameObject);
+            Play.Tap(Host.Find("Canvas/Wardrobe/Expanded/Back"));
+            Play.Tap(Item(avatar, "Options").gameObject);
             var glasses = Item(avatar, "Glasses");
             Assert.True(glasses.Locked);
             Advertisement.NextResult = ShowResult.Skipped;
-            Tap(glasses.gameObject);
+            Play.Tap(glasses.gameObject);
             Assert.Equal(1, Advertisement.Shown);
             Assert.True(Item(avatar, "Glasses").Locked);
             Advertisement.NextResult = ShowResult.Finished;
-            Tap(Item(avatar, "Glasses").gameObject);
+            Play.Tap(Item(avatar, "Glasses").gameObject);
             Assert.False(Item(avatar, "Glasses").Locked);
         }
 
         static AspectButton Item(AvatarParts avatar, string name)
         {
             return avatar.ListView.Buttons.Single(i => i.Link != null && i.Link.Name == name);
-        }
-
-        static void Frames(int count)
-        {
-            for (var i = 0; i < count; i++) Host.Step(1f / 30);
-        }
-
-        static void Tap(GameObject target)
-        {
-            ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-            Frames(5);
         }
 
         // The twirl and vortex effects hand their angle, centre and radius to the distortion when the camera renders.

@@ -21,9 +21,7 @@ namespace Cyvanix.Tests
     {
         static string Repository(string kind)
         {
-            var dir = AppContext.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(dir, "Assets", "Dornetro", "Repository"))) dir = Path.GetDirectoryName(dir);
-            return Path.Combine(dir, "Assets", "Dornetro", "Repository", kind);
+            return Path.Combine(Program.FindRoot(), "Assets", "Dornetro", "Repository", kind);
         }
 
         /// <summary>
@@ -285,7 +283,7 @@ namespace Cyvanix.Tests
         {
             // The avatar of the Player's "Main" scene, with an automaton that stands idle and walks while Movement is up.
             var root = Program.FindRoot();
-            Host.Reset(Path.Combine(root, "Assets"), Directory.CreateTempSubdirectory("cyvanix-animation").FullName);
+            Host.Reset(Path.Combine(root, "Assets"), Play.NewState());
             Program.ExportPagedAssets(root);
             AvatarParts parts = null;
             DornetroAutomaton automaton = null;
@@ -341,7 +339,7 @@ namespace Cyvanix.Tests
             // The avatar of the Player's "Main" scene with the dance parts: the automaton's states hold every sample
             // animation, which the generator takes as its library once the avatar and the animations are loaded.
             var root = Program.FindRoot();
-            Host.Reset(Path.Combine(root, "Assets"), Directory.CreateTempSubdirectory("cyvanix-animation").FullName);
+            Host.Reset(Path.Combine(root, "Assets"), Play.NewState());
             Program.ExportPagedAssets(root);
             AvatarParts parts = null;
             DornetroAutomaton automaton = null;

@@ -18,23 +18,11 @@ namespace Cyvanix.Tests
     [Collection("Unity")]
     public class AppSteroidTests
     {
-        static readonly string Root = FindRoot();
-
-        static string FindRoot()
-        {
-            string dir = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "Cyvanix.slnx")))
-            {
-                dir = Path.GetDirectoryName(dir);
-            }
-            return dir;
-        }
-
         // A fresh Unity, a fresh SDK (its statics outlive a scene) and, unless given, a fresh server; the scene's
         // AppSteroid object is built as in "Main".
         internal static Server StartSdk(string stateFolder = null, Server server = null, Action<FASConfig> settings = null)
         {
-            Host.Reset(Path.Combine(Root, "Assets"), stateFolder ?? Directory.CreateTempSubdirectory("appsteroid").FullName);
+            Host.Reset(Path.Combine(Program.FindRoot(), "Assets"), stateFolder ?? Play.NewState());
             typeof(FAS).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             typeof(FAS).GetProperty("Initialized").SetValue(null, false);
             FASConfig.Instance = null;
@@ -53,38 +41,11 @@ namespace Cyvanix.Tests
             return server ?? installed;
         }
 
-        internal static void StepUntil(Func<bool> done)
-        {
-            for (int frame = 0; frame < 1000 && !done(); frame++)
-            {
-                Host.Step(0.1f);
-            }
-            Assert.True(done());
-        }
-
-        static (T, Error) Call<T>(Action<Action<T, Error>> call)
-        {
-            (T, Error) result = default;
-            bool answered = false;
-            call((item, error) => { result = (item, error); answered = true; });
-            StepUntil(() => answered);
-            return result;
-        }
-
-        static (IList<T>, ListMeta, Error) List<T>(Action<Action<IList<T>, ListMeta, Error>> call)
-        {
-            (IList<T>, ListMeta, Error) result = default;
-            bool answered = false;
-            call((items, meta, error) => { result = (items, meta, error); answered = true; });
-            StepUntil(() => answered);
-            return result;
-        }
-
         [Fact]
         public void SdkProvisionsItsHostAndSignsTheDeviceIn()
         {
             Server server = StartSdk();
-            StepUntil(FASUser.IsLoggedIn);
+            Play.Until(FASUser.IsLoggedIn);
 
             Assert.Equal(server.ApiHost, FAS.Host);
             Assert.Equal(server.VideoUploadHost, FAS.VideoUploadHost);
@@ -115,28 +76,28 @@ namespace Cyvanix.Tests
         {
             string state = Directory.CreateTempSubdirectory("appsteroid").FullName;
             Server server = StartSdk(state);
-            StepUntil(FASUser.IsLoggedIn);
+            Play.Until(FASUser.IsLoggedIn);
             string userId = FAS.CurrentUser.Id;
             server.Apps.Add(new AppSteroidServer.AppRecord { Id = "other-app", Title = "Other" });
 
             PlayerPrefs.DeleteKey("ExpiresAt");
             server.Log.Clear();
             StartSdk(state, server);
-            StepUntil(FASUser.IsLoggedIn);
+            Play.Until(FASUser.IsLoggedIn);
             Assert.Equal(userId, FAS.CurrentUser.Id);
             Assert.DoesNotContain("POST /users", server.Log);
 
             // The stored app id (encrypted with itself) no longer decrypts: the sign-up list is wiped.
             PlayerPrefs.DeleteKey("ExpiresAt");
             StartSdk(state, server, s => s.appId = "other-app");
-            StepUntil(FASUser.IsLoggedIn);
+            Play.Until(FASUser.IsLoggedIn);
             Assert.NotEqual(userId, FAS.CurrentUser.Id);
 
             // Another server (another host): the session is dropped, and as it does not know the device's user,
             // a new one is signed up.
             Server fresh = StartSdk(state, null, s => s.appId = "other-app");
             fresh.Apps.Add(new AppSteroidServer.AppRecord { Id = "other-app", Title = "Other" });
-            StepUntil(FASUser.IsLoggedIn);
+            Play.Until(FASUser.IsLoggedIn);
             Assert.Equal(new[] { "POST /sessions", "POST /users", "POST /sessions" }, fresh.Log.Where(l => l.StartsWith("POST")));
         }
 
@@ -144,13 +105,13 @@ namespace Cyvanix.Tests
         public void LaunchCountAndPlayTimeReachTheServerWithOfficialUserAndPreference()
         {
             Server server = StartSdk();
-            StepUntil(() => FAS.OfficialUser != null && server.Users.Values.Any(u => u.LaunchCount == 1));
+            Play.Until(() => FAS.OfficialUser != null && server.Users.Values.Any(u => u.LaunchCount == 1));
 
             AppSteroidServer.UserRecord user = server.Users[FAS.CurrentUser.Id];
             Assert.Equal(1, user.LaunchCount);
             Assert.InRange(user.LaunchTime, 1, 10);
             Assert.Equal(server.OfficialUser.Id, FAS.OfficialUser.Id);
-            StepUntil(() => FAS.AppPreference.DefaultUserName != null);
+            Play.Until(() => FAS.AppPreference.DefaultUserName != null);
             Assert.Equal("Dancer", FAS.AppPreference.DefaultUserName);
             Assert.Equal("Dancer", FASConfig.Instance.defaultUserName);
         }
@@ -159,11 +120,11 @@ namespace Cyvanix.Tests
         public void ExpiredTokenIsRenewedAndTheCallRetried()
         {
             Server server = StartSdk();
-            StepUntil(FASUser.IsLoggedIn);
+            Play.Until(FASUser.IsLoggedIn);
             PlayerPrefs.SetString("ExpiresAt", "0");
             server.Log.Clear();
 
-            (App app, Error error) = Call<App>(cb => FASApps.GetApp(AppSteroidScene.AppId, cb));
+            (App app, Error error) = Sdk.Call<App>(cb => FASApps.GetApp(AppSteroidScene.AppId, cb));
             Assert.Null(error);
             Assert.Equal("Dance and Music", app.Title);
             Assert.Equal(new[] { "POST /sessions", "GET /apps/" + AppSteroidScene.AppId }, server.Log);
@@ -171,7 +132,7 @@ namespace Cyvanix.Tests
             // A refused log-in reports NotLogIn with an empty list.
             PlayerPrefs.SetString("ExpiresAt", "0");
             server.Users[FAS.CurrentUser.Id].Password = "changed";
-            (IList<App> apps, ListMeta meta, Error refused) = List<App>(cb => FASAdvertisement.GetAppList(10, cb));
+            (IList<App> apps, ListMeta meta, Error refused) = Sdk.List<App>(cb => FASAdvertisement.GetAppList(10, cb));
             Assert.Empty(apps);
             Assert.Equal(Error.ErrorCode.NotLogIn, refused.Code);
         }
@@ -188,28 +149,28 @@ namespace Cyvanix.Tests
                 server.Videos.Add(new AppSteroidServer.ContentRecord { Id = "v" + i, AppId = owners[i], Title = i == 0 ? "Salsa lesson" : "Tango " + i, Url = "https://video/" + i });
                 server.Events.Add(new AppSteroidServer.ContentRecord { Id = "e" + i, AppId = owners[i], Title = "Event " + i, Status = i == 0 ? "open" : "closed" });
             }
-            StepUntil(FASUser.IsLoggedIn);
+            Play.Until(FASUser.IsLoggedIn);
 
-            var apps = List<App>(cb => FASAdvertisement.GetAppList(10, cb));
+            var apps = Sdk.List<App>(cb => FASAdvertisement.GetAppList(10, cb));
             Assert.Null(apps.Item3);
             App other = Assert.Single(apps.Item1);
             Assert.Equal("Beat Box", other.Title);
             Assert.Equal("Music", other.GameGenres.Single().Name);
             Assert.Equal("Studio Nine", other.GameDeveloper.Name);
-            Assert.Equal("t2", Assert.Single(List<AppSteroid.Models.Thread>(cb => FASAdvertisement.GetThreadList(10, cb)).Item1).Id);
-            Assert.Equal("v2", Assert.Single(List<Video>(cb => FASAdvertisement.GetVideoList(10, cb)).Item1).Id);
-            Assert.Equal("e2", Assert.Single(List<GameEvent>(cb => FASAdvertisement.GetEventList(10, cb)).Item1).Id);
+            Assert.Equal("t2", Assert.Single(Sdk.List<AppSteroid.Models.Thread>(cb => FASAdvertisement.GetThreadList(10, cb)).Item1).Id);
+            Assert.Equal("v2", Assert.Single(Sdk.List<Video>(cb => FASAdvertisement.GetVideoList(10, cb)).Item1).Id);
+            Assert.Equal("e2", Assert.Single(Sdk.List<GameEvent>(cb => FASAdvertisement.GetEventList(10, cb)).Item1).Id);
 
-            var threads = List<AppSteroid.Models.Thread>(cb => FASApps.GetThreadList(1, null, AppSteroidScene.AppId, cb));
+            var threads = Sdk.List<AppSteroid.Models.Thread>(cb => FASApps.GetThreadList(1, null, AppSteroidScene.AppId, cb));
             Assert.Equal(new[] { "Thread 0", "Thread 1" }, threads.Item1.Select(t => t.Title));
-            var videos = List<Video>(cb => FASApps.GetVideoList(AppSteroidScene.AppId, 1, null, "Salsa", cb));
+            var videos = Sdk.List<Video>(cb => FASApps.GetVideoList(AppSteroidScene.AppId, 1, null, "Salsa", cb));
             Assert.Equal("https://video/0", Assert.Single(videos.Item1).VideoUrl);
-            var events = List<GameEvent>(cb => FASApps.GetEventList(2, 1, AppSteroidScene.AppId, cb));
+            var events = Sdk.List<GameEvent>(cb => FASApps.GetEventList(2, 1, AppSteroidScene.AppId, cb));
             Assert.Equal(GameEvent.Status.Closed, Assert.Single(events.Item1).EventStatus);
             Assert.Equal(2u, events.Item2.TotalCount);
             Assert.Equal(2u, events.Item2.CurrentPage);
 
-            (App missing, Error error) = Call<App>(cb => FASApps.GetApp("no-such-app", cb));
+            (App missing, Error error) = Sdk.Call<App>(cb => FASApps.GetApp("no-such-app", cb));
             Assert.Null(missing);
             Assert.Equal(Error.ErrorCode.ServerError, error.Code);
             Assert.Equal(404, error.StatusCode);
@@ -237,7 +198,7 @@ namespace Cyvanix.Tests
         public void TappedDirectMessageShowsItsDialogOnceAndNotInTheCommunityGui()
         {
             Server server = StartSdk();
-            StepUntil(FASUser.IsLoggedIn);
+            Play.Until(FASUser.IsLoggedIn);
 
             FASEvent.TapDirectMessageCreated("{\"id\":\"dm1\",\"subject\":\"Hello\",\"text\":\"Welcome to the floor\"}");
             FASEvent.TapDirectMessageCreated("{\"id\":\"dm1\",\"subject\":\"Hello\",\"text\":\"Welcome to the floor\"}");
@@ -254,7 +215,7 @@ namespace Cyvanix.Tests
             server.DirectMessages.Add(new AppSteroidServer.DirectMessageRecord { Id = "dm3", AppId = AppSteroidScene.AppId, UserId = FAS.CurrentUser.Id, Subject = "Stored", Text = "From the server" });
             Host.Platform = RuntimePlatform.IPhonePlayer;
             FASEvent.TapDirectMessageCreated("{\"id\":\"dm3\"}");
-            StepUntil(() => Host.Find("DialogManager/Dialog") != null);
+            Play.Until(() => Host.Find("DialogManager/Dialog") != null);
             Assert.Equal("From the server", Host.Find("DialogManager/Dialog/Message").GetComponent<Text>().text);
             Host.Find("DialogManager/Dialog/Cancel").GetComponent<Button>().onClick.Invoke();
             Host.Platform = RuntimePlatform.Android;
@@ -270,7 +231,7 @@ namespace Cyvanix.Tests
         public void LoaderOpensTheCommunityGuiWithItsModesAndReturnScene()
         {
             StartSdk();
-            StepUntil(FASUser.IsLoggedIn);
+            Play.Until(FASUser.IsLoggedIn);
             FASLoader loader = Host.Find("AppSteroid").GetComponent<FASLoader>();
             loader.LeaderboardsEnabled = true;
             loader.MyProfileEnabled = false;

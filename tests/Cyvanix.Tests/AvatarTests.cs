@@ -25,7 +25,7 @@ namespace Cyvanix.Tests
         static readonly Guid FemaleLongHair = new Guid("03a68749-ffa2-184b-328d-858f2757deb7");
         static readonly Guid MaleLongHair = new Guid("dab9b2a3-1b02-1dbb-ece0-828c2bfeb988");
 
-        readonly string state = Path.Combine(Path.GetTempPath(), "cyvanix-avatar-" + Guid.NewGuid().ToString("N"));
+        readonly string state = Play.NewState();
         AvatarParts parts;
 
         public void Dispose()
@@ -45,18 +45,7 @@ namespace Cyvanix.Tests
                 parts = Scenes.BuildAvatar(Scenes.Create("Canvas", null, typeof(RectTransform), typeof(Canvas)).transform);
             });
             Application.LoadLevel("Avatar");
-            Frames(2);
-        }
-
-        static void Frames(int count)
-        {
-            for (var i = 0; i < count; i++) Host.Step(1f / 30);
-        }
-
-        static void Click(GameObject go)
-        {
-            ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-            Frames(5);
+            Play.Frames(2);
         }
 
         AspectButton[] Buttons => parts.ListView.Buttons;
@@ -73,7 +62,7 @@ namespace Cyvanix.Tests
             Document updated = null;
             parts.Document.DocumentUpdated += () => updated = parts.Document.IntegratedModelDocument;
 
-            Click(Host.Find("Canvas/GenderSelector/Selector/Female"));
+            Play.Tap(Host.Find("Canvas/GenderSelector/Selector/Female"));
 
             Assert.False(Host.Find("Canvas/GenderSelector/Selector").activeSelf);
             Assert.True(parts.GenderSelector.AvatarCreated);
@@ -91,7 +80,7 @@ namespace Cyvanix.Tests
         public void WardrobeBrowsesEquipsGoesBackAndMarksItsButtons()
         {
             Start();
-            Click(Host.Find("Canvas/GenderSelector/Selector/Female"));
+            Play.Tap(Host.Find("Canvas/GenderSelector/Selector/Female"));
             Assert.True(Host.Find("Canvas/Wardrobe/Expanded").activeSelf);
             Assert.Equal(new[] { "Favorites", "Male's default", "Female's default", "Random", "Home" }, Buttons.Select(i => i.Link.Name));
 
@@ -103,7 +92,7 @@ namespace Cyvanix.Tests
             Assert.True(Button("Female Short Hair").Selected);
             Assert.False(Button("Female Long Hair").Locked);
             Assert.Equal("Female Short Hair", Host.Find("Canvas/Wardrobe/Expanded/Inspector/Name").GetComponent<Text>().text);
-            Frames(10);
+            Play.Frames(10);
             Assert.All(Buttons, i => Assert.NotNull(i.ThumbnailImage.sprite));
 
             Open("Female Long Hair");
@@ -112,30 +101,30 @@ namespace Cyvanix.Tests
             Assert.True(Button("Female Long Hair").Equipped);
             Assert.False(Button("Female Short Hair").Equipped);
 
-            Click(Host.Find("Canvas/Wardrobe/Expanded/Back"));
+            Play.Tap(Host.Find("Canvas/Wardrobe/Expanded/Back"));
             Open("Options");
             Assert.True(Button("Glasses").Locked);
             Assert.False(Button("Glasses").LockableButton.interactable);
-            Click(Host.Find("Canvas/Wardrobe/Expanded/Back"));
+            Play.Tap(Host.Find("Canvas/Wardrobe/Expanded/Back"));
             Assert.Equal("Hair", Buttons[0].Link.Name);
-            Click(Host.Find("Canvas/Wardrobe/Expanded/Close"));
+            Play.Tap(Host.Find("Canvas/Wardrobe/Expanded/Close"));
             Assert.False(Host.Find("Canvas/Wardrobe/Expanded").activeSelf);
             Assert.True(Host.Find("Canvas/Wardrobe/Foldout").activeSelf);
-            Click(Host.Find("Canvas/Wardrobe/Foldout/Open"));
+            Play.Tap(Host.Find("Canvas/Wardrobe/Foldout/Open"));
             Assert.True(Host.Find("Canvas/Wardrobe/Expanded").activeSelf);
             Assert.Equal("Favorites", Buttons[0].Link.Name);
         }
 
         void Open(params string[] names)
         {
-            foreach (var name in names) Click(Button(name).gameObject);
+            foreach (var name in names) Play.Tap(Button(name).gameObject);
         }
 
         [Fact]
         public void LookAndFavouritesAreKeptAcrossARestart()
         {
             Start();
-            Click(Host.Find("Canvas/GenderSelector/Selector/Male"));
+            Play.Tap(Host.Find("Canvas/GenderSelector/Selector/Male"));
             var male = Worn;
             Open("Favorites", "Register as a favorite", "Register to the fave 1");
             var favorite = parts.AvatarAspect.GetComponent<AspectFavorites>().Aspects[0];
@@ -143,13 +132,13 @@ namespace Cyvanix.Tests
             Assert.Equal("RegisteredFavorite", Button("Register to the fave 1").ThumbnailImage.sprite.name);
 
             parts.ListView.ResetToDefaultFemale();
-            Frames(2);
+            Play.Frames(2);
             Assert.Contains(FemaleBody, Worn);
             Open("Favorites", "Apply a favorite", "Apply the fave 1");
             Assert.Equal(male, Worn);
             Assert.Equal(Gender.Male, parts.AvatarAspect.Gender);
             parts.ListView.ResetToDefaultFemale();
-            Frames(2);
+            Play.Frames(2);
 
             Start();
             Assert.False(Host.Find("Canvas/GenderSelector/Selector").activeSelf);
@@ -168,13 +157,13 @@ namespace Cyvanix.Tests
         public void LockedItemIsUnlockedByTheReactionAndStaysUnlocked()
         {
             Start();
-            Click(Host.Find("Canvas/GenderSelector/Selector/Male"));
+            Play.Tap(Host.Find("Canvas/GenderSelector/Selector/Male"));
             Open("Home", "Hair");
             Assert.True(Button("Male Long Hair").Locked);
-            Click(Button("Male Long Hair").gameObject);
+            Play.Tap(Button("Male Long Hair").gameObject);
             Assert.False(Button("Male Long Hair").Locked);
             Assert.DoesNotContain(MaleLongHair, Worn);
-            Click(Button("Male Long Hair").gameObject);
+            Play.Tap(Button("Male Long Hair").gameObject);
             Assert.Contains(MaleLongHair, Worn);
 
             Start();
@@ -188,12 +177,12 @@ namespace Cyvanix.Tests
         public void RandomOutfitLeavesLockedItemsOut()
         {
             Start();
-            Click(Host.Find("Canvas/GenderSelector/Selector/Male"));
+            Play.Tap(Host.Find("Canvas/GenderSelector/Selector/Male"));
             parts.ListView.Random = new System.Random(3);
             var locked = Scenes.AvatarLockedItems.Select(i => new Guid(i));
             for (var i = 0; i < 8; i++)
             {
-                Click(Button("Random").gameObject);
+                Play.Tap(Button("Random").gameObject);
                 Assert.Contains(MaleBody, Worn);
                 Assert.Empty(Worn.Intersect(locked));
                 Assert.Equal(parts.Document.IntegratedModelDocument.Models.Count, parts.Document.transform.childCount);
@@ -205,12 +194,12 @@ namespace Cyvanix.Tests
         public void FollowerTakesTheLeadersGender()
         {
             Start();
-            Click(Host.Find("Canvas/GenderSelector/Selector/Female"));
+            Play.Tap(Host.Find("Canvas/GenderSelector/Selector/Female"));
             var follower = parts.Follower.AvatarAspect;
             Assert.Equal(Gender.Female, follower.Gender);
             Assert.Contains(FemaleBody, follower.Aspect.Models.Select(i => i.Id));
 
-            Click(Button("Male's default").gameObject);
+            Play.Tap(Button("Male's default").gameObject);
             Assert.Equal(Gender.Male, follower.Gender);
             Assert.Contains(MaleBody, follower.Aspect.Models.Select(i => i.Id));
             Assert.DoesNotContain(FemaleBody, follower.Aspect.Models.Select(i => i.Id));
@@ -230,7 +219,7 @@ namespace Cyvanix.Tests
 
             ExecuteEvents.Execute(Button("Male's default").gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
             Assert.True(busy.activeSelf);
-            Frames(5);
+            Play.Frames(5);
 
             Assert.Equal(new[] { true, true }, shown);
             Assert.False(busy.activeSelf);
@@ -246,7 +235,7 @@ namespace Cyvanix.Tests
             var first = parts.Document.IntegratedModelDocument;
 
             parts.AvatarAspect.Apply(Aspect(MaleBody, MaleBody, MaleShortHair));
-            Frames(1);
+            Play.Frames(1);
             var vertices = parts.Document.IntegratedModelDocument.Models[0].Vertices.Count;
             Assert.NotSame(first, parts.Document.IntegratedModelDocument);
             Assert.True(vertices > first.Models[0].Vertices.Count);
@@ -264,7 +253,7 @@ namespace Cyvanix.Tests
             aspect.Gender = Gender.Female;
             go.AddComponent<AspectChangeIfEmptyOnStart>().AvatarAspect = aspect;
             go.SetActive(true);
-            Frames(1);
+            Play.Frames(1);
             Assert.Contains(FemaleBody, aspect.Aspect.Models.Select(i => i.Id));
         }
 
@@ -272,13 +261,13 @@ namespace Cyvanix.Tests
         public void SelectingAButtonScrollsItIntoView()
         {
             Start();
-            Click(Host.Find("Canvas/GenderSelector/Selector/Male"));
+            Play.Tap(Host.Find("Canvas/GenderSelector/Selector/Male"));
             Open("Home");
             var scroll = Host.Find("Canvas/Wardrobe/Expanded/Scroll").GetComponent<ScrollRect>();
             Assert.Equal(0f, scroll.horizontalNormalizedPosition, 3);
             var options = Button("Options");
             ExecuteEvents.Execute(options.gameObject, new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Right }, ExecuteEvents.pointerClickHandler);
-            Frames(1);
+            Play.Frames(1);
             Assert.True(options.Selected);
             Assert.Equal(1f, scroll.horizontalNormalizedPosition, 3);
             var view = (RectTransform)scroll.transform;
@@ -297,8 +286,8 @@ namespace Cyvanix.Tests
             physics.Joints = new List<Cyvanix.Dornetro.Joint> { new Cyvanix.Dornetro.Joint { Name = "Neck", BodyA = "Spine", BodyB = "Head", LowTwist = limit, HighTwist = limit, Swing1 = limit, Swing2 = limit } };
             parts.Document.Physics = physics;
 
-            Click(Host.Find("Canvas/GenderSelector/Selector/Male"));
-            Click(Button("Female's default").gameObject);
+            Play.Tap(Host.Find("Canvas/GenderSelector/Selector/Male"));
+            Play.Tap(Button("Female's default").gameObject);
 
             var joint = parts.Document.GetComponentInChildren<DornetroJoint>();
             Assert.Single(parts.Document.GetComponentsInChildren<DornetroJoint>());

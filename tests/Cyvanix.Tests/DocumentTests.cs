@@ -19,16 +19,11 @@ namespace Cyvanix.Tests
         static readonly Guid MaleBody = new Guid("1f136dd2-5523-6032-338c-3addd3c35bc5");
         static readonly Guid DanceOpen = new Guid("84d0f31d-ab50-5bb1-5693-02b81981eff5");
 
-        readonly string temp = Path.Combine(Path.GetTempPath(), "cyvanix-documents-" + Guid.NewGuid().ToString("N"));
+        readonly string temp = Play.NewState();
 
         static string Assets
         {
-            get
-            {
-                var dir = AppContext.BaseDirectory;
-                while (!Directory.Exists(Path.Combine(dir, "Assets", "Dornetro", "Repository"))) dir = Path.GetDirectoryName(dir);
-                return Path.Combine(dir, "Assets");
-            }
+            get { return Path.Combine(Cyvanix.Player.Program.FindRoot(), "Assets"); }
         }
 
         static string Repository(string kind)
@@ -67,16 +62,6 @@ namespace Cyvanix.Tests
                 PagedAssets.CreateAsset(new StringBuilder(), Path.Combine(Repository(kind), "registry.xml"), Path.Combine(output, "registry.xml"));
             }
             return data;
-        }
-
-        static T Await<T>(Action<Action<T>> start) where T : class
-        {
-            T result = null;
-            var done = false;
-            start(i => { result = i; done = true; });
-            for (var frame = 0; !done && frame < 10; frame++) Host.Step(1f / 30);
-            Assert.True(done);
-            return result;
         }
 
         class Runner : MonoBehaviour
@@ -191,15 +176,15 @@ namespace Cyvanix.Tests
             var data = Export();
             var root = "file://" + data + "/StreamingAssets/Dornetro/";
 
-            var paged = Await<Document>(done => PagedAssetsHelper.ReadPagedDocument(Behaviour(), root, PagedAssetsHelper.GetPath("aspect", MaleBody), done));
+            var paged = Play.Await<Document>(done => PagedAssetsHelper.ReadPagedDocument(Behaviour(), root, PagedAssetsHelper.GetPath("aspect", MaleBody), done));
             Assert.Equal(Xml(Sample("aspect", MaleBody)), Xml(paged));
-            Assert.Null(Await<Document>(done => PagedAssetsHelper.ReadPagedDocument(Behaviour(), root, PagedAssetsHelper.GetPath("aspect", Guid.NewGuid()), done)));
+            Assert.Null(Play.Await<Document>(done => PagedAssetsHelper.ReadPagedDocument(Behaviour(), root, PagedAssetsHelper.GetPath("aspect", Guid.NewGuid()), done)));
 
             var thumbnail = PagedAssets.GetThumbnail(MaleBody, Path.Combine(data, "StreamingAssets", "Dornetro", PagedAssetsHelper.Folder, "aspect"));
             Assert.Equal(8, thumbnail.Width);
             Assert.Equal(Sample("aspect", MaleBody).Images.Single(i => i.Name == "thumbnail.png").Data, thumbnail.Data);
             // As the app reads it on its device, from the package.
-            var bytes = Await<byte[]>(done => PagedAssetsHelper.Unpaged.Read(Behaviour(), Application.streamingAssetsPath + "/Dornetro/" + PagedAssetsHelper.GetPath("aspect", MaleBody) + "/thumbnail.bin", false, done));
+            var bytes = Play.Await<byte[]>(done => PagedAssetsHelper.Unpaged.Read(Behaviour(), Application.streamingAssetsPath + "/Dornetro/" + PagedAssetsHelper.GetPath("aspect", MaleBody) + "/thumbnail.bin", false, done));
             Assert.Equal(thumbnail.Data, PagedAssets.GetThumbnail(new MemoryStream(bytes)).Data);
         }
 
@@ -233,7 +218,7 @@ namespace Cyvanix.Tests
             DocumentRegistrar.ForceUnloadAllDornetroPagedAssets();
             var registrar = DocumentRegistrar.DornetroPagedAssets("aspect");
             Assert.False(DocumentRegistrar.IsSynchronousLoading);
-            var error = Await<Exception>(done => registrar.Awake(Behaviour(), i => done(i ?? new Exception("none"))));
+            var error = Play.Await<Exception>(done => registrar.Awake(Behaviour(), i => done(i ?? new Exception("none"))));
             Assert.Equal("none", error.Message);
             Assert.True(registrar.Available);
             Assert.Equal(23, registrar.Items.Count);

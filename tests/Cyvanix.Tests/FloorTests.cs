@@ -18,7 +18,7 @@ namespace Cyvanix.Tests
     [Collection("Unity")]
     public class FloorTests : IDisposable
     {
-        readonly string state = Path.Combine(Path.GetTempPath(), "cyvanix-floor-" + Guid.NewGuid().ToString("N"));
+        readonly string state = Play.NewState();
         AvatarParts avatar;
         UnityEngine.Camera camera;
 
@@ -44,23 +44,12 @@ namespace Cyvanix.Tests
                 Scenes.BuildFloor(canvas, camera, avatar, null);
             });
             Application.LoadLevel("Floor");
-            Frames(2);
+            Play.Frames(2);
             if (dress && Host.Find("Canvas/GenderSelector/Selector").activeSelf)
                 Click("Canvas/GenderSelector/Selector/Male");
         }
 
-        static void Frames(int count)
-        {
-            for (var i = 0; i < count; i++) Host.Step(1f / 30);
-        }
-
-        static void Click(string path) => Click(Host.Find(path));
-
-        static void Click(GameObject go)
-        {
-            ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-            Frames(5);
-        }
+        static void Click(string path) => Play.Tap(Host.Find(path));
 
         GameObject Body => avatar.Document.gameObject;
         DornetroAutomaton Automaton => Body.GetComponent<DornetroAutomaton>();
@@ -124,7 +113,7 @@ namespace Cyvanix.Tests
         void DoubleTap(Vector2 position)
         {
             ExecuteEvents.Execute(Host.Find("Canvas/FloorUI/TouchPanel"), new PointerEventData(EventSystem.current) { clickCount = 2, position = position }, ExecuteEvents.pointerClickHandler);
-            Frames(60);
+            Play.Frames(60);
         }
 
         Vector3 Bone(string name) => Body.GetComponentsInChildren<Transform>().First(i => i.name == name).position;
@@ -132,14 +121,14 @@ namespace Cyvanix.Tests
         void OpenFolder(string name)
         {
             ExecuteEvents.Execute(avatar.ListView.Buttons.Single(i => i.Link != null && i.Link.Name == name).gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-            Frames(5);
+            Play.Frames(5);
         }
 
         [Fact]
         public void CameraFramesTheTappedBodyPartAndTheWardrobeFolder()
         {
             Start();
-            Frames(60);
+            Play.Frames(60);
             Assert.Equal("Body", Framing.LastSetting.Name);
             Assert.Equal(new Vector3(0, 0.9f, -3.5f), camera.transform.localPosition);
             Assert.Equal(5, Body.GetComponentsInChildren<AvatarBodyPartSensor>().First(i => i.name == "Face").gameObject.layer);
@@ -167,18 +156,18 @@ namespace Cyvanix.Tests
         public void AvatarWalksByDragAndTurnsByTouch()
         {
             Start();
-            Frames(10);
+            Play.Frames(10);
             var panel = Host.Find("Canvas/FloorUI/TouchPanel");
             Program.Drag(panel, new Vector2(0, 100));
             Assert.True(Automaton.Automaton.GetParameter("Movement").FloatValue > 0);
-            Frames(90);
+            Play.Frames(90);
             // Negative: the avatar walks towards the camera, and stops by drag.
             Assert.True(Body.transform.localPosition.z < -0.1f);
             Assert.Equal(0, Body.GetComponent<DornetroMover>().Velocity, 2);
             Assert.Equal(0f, Body.transform.localRotation.eulerAngles.y, 2);
 
             Input.SetTouches(new Touch { deltaPosition = new Vector2(30, 0), tapCount = 1, phase = TouchPhase.Moved });
-            Frames(1);
+            Play.Frames(1);
             Input.SetTouches();
             Assert.Equal(30 / 30f, Body.transform.localRotation.eulerAngles.y, 2);
         }
@@ -187,10 +176,10 @@ namespace Cyvanix.Tests
         public void PhysicsIsSetUpAndRagdollModesSwitch()
         {
             Start();
-            Frames(10);
+            Play.Frames(10);
             // A new outfit sets the physics up again on the new document.
             avatar.AvatarAspect.Apply(avatar.AvatarAspect.Registrar.Items.Single(i => i.Name == "Glasses"));
-            Frames(10);
+            Play.Frames(10);
             var head = Body.GetComponentsInChildren<DornetroRigidBody>().Single(i => i.name == "Head");
             var spine = Body.GetComponentsInChildren<DornetroRigidBody>().Single(i => i.name == "Spine");
             var hand = Body.GetComponentsInChildren<DornetroRigidBody>().Single(i => i.name == "HandLeft");
@@ -205,17 +194,17 @@ namespace Cyvanix.Tests
             Assert.True(Automaton.Alive);
 
             GUILayout.SelectionGridChoice = (int)RagdollMode.Ragdoll;
-            Frames(1);
+            Play.Frames(1);
             Assert.False(head.GetComponent<Rigidbody>().isKinematic);
             Assert.False(spine.GetComponent<Rigidbody>().isKinematic);
             Assert.False(Automaton.Alive);
             GUILayout.SelectionGridChoice = (int)RagdollMode.Pause;
-            Frames(1);
+            Play.Frames(1);
             Assert.True(hand.GetComponent<Rigidbody>().isKinematic);
             Assert.False(Automaton.Alive);
 
             Body.RemovePhysics();
-            Frames(1);
+            Play.Frames(1);
             Assert.Empty(Body.GetComponentsInChildren<DornetroRigidBody>());
             Assert.Empty(Body.GetComponentsInChildren<Rigidbody>());
             Assert.Empty(Body.GetComponentsInChildren<CharacterJoint>());
@@ -226,7 +215,7 @@ namespace Cyvanix.Tests
         public void DressStateRestsTheHandOnTheHip()
         {
             Start();
-            Frames(10);
+            Play.Frames(10);
             Assert.Equal("HipLeft", Body.GetComponentsInChildren<Transform>().First(i => i.name == "HandLeft").parent.name);
             Click("Canvas/FloorUI/MyRoomHeader/DanceFloorButton");
             Assert.Equal("Default", Automaton.Current.Name);
@@ -272,7 +261,7 @@ namespace Cyvanix.Tests
             var snapshot = Host.Find("Floor/SnapshotCamera").GetComponent<Snapshot>();
             Host.Platform = RuntimePlatform.WindowsEditor;
             snapshot.Capture();
-            Frames(5);
+            Play.Frames(5);
             snapshot.Share();
             Assert.False(Directory.Exists(Path.Combine(state, "Gallery")));
             Assert.Null(AndroidGalleryDevice.Shared);
@@ -314,12 +303,12 @@ namespace Cyvanix.Tests
             foreach (var i in new object[] { "a", "b", 3 })
                 logger.Log(i);
             logger.LogException(new InvalidOperationException("d"));
-            Frames(1);
+            Play.Frames(1);
             Assert.Equal(new[] { "b", "3", "d" }, logger.LogPanel.GetComponentsInChildren<Text>(true).Select(i => i.text));
             logger.ToggleVisible();
             Assert.False(logger.gameObject.activeSelf);
             logger.Clear();
-            Frames(1);
+            Play.Frames(1);
             Assert.Equal(0, logger.LogPanel.childCount);
         }
 
@@ -331,9 +320,9 @@ namespace Cyvanix.Tests
             source.SetData(Enumerable.Range(0, 2000).Select(i => i / 2000f).ToArray(), 0);
             AudioClip copy = null;
             Host.Find("Floor").GetComponent<AudioClipDuplicator>().StartDuplicate(source, "copy", 300, i => copy = i);
-            Frames(3);
+            Play.Frames(3);
             Assert.Null(copy);
-            Frames(2);
+            Play.Frames(2);
             var samples = new float[2000];
             copy.GetData(samples, 0);
             Assert.Equal(Enumerable.Range(0, 2000).Select(i => i / 2000f), samples);
@@ -359,7 +348,7 @@ namespace Cyvanix.Tests
                 Host.Find("DemoSelector").GetComponent<DemoSelector>().Buttons.Add(new DemoSelector.Button { Name = "Motion Capture", Level = "MotionCapture", Description = "Record a dance." });
             });
             Application.LoadLevel("Demos");
-            Frames(2);
+            Play.Frames(2);
         }
 
         static GameObject Item(string name) => Host.Find("DemoSelector/Canvas/ItemListView/ItemList").GetComponentsInChildren<SelectorItem>().Single(i => i.Name.text == name).gameObject;
@@ -371,7 +360,7 @@ namespace Cyvanix.Tests
             Assert.Equal(new[] { "Dance and Music", "Shader Tester", "Motion Capture" }, Host.Find("DemoSelector/Canvas/ItemListView/ItemList").GetComponentsInChildren<SelectorItem>().Select(i => i.Name.text));
             Assert.False(Host.Find("DemoSelector/Canvas/BackButton").activeSelf);
 
-            Click(Item("Shader Tester").GetComponent<SelectorItem>().Button.gameObject);
+            Play.Tap(Item("Shader Tester").GetComponent<SelectorItem>().Button.gameObject);
 
             Assert.Equal("ShaderTester", Application.loadedLevelName);
             Assert.NotNull(Host.Find("ShaderTester"));
@@ -394,7 +383,7 @@ namespace Cyvanix.Tests
         {
             StartDemos();
             var item = Item("Motion Capture").GetComponent<SelectorItem>();
-            Click(item.Button.gameObject);
+            Play.Tap(item.Button.gameObject);
             Assert.Equal("Demos", Application.loadedLevelName);
             Assert.False(item.Button.interactable);
             Assert.Equal("Not available in this build. This demo is not contained in Build Settings.", item.Descripton.text);
@@ -408,12 +397,12 @@ namespace Cyvanix.Tests
             Host.Reset(Path.Combine(Program.FindRoot(), "Assets"), state);
             Scenes.RegisterFloorScenes();
             Application.LoadLevel("ShaderTester");
-            Frames(2);
+            Play.Frames(2);
             var buttons = Host.Find("ShaderTester/Canvas/ListView").GetComponentsInChildren<ShaderButton>();
             Assert.Equal(new[] { "0: Dornetro/Basic", "1: Dornetro/Unlit", "2: Unlit/Texture", "3: UI/Default", "4: (None)" }, buttons.Select(i => i.Text.text));
             Assert.Equal(Application.unityVersion, Host.Find("ShaderTester/Canvas/UnityVersion").GetComponent<Text>().text);
 
-            Click(buttons[1].gameObject);
+            Play.Tap(buttons[1].gameObject);
 
             Assert.Equal("Dornetro/Unlit", Host.Find("ShaderTester").GetComponent<MeshRenderer>().materials[0].shader.name);
             Assert.Equal("Dornetro/Unlit", Host.Find("ShaderTester/Canvas/Image").GetComponent<Image>().material.shader.name);
@@ -428,14 +417,14 @@ namespace Cyvanix.Tests
             Click("Canvas/FloorUI/MyRoomHeader/DanceFloorButton");
             var dance = Host.Find("Floor/Stage/DanceCamera").transform;
             var start = dance.position;
-            Frames(60);
+            Play.Frames(60);
             Assert.NotEqual(start, dance.position);
             Assert.True(LooksAtTheDancer(dance));
             // With no dance playing the button is on; it starts a new stroke, still looking at the dancer.
             var next = Host.Find("Canvas/FloorUI/DanceFloorHeader/NextCameraButton");
             Assert.True(next.GetComponent<Button>().interactable);
             var before = dance.position;
-            Click(next);
+            Play.Tap(next);
             Assert.NotEqual(before, dance.position);
             Assert.True(LooksAtTheDancer(dance));
         }

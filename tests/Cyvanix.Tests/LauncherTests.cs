@@ -8,17 +8,10 @@ namespace Cyvanix.Tests
     [Collection("Unity")]
     public class LauncherTests
     {
-        static string NewState()
-        {
-            var path = Path.Combine(Path.GetTempPath(), "cyvanix-test-" + Path.GetRandomFileName());
-            Directory.CreateDirectory(path);
-            return path;
-        }
-
         [Fact]
         public void LauncherGoesOnToMainThroughTheObbCheck()
         {
-            Program.Start(Program.FindRoot(), NewState());
+            Program.Start(Program.FindRoot(), Play.NewState());
             Host.Run(1f);
             Assert.Equal("Main", Application.loadedLevelName);
             Assert.Null(Host.Find("Launcher"));
@@ -30,7 +23,7 @@ namespace Cyvanix.Tests
             GooglePlayDownloader.DeliveredWithInstall = false;
             try
             {
-                Program.Start(Program.FindRoot(), NewState());
+                Program.Start(Program.FindRoot(), Play.NewState());
                 Host.Run(0.5f);
                 Assert.Equal("Launcher", Application.loadedLevelName);
                 Assert.True(Host.Find("Launcher/StartDownloadButton").activeSelf);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using AppSteroidServer;
 using Cyvanix.AppSteroid;
@@ -20,7 +19,7 @@ namespace Cyvanix.Tests
         internal static string SignIn(Server server, string device)
         {
             AppSteroidTests.StartSdk(device, server);
-            AppSteroidTests.StepUntil(FASUser.IsLoggedIn);
+            Play.Until(FASUser.IsLoggedIn);
             if (FAS.CurrentUser != null)
             {
                 users[device] = FAS.CurrentUser.Id;
@@ -28,36 +27,19 @@ namespace Cyvanix.Tests
             return users[device];
         }
 
-        internal static string NewDevice()
-        {
-            return Directory.CreateTempSubdirectory("appsteroid").FullName;
-        }
-
         internal static (T, Error) Call<T>(Action<Action<T, Error>> call)
         {
-            (T, Error) result = default;
-            bool answered = false;
-            call((item, error) => { result = (item, error); answered = true; });
-            AppSteroidTests.StepUntil(() => answered);
-            return result;
+            return Play.Await<(T, Error)>(done => call((item, error) => done((item, error))));
         }
 
         internal static (IList<T>, ListMeta, Error) List<T>(Action<Action<IList<T>, ListMeta, Error>> call)
         {
-            (IList<T>, ListMeta, Error) result = default;
-            bool answered = false;
-            call((items, meta, error) => { result = (items, meta, error); answered = true; });
-            AppSteroidTests.StepUntil(() => answered);
-            return result;
+            return Play.Await<(IList<T>, ListMeta, Error)>(done => call((items, meta, error) => done((items, meta, error))));
         }
 
         internal static Error Done(Action<Action<Error>> call)
         {
-            Error result = null;
-            bool answered = false;
-            call(error => { result = error; answered = true; });
-            AppSteroidTests.StepUntil(() => answered);
-            return result;
+            return Play.Await(call);
         }
     }
 
@@ -74,7 +56,7 @@ namespace Cyvanix.Tests
             server.Leaderboards.Add(new LeaderboardRecord { Id = "high", AppId = Player.AppSteroidScene.AppId, Name = "High score" });
             server.Leaderboards.Add(new LeaderboardRecord { Id = "last", AppId = Player.AppSteroidScene.AppId, Name = "Last dance", ScoreType = "latest_score" });
             server.Leaderboards.Add(new LeaderboardRecord { Id = "foreign", AppId = "other-app", Name = "Other app's" });
-            device = Sdk.NewDevice();
+            device = Play.NewState();
             userId = Sdk.SignIn(server, device);
             return server;
         }
@@ -115,7 +97,7 @@ namespace Cyvanix.Tests
             Server server = Start(out string deviceA, out string userA);
             Report("high", 50);
             Report("high", 90);
-            string userB = Sdk.SignIn(server, Sdk.NewDevice());
+            string userB = Sdk.SignIn(server, Play.NewState());
             Report("high", 70);
 
             (IList<Score> ranking, _, Error error) = Sdk.List<Score>(cb => FASLeaderboard.GetRanking("high", 1u, cb));
@@ -131,7 +113,7 @@ namespace Cyvanix.Tests
         public void RankingsAreCutByPeriodAndFriends()
         {
             Server server = Start(out string deviceA, out string userA);
-            string userB = Sdk.SignIn(server, Sdk.NewDevice());
+            string userB = Sdk.SignIn(server, Play.NewState());
             Report("high", 60);
             Sdk.SignIn(server, deviceA);
             Report("high", 80, DateTime.UtcNow.AddDays(-8));

@@ -14,8 +14,8 @@ namespace Cyvanix.Tests
     public class MatchMakingTests
     {
         Server server;
-        string deviceA = Sdk.NewDevice();
-        string deviceB = Sdk.NewDevice();
+        string deviceA = Play.NewState();
+        string deviceB = Play.NewState();
         string userA;
         string userB;
 

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using Cyvanix.Dornetro;
@@ -20,7 +19,7 @@ namespace Cyvanix.Tests
         const string Ui = "Canvas/MediaPanel/";
         const string Controls = Ui + "Player/Maximized/";
 
-        internal static string Assets { get { return Path.Combine(Program.FindRoot(), "Assets"); } }
+        static string Assets { get { return Path.Combine(Program.FindRoot(), "Assets"); } }
 
         static UniversalMediaPlayer player;
 
@@ -28,29 +27,18 @@ namespace Cyvanix.Tests
         // finger stays on the screen (so the controls don't shrink) unless the test is about idling.
         static void Start(bool waitForPlay = true, string state = null, bool idle = false)
         {
-            Host.Reset(Assets, state ?? Directory.CreateTempSubdirectory("cyvanix-media").FullName);
+            Host.Reset(Assets, state ?? Play.NewState());
             Host.Platform = RuntimePlatform.Android;
             Input.SetMouseButton(0, !idle);
             AndroidMediaDevice.Install();
             Scenes.BuildMedia(new GameObject("Canvas", typeof(RectTransform), typeof(Canvas)).transform);
             player = Host.Find("MediaPlayer").GetComponent<UniversalMediaPlayer>();
-            if (waitForPlay) Until(() => player.State == MediaPlayerState.Playing);
-        }
-
-        static void Until(Func<bool> done, float seconds = 10)
-        {
-            for (var t = 0f; !done() && t < seconds; t += 1f / 30) Host.Step(1f / 30);
-            Assert.True(done());
+            if (waitForPlay) Play.Until(() => player.State == MediaPlayerState.Playing);
         }
 
         static void Click(string path)
         {
-            Click(Host.Find(path));
-        }
-
-        static void Click(GameObject target)
-        {
-            ExecuteEvents.Execute(target, new PointerEventData(null), ExecuteEvents.pointerClickHandler);
+            Program.Click(Host.Find(path));
         }
 
         static PlaylistItemButton Item(string title)
@@ -74,15 +62,15 @@ namespace Cyvanix.Tests
                 buttons.Select(b => b.Item.Title).OrderBy(i => i));
             Assert.Equal("Sunrise Tone / ", Item("Sunrise Tone").Caption.GetComponent<Text>().text);
 
-            Click(Item("Jingles").gameObject);
-            Until(() => player.Playlist.Items.Count == 1);
+            Program.Click(Item("Jingles").gameObject);
+            Play.Until(() => player.Playlist.Items.Count == 1);
             Assert.True(player.CanGoBackFolder);
             Assert.Equal("Welcome Jingle", player.Playlist.Items[0].Title);
             Host.Step(0.1f);
             Assert.Equal("Welcome Jingle", Host.Find(Ui + "Playlist/Items").GetComponentInChildren<PlaylistItemButton>().Item.Title);
 
             Click(Ui + "Playlist/Back");
-            Until(() => player.Playlist.Items.Count == 5);
+            Play.Until(() => player.Playlist.Items.Count == 5);
             Assert.False(player.CanGoBackFolder);
             Click(Ui + "Playlist/Back");
             Assert.False(Host.Find(Ui + "Playlist").activeSelf);
@@ -106,24 +94,24 @@ namespace Cyvanix.Tests
             Assert.Equal("Pause", Get<Image>(Controls + "Play").sprite.name);
 
             Click(Controls + "Next");
-            Until(() => player.State == MediaPlayerState.Playing && Title == "Sunrise Tone");
+            Play.Until(() => player.State == MediaPlayerState.Playing && Title == "Sunrise Tone");
             Click(Controls + "Previous");
-            Until(() => player.State == MediaPlayerState.Playing && Title == "Midday Tone");
+            Play.Until(() => player.State == MediaPlayerState.Playing && Title == "Midday Tone");
             Click(Controls + "Previous");
-            Until(() => player.State == MediaPlayerState.Playing && Title == "Sunset Tone");
+            Play.Until(() => player.State == MediaPlayerState.Playing && Title == "Sunset Tone");
 
             Assert.Equal(MediaRepeatStyle.AllTracks, player.Playlist.RepeatStyle);
             Click(Controls + "Repeat");
             Assert.Equal(MediaRepeatStyle.OneTrack, player.Playlist.RepeatStyle);
             Assert.Equal((int)MediaRepeatStyle.OneTrack, PlayerPrefs.GetInt("PlaylistTracker.RepeatStyle"));
             Assert.Equal("RepeatOne", Get<Image>(Controls + "Repeat").sprite.name);
-            Until(() => player.Time > 3f);
-            Until(() => player.State == MediaPlayerState.Playing && player.Time < 1f);
+            Play.Until(() => player.Time > 3f);
+            Play.Until(() => player.State == MediaPlayerState.Playing && player.Time < 1f);
             Assert.Equal("Sunset Tone", Title);
 
             Click(Controls + "Repeat");
             Assert.Equal(MediaRepeatStyle.Disabled, player.Playlist.RepeatStyle);
-            Until(() => player.State == MediaPlayerState.Close);
+            Play.Until(() => player.State == MediaPlayerState.Close);
             Assert.Null(player.CurrentItem);
             Host.Step(1f / 30);
             Assert.False(Get<Button>(Controls + "Play").interactable);
@@ -132,8 +120,8 @@ namespace Cyvanix.Tests
             Assert.Equal(MediaRepeatStyle.AllTracks, player.Playlist.RepeatStyle);
             player.Playlist.CurrentIndex = player.Playlist.Items.FindIndex(i => i.Title == "Sunset Tone");
             player.Open(player.Playlist.Current);
-            Until(() => player.State == MediaPlayerState.Playing);
-            Until(() => Title == "Midday Tone" && player.State == MediaPlayerState.Playing);
+            Play.Until(() => player.State == MediaPlayerState.Playing);
+            Play.Until(() => Title == "Midday Tone" && player.State == MediaPlayerState.Playing);
 
             // The style is read back when the app starts again.
             Click(Controls + "Repeat");
@@ -180,7 +168,7 @@ namespace Cyvanix.Tests
         {
             Start();
             Assert.Equal("Midday Tone / ", Get<Text>(Controls + "Caption").text);
-            Until(() => player.Time > 1f);
+            Play.Until(() => player.Time > 1f);
             var bars = Host.Find(Controls + "Spectrum").GetComponentsInChildren<Slider>();
             Assert.Equal(32, bars.Length);
             Assert.Contains(bars, b => b.value > 0.02f);
@@ -189,7 +177,7 @@ namespace Cyvanix.Tests
             Assert.All(bars, b => Assert.True(b.value < 0.01f));
 
             Click(Controls + "Next");
-            Until(() => Title == "Sunrise Tone");
+            Play.Until(() => Title == "Sunrise Tone");
             Assert.Equal("Sunrise Tone / ", Get<Text>(Controls + "Caption").text);
         }
 
@@ -202,28 +190,28 @@ namespace Cyvanix.Tests
             Host.Step(0.1f);
             foreach (var title in new[] { "Sunset Tone", "Midday Tone" })
             {
-                Click(Item(title).AddButton.gameObject);
+                Program.Click(Item(title).AddButton.gameObject);
                 Assert.True(player.IsFavored(Item(title).Item));
                 Assert.False(Item(title).AddButton.gameObject.activeSelf);
                 Assert.True(Item(title).RemoveButton.gameObject.activeSelf);
             }
             Assert.False(Item("Favorites").MovePanel.gameObject.activeSelf);
 
-            Click(Item("Favorites").gameObject);
-            Until(() => player.Playlist.Items.Count == 2);
+            Program.Click(Item("Favorites").gameObject);
+            Play.Until(() => player.Playlist.Items.Count == 2);
             Host.Step(0.1f);
             Assert.Equal(new[] { "Sunset Tone", "Midday Tone" }, player.Playlist.Items.Select(i => i.Title));
             Assert.True(Item("Sunset Tone").MovePanel.gameObject.activeSelf);
 
-            Click(Item("Sunset Tone").MovePanel.Find("Down").gameObject);
-            Until(() => player.Playlist.Items[0].Title == "Midday Tone");
+            Program.Click(Item("Sunset Tone").MovePanel.Find("Down").gameObject);
+            Play.Until(() => player.Playlist.Items[0].Title == "Midday Tone");
             Assert.False(player.Move(player.Playlist.Items[1], 1));
             const string uri = "DeviceMediaPlayer\tcontent://media/external/audio/media/";
             Assert.Equal(uri + "2\n" + uri + "3", PlayerPrefs.GetString("FavoriteMediaPlayer.Items"));
             Host.Step(0.1f);
 
-            Click(Item("Midday Tone").RemoveButton.gameObject);
-            Until(() => player.Playlist.Items.Count == 1);
+            Program.Click(Item("Midday Tone").RemoveButton.gameObject);
+            Play.Until(() => player.Playlist.Items.Count == 1);
             Assert.Equal("Sunset Tone", player.Playlist.Items[0].Title);
             Assert.Equal(uri + "3", PlayerPrefs.GetString("FavoriteMediaPlayer.Items"));
         }
@@ -237,14 +225,14 @@ namespace Cyvanix.Tests
             Click(Controls + "Playlist");
             Host.Step(0.1f);
             player.Open(player.Playlist.Items.First(i => i.Title == "Jingles"));
-            Until(() => player.Playlist.Items.Count == 1);
+            Play.Until(() => player.Playlist.Items.Count == 1);
             var jingle = player.Playlist.Items[0];
             Assert.Equal(2, ((AudioClip)jingle.Clip).channels);
             player.Playlist.CurrentIndex = 0;
             player.Open(jingle);
             Assert.True(player.PreprocessingToPlay);
             Assert.False(Get<Button>(Ui + "AvatarOpen").interactable);
-            Until(() => !player.PreprocessingToPlay);
+            Play.Until(() => !player.PreprocessingToPlay);
             Assert.True(Get<Button>(Ui + "AvatarOpen").interactable);
             Assert.InRange(jingle.CurrentDanceSetting.Start, 0.6f, 0.62f);
             Assert.InRange(jingle.CurrentDanceSetting.End, 1.78f, 1.8f);
@@ -257,7 +245,7 @@ namespace Cyvanix.Tests
         public void DanceFollowsTheMusic()
         {
             var root = Program.FindRoot();
-            Host.Reset(Path.Combine(root, "Assets"), Directory.CreateTempSubdirectory("cyvanix-media").FullName);
+            Host.Reset(Path.Combine(root, "Assets"), Play.NewState());
             Input.SetMouseButton(0, true);
             AndroidMediaDevice.Install();
             Program.ExportPagedAssets(root);
@@ -277,16 +265,16 @@ namespace Cyvanix.Tests
             Host.Step(1f / 30);
             player = sync.MediaPlayer;
             dancer.StartSequence(Sequence(1.2f, 0.3f), new Document(), 0f);
-            Until(() => player.State == MediaPlayerState.Playing && player.Time > 0.3f);
+            Play.Until(() => player.State == MediaPlayerState.Playing && player.Time > 0.3f);
             Assert.Equal(DanceOnMediaSynchronizer.MediaTrackSection.Intro, sync.Section);
             Assert.False(dancer.Alive);
-            Until(() => player.Time > 0.7f);
+            Play.Until(() => player.Time > 0.7f);
             Assert.Equal(DanceOnMediaSynchronizer.MediaTrackSection.Content, sync.Section);
             Assert.True(dancer.Alive);
-            Until(() => player.Time > 2.7f);
+            Play.Until(() => player.Time > 2.7f);
             Assert.Equal(DanceOnMediaSynchronizer.MediaTrackSection.Content, sync.Section);
             Assert.InRange(dancer.Time, 1.2f, 1.5f);
-            Until(() => player.Time > 3.4f);
+            Play.Until(() => player.Time > 3.4f);
             Assert.Equal(DanceOnMediaSynchronizer.MediaTrackSection.Outro, sync.Section);
             Assert.False(dancer.Alive);
 
@@ -296,11 +284,11 @@ namespace Cyvanix.Tests
             Assert.Equal(MediaRepeatStyle.Disabled, player.Playlist.RepeatStyle);
             dancer.StartSequence(Sequence(60f), new Document(), 0f);
             Click(Controls + "Previous");
-            Until(() => Title == "Sunset Tone" && player.Time > 1f);
+            Play.Until(() => Title == "Sunset Tone" && player.Time > 1f);
             Assert.Equal(DanceOnMediaSynchronizer.MediaTrackSection.Content, sync.Section);
             var changes = 0;
             sync.SectionChanged += () => changes++;
-            Until(() => player.State == MediaPlayerState.Close);
+            Play.Until(() => player.State == MediaPlayerState.Close);
             Host.Step(1f / 30);
             Assert.Equal(DanceOnMediaSynchronizer.MediaTrackSection.Outro, sync.Section);
             Assert.Equal(1, changes);
@@ -320,7 +308,7 @@ namespace Cyvanix.Tests
         public void SplashStepsWithThePlayersProgress()
         {
             var root = Program.FindRoot();
-            Host.Reset(Path.Combine(root, "Assets"), Directory.CreateTempSubdirectory("cyvanix-media").FullName);
+            Host.Reset(Path.Combine(root, "Assets"), Play.NewState());
             Input.SetMouseButton(0, true);
             AndroidMediaDevice.Install();
             Program.ExportPagedAssets(root);
@@ -337,17 +325,17 @@ namespace Cyvanix.Tests
             });
             Application.LoadLevel("Main");
             Host.Step(1f / 30);
-            Click(Host.Find("Canvas/GenderSelector/Selector/Male"));
+            Program.Click(Host.Find("Canvas/GenderSelector/Selector/Male"));
             string Shown() => string.Join(",", Enumerable.Range(1, 3).Where(i => Host.Find("Canvas/Splash/Picture" + i).activeSelf));
 
-            Until(() => player.Progress > 0.05f);
+            Play.Until(() => player.Progress > 0.05f);
             Assert.Equal("1", Shown());
-            Until(() => player.Progress > 0.3f);
+            Play.Until(() => player.Progress > 0.3f);
             Assert.Equal("2", Shown());
-            Until(() => player.Progress > 0.55f);
+            Play.Until(() => player.Progress > 0.55f);
             Assert.Equal("3", Shown());
             Assert.False(floor.activeSelf);
-            Until(() => player.Progress >= 0.75f);
+            Play.Until(() => player.Progress >= 0.75f);
             Host.Step(1f / 30);
             Assert.Null(Host.Find("Canvas/Splash").GetComponent<DanceAndMusicSplash>());
             Assert.Null(Host.Find("Canvas/Splash/Picture3"));
@@ -407,7 +395,7 @@ namespace Cyvanix.Tests
             Start(false);
             var screen = Get<AndroidMediaStoreTest>("Canvas/MediaStoreTest");
             screen.gameObject.SetActive(true);
-            Until(() => screen.View.childCount == 3);
+            Play.Until(() => screen.View.childCount == 3);
             var items = screen.View.GetComponentsInChildren<PlaylistItemButton>().Select(b => (EmbeddedAudioItem)b.Item).ToList();
             Assert.Equal(new[] { "Midday Tone", "Sunrise Tone", "Sunset Tone" }, items.Select(i => i.Title));
 
@@ -416,7 +404,7 @@ namespace Cyvanix.Tests
             Assert.StartsWith("Play by Android: Sunrise Tone / content://media/external/audio/media/", screen.Text.text);
 
             screen.PlayByUnity(items[2]);
-            Until(() => screen.AudioSource.isPlaying);
+            Play.Until(() => screen.AudioSource.isPlaying);
             Assert.Equal(3.5f, screen.AudioSource.clip.length, 2);
             Assert.EndsWith("03 Sunset.wav", screen.Text.text);
         }

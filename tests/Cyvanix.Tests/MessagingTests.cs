@@ -20,7 +20,7 @@ namespace Cyvanix.Tests
         static Server Start(out string userId)
         {
             Server server = AppSteroidTests.StartSdk();
-            userId = Sdk.SignIn(server, Sdk.NewDevice());
+            userId = Sdk.SignIn(server, Play.NewState());
             return server;
         }
 
@@ -107,7 +107,7 @@ namespace Cyvanix.Tests
         public void PlayStatsAreRead()
         {
             Server server = Start(out string userId);
-            AppSteroidTests.StepUntil(() => server.Users[userId].LaunchCount == 1);
+            Play.Until(() => server.Users[userId].LaunchCount == 1);
             UserRecord other = server.Users.Values.First(u => u.Id != userId);
             other.LaunchCount = 4;
             other.LaunchTime = 600;
