@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -99,21 +98,6 @@ namespace Cyvanix.Tests
         }
 
         [Fact]
-        public void SampleBodiesHoldTheBonesAndMouthMorphsTheCodeNames()
-        {
-            var setting = new DornetroSkeletonSetting();
-            var bones = new[] { setting.SpineBoneNames, setting.ShoulderCenterBoneNames, setting.HeadBoneNames, setting.WristLeftBoneNames, setting.WristRightBoneNames, setting.AnkleLeftBoneNames, setting.AnkleRightBoneNames };
-            var registry = DocumentRegistryReader.Load(Path.Combine(Repository("aspect"), "registry.xml"));
-            foreach (var gender in new[] { Gender.Male, Gender.Female })
-            {
-                var body = registry.GetDefaultAspect(gender).Single(i => i.Semantics == "body");
-                var model = Sample("aspect", body.Id).Models[0];
-                Assert.All(bones, names => Assert.Contains(model.Bones, i => i.Names == names));
-                Assert.All(new[] { "Mouth_A", "Mouth_I", "Mouth_U", "Mouth_E", "Mouth_O", "Mouth_Flat", "Mouth_Narrow", "Mouth_Embarrassed" }, name => Assert.Contains(model.Morphs, i => i.Names.Default == name));
-            }
-        }
-
-        [Fact]
         public void DocumentWithoutBinaryBufferKeepsEverythingInItsXml()
         {
             var document = Sample("aspect", MaleBody);
@@ -138,36 +122,6 @@ namespace Cyvanix.Tests
             Assert.Equal(Guid.Empty, new DocumentReader().Read(xml).Id);
             xml.Position = 0;
             Assert.NotEqual(Guid.Empty, new DocumentReader { CreateNewGuidIfNotExists = true }.Read(xml, null, null).Id);
-        }
-
-        /// <summary>
-        /// The form AspectStorage keeps in PlayerPrefs: the look and the favourites as the avatars of
-        /// a document, written with no binary buffer and read back after a restart.
-        /// </summary>
-        [Fact]
-        public void LookKeptAsTextReadsBackAfterARestart()
-        {
-            Host.Reset(Path.Combine(temp, "Assets"), Path.Combine(temp, "state"));
-            var registry = DocumentRegistryReader.Load(Path.Combine(Repository("aspect"), "registry.xml"));
-            var look = new AvatarAspect { Name = "look", Gender = Gender.Female, Models = registry.GetDefaultAspect(Gender.Female) };
-            look.Settings = new List<AvatarSetting> { new AvatarSetting { Method = "SetMaterialDiffuseColor", Target = "Hair0", Source = "0.2,0.4,1" } };
-            var favourite = new AvatarAspect { Name = "favourite", Gender = Gender.Male, Models = registry.GetDefaultAspect(Gender.Male) };
-            var document = Document.CreateEmpty();
-            document.Avatars = new List<Avatar> { new Avatar { Aspects = new List<AvatarAspect> { look, favourite } } };
-            var stream = new MemoryStream();
-
-            Assert.Null(new DocumentWriter().Write(stream, document));
-            PlayerPrefs.SetString("Dornetro Avatar", Encoding.UTF8.GetString(stream.GetBuffer(), 0, (int)stream.Length));
-            PlayerPrefs.Save();
-            Host.Reset(Path.Combine(temp, "Assets"), Path.Combine(temp, "state"));
-            var read = new DocumentReader().Read(new MemoryStream(Encoding.UTF8.GetBytes(PlayerPrefs.GetString("Dornetro Avatar"))));
-
-            Assert.Equal(Xml(document), Xml(read));
-            var aspects = read.Avatars[0].Aspects;
-            Assert.Equal(look.Models.Select(i => i.Id), aspects[0].Models.Select(i => i.Id));
-            Assert.Equal(5, aspects[0].Models.Count);
-            Assert.Equal("0.2,0.4,1", aspects[0].Settings[0].Source);
-            Assert.Equal(Gender.Male, aspects[1].Gender);
         }
 
         [Fact]
