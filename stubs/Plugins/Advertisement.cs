@@ -8,13 +8,11 @@ namespace UnityEngine.Advertisements
 {
     public static class Advertisement
     {
-        // Host settings: the result of the next shows, and whether ads are ready once initialised.
+        // Host setting: the result of the next shows.
         public static ShowResult NextResult = ShowResult.Finished;
-        public static bool AdsAvailable = true;
 
         public static bool allowPrecache { get; set; }
         public static string GameId { get; private set; }
-        public static bool TestMode { get; private set; }
         public static int Shown { get; private set; }
 
         public static bool isSupported { get { return Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer; } }
@@ -24,10 +22,8 @@ namespace UnityEngine.Advertisements
         public static void Reset()
         {
             NextResult = ShowResult.Finished;
-            AdsAvailable = true;
             allowPrecache = false;
             GameId = null;
-            TestMode = false;
             isInitialized = false;
             Shown = 0;
         }
@@ -35,13 +31,12 @@ namespace UnityEngine.Advertisements
         public static void Initialize(string gameId, bool testMode)
         {
             GameId = gameId;
-            TestMode = testMode;
             isInitialized = isSupported;
         }
 
         public static bool isReady(string zoneId = null)
         {
-            return isInitialized && AdsAvailable;
+            return isInitialized;
         }
 
         public static void Show(string zoneId = null, ShowOptions options = null)

@@ -33,10 +33,8 @@ namespace UnityEngine
         public static RuntimePlatform platform { get; internal set; } = RuntimePlatform.Android;
         public static bool isPlaying => true;
         public static bool isEditor => platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.LinuxEditor;
-        public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
         public static string dataPath { get; internal set; } = Path.GetFullPath("Assets");
         public static string persistentDataPath { get; internal set; } = Path.GetFullPath("State");
-        public static string temporaryCachePath => Path.Combine(persistentDataPath, "Cache");
         public static string streamingAssetsPath => platform == RuntimePlatform.Android ? "jar:file://" + dataPath + "!/assets" : dataPath + "/StreamingAssets";
         // The web player's page address: empty on the other platforms.
         public static string absoluteURL => "";
@@ -78,11 +76,6 @@ namespace UnityEngine
         internal static void LoadPending()
         {
             if (pendingLevel == null) return;
-            if (pendingOperation != null && !pendingOperation.allowSceneActivation)
-            {
-                pendingOperation.m_Progress = 0.9f;
-                return;
-            }
             var name = pendingLevel;
             pendingLevel = null;
             foreach (var root in PlayerLoop.Roots()) if (!root.dontDestroyOnLoad) PlayerLoop.DestroyNow(root);

@@ -1,14 +1,12 @@
 // Stand-in for the Unity engine (UnityEngine audio): AudioClip holds real interleaved float samples (also read
 // from WAV files); AudioSource plays by advancing its time with the game time (no sound is made), and its
-// spectrum and output data are computed from the playing clip's samples.
+// spectrum data is computed from the playing clip's samples.
 using System;
 using System.IO;
 
 namespace UnityEngine
 {
     public enum AudioClipLoadType { DecompressOnLoad, CompressedInMemory, Streaming }
-
-    public enum AudioDataLoadState { Unloaded, Loading, Loaded, Failed }
 
     public enum FFTWindow { Rectangular, Triangle, Hamming, Hanning, Blackman, BlackmanHarris }
 
@@ -21,16 +19,10 @@ namespace UnityEngine
         public int frequency { get; private set; }
         public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
         public AudioClipLoadType loadType { get { return AudioClipLoadType.DecompressOnLoad; } }
-        public AudioDataLoadState loadState { get { return AudioDataLoadState.Loaded; } }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
             return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, data = new float[lengthSamples * channels] };
-        }
-
-        public bool LoadAudioData()
-        {
-            return true;
         }
 
         // Copies interleaved samples starting at the sample frame offsetSamples; false past the end.
@@ -212,11 +204,6 @@ namespace UnityEngine
                 result[count - have + i] = block[i * _clip.channels + channel] * gain;
             }
             return result;
-        }
-
-        public void GetOutputData(float[] samples, int channel)
-        {
-            Array.Copy(Window(samples.Length, channel), samples, samples.Length);
         }
 
         // Magnitudes of a radix-2 FFT over the last 2n samples, windowed; samples.Length (n) a power of two.

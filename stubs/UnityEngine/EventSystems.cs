@@ -135,8 +135,6 @@ namespace UnityEngine.EventSystems
         public Vector2 pressPosition;
         public InputButton button;
         public int clickCount;
-        public int pointerId;
-        public GameObject pointerPress;
         public Camera pressEventCamera;
     }
 

@@ -12,16 +12,13 @@ namespace UnityEngine.Events
     {
         internal List<Delegate> m_Calls = new List<Delegate>();
         protected void Add(Delegate call) { if (call != null) m_Calls.Add(call); }
-        protected void Remove(Delegate call) { m_Calls.Remove(call); }
         protected Delegate[] Calls => m_Calls.ToArray();
-        public void RemoveAllListeners() => m_Calls.Clear();
     }
 
     [Serializable]
     public partial class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => Add(call);
-        public void RemoveListener(UnityAction call) => Remove(call);
         public void Invoke() { foreach (UnityAction c in Calls) c(); }
     }
 
@@ -29,7 +26,6 @@ namespace UnityEngine.Events
     public abstract partial class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> c in Calls) c(arg0); }
     }
 }

@@ -17,7 +17,6 @@ namespace UnityEngine
 
     public partial struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
@@ -39,24 +38,17 @@ namespace UnityEngine
         static Touch[] touchList = new Touch[0];
 
         public static Vector3 mousePosition { get; set; }
-        public static bool multiTouchEnabled { get; set; } = true;
         public static int touchCount => touchList.Length;
         public static Touch[] touches => (Touch[])touchList.Clone();
         public static Touch GetTouch(int index) => touchList[index];
-        public static bool anyKey => held.Count > 0;
-        public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => held.Contains(key) && !before.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => !held.Contains(key) && before.Contains(key);
         public static bool GetMouseButton(int button) => held.Contains(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
 
         public static float GetAxisRaw(string axisName)
         {
             if (Array.IndexOf(axisNames, axisName) < 0) throw new UnityException("Input Axis " + axisName + " is not setup.");
             return axes.TryGetValue(axisName, out var v) ? v : 0f;
         }
-        public static float GetAxis(string axisName) => GetAxisRaw(axisName);
         public static bool GetButton(string buttonName)
         {
             if (Array.IndexOf(axisNames, buttonName) < 0) throw new UnityException("Input Button " + buttonName + " is not setup.");
@@ -93,9 +85,7 @@ namespace UnityEngine
     {
         public static int width { get; private set; } = 1080;
         public static int height { get; private set; } = 1920;
-        public static float dpi => 480f;
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
-        public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
     }
 
     public enum AndroidActivityIndicatorStyle { DontShow = -1, Large = 0, InversedLarge = 1, Small = 2, InversedSmall = 3 }

@@ -48,7 +48,6 @@ namespace UnityEngine
         public bool isDone => m_Done;
         public float progress => m_Done ? 1f : m_Progress;
         public int priority { get; set; }
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     internal static class PlayerLoop

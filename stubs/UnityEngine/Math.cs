@@ -32,12 +32,10 @@ namespace UnityEngine
         public static float Pow(float f, float p) => (float)Math.Pow(f, p);
         public static float Log(float f) => (float)Math.Log(f);
         public static float Log(float f, float b) => (float)Math.Log(f, b);
-        public static float Ceil(float f) => (float)Math.Ceiling(f);
         public static float Floor(float f) => (float)Math.Floor(f);
         public static float Round(float f) => (float)Math.Round(f);
         public static int CeilToInt(float f) => (int)Math.Ceiling(f);
         public static int FloorToInt(float f) => (int)Math.Floor(f);
-        public static int RoundToInt(float f) => (int)Math.Round(f);
         public static float Sign(float f) => f >= 0 ? 1f : -1f;
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
         public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
@@ -153,16 +151,12 @@ namespace UnityEngine
         public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
         public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
         public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
-        public Vector3 GetPoint(float distance) => m_Origin + m_Direction * distance;
         public override string ToString() => "Origin: " + m_Origin + ", Dir: " + m_Direction;
     }
 
     public static partial class Random
     {
         static System.Random random = new System.Random();
-        static int currentSeed;
-        public static int seed { get { return currentSeed; } set { InitState(value); } }
-        public static void InitState(int s) { currentSeed = s; random = new System.Random(s); }
         public static float value => (float)random.NextDouble();
         // Inclusive for floats, max exclusive for ints, as Unity's.
         public static float Range(float min, float max) => min + (max - min) * value;

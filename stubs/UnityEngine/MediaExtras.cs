@@ -1,15 +1,10 @@
 // Stand-in for the Unity engine (UnityEngine): the members the media player, the ads and the image effects call that
-// the rest of the stand-in lacks: the app's bundle identifier, shader support, texel size, material vectors and
+// the rest of the stand-in lacks: shader support, texel size, material vectors and
 // matrices, and Graphics.Blit (a plain copy of the source's pixels; no shader runs).
 using System;
 
 namespace UnityEngine
 {
-    public static partial class Application
-    {
-        public static string bundleIdentifier { get; set; } = "com.cyvanix.danceandmusic";
-    }
-
     public sealed partial class Shader
     {
         public bool isSupported { get { return true; } }

@@ -69,8 +69,6 @@ namespace UnityEngine
             if (go != null) go.transform.root.gameObject.dontDestroyOnLoad = true;
         }
 
-        public static Object FindObjectOfType(Type type) { var a = FindObjectsOfType(type); return a.Length > 0 ? a[0] : null; }
-        public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static T[] FindObjectsOfType<T>() where T : Object => Array.ConvertAll(FindObjectsOfType(typeof(T)), o => (T)o);
 
         // The loaded, active objects of that type (as in Unity, inactive ones and assets are not found).
@@ -284,7 +282,6 @@ namespace UnityEngine
         }
         public void StopCoroutine(Coroutine routine) => PlayerLoop.StopCoroutines(this, c => c == routine);
         public void StopCoroutine(IEnumerator routine) => PlayerLoop.StopCoroutines(this, c => c.root == routine);
-        public void StopAllCoroutines() => PlayerLoop.StopCoroutines(this, c => true);
     }
 
     public partial class ScriptableObject : Object

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine physics): rigid bodies, colliders, joints and the character
-// controller hold their settings; nothing is simulated. Physics.Raycast(All) tests the sphere colliders along
+// controller hold their settings; nothing is simulated. Physics.RaycastAll tests the sphere colliders along
 // the ray; CharacterController.Move moves the transform (no colliders stop it, so it is never grounded).
 using System.Collections.Generic;
 
@@ -75,7 +75,6 @@ namespace UnityEngine
 
     public partial struct RaycastHit
     {
-        public Vector3 point;
         public Vector3 normal;
         public float distance;
         public Collider collider;
@@ -121,25 +120,10 @@ namespace UnityEngine
                 if (t <= maxDistance)
                 {
                     var p = ray.origin + d * t;
-                    hits.Add(new RaycastHit { point = p, normal = (p - c).normalized, distance = t, collider = s });
+                    hits.Add(new RaycastHit { normal = (p - c).normalized, distance = t, collider = s });
                 }
             }
             return hits.ToArray();
-        }
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        {
-            hitInfo = new RaycastHit();
-            var found = false;
-            foreach (var h in RaycastAll(ray, maxDistance, layerMask))
-            {
-                if (!found || h.distance < hitInfo.distance)
-                {
-                    hitInfo = h;
-                    found = true;
-                }
-            }
-            return found;
         }
 
         // Nothing collides here, so there is nothing to ignore.

@@ -9,8 +9,6 @@ namespace UnityEngine
 {
     public partial class RectTransform : Transform
     {
-        public enum Axis { Horizontal, Vertical }
-
         Vector2 _anchorMin = new Vector2(0.5f, 0.5f), _anchorMax = new Vector2(0.5f, 0.5f);
         Vector2 _sizeDelta = new Vector2(100f, 100f), _pivot = new Vector2(0.5f, 0.5f);
 
@@ -77,15 +75,6 @@ namespace UnityEngine
             }
         }
 
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            var r = ParentRect;
-            var i = (int)axis;
-            var s = _sizeDelta;
-            s[i] = size - (i == 0 ? r.width : r.height) * (_anchorMax[i] - _anchorMin[i]);
-            _sizeDelta = s;
-        }
-
         public void GetLocalCorners(Vector3[] corners)
         {
             var r = rect;
@@ -139,12 +128,6 @@ namespace UnityEngine
             var p = rect.InverseTransformPoint(ray.origin + ray.direction * t);
             localPoint = new Vector2(p.x, p.y);
             return true;
-        }
-
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
-        {
-            Vector2 p;
-            return ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out p) && rect.rect.Contains(p);
         }
     }
 }
@@ -282,7 +265,6 @@ namespace UnityEngine.UI
 
         public SliderEvent onValueChanged = new SliderEvent();
         public RectTransform fillRect;
-        public RectTransform handleRect;
         public Direction direction;
         float _minValue, _maxValue = 1f, _value;
         bool _wholeNumbers;
