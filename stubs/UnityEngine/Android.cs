@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine.AndroidJavaObject/AndroidJavaClass, the bridge to the device's Java
-// side). There is no Java here: calls go to the handler registered for the Java class name (RegisterClass,
+// side). There is no Java here: calls go to the handler registered for the Java class name (ExtendClass,
 // stand-in only), which answers from this machine. A class with no handler, or a member its handler throws
 // MissingMemberException for, logs and answers default(T).
 using System;
@@ -14,11 +14,6 @@ namespace UnityEngine
         public delegate object JavaHandler(AndroidJavaObject self, string member, object[] args);
 
         static readonly Dictionary<string, JavaHandler> handlers = new Dictionary<string, JavaHandler>();
-
-        public static void RegisterClass(string className, JavaHandler handler)
-        {
-            handlers[className] = handler;
-        }
 
         public static void ClearClasses()
         {

@@ -51,8 +51,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public partial class Tooltip : Attribute
     {
-        public readonly string tooltip;
-        public Tooltip(string tooltip) { this.tooltip = tooltip; }
+        public Tooltip(string tooltip) { }
     }
 
     [AttributeUsage(AttributeTargets.Field)]

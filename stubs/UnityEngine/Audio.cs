@@ -105,10 +105,6 @@ namespace UnityEngine
         float position, syncTime;
         bool playing, paused;
 
-        public float volume = 1f;
-        public float pitch = 1f;
-        public bool loop;
-        public bool mute;
         public bool playOnAwake = true;
 
         public AudioClip clip
@@ -117,23 +113,16 @@ namespace UnityEngine
             set { Stop(); _clip = value; }
         }
 
-        // Brings the play position up to the current game time; the end of the clip stops it unless it loops.
+        // Brings the play position up to the current game time; the end of the clip stops it.
         void Sync()
         {
             if (playing && !paused)
             {
-                position += (Time.time - syncTime) * pitch;
+                position += Time.time - syncTime;
                 if (_clip == null || position >= _clip.length)
                 {
-                    if (loop && _clip != null && _clip.length > 0f)
-                    {
-                        position %= _clip.length;
-                    }
-                    else
-                    {
-                        playing = false;
-                        position = 0f;
-                    }
+                    playing = false;
+                    position = 0f;
                 }
             }
             syncTime = Time.time;
@@ -198,10 +187,9 @@ namespace UnityEngine
             var have = Math.Min(count, end);
             var block = new float[have * _clip.channels];
             _clip.GetData(block, end - have);
-            var gain = mute ? 0f : volume;
             for (var i = 0; i < have; i++)
             {
-                result[count - have + i] = block[i * _clip.channels + channel] * gain;
+                result[count - have + i] = block[i * _clip.channels + channel];
             }
             return result;
         }

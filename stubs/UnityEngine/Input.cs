@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine.Input, Screen, Handheld): the device's input, set by the host between
-// frames (Input.SetKey, SetMouseButton, mousePosition, SetTouches, SetAxis, SetButton), and its screen.
+// frames (Input.SetKey, SetMouseButton, mousePosition, SetTouches), and its screen.
 using System;
 using System.Collections.Generic;
 
@@ -34,12 +34,10 @@ namespace UnityEngine
         // The Input Manager's default axes and buttons.
         static readonly string[] axisNames = { "Horizontal", "Vertical", "Fire1", "Fire2", "Fire3", "Jump", "Mouse X", "Mouse Y", "Mouse ScrollWheel", "Submit", "Cancel" };
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), before = new HashSet<KeyCode>();
-        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         static Touch[] touchList = new Touch[0];
 
         public static Vector3 mousePosition { get; set; }
         public static int touchCount => touchList.Length;
-        public static Touch[] touches => (Touch[])touchList.Clone();
         public static Touch GetTouch(int index) => touchList[index];
         public static bool GetKeyDown(KeyCode key) => held.Contains(key) && !before.Contains(key);
         public static bool GetMouseButton(int button) => held.Contains(KeyCode.Mouse0 + button);
@@ -47,19 +45,17 @@ namespace UnityEngine
         public static float GetAxisRaw(string axisName)
         {
             if (Array.IndexOf(axisNames, axisName) < 0) throw new UnityException("Input Axis " + axisName + " is not setup.");
-            return axes.TryGetValue(axisName, out var v) ? v : 0f;
+            return 0f;
         }
         public static bool GetButton(string buttonName)
         {
             if (Array.IndexOf(axisNames, buttonName) < 0) throw new UnityException("Input Button " + buttonName + " is not setup.");
-            return axes.TryGetValue(buttonName, out var v) && v != 0;
+            return false;
         }
 
         // The host's side.
         public static void SetKey(KeyCode key, bool down) { if (down) held.Add(key); else held.Remove(key); }
         public static void SetMouseButton(int button, bool down) => SetKey(KeyCode.Mouse0 + button, down);
-        public static void SetAxis(string axisName, float value) => axes[axisName] = value;
-        public static void SetButton(string buttonName, bool down) => axes[buttonName] = down ? 1 : 0;
         public static void SetTouches(params Touch[] current) => touchList = (Touch[])current.Clone();
 
         internal static void EndFrame()
@@ -72,7 +68,6 @@ namespace UnityEngine
         {
             held.Clear();
             before.Clear();
-            axes.Clear();
             touchList = new Touch[0];
             mousePosition = Vector3.zero;
         }

@@ -47,7 +47,6 @@ namespace UnityEngine
         internal float m_Progress;
         public bool isDone => m_Done;
         public float progress => m_Done ? 1f : m_Progress;
-        public int priority { get; set; }
     }
 
     internal static class PlayerLoop

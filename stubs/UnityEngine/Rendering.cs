@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine rendering): meshes, materials, shaders, textures with real pixel
 // storage (mip levels, ReadPixels, a real PNG writer), sprites, renderers, cameras with real projection maths.
-// Nothing is drawn: a camera's render clears its target to the background colour, then sends OnPostRender.
+// Nothing is drawn: a camera's render sends OnPostRender and OnRenderImage.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -394,18 +394,12 @@ namespace UnityEngine
         }
     }
 
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-
     public sealed partial class Camera : Behaviour
     {
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
-        public bool orthographic;
-        public float orthographicSize = 5f;
         public int cullingMask = -1;
         public float depth;
-        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-        public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
         public RenderTexture targetTexture;
         public Rect rect = new Rect(0f, 0f, 1f, 1f);
         float? _aspect;
@@ -423,12 +417,8 @@ namespace UnityEngine
         {
             fieldOfView = other.fieldOfView;
             nearClipPlane = other.nearClipPlane;
-            orthographic = other.orthographic;
-            orthographicSize = other.orthographicSize;
             cullingMask = other.cullingMask;
             depth = other.depth;
-            clearFlags = other.clearFlags;
-            backgroundColor = other.backgroundColor;
             targetTexture = other.targetTexture;
             rect = other.rect;
             _aspect = other._aspect;
@@ -439,7 +429,7 @@ namespace UnityEngine
         // A viewport point (0..1) and a distance along the view as a point in the camera's local space.
         Vector3 ViewportToLocal(Vector3 v)
         {
-            var h = orthographic ? orthographicSize : Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * v.z;
+            var h = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * v.z;
             return new Vector3((v.x * 2f - 1f) * h * aspect, (v.y * 2f - 1f) * h, v.z);
         }
 
@@ -458,7 +448,7 @@ namespace UnityEngine
         {
             var near = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
             var far = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane + 1f));
-            return new Ray(near, orthographic ? transform.forward : (far - near).normalized);
+            return new Ray(near, (far - near).normalized);
         }
 
         public Ray ScreenPointToRay(Vector3 position)
@@ -468,16 +458,9 @@ namespace UnityEngine
 
         public static Camera[] allCameras { get { return Array.FindAll(FindObjectsOfType<Camera>(), c => c.isActiveAndEnabled); } }
 
-        // Clears the target to the background colour (nothing else is drawn), then sends OnPostRender and OnRenderImage.
+        // Nothing is drawn: sends OnPostRender and OnRenderImage.
         public void Render()
         {
-            if (targetTexture != null && clearFlags == CameraClearFlags.SolidColor)
-            {
-                for (var i = 0; i < targetTexture.pixels.Length; i++)
-                {
-                    targetTexture.pixels[i] = backgroundColor;
-                }
-            }
             foreach (var b in GetComponents<MonoBehaviour>())
             {
                 var m = b.enabled ? b.GetType().GetMethod("OnPostRender", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) : null;

@@ -267,11 +267,9 @@ namespace UnityEngine.UI
         public RectTransform fillRect;
         public Direction direction;
         float _minValue, _maxValue = 1f, _value;
-        bool _wholeNumbers;
 
         public float minValue { get { return _minValue; } set { _minValue = value; Set(_value); } }
         public float maxValue { get { return _maxValue; } set { _maxValue = value; Set(_value); } }
-        public bool wholeNumbers { get { return _wholeNumbers; } set { _wholeNumbers = value; Set(_value); } }
         public float value { get { return _value; } set { Set(value); } }
 
         public float normalizedValue
@@ -283,10 +281,6 @@ namespace UnityEngine.UI
         void Set(float input)
         {
             var v = Mathf.Clamp(input, Mathf.Min(_minValue, _maxValue), Mathf.Max(_minValue, _maxValue));
-            if (_wholeNumbers)
-            {
-                v = Mathf.Round(v);
-            }
             if (_value == v)
             {
                 return;
@@ -344,14 +338,13 @@ namespace UnityEngine.UI
         }
 
         public RectTransform content;
-        public RectTransform viewport;
         public bool horizontal = true;
         public bool vertical = true;
         public MovementType movementType = MovementType.Elastic;
         public Vector2 velocity;
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
 
-        RectTransform ViewRect { get { return viewport != null ? viewport : transform as RectTransform; } }
+        RectTransform ViewRect { get { return transform as RectTransform; } }
 
         // The content's rect in the view's space.
         Bounds ContentBounds()
