@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using Cyvanix.Dornetro;
 using UnityEngine;
@@ -35,11 +34,11 @@ namespace Cyvanix.Player
         public static AvatarParts BuildAvatar(Transform canvas)
         {
             var parts = new AvatarParts();
-            var busy = AvatarUi(canvas, "Busy");
+            var busy = Ui("Busy", canvas);
             busy.AddComponent<Image>();
             busy.SetActive(false);
             parts.Busy = busy;
-            var loading = AvatarUi(canvas, "Loading");
+            var loading = Ui("Loading", canvas);
             loading.AddComponent<Image>();
 
             var avatar = new GameObject("Avatar");
@@ -72,16 +71,16 @@ namespace Cyvanix.Player
             parts.Follower.ExcludingMachineKeywords = new[] { "obsolete", "folder" };
             parts.Follower.MaximumSelectedItemsOnRefresh = 5;
 
-            var wardrobe = AvatarUi(canvas, "Wardrobe");
+            var wardrobe = Ui("Wardrobe", canvas);
             wardrobe.SetActive(false);
-            var expanded = AvatarUi(wardrobe.transform, "Expanded");
-            var foldout = AvatarUi(wardrobe.transform, "Foldout");
-            var scroll = AvatarUi(expanded.transform, "Scroll");
+            var expanded = Ui("Expanded", wardrobe.transform);
+            var foldout = Ui("Foldout", wardrobe.transform);
+            var scroll = Ui("Scroll", expanded.transform);
             ((RectTransform)scroll.transform).sizeDelta = new Vector2(320, 120);
             var scrollRect = scroll.AddComponent<ScrollRect>();
             scrollRect.vertical = false;
             scrollRect.movementType = ScrollRect.MovementType.Clamped;
-            var items = AvatarUi(scroll.transform, "Items");
+            var items = Ui("Items", scroll.transform);
             var itemsRect = (RectTransform)items.transform;
             itemsRect.anchorMin = itemsRect.anchorMax = itemsRect.pivot = new Vector2(0, 0.5f);
             itemsRect.anchoredPosition = Vector2.zero;
@@ -101,33 +100,33 @@ namespace Cyvanix.Player
             view.MaleButtonPrefab = AvatarAspectButton("MaleButton", "male");
             view.FemaleButtonPrefab = AvatarAspectButton("FemaleButton", "female");
             view.RandomButtonPrefab = AvatarAspectButton("RandomButton", "random");
-            view.FavoritesThumbnail = AvatarSprite("Favorites");
-            view.FavoriteGetThumbnail = AvatarSprite("FavoriteGet");
-            view.FavoriteSetThumbnail = AvatarSprite("FavoriteSet");
-            view.FavoriteClearThumbnail = AvatarSprite("FavoriteClear");
-            view.UnregisteredFavoriteThumbnail = AvatarSprite("UnregisteredFavorite");
-            view.RegisteredFavoriteThumbnail = AvatarSprite("RegisteredFavorite");
-            view.EditThumbnail = AvatarSprite("Edit");
+            view.FavoritesThumbnail = BlankSprite("Favorites");
+            view.FavoriteGetThumbnail = BlankSprite("FavoriteGet");
+            view.FavoriteSetThumbnail = BlankSprite("FavoriteSet");
+            view.FavoriteClearThumbnail = BlankSprite("FavoriteClear");
+            view.UnregisteredFavoriteThumbnail = BlankSprite("UnregisteredFavorite");
+            view.RegisteredFavoriteThumbnail = BlankSprite("RegisteredFavorite");
+            view.EditThumbnail = BlankSprite("Edit");
             view.FavoriteNumberSprites = new List<Sprite>();
             view.Close = AvatarAspectButton(expanded.transform, "Close");
             view.Close.GetComponent<Button>().onClick.AddListener(view.CloseView);
             view.Back = AvatarAspectButton(expanded.transform, "Back");
             view.Back.GetComponent<Button>().onClick.AddListener(view.BackFolder);
-            AvatarButton(foldout.transform, "Open").onClick.AddListener(view.OpenView);
+            ImageButton(foldout.transform, "Open").onClick.AddListener(view.OpenView);
 
-            var inspector = AvatarUi(expanded.transform, "Inspector").AddComponent<AspectInspector>();
+            var inspector = Ui("Inspector", expanded.transform).AddComponent<AspectInspector>();
             inspector.NamePanel = inspector.gameObject.AddComponent<Image>();
-            inspector.Name = AvatarUi(inspector.transform, "Name").AddComponent<Text>();
+            inspector.Name = Ui("Name", inspector.transform).AddComponent<Text>();
 
-            var genderObject = AvatarUi(canvas, "GenderSelector");
+            var genderObject = Ui("GenderSelector", canvas);
             genderObject.SetActive(false);
             parts.GenderSelector = genderObject.AddComponent<GenderSelector>();
             parts.GenderSelector.Target = view;
-            var selector = AvatarUi(genderObject.transform, "Selector");
+            var selector = Ui("Selector", genderObject.transform);
             selector.SetActive(false);
             parts.GenderSelector.Selector = (RectTransform)selector.transform;
-            AvatarButton(selector.transform, "Male").onClick.AddListener(parts.GenderSelector.ResetToDefaultMale);
-            AvatarButton(selector.transform, "Female").onClick.AddListener(parts.GenderSelector.ResetToDefaultFemale);
+            ImageButton(selector.transform, "Male").onClick.AddListener(parts.GenderSelector.ResetToDefaultMale);
+            ImageButton(selector.transform, "Female").onClick.AddListener(parts.GenderSelector.ResetToDefaultFemale);
 
             avatar.SetActive(true);
             follower.SetActive(true);
@@ -147,43 +146,19 @@ namespace Cyvanix.Player
 
         static AspectButton AvatarAspectButton(Transform parent, string name)
         {
-            var button = AvatarButton(parent, name).gameObject.AddComponent<AspectButton>();
+            var button = ImageButton(parent, name).gameObject.AddComponent<AspectButton>();
             button.LockableButton = button.GetComponent<Button>();
-            button.ThumbnailImage = AvatarUi(button.transform, "Thumbnail").AddComponent<Image>();
-            button.SubImage = AvatarUi(button.transform, "Number").AddComponent<Image>();
+            button.ThumbnailImage = Ui("Thumbnail", button.transform).AddComponent<Image>();
+            button.SubImage = Ui("Number", button.transform).AddComponent<Image>();
             button.SubImage.enabled = false;
-            button.SelectedImage = AvatarUi(button.transform, "Selected").AddComponent<Image>();
+            button.SelectedImage = Ui("Selected", button.transform).AddComponent<Image>();
             button.SelectedImage.enabled = false;
-            button.EquippedImage = AvatarUi(button.transform, "Equipped").AddComponent<Image>();
-            button.LockedImage = AvatarUi(button.transform, "Locked").AddComponent<Image>();
+            button.EquippedImage = Ui("Equipped", button.transform).AddComponent<Image>();
+            button.LockedImage = Ui("Locked", button.transform).AddComponent<Image>();
             button.LockedImage.enabled = false;
-            button.Text = AvatarUi(button.transform, "Text").AddComponent<Text>();
+            button.Text = Ui("Text", button.transform).AddComponent<Text>();
             return button;
         }
 
-        static GameObject AvatarUi(Transform parent, string name)
-        {
-            var go = new GameObject(name, typeof(RectTransform));
-            if (parent != null)
-            {
-                go.transform.SetParent(parent, false);
-            }
-            return go;
-        }
-
-        static Button AvatarButton(Transform parent, string name)
-        {
-            var go = AvatarUi(parent, name);
-            var button = go.AddComponent<Button>();
-            button.targetGraphic = go.AddComponent<Image>();
-            return button;
-        }
-
-        static Sprite AvatarSprite(string name)
-        {
-            var sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
-            sprite.name = name;
-            return sprite;
-        }
     }
 }

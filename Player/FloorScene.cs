@@ -19,14 +19,6 @@ namespace Cyvanix.Player
             Host.RegisterScene("ShaderTester", BuildShaderTester);
         }
 
-        static GameObject Ui(string name, Transform parent, params Type[] components)
-        {
-            var go = Create(name, parent, components);
-            if (go.GetComponent<RectTransform>() == null)
-                go.AddComponent<RectTransform>();
-            return go;
-        }
-
         static Button FloorButton(string name, Transform parent, params UnityEngine.Events.UnityAction[] onClick)
         {
             var button = Ui(name, parent, typeof(Image), typeof(Button)).GetComponent<Button>();

@@ -24,21 +24,21 @@ namespace Cyvanix.Player
             hub.Playlist = root.AddComponent<PlaylistTracker>();
             hub.PlayOnStart = true;
 
-            var embedded = MediaChild(root.transform, "EmbeddedAudioPlayer").AddComponent<EmbeddedAudioPlayer>();
+            var embedded = Create("EmbeddedAudioPlayer", root.transform).AddComponent<EmbeddedAudioPlayer>();
             embedded.GetComponent<AudioSource>().playOnAwake = false;
             embedded.GetComponent<EmbeddedAudioDanceSettingEvaluator>().SamplesPerBlock = 4096;
             embedded.Items.Add(new EmbeddedAudioItem { title = "Jingles", artist = "Cyvanix", isFolder = true, IncludingKeywords = new[] { "jingle" } });
             embedded.SubItems.Add(new EmbeddedAudioItem { title = "Welcome Jingle", artist = "Cyvanix", keywords = new[] { "jingle" }, clip = MediaClip("Jingle") });
 
-            var deviceObject = MediaChild(root.transform, "DeviceMediaPlayer");
+            var deviceObject = Create("DeviceMediaPlayer", root.transform);
             var device = deviceObject.AddComponent<EmbeddedAudioPlayer>();
             device.GetComponent<AudioSource>().playOnAwake = false;
             device.GetComponent<EmbeddedAudioDanceSettingEvaluator>().SamplesPerBlock = 4096;
             device.MediaStore = deviceObject.AddComponent<AndroidMediaStore>();
 
-            MediaChild(root.transform, "FavoriteMediaPlayer").AddComponent<FavoriteMediaPlayer>();
+            Create("FavoriteMediaPlayer", root.transform).AddComponent<FavoriteMediaPlayer>();
 
-            var panel = MediaUi(canvas, "MediaPanel");
+            var panel = Ui("MediaPanel", canvas);
             panel.SetActive(false);
             var switcher = panel.AddComponent<PlaylistSwitcher>();
             switcher.Player = hub;
@@ -47,79 +47,79 @@ namespace Cyvanix.Player
             ui.MediaPlayer = hub;
             panel.GetComponent<PointerIdlingDetector>().Duration = 3;
 
-            var playerPanel = MediaUi(panel.transform, "Player");
+            var playerPanel = Ui("Player", panel.transform);
             switcher.PlayerTransform = (RectTransform)playerPanel.transform;
-            var maximized = MediaUi(playerPanel.transform, "Maximized");
+            var maximized = Ui("Maximized", playerPanel.transform);
             ui.MaximizedPanel = maximized.transform;
 
-            var caption = MediaUi(maximized.transform, "Caption").AddComponent<CaptionPanel>();
+            var caption = Ui("Caption", maximized.transform).AddComponent<CaptionPanel>();
             caption.player = hub;
             caption.ShowCurrentItem = true;
-            MediaUi(maximized.transform, "Time").AddComponent<MediaTimeIndicator>().Player = hub;
-            var timePanel = MediaUi(maximized.transform, "TimeSliderPanel");
+            Ui("Time", maximized.transform).AddComponent<MediaTimeIndicator>().Player = hub;
+            var timePanel = Ui("TimeSliderPanel", maximized.transform);
             var timeSlider = MediaSlider(timePanel.transform, "TimeSlider").gameObject.AddComponent<MediaTimeSlider>();
             timeSlider.Player = hub;
             timeSlider.OpenablePanel = (RectTransform)timePanel.transform;
 
-            MediaButton(maximized.transform, "Previous").gameObject.AddComponent<MediaMoveButton>().Step = -1;
-            var play = MediaButton(maximized.transform, "Play").gameObject.AddComponent<MediaPlayButton>();
+            ImageButton(maximized.transform, "Previous").gameObject.AddComponent<MediaMoveButton>().Step = -1;
+            var play = ImageButton(maximized.transform, "Play").gameObject.AddComponent<MediaPlayButton>();
             play.Player = hub;
-            play.Play = MediaSprite("Play");
-            play.Pause = MediaSprite("Pause");
-            MediaButton(maximized.transform, "Next").gameObject.AddComponent<MediaMoveButton>().Step = 1;
+            play.Play = BlankSprite("Play");
+            play.Pause = BlankSprite("Pause");
+            ImageButton(maximized.transform, "Next").gameObject.AddComponent<MediaMoveButton>().Step = 1;
             foreach (var move in maximized.GetComponentsInChildren<MediaMoveButton>(true))
             {
                 move.Player = hub;
             }
-            var repeat = MediaButton(maximized.transform, "Repeat").gameObject.AddComponent<MediaRepeatButton>();
+            var repeat = ImageButton(maximized.transform, "Repeat").gameObject.AddComponent<MediaRepeatButton>();
             repeat.Player = hub;
-            repeat.RepeatDisabled = MediaSprite("RepeatDisabled");
-            repeat.RepeatOne = MediaSprite("RepeatOne");
-            repeat.RepeatAll = MediaSprite("RepeatAll");
-            MediaButton(maximized.transform, "Playlist").onClick.AddListener(switcher.Click);
-            var minimize = MediaButton(maximized.transform, "Minimize");
+            repeat.RepeatDisabled = BlankSprite("RepeatDisabled");
+            repeat.RepeatOne = BlankSprite("RepeatOne");
+            repeat.RepeatAll = BlankSprite("RepeatAll");
+            ImageButton(maximized.transform, "Playlist").onClick.AddListener(switcher.Click);
+            var minimize = ImageButton(maximized.transform, "Minimize");
             minimize.onClick.AddListener(ui.Minimize);
             ui.MinimizeButton = minimize.transform;
 
-            var spectrum = MediaUi(maximized.transform, "Spectrum").AddComponent<SpectrumPanel>();
+            var spectrum = Ui("Spectrum", maximized.transform).AddComponent<SpectrumPanel>();
             spectrum.Player = hub;
             spectrum.DisplaySamples = 32;
             spectrum.SliderPrefab = MediaSlider(null, "SpectrumBar");
             Host.RegisterResource("Media/SpectrumBar", spectrum.SliderPrefab.gameObject);
 
-            var minimized = MediaUi(playerPanel.transform, "Minimized");
+            var minimized = Ui("Minimized", playerPanel.transform);
             minimized.SetActive(false);
             ui.MinimizedPanel = minimized.transform;
             MediaSlider(minimized.transform, "Progress").gameObject.AddComponent<MediaProgressSlider>().Player = hub;
-            var maximize = MediaButton(minimized.transform, "Maximize");
+            var maximize = ImageButton(minimized.transform, "Maximize");
             maximize.onClick.AddListener(ui.Maximize);
             ui.MaximizeButton = maximize.transform;
 
-            var playlistPanel = MediaUi(panel.transform, "Playlist");
+            var playlistPanel = Ui("Playlist", panel.transform);
             switcher.PlaylistTransform = (RectTransform)playlistPanel.transform;
-            var back = MediaButton(playlistPanel.transform, "Back").gameObject.AddComponent<MediaBackFolderButton>();
+            var back = ImageButton(playlistPanel.transform, "Back").gameObject.AddComponent<MediaBackFolderButton>();
             back.Player = hub;
             back.PlaylistSwitcher = switcher;
             back.CanClosePlaylistFromRootFolder = true;
-            var view = MediaUi(playlistPanel.transform, "Items").AddComponent<PlaylistView>();
+            var view = Ui("Items", playlistPanel.transform).AddComponent<PlaylistView>();
             view.Player = hub;
             view.PlaylistSwitcher = switcher;
             view.ItemButtonPrefab = MediaPlaylistItem();
 
-            var countdown = MediaUi(panel.transform, "Countdown").AddComponent<CountdownIndicator>();
-            countdown.Sprites = new List<Sprite> { MediaSprite("Count3"), MediaSprite("Count2"), MediaSprite("Count1") };
+            var countdown = Ui("Countdown", panel.transform).AddComponent<CountdownIndicator>();
+            countdown.Sprites = new List<Sprite> { BlankSprite("Count3"), BlankSprite("Count2"), BlankSprite("Count1") };
             countdown.PlayOnStart = true;
 
-            MediaButton(panel.transform, "AvatarOpen").gameObject.AddComponent<AvatarOpenButton>().Player = hub;
+            ImageButton(panel.transform, "AvatarOpen").gameObject.AddComponent<AvatarOpenButton>().Player = hub;
 
             // The media store's test screen, a development tool, hidden until something shows it.
-            var storeTest = MediaUi(canvas, "MediaStoreTest");
+            var storeTest = Ui("MediaStoreTest", canvas);
             storeTest.SetActive(false);
             var test = storeTest.AddComponent<AndroidMediaStoreTest>();
-            test.Text = MediaUi(storeTest.transform, "Log").AddComponent<Text>();
+            test.Text = Ui("Log", storeTest.transform).AddComponent<Text>();
             test.AudioSource = storeTest.AddComponent<AudioSource>();
             test.AudioSource.playOnAwake = false;
-            test.View = (RectTransform)MediaUi(storeTest.transform, "View").transform;
+            test.View = (RectTransform)Ui("View", storeTest.transform).transform;
             var storeItem = MediaPlaylistItem();
             storeItem.Player = hub;
             test.ItemPrefab = (RectTransform)storeItem.transform;
@@ -135,7 +135,7 @@ namespace Cyvanix.Player
         /// </summary>
         public static void BuildSplash(Transform canvas, UniversalMediaPlayer player, GenderSelector genderSelector, DanceAndMusicModeAdvancedController controller)
         {
-            var go = MediaUi(canvas, "Splash");
+            var go = Ui("Splash", canvas);
             go.SetActive(false);
             var splash = go.AddComponent<DanceAndMusicSplash>();
             splash.ProgressProvider = player;
@@ -144,8 +144,8 @@ namespace Cyvanix.Player
             splash.Items = new List<SplashItem>();
             for (var i = 0; i < 3; i++)
             {
-                var content = MediaUi(go.transform, "Picture" + (i + 1));
-                content.AddComponent<Image>().sprite = MediaSprite("Splash" + (i + 1));
+                var content = Ui("Picture" + (i + 1), go.transform);
+                content.AddComponent<Image>().sprite = BlankSprite("Splash" + (i + 1));
                 splash.Items.Add(new SplashItem { Content = (RectTransform)content.transform, StartTime = i * 0.5f });
             }
             controller.gameObject.SetActive(false);
@@ -155,63 +155,31 @@ namespace Cyvanix.Player
         // The playlist's item button, a prefab: thumbnail, caption, favourite add and remove, and move up and down.
         static PlaylistItemButton MediaPlaylistItem()
         {
-            var button = MediaButton(null, "PlaylistItem").gameObject.AddComponent<PlaylistItemButton>();
-            button.Thumbnail = MediaUi(button.transform, "Thumbnail").AddComponent<Image>();
-            button.Caption = MediaUi(button.transform, "Caption").AddComponent<CaptionPanel>();
-            button.AddButton = MediaButton(button.transform, "Add");
+            var button = ImageButton(null, "PlaylistItem").gameObject.AddComponent<PlaylistItemButton>();
+            button.Thumbnail = Ui("Thumbnail", button.transform).AddComponent<Image>();
+            button.Caption = Ui("Caption", button.transform).AddComponent<CaptionPanel>();
+            button.AddButton = ImageButton(button.transform, "Add");
             button.AddButton.onClick.AddListener(button.AddToFavorite);
-            button.RemoveButton = MediaButton(button.transform, "Remove");
+            button.RemoveButton = ImageButton(button.transform, "Remove");
             button.RemoveButton.onClick.AddListener(button.RemoveFromFavorite);
-            button.MovePanel = (RectTransform)MediaUi(button.transform, "Move").transform;
-            MediaButton(button.MovePanel, "Up").onClick.AddListener(button.MoveUp);
-            MediaButton(button.MovePanel, "Down").onClick.AddListener(button.MoveDown);
+            button.MovePanel = (RectTransform)Ui("Move", button.transform).transform;
+            ImageButton(button.MovePanel, "Up").onClick.AddListener(button.MoveUp);
+            ImageButton(button.MovePanel, "Down").onClick.AddListener(button.MoveDown);
             Host.RegisterResource("Media/PlaylistItem" + button.GetInstanceID(), button.gameObject);
-            return button;
-        }
-
-        static GameObject MediaChild(Transform parent, string name)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            return go;
-        }
-
-        static GameObject MediaUi(Transform parent, string name)
-        {
-            var go = new GameObject(name, typeof(RectTransform));
-            if (parent != null)
-            {
-                go.transform.SetParent(parent, false);
-            }
-            return go;
-        }
-
-        static Button MediaButton(Transform parent, string name)
-        {
-            var go = MediaUi(parent, name);
-            var button = go.AddComponent<Button>();
-            button.targetGraphic = go.AddComponent<Image>();
             return button;
         }
 
         // A slider as Unity's UI menu makes it: a background, and the fill under "Fill Area/Fill".
         static Slider MediaSlider(Transform parent, string name)
         {
-            var go = MediaUi(parent, name);
+            var go = Ui(name, parent);
             ((RectTransform)go.transform).sizeDelta = new Vector2(160, 20);
-            MediaUi(go.transform, "Background").AddComponent<Image>();
-            var fill = MediaUi(MediaUi(go.transform, "Fill Area").transform, "Fill");
+            Ui("Background", go.transform).AddComponent<Image>();
+            var fill = Ui("Fill", Ui("Fill Area", go.transform).transform);
             fill.AddComponent<Image>();
             var slider = go.AddComponent<Slider>();
             slider.fillRect = (RectTransform)fill.transform;
             return slider;
-        }
-
-        static Sprite MediaSprite(string name)
-        {
-            var sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
-            sprite.name = name;
-            return sprite;
         }
 
         // The app's own music, an audio asset of the project (Assets/Music), imported as the editor does.

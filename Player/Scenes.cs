@@ -30,6 +30,32 @@ namespace Cyvanix.Player
             return go;
         }
 
+        /// <summary>A UI object: as Create, with a RectTransform.</summary>
+        static GameObject Ui(string name, Transform parent, params Type[] components)
+        {
+            var go = Create(name, parent, components);
+            if (go.GetComponent<RectTransform>() == null)
+                go.AddComponent<RectTransform>();
+            return go;
+        }
+
+        /// <summary>A button whose image is its target graphic.</summary>
+        static UnityEngine.UI.Button ImageButton(Transform parent, string name)
+        {
+            var go = Ui(name, parent);
+            var button = go.AddComponent<UnityEngine.UI.Button>();
+            button.targetGraphic = go.AddComponent<UnityEngine.UI.Image>();
+            return button;
+        }
+
+        /// <summary>A blank sprite standing for the art the scene names.</summary>
+        static Sprite BlankSprite(string name)
+        {
+            var sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
+            sprite.name = name;
+            return sprite;
+        }
+
         /// <summary>The first scene: the expansion-file check, the splash and the preference reset tool.</summary>
         public static void BuildLauncher()
         {
