@@ -25,7 +25,6 @@ public static class InMobiAndroid
 
     // What the plug-in was asked for, for the host to see.
     public static string AppId { get; private set; }
-    public static InMobiLogLevel LogLevel { get; private set; }
     public static bool BannerShowing { get; private set; }
     public static int InterstitialsShown { get; private set; }
 
@@ -41,7 +40,6 @@ public static class InMobiAndroid
 
     public static void setLogLevel(InMobiLogLevel level)
     {
-        LogLevel = level;
     }
 
     public static void init(string appId, Dictionary<string, string> parameters)

@@ -44,8 +44,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public partial class Header : Attribute
     {
-        public readonly string header;
-        public Header(string header) { this.header = header; }
+        public Header(string header) { }
     }
 
     [AttributeUsage(AttributeTargets.Field)]

@@ -114,11 +114,8 @@ namespace UnityEngine.EventSystems
             m_EventSystem = eventSystem;
         }
 
-        public bool used { get; private set; }
-
         public void Use()
         {
-            used = true;
         }
     }
 
@@ -185,34 +182,6 @@ namespace UnityEngine.EventSystems
                 }
             }
             return handlers.Count > 0;
-        }
-
-        public static bool CanHandleEvent<T>(GameObject go) where T : IEventSystemHandler
-        {
-            return Handlers<T>(go).Count > 0;
-        }
-
-        // The first object from root up the parents that takes the event.
-        public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
-        {
-            for (var t = root != null ? root.transform : null; t != null; t = t.parent)
-            {
-                if (CanHandleEvent<T>(t.gameObject))
-                {
-                    return t.gameObject;
-                }
-            }
-            return null;
-        }
-
-        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
-        {
-            var go = GetEventHandler<T>(root);
-            if (go != null)
-            {
-                Execute(go, eventData, callbackFunction);
-            }
-            return go;
         }
     }
 }

@@ -193,15 +193,6 @@ namespace UnityEngine
             return null;
         }
         public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            for (var t = m_Transform; t != null; t = t.parent)
-            {
-                if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents<T>());
-            }
-            return list.ToArray();
-        }
 
         // Depth first, this object first; inactive objects only when asked.
         List<Component> Collect(Type type, bool children, bool includeInactive, bool firstOnly)
@@ -247,7 +238,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
         public Component GetComponentInParent(Type type) => m_GameObject.GetComponentInParent(type);
         public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => m_GameObject.GetComponentsInParent<T>(includeInactive);
     }
 
     public partial class Behaviour : Component

@@ -75,7 +75,6 @@ namespace UnityEngine
 
     public partial struct RaycastHit
     {
-        public Vector3 normal;
         public float distance;
         public Collider collider;
     }
@@ -120,7 +119,7 @@ namespace UnityEngine
                 if (t <= maxDistance)
                 {
                     var p = ray.origin + d * t;
-                    hits.Add(new RaycastHit { normal = (p - c).normalized, distance = t, collider = s });
+                    hits.Add(new RaycastHit { distance = t, collider = s });
                 }
             }
             return hits.ToArray();

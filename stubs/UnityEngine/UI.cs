@@ -51,30 +51,6 @@ namespace UnityEngine
         public Vector2 pivot { get { return _pivot; } set { var p = anchoredPosition; _pivot = value; anchoredPosition = p; } }
         public Vector2 sizeDelta { get { return _sizeDelta; } set { _sizeDelta = value; } }
 
-        public Vector2 offsetMin
-        {
-            get { var p = anchoredPosition; return new Vector2(p.x - _sizeDelta.x * _pivot.x, p.y - _sizeDelta.y * _pivot.y); }
-            set
-            {
-                var d = value - offsetMin;
-                _sizeDelta -= d;
-                var p = anchoredPosition;
-                anchoredPosition = new Vector2(p.x + d.x * (1f - _pivot.x), p.y + d.y * (1f - _pivot.y));
-            }
-        }
-
-        public Vector2 offsetMax
-        {
-            get { var p = anchoredPosition; return new Vector2(p.x + _sizeDelta.x * (1f - _pivot.x), p.y + _sizeDelta.y * (1f - _pivot.y)); }
-            set
-            {
-                var d = value - offsetMax;
-                _sizeDelta += d;
-                var p = anchoredPosition;
-                anchoredPosition = new Vector2(p.x + d.x * _pivot.x, p.y + d.y * _pivot.y);
-            }
-        }
-
         public void GetLocalCorners(Vector3[] corners)
         {
             var r = rect;
@@ -268,7 +244,6 @@ namespace UnityEngine.UI
         public Direction direction;
         float _minValue, _maxValue = 1f, _value;
 
-        public float minValue { get { return _minValue; } set { _minValue = value; Set(_value); } }
         public float maxValue { get { return _maxValue; } set { _maxValue = value; Set(_value); } }
         public float value { get { return _value; } set { Set(value); } }
 
