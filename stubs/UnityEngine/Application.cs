@@ -113,20 +113,14 @@ namespace UnityEngine
         public static bool isDebugBuild => false;
         static void Write(string prefix, object message) => Host.Log.WriteLine(prefix + (message ?? "Null"));
         public static void Log(object message) => Write("", message);
-        public static void Log(object message, Object context) => Write("", message);
         public static void LogFormat(string format, params object[] args) => Write("", string.Format(format, args));
         public static void LogWarning(object message) => Write("Warning: ", message);
-        public static void LogWarning(object message, Object context) => Write("Warning: ", message);
         public static void LogWarningFormat(string format, params object[] args) => Write("Warning: ", string.Format(format, args));
         public static void LogError(object message) => Write("Error: ", message);
-        public static void LogError(object message, Object context) => Write("Error: ", message);
         public static void LogErrorFormat(string format, params object[] args) => Write("Error: ", string.Format(format, args));
         public static void LogException(Exception exception) => Write("Exception: ", exception);
-        public static void LogException(Exception exception, Object context) => Write("Exception: ", exception);
         // Nothing is drawn, and there is no debugger to break into.
-        public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
         public static void DebugBreak() { }
     }
 

@@ -44,14 +44,7 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => !IsNull(o);
 
         public static Object Instantiate(Object original) => Cloner.Clone(original, null, false, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, null, false, Tuple.Create(position, rotation));
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Cloner.Clone(original, parent, true, Tuple.Create(position, rotation));
-        public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent, false, null);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Cloner.Clone(original, parent, instantiateInWorldSpace, null);
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, null, false, Tuple.Create(position, rotation));
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false, null);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Cloner.Clone(original, parent, worldPositionStays, null);
 
         // Destroy takes effect at the end of the frame (or after t seconds); DestroyImmediate at once.
         public static void Destroy(Object obj) => Destroy(obj, 0f);
@@ -61,7 +54,6 @@ namespace UnityEngine
             PlayerLoop.ScheduleDestroy(obj, Time.time + t);
         }
         public static void DestroyImmediate(Object obj) => PlayerLoop.DestroyNow(obj);
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => PlayerLoop.DestroyNow(obj);
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -173,12 +165,9 @@ namespace UnityEngine
             return null;
         }
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-        public Component[] GetComponents(Type type) => Collect(type, false, true, false).ToArray();
         public T[] GetComponents<T>() => Collect(typeof(T), false, true, false).ConvertAll(c => (T)(object)c).ToArray();
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
         public Component GetComponentInChildren(Type type, bool includeInactive) { var l = Collect(type, true, includeInactive, true); return l.Count > 0 ? l[0] : null; }
         public T GetComponentInChildren<T>() => (T)(object)GetComponentInChildren(typeof(T), false);
-        public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => Collect(type, true, includeInactive, false).ToArray();
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => Collect(typeof(T), true, includeInactive, false).ConvertAll(c => (T)(object)c).ToArray();
@@ -226,17 +215,11 @@ namespace UnityEngine
 
         public GameObject gameObject => m_GameObject;
         public Transform transform => m_GameObject == null ? null : m_GameObject.transform;
-        public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
-        public Component[] GetComponents(Type type) => m_GameObject.GetComponents(type);
         public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
-        public Component GetComponentInChildren(Type type) => m_GameObject.GetComponentInChildren(type);
         public T GetComponentInChildren<T>() => m_GameObject.GetComponentInChildren<T>();
-        public T GetComponentInChildren<T>(bool includeInactive) => m_GameObject.GetComponentInChildren<T>(includeInactive);
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => m_GameObject.GetComponentsInChildren(type, includeInactive);
         public T[] GetComponentsInChildren<T>() => m_GameObject.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
-        public Component GetComponentInParent(Type type) => m_GameObject.GetComponentInParent(type);
         public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
     }
 
@@ -271,7 +254,6 @@ namespace UnityEngine
             return PlayerLoop.StartCoroutine(this, routine);
         }
         public void StopCoroutine(Coroutine routine) => PlayerLoop.StopCoroutines(this, c => c == routine);
-        public void StopCoroutine(IEnumerator routine) => PlayerLoop.StopCoroutines(this, c => c.root == routine);
     }
 
     public partial class ScriptableObject : Object
