@@ -34,9 +34,6 @@ namespace UnityEngine
             for (float end = Time.unscaledTime + seconds - deltaTime / 2; Time.unscaledTime < end;) Step(deltaTime);
         }
 
-        // The device sends the app to the background (true) or back to the front (false): OnApplicationPause.
-        public static void Pause(bool paused) => PlayerLoop.Broadcast("OnApplicationPause", paused);
-
         public static IEnumerable<GameObject> Roots => PlayerLoop.Roots();
 
         // "Root/Child/Child" from a root of the loaded scene; inactive objects too. "Name#2" is the second of the

@@ -10,7 +10,6 @@ namespace UnityEngine
     public partial class TextAsset : Object
     {
         byte[] m_Bytes;
-        public TextAsset() { m_Bytes = new byte[0]; }
         internal TextAsset(string name, byte[] bytes) { this.name = name; m_Bytes = bytes; }
         public byte[] bytes => (byte[])m_Bytes.Clone();
         public string text => WWW.Decode(m_Bytes);
@@ -78,7 +77,6 @@ namespace UnityEngine
         public string url { get; }
         public string error { get; }
         public bool isDone => true;
-        public float progress => 1f;
         public override bool keepWaiting => false;
         public byte[] bytes => m_Bytes ?? new byte[0];
         public string text => Decode(bytes);
