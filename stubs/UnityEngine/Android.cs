@@ -62,7 +62,6 @@ namespace UnityEngine
 
         public void Call(string methodName, params object[] args) { Dispatch(this, methodName, args); }
         public T Call<T>(string methodName, params object[] args) { return As<T>(Dispatch(this, methodName, args)); }
-        public void CallStatic(string methodName, params object[] args) { Dispatch(null, methodName, args); }
         public T CallStatic<T>(string methodName, params object[] args) { return As<T>(Dispatch(null, methodName, args)); }
         public T GetStatic<T>(string fieldName) { return As<T>(Dispatch(null, "get:" + fieldName, new object[0])); }
 

@@ -22,7 +22,6 @@ namespace UnityEngine
     public sealed partial class AddComponentMenu : Attribute
     {
         public AddComponentMenu(string menuName) { }
-        public AddComponentMenu(string menuName, int order) { }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
