@@ -6,7 +6,6 @@ using Cyvanix.Dornetro.Advertising;
 using Cyvanix.Player;
 using UnityEngine;
 using UnityEngine.Advertisements;
-using UnityEngine.EventSystems;
 using Camera = UnityEngine.Camera;
 using Material = UnityEngine.Material;
 using UnityStandardAssets.ImageEffects;
@@ -74,19 +73,15 @@ namespace Cyvanix.Tests
         public void LockedItemIsUnlockedByAnAd()
         {
             Start();
-            var root = Program.FindRoot();
-            Program.ExportPagedAssets(root);
             AvatarParts avatar = null;
             LockedItemReaction inMobi = null;
-            Host.RegisterScene("Main", () =>
+            Play.Scene(Play.NewState(), canvas =>
             {
-                Scenes.Create("EventSystem", null, typeof(EventSystem));
-                avatar = Scenes.BuildAvatar(Scenes.Create("Canvas", null, typeof(RectTransform), typeof(Canvas)).transform);
+                avatar = Scenes.BuildAvatar(canvas);
                 inMobi = Scenes.BuildAds(null);
                 avatar.ListView.LockedItemReaction = inMobi;
             });
-            Application.LoadLevel("Main");
-            Play.Frames(2);
+            Play.Frames(1);
             Play.Tap(Host.Find("Canvas/GenderSelector/Selector/Male"));
             foreach (var name in new[] { "Home", "Hair" }) Play.Tap(Item(avatar, name).gameObject);
             var launcher = inMobi.GetComponent<InterstitialLauncherWithInMobi>();

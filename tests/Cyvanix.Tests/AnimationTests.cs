@@ -282,15 +282,11 @@ namespace Cyvanix.Tests
         public void AutomatonChangesStateAndBlendsAnimations()
         {
             // The avatar of the Player's "Main" scene, with an automaton that stands idle and walks while Movement is up.
-            var root = Program.FindRoot();
-            Host.Reset(Path.Combine(root, "Assets"), Play.NewState());
-            Program.ExportPagedAssets(root);
             AvatarParts parts = null;
             DornetroAutomaton automaton = null;
-            Host.RegisterScene("Main", () =>
+            Play.Scene(Play.NewState(), canvas =>
             {
-                Scenes.Create("EventSystem", null, typeof(EventSystem));
-                parts = Scenes.BuildAvatar(Scenes.Create("Canvas", null, typeof(RectTransform), typeof(Canvas)).transform);
+                parts = Scenes.BuildAvatar(canvas);
                 automaton = parts.Document.gameObject.AddComponent<DornetroAutomaton>();
                 var idle = new AutomatonState { Name = "Idle", IsDefault = true, AnimationLink = new Guid("da561990-facf-7ccb-5aae-9a14dc1cbe62") };
                 var walk = new AutomatonState { Name = "Walk", AnimationLink = new Guid("254d5285-1234-3ef2-d452-fc30fe367e35"), repeatTranslation = new Vector3(0, 0, -0.6f) };
@@ -299,8 +295,6 @@ namespace Cyvanix.Tests
                 automaton.Automaton.States = new List<AutomatonState> { idle, walk };
                 automaton.Automaton.Parameters.Add(new AutomatonParameter { Name = "Movement", Type = AutomatonParameterType.Float });
             });
-            Application.LoadLevel("Main");
-            Host.Step(1f / 30);
             ExecuteEvents.Execute(Host.Find("Canvas/GenderSelector/Selector/Male"), new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
             for (var i = 0; i < 300 && !(automaton.LoadedAnimations.Count() == 2 && parts.Document.DornetroModels.Count > 0); i++) Host.Step(1f / 30);
             Host.Step(1f / 30);
@@ -338,16 +332,12 @@ namespace Cyvanix.Tests
         {
             // The avatar of the Player's "Main" scene with the dance parts: the automaton's states hold every sample
             // animation, which the generator takes as its library once the avatar and the animations are loaded.
-            var root = Program.FindRoot();
-            Host.Reset(Path.Combine(root, "Assets"), Play.NewState());
-            Program.ExportPagedAssets(root);
             AvatarParts parts = null;
             DornetroAutomaton automaton = null;
             DornetroDanceSequencePlayer dancer = null;
-            Host.RegisterScene("Main", () =>
+            Play.Scene(Play.NewState(), canvas =>
             {
-                Scenes.Create("EventSystem", null, typeof(EventSystem));
-                parts = Scenes.BuildAvatar(Scenes.Create("Canvas", null, typeof(RectTransform), typeof(Canvas)).transform);
+                parts = Scenes.BuildAvatar(canvas);
                 var body = parts.Document.gameObject;
                 body.SetActive(false);
                 automaton = body.AddComponent<DornetroAutomaton>();
@@ -359,8 +349,6 @@ namespace Cyvanix.Tests
                 generator.PlayOnSequenceGenerated = true;
                 body.SetActive(true);
             });
-            Application.LoadLevel("Main");
-            Host.Step(1f / 30);
             ExecuteEvents.Execute(Host.Find("Canvas/GenderSelector/Selector/Male"), new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
             for (var i = 0; i < 300 && !(automaton.LoadedAnimations.Count() == 22 && parts.Document.DornetroModels.Count > 0); i++) Host.Step(1f / 30);
             // The generator works on a pool thread; its Update takes the result on a later frame.

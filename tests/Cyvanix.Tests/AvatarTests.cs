@@ -36,16 +36,8 @@ namespace Cyvanix.Tests
         /// <summary>Starts the app's avatar part as the Player does, on the state folder of this test (a restart keeps it).</summary>
         void Start()
         {
-            var root = Program.FindRoot();
-            Host.Reset(Path.Combine(root, "Assets"), state);
-            Program.ExportPagedAssets(root);
-            Host.RegisterScene("Avatar", () =>
-            {
-                Scenes.Create("EventSystem", null, typeof(EventSystem));
-                parts = Scenes.BuildAvatar(Scenes.Create("Canvas", null, typeof(RectTransform), typeof(Canvas)).transform);
-            });
-            Application.LoadLevel("Avatar");
-            Play.Frames(2);
+            Play.Scene(state, canvas => parts = Scenes.BuildAvatar(canvas));
+            Play.Frames(1);
         }
 
         AspectButton[] Buttons => parts.ListView.Buttons;

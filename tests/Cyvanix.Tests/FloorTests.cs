@@ -30,21 +30,15 @@ namespace Cyvanix.Tests
         /// <summary>Starts the floor as the Player does, with a male avatar dressed (the state folder survives a restart).</summary>
         void Start(bool dress = true)
         {
-            var root = Program.FindRoot();
-            Host.Reset(Path.Combine(root, "Assets"), state);
-            Program.ExportPagedAssets(root);
-            AndroidGalleryDevice.Install();
-            Scenes.RegisterFloorScenes();
-            Host.RegisterScene("Floor", () =>
+            Play.Scene(state, canvas =>
             {
-                Scenes.Create("EventSystem", null, typeof(EventSystem));
+                AndroidGalleryDevice.Install();
+                Scenes.RegisterFloorScenes();
                 camera = Scenes.Create("Main Camera", null, typeof(UnityEngine.Camera)).GetComponent<UnityEngine.Camera>();
-                var canvas = Scenes.Create("Canvas", null, typeof(RectTransform), typeof(Canvas)).transform;
                 avatar = Scenes.BuildAvatar(canvas);
                 Scenes.BuildFloor(canvas, camera, avatar, null);
             });
-            Application.LoadLevel("Floor");
-            Play.Frames(2);
+            Play.Frames(1);
             if (dress && Host.Find("Canvas/GenderSelector/Selector").activeSelf)
                 Click("Canvas/GenderSelector/Selector/Male");
         }

@@ -244,25 +244,18 @@ namespace Cyvanix.Tests
         [Fact]
         public void DanceFollowsTheMusic()
         {
-            var root = Program.FindRoot();
-            Host.Reset(Path.Combine(root, "Assets"), Play.NewState());
-            Input.SetMouseButton(0, true);
-            AndroidMediaDevice.Install();
-            Program.ExportPagedAssets(root);
             DornetroDanceSequencePlayer dancer = null;
             DanceOnMediaSynchronizer sync = null;
-            Host.RegisterScene("Main", () =>
+            Play.Scene(Play.NewState(), canvas =>
             {
-                Scenes.Create("EventSystem", null, typeof(UnityEngine.EventSystems.EventSystem));
-                var canvas = Scenes.Create("Canvas", null, typeof(RectTransform), typeof(Canvas)).transform;
+                Input.SetMouseButton(0, true);
+                AndroidMediaDevice.Install();
                 Scenes.BuildMedia(canvas);
                 var avatar = Scenes.BuildAvatar(canvas).Document.gameObject;
                 dancer = avatar.AddComponent<DornetroDanceSequencePlayer>();
                 sync = avatar.AddComponent<DanceOnMediaSynchronizer>();
                 sync.MediaPlayer = Host.Find("MediaPlayer").GetComponent<UniversalMediaPlayer>();
             });
-            Application.LoadLevel("Main");
-            Host.Step(1f / 30);
             player = sync.MediaPlayer;
             dancer.StartSequence(Sequence(1.2f, 0.3f), new Document(), 0f);
             Play.Until(() => player.State == MediaPlayerState.Playing && player.Time > 0.3f);
@@ -307,24 +300,17 @@ namespace Cyvanix.Tests
         [Fact]
         public void SplashStepsWithThePlayersProgress()
         {
-            var root = Program.FindRoot();
-            Host.Reset(Path.Combine(root, "Assets"), Play.NewState());
-            Input.SetMouseButton(0, true);
-            AndroidMediaDevice.Install();
-            Program.ExportPagedAssets(root);
             GameObject floor = null;
-            Host.RegisterScene("Main", () =>
+            Play.Scene(Play.NewState(), canvas =>
             {
-                Scenes.Create("EventSystem", null, typeof(UnityEngine.EventSystems.EventSystem));
+                Input.SetMouseButton(0, true);
+                AndroidMediaDevice.Install();
                 var camera = Scenes.Create("Main Camera", null, typeof(UnityEngine.Camera)).GetComponent<UnityEngine.Camera>();
-                var canvas = Scenes.Create("Canvas", null, typeof(RectTransform), typeof(Canvas)).transform;
                 player = Scenes.BuildMedia(canvas);
                 var avatar = Scenes.BuildAvatar(canvas);
                 floor = Scenes.BuildFloor(canvas, camera, avatar, player);
                 Scenes.BuildSplash(canvas, player, avatar.GenderSelector, floor.GetComponent<DanceAndMusicModeAdvancedController>());
             });
-            Application.LoadLevel("Main");
-            Host.Step(1f / 30);
             Program.Click(Host.Find("Canvas/GenderSelector/Selector/Male"));
             string Shown() => string.Join(",", Enumerable.Range(1, 3).Where(i => Host.Find("Canvas/Splash/Picture" + i).activeSelf));
 

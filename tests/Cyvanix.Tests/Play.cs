@@ -2,16 +2,34 @@ using System;
 using System.IO;
 using Cyvanix.Player;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Cyvanix.Tests
 {
-    // What the test files share: a new state folder (a new device), frames, waiting on frames, a tap.
+    // What the test files share: a new state folder (a new device), a scene of the Player's kind, frames, waiting on
+    // frames, a tap.
     static class Play
     {
         internal static string NewState()
         {
             return Directory.CreateTempSubdirectory("cyvanix").FullName;
+        }
+
+        // A scene as the Player builds them, on the state folder: the event system, the canvas and what build puts
+        // under it, over the sample repository's paged export; loaded and run for a frame.
+        internal static void Scene(string state, Action<Transform> build)
+        {
+            var root = Program.FindRoot();
+            Host.Reset(Path.Combine(root, "Assets"), state);
+            Program.ExportPagedAssets(root);
+            Host.RegisterScene("Main", () =>
+            {
+                Scenes.Create("EventSystem", null, typeof(EventSystem));
+                build(Scenes.Create("Canvas", null, typeof(RectTransform), typeof(Canvas)).transform);
+            });
+            Application.LoadLevel("Main");
+            Host.Step(Program.FrameTime);
         }
 
         internal static void Frames(int count)
