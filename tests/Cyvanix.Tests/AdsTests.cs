@@ -83,42 +83,37 @@ namespace Cyvanix.Tests
             });
             Play.Frames(1);
             Play.Tap(Host.Find("Canvas/GenderSelector/Selector/Male"));
-            foreach (var name in new[] { "Home", "Hair" }) Play.Tap(Item(avatar, name).gameObject);
+            foreach (var name in new[] { "Home", "Hair" }) Play.Tap(Play.Button(avatar, name).gameObject);
             var launcher = inMobi.GetComponent<InterstitialLauncherWithInMobi>();
 
             InMobiAndroid.LoadError = IMErrorCode.NO_FILL;
-            Play.Tap(Item(avatar, "Male Long Hair").gameObject);
-            Assert.True(Item(avatar, "Male Long Hair").Locked);
+            Play.Tap(Play.Button(avatar, "Male Long Hair").gameObject);
+            Assert.True(Play.Button(avatar, "Male Long Hair").Locked);
             Assert.Equal(IMErrorCode.NO_FILL, launcher.LastError);
             Assert.False(launcher.Loading);
 
             InMobiAndroid.LoadError = null;
-            Play.Tap(Item(avatar, "Male Long Hair").gameObject);
+            Play.Tap(Play.Button(avatar, "Male Long Hair").gameObject);
             Assert.Equal(1, InMobiAndroid.InterstitialsShown);
-            Assert.True(Item(avatar, "Male Long Hair").Locked);
+            Assert.True(Play.Button(avatar, "Male Long Hair").Locked);
 
             InMobiAndroid.LeaveApplicationOnShow = true;
-            Play.Tap(Item(avatar, "Male Long Hair").gameObject);
+            Play.Tap(Play.Button(avatar, "Male Long Hair").gameObject);
             Assert.Equal(2, InMobiAndroid.InterstitialsShown);
-            Assert.False(Item(avatar, "Male Long Hair").Locked);
+            Assert.False(Play.Button(avatar, "Male Long Hair").Locked);
 
             avatar.ListView.LockedItemReaction = Host.Find("Ads/UnityAds").GetComponent<DanceAndMusicLockedItemReactionByUnityAds>();
             Play.Tap(Host.Find("Canvas/Wardrobe/Expanded/Back"));
-            Play.Tap(Item(avatar, "Options").gameObject);
-            var glasses = Item(avatar, "Glasses");
+            Play.Tap(Play.Button(avatar, "Options").gameObject);
+            var glasses = Play.Button(avatar, "Glasses");
             Assert.True(glasses.Locked);
             Advertisement.NextResult = ShowResult.Skipped;
             Play.Tap(glasses.gameObject);
             Assert.Equal(1, Advertisement.Shown);
-            Assert.True(Item(avatar, "Glasses").Locked);
+            Assert.True(Play.Button(avatar, "Glasses").Locked);
             Advertisement.NextResult = ShowResult.Finished;
-            Play.Tap(Item(avatar, "Glasses").gameObject);
-            Assert.False(Item(avatar, "Glasses").Locked);
-        }
-
-        static AspectButton Item(AvatarParts avatar, string name)
-        {
-            return avatar.ListView.Buttons.Single(i => i.Link != null && i.Link.Name == name);
+            Play.Tap(Play.Button(avatar, "Glasses").gameObject);
+            Assert.False(Play.Button(avatar, "Glasses").Locked);
         }
 
         // The twirl and vortex effects hand their angle, centre and radius to the distortion when the camera renders.

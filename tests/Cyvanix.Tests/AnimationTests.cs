@@ -5,7 +5,6 @@ using System.Linq;
 using Cyvanix.Dornetro;
 using Cyvanix.Player;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 using Animation = Cyvanix.Dornetro.Animation;
 
@@ -295,7 +294,7 @@ namespace Cyvanix.Tests
                 automaton.Automaton.States = new List<AutomatonState> { idle, walk };
                 automaton.Automaton.Parameters.Add(new AutomatonParameter { Name = "Movement", Type = AutomatonParameterType.Float });
             });
-            ExecuteEvents.Execute(Host.Find("Canvas/GenderSelector/Selector/Male"), new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            Program.Click(Host.Find("Canvas/GenderSelector/Selector/Male"));
             for (var i = 0; i < 300 && !(automaton.LoadedAnimations.Count() == 2 && parts.Document.DornetroModels.Count > 0); i++) Host.Step(1f / 30);
             Host.Step(1f / 30);
             var model = parts.Document.DornetroModels[0];
@@ -349,7 +348,7 @@ namespace Cyvanix.Tests
                 generator.PlayOnSequenceGenerated = true;
                 body.SetActive(true);
             });
-            ExecuteEvents.Execute(Host.Find("Canvas/GenderSelector/Selector/Male"), new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            Program.Click(Host.Find("Canvas/GenderSelector/Selector/Male"));
             for (var i = 0; i < 300 && !(automaton.LoadedAnimations.Count() == 22 && parts.Document.DornetroModels.Count > 0); i++) Host.Step(1f / 30);
             // The generator works on a pool thread; its Update takes the result on a later frame.
             for (var i = 0; i < 200000 && dancer.Sequence == null; i++)

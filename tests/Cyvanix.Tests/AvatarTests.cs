@@ -42,7 +42,7 @@ namespace Cyvanix.Tests
 
         AspectButton[] Buttons => parts.ListView.Buttons;
 
-        AspectButton Button(string name) => Buttons.Single(i => i.Link != null && i.Link.Name == name);
+        AspectButton Button(string name) => Play.Button(parts, name);
 
         List<Guid> Worn => parts.AvatarAspect.Aspect.Models.Select(i => i.Id).ToList();
 
@@ -209,7 +209,7 @@ namespace Cyvanix.Tests
             parts.Document.DocumentUpdating += () => shown.Add(busy.activeSelf);
             parts.Document.DocumentUpdated += () => shown.Add(busy.activeSelf);
 
-            ExecuteEvents.Execute(Button("Male's default").gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            Program.Click(Button("Male's default").gameObject);
             Assert.True(busy.activeSelf);
             Play.Frames(5);
 

@@ -114,8 +114,7 @@ namespace Cyvanix.Tests
 
         void OpenFolder(string name)
         {
-            ExecuteEvents.Execute(avatar.ListView.Buttons.Single(i => i.Link != null && i.Link.Name == name).gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-            Play.Frames(5);
+            Play.Tap(Play.Button(avatar, name).gameObject);
         }
 
         [Fact]

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using Cyvanix.Dornetro;
 using Cyvanix.Player;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -50,6 +52,12 @@ namespace Cyvanix.Tests
             start(i => { result = i; done = true; });
             Until(() => done);
             return result;
+        }
+
+        // The wardrobe's button for the item or folder of the name.
+        internal static AspectButton Button(AvatarParts parts, string name)
+        {
+            return parts.ListView.Buttons.Single(i => i.Link != null && i.Link.Name == name);
         }
 
         internal static void Tap(GameObject go)
