@@ -33,10 +33,8 @@ namespace UnityEngine
         public static RuntimePlatform platform { get; internal set; } = RuntimePlatform.Android;
         public static bool isPlaying => true;
         public static bool isEditor => platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.LinuxEditor;
-        public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
         public static string dataPath { get; internal set; } = Path.GetFullPath("Assets");
         public static string persistentDataPath { get; internal set; } = Path.GetFullPath("State");
-        public static string temporaryCachePath => Path.Combine(persistentDataPath, "Cache");
         public static string streamingAssetsPath => platform == RuntimePlatform.Android ? "jar:file://" + dataPath + "!/assets" : dataPath + "/StreamingAssets";
         // The web player's page address: empty on the other platforms.
         public static string absoluteURL => "";
@@ -78,11 +76,6 @@ namespace UnityEngine
         internal static void LoadPending()
         {
             if (pendingLevel == null) return;
-            if (pendingOperation != null && !pendingOperation.allowSceneActivation)
-            {
-                pendingOperation.m_Progress = 0.9f;
-                return;
-            }
             var name = pendingLevel;
             pendingLevel = null;
             foreach (var root in PlayerLoop.Roots()) if (!root.dontDestroyOnLoad) PlayerLoop.DestroyNow(root);
@@ -120,20 +113,14 @@ namespace UnityEngine
         public static bool isDebugBuild => false;
         static void Write(string prefix, object message) => Host.Log.WriteLine(prefix + (message ?? "Null"));
         public static void Log(object message) => Write("", message);
-        public static void Log(object message, Object context) => Write("", message);
         public static void LogFormat(string format, params object[] args) => Write("", string.Format(format, args));
         public static void LogWarning(object message) => Write("Warning: ", message);
-        public static void LogWarning(object message, Object context) => Write("Warning: ", message);
         public static void LogWarningFormat(string format, params object[] args) => Write("Warning: ", string.Format(format, args));
         public static void LogError(object message) => Write("Error: ", message);
-        public static void LogError(object message, Object context) => Write("Error: ", message);
         public static void LogErrorFormat(string format, params object[] args) => Write("Error: ", string.Format(format, args));
         public static void LogException(Exception exception) => Write("Exception: ", exception);
-        public static void LogException(Exception exception, Object context) => Write("Exception: ", exception);
         // Nothing is drawn, and there is no debugger to break into.
-        public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
         public static void DebugBreak() { }
     }
 

@@ -22,7 +22,6 @@ namespace UnityEngine
     public sealed partial class AddComponentMenu : Attribute
     {
         public AddComponentMenu(string menuName) { }
-        public AddComponentMenu(string menuName, int order) { }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -44,15 +43,13 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public partial class Header : Attribute
     {
-        public readonly string header;
-        public Header(string header) { this.header = header; }
+        public Header(string header) { }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
     public partial class Tooltip : Attribute
     {
-        public readonly string tooltip;
-        public Tooltip(string tooltip) { this.tooltip = tooltip; }
+        public Tooltip(string tooltip) { }
     }
 
     [AttributeUsage(AttributeTargets.Field)]

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine.Input, Screen, Handheld): the device's input, set by the host between
-// frames (Input.SetKey, SetMouseButton, mousePosition, SetTouches, SetAxis, SetButton), and its screen.
+// frames (Input.SetKey, SetMouseButton, mousePosition, SetTouches), and its screen.
 using System;
 using System.Collections.Generic;
 
@@ -17,10 +17,7 @@ namespace UnityEngine
 
     public partial struct Touch
     {
-        public int fingerId { get; set; }
-        public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
         public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
@@ -35,39 +32,28 @@ namespace UnityEngine
         // The Input Manager's default axes and buttons.
         static readonly string[] axisNames = { "Horizontal", "Vertical", "Fire1", "Fire2", "Fire3", "Jump", "Mouse X", "Mouse Y", "Mouse ScrollWheel", "Submit", "Cancel" };
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), before = new HashSet<KeyCode>();
-        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         static Touch[] touchList = new Touch[0];
 
         public static Vector3 mousePosition { get; set; }
-        public static bool multiTouchEnabled { get; set; } = true;
         public static int touchCount => touchList.Length;
-        public static Touch[] touches => (Touch[])touchList.Clone();
         public static Touch GetTouch(int index) => touchList[index];
-        public static bool anyKey => held.Count > 0;
-        public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => held.Contains(key) && !before.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => !held.Contains(key) && before.Contains(key);
         public static bool GetMouseButton(int button) => held.Contains(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
 
         public static float GetAxisRaw(string axisName)
         {
             if (Array.IndexOf(axisNames, axisName) < 0) throw new UnityException("Input Axis " + axisName + " is not setup.");
-            return axes.TryGetValue(axisName, out var v) ? v : 0f;
+            return 0f;
         }
-        public static float GetAxis(string axisName) => GetAxisRaw(axisName);
         public static bool GetButton(string buttonName)
         {
             if (Array.IndexOf(axisNames, buttonName) < 0) throw new UnityException("Input Button " + buttonName + " is not setup.");
-            return axes.TryGetValue(buttonName, out var v) && v != 0;
+            return false;
         }
 
         // The host's side.
         public static void SetKey(KeyCode key, bool down) { if (down) held.Add(key); else held.Remove(key); }
         public static void SetMouseButton(int button, bool down) => SetKey(KeyCode.Mouse0 + button, down);
-        public static void SetAxis(string axisName, float value) => axes[axisName] = value;
-        public static void SetButton(string buttonName, bool down) => axes[buttonName] = down ? 1 : 0;
         public static void SetTouches(params Touch[] current) => touchList = (Touch[])current.Clone();
 
         internal static void EndFrame()
@@ -80,7 +66,6 @@ namespace UnityEngine
         {
             held.Clear();
             before.Clear();
-            axes.Clear();
             touchList = new Touch[0];
             mousePosition = Vector3.zero;
         }
@@ -93,9 +78,7 @@ namespace UnityEngine
     {
         public static int width { get; private set; } = 1080;
         public static int height { get; private set; } = 1920;
-        public static float dpi => 480f;
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
-        public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
     }
 
     public enum AndroidActivityIndicatorStyle { DontShow = -1, Large = 0, InversedLarge = 1, Small = 2, InversedSmall = 3 }

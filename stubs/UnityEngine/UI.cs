@@ -9,8 +9,6 @@ namespace UnityEngine
 {
     public partial class RectTransform : Transform
     {
-        public enum Axis { Horizontal, Vertical }
-
         Vector2 _anchorMin = new Vector2(0.5f, 0.5f), _anchorMax = new Vector2(0.5f, 0.5f);
         Vector2 _sizeDelta = new Vector2(100f, 100f), _pivot = new Vector2(0.5f, 0.5f);
 
@@ -52,39 +50,6 @@ namespace UnityEngine
         public Vector2 anchorMax { get { return _anchorMax; } set { var p = anchoredPosition; _anchorMax = value; anchoredPosition = p; } }
         public Vector2 pivot { get { return _pivot; } set { var p = anchoredPosition; _pivot = value; anchoredPosition = p; } }
         public Vector2 sizeDelta { get { return _sizeDelta; } set { _sizeDelta = value; } }
-
-        public Vector2 offsetMin
-        {
-            get { var p = anchoredPosition; return new Vector2(p.x - _sizeDelta.x * _pivot.x, p.y - _sizeDelta.y * _pivot.y); }
-            set
-            {
-                var d = value - offsetMin;
-                _sizeDelta -= d;
-                var p = anchoredPosition;
-                anchoredPosition = new Vector2(p.x + d.x * (1f - _pivot.x), p.y + d.y * (1f - _pivot.y));
-            }
-        }
-
-        public Vector2 offsetMax
-        {
-            get { var p = anchoredPosition; return new Vector2(p.x + _sizeDelta.x * (1f - _pivot.x), p.y + _sizeDelta.y * (1f - _pivot.y)); }
-            set
-            {
-                var d = value - offsetMax;
-                _sizeDelta += d;
-                var p = anchoredPosition;
-                anchoredPosition = new Vector2(p.x + d.x * _pivot.x, p.y + d.y * _pivot.y);
-            }
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            var r = ParentRect;
-            var i = (int)axis;
-            var s = _sizeDelta;
-            s[i] = size - (i == 0 ? r.width : r.height) * (_anchorMax[i] - _anchorMin[i]);
-            _sizeDelta = s;
-        }
 
         public void GetLocalCorners(Vector3[] corners)
         {
@@ -139,12 +104,6 @@ namespace UnityEngine
             var p = rect.InverseTransformPoint(ray.origin + ray.direction * t);
             localPoint = new Vector2(p.x, p.y);
             return true;
-        }
-
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
-        {
-            Vector2 p;
-            return ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out p) && rect.rect.Contains(p);
         }
     }
 }
@@ -282,14 +241,10 @@ namespace UnityEngine.UI
 
         public SliderEvent onValueChanged = new SliderEvent();
         public RectTransform fillRect;
-        public RectTransform handleRect;
         public Direction direction;
         float _minValue, _maxValue = 1f, _value;
-        bool _wholeNumbers;
 
-        public float minValue { get { return _minValue; } set { _minValue = value; Set(_value); } }
         public float maxValue { get { return _maxValue; } set { _maxValue = value; Set(_value); } }
-        public bool wholeNumbers { get { return _wholeNumbers; } set { _wholeNumbers = value; Set(_value); } }
         public float value { get { return _value; } set { Set(value); } }
 
         public float normalizedValue
@@ -301,10 +256,6 @@ namespace UnityEngine.UI
         void Set(float input)
         {
             var v = Mathf.Clamp(input, Mathf.Min(_minValue, _maxValue), Mathf.Max(_minValue, _maxValue));
-            if (_wholeNumbers)
-            {
-                v = Mathf.Round(v);
-            }
             if (_value == v)
             {
                 return;
@@ -362,14 +313,13 @@ namespace UnityEngine.UI
         }
 
         public RectTransform content;
-        public RectTransform viewport;
         public bool horizontal = true;
         public bool vertical = true;
         public MovementType movementType = MovementType.Elastic;
         public Vector2 velocity;
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
 
-        RectTransform ViewRect { get { return viewport != null ? viewport : transform as RectTransform; } }
+        RectTransform ViewRect { get { return transform as RectTransform; } }
 
         // The content's rect in the view's space.
         Bounds ContentBounds()

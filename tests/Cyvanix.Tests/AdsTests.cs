@@ -6,7 +6,6 @@ using Cyvanix.Dornetro.Advertising;
 using Cyvanix.Player;
 using UnityEngine;
 using UnityEngine.Advertisements;
-using UnityEngine.EventSystems;
 using Camera = UnityEngine.Camera;
 using Material = UnityEngine.Material;
 using UnityStandardAssets.ImageEffects;
@@ -21,7 +20,7 @@ namespace Cyvanix.Tests
     {
         static void Start(RuntimePlatform platform = RuntimePlatform.Android)
         {
-            Host.Reset(MediaTests.Assets, Directory.CreateTempSubdirectory("cyvanix-ads").FullName);
+            Host.Reset(Path.Combine(Program.FindRoot(), "Assets"), Play.NewState());
             Host.Platform = platform;
             InMobiAndroid.Reset();
             Advertisement.Reset();
@@ -74,67 +73,47 @@ namespace Cyvanix.Tests
         public void LockedItemIsUnlockedByAnAd()
         {
             Start();
-            var root = Program.FindRoot();
-            Program.ExportPagedAssets(root);
             AvatarParts avatar = null;
             LockedItemReaction inMobi = null;
-            Host.RegisterScene("Main", () =>
+            Play.Scene(Play.NewState(), canvas =>
             {
-                Scenes.Create("EventSystem", null, typeof(EventSystem));
-                avatar = Scenes.BuildAvatar(Scenes.Create("Canvas", null, typeof(RectTransform), typeof(Canvas)).transform);
+                avatar = Scenes.BuildAvatar(canvas);
                 inMobi = Scenes.BuildAds(null);
                 avatar.ListView.LockedItemReaction = inMobi;
             });
-            Application.LoadLevel("Main");
-            Frames(2);
-            Tap(Host.Find("Canvas/GenderSelector/Selector/Male"));
-            foreach (var name in new[] { "Home", "Hair" }) Tap(Item(avatar, name).gameObject);
+            Play.Frames(1);
+            Play.Tap(Host.Find("Canvas/GenderSelector/Selector/Male"));
+            foreach (var name in new[] { "Home", "Hair" }) Play.Tap(Play.Button(avatar, name).gameObject);
             var launcher = inMobi.GetComponent<InterstitialLauncherWithInMobi>();
 
             InMobiAndroid.LoadError = IMErrorCode.NO_FILL;
-            Tap(Item(avatar, "Male Long Hair").gameObject);
-            Assert.True(Item(avatar, "Male Long Hair").Locked);
+            Play.Tap(Play.Button(avatar, "Male Long Hair").gameObject);
+            Assert.True(Play.Button(avatar, "Male Long Hair").Locked);
             Assert.Equal(IMErrorCode.NO_FILL, launcher.LastError);
             Assert.False(launcher.Loading);
 
             InMobiAndroid.LoadError = null;
-            Tap(Item(avatar, "Male Long Hair").gameObject);
+            Play.Tap(Play.Button(avatar, "Male Long Hair").gameObject);
             Assert.Equal(1, InMobiAndroid.InterstitialsShown);
-            Assert.True(Item(avatar, "Male Long Hair").Locked);
+            Assert.True(Play.Button(avatar, "Male Long Hair").Locked);
 
             InMobiAndroid.LeaveApplicationOnShow = true;
-            Tap(Item(avatar, "Male Long Hair").gameObject);
+            Play.Tap(Play.Button(avatar, "Male Long Hair").gameObject);
             Assert.Equal(2, InMobiAndroid.InterstitialsShown);
-            Assert.False(Item(avatar, "Male Long Hair").Locked);
+            Assert.False(Play.Button(avatar, "Male Long Hair").Locked);
 
             avatar.ListView.LockedItemReaction = Host.Find("Ads/UnityAds").GetComponent<DanceAndMusicLockedItemReactionByUnityAds>();
-            Tap(Host.Find("Canvas/Wardrobe/Expanded/Back"));
-            Tap(Item(avatar, "Options").gameObject);
-            var glasses = Item(avatar, "Glasses");
+            Play.Tap(Host.Find("Canvas/Wardrobe/Expanded/Back"));
+            Play.Tap(Play.Button(avatar, "Options").gameObject);
+            var glasses = Play.Button(avatar, "Glasses");
             Assert.True(glasses.Locked);
             Advertisement.NextResult = ShowResult.Skipped;
-            Tap(glasses.gameObject);
+            Play.Tap(glasses.gameObject);
             Assert.Equal(1, Advertisement.Shown);
-            Assert.True(Item(avatar, "Glasses").Locked);
+            Assert.True(Play.Button(avatar, "Glasses").Locked);
             Advertisement.NextResult = ShowResult.Finished;
-            Tap(Item(avatar, "Glasses").gameObject);
-            Assert.False(Item(avatar, "Glasses").Locked);
-        }
-
-        static AspectButton Item(AvatarParts avatar, string name)
-        {
-            return avatar.ListView.Buttons.Single(i => i.Link != null && i.Link.Name == name);
-        }
-
-        static void Frames(int count)
-        {
-            for (var i = 0; i < count; i++) Host.Step(1f / 30);
-        }
-
-        static void Tap(GameObject target)
-        {
-            ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-            Frames(5);
+            Play.Tap(Play.Button(avatar, "Glasses").gameObject);
+            Assert.False(Play.Button(avatar, "Glasses").Locked);
         }
 
         // The twirl and vortex effects hand their angle, centre and radius to the distortion when the camera renders.

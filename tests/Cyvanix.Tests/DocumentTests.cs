@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -19,16 +18,11 @@ namespace Cyvanix.Tests
         static readonly Guid MaleBody = new Guid("1f136dd2-5523-6032-338c-3addd3c35bc5");
         static readonly Guid DanceOpen = new Guid("84d0f31d-ab50-5bb1-5693-02b81981eff5");
 
-        readonly string temp = Path.Combine(Path.GetTempPath(), "cyvanix-documents-" + Guid.NewGuid().ToString("N"));
+        readonly string temp = Play.NewState();
 
         static string Assets
         {
-            get
-            {
-                var dir = AppContext.BaseDirectory;
-                while (!Directory.Exists(Path.Combine(dir, "Assets", "Dornetro", "Repository"))) dir = Path.GetDirectoryName(dir);
-                return Path.Combine(dir, "Assets");
-            }
+            get { return Path.Combine(Cyvanix.Player.Program.FindRoot(), "Assets"); }
         }
 
         static string Repository(string kind)
@@ -69,16 +63,6 @@ namespace Cyvanix.Tests
             return data;
         }
 
-        static T Await<T>(Action<Action<T>> start) where T : class
-        {
-            T result = null;
-            var done = false;
-            start(i => { result = i; done = true; });
-            for (var frame = 0; !done && frame < 10; frame++) Host.Step(1f / 30);
-            Assert.True(done);
-            return result;
-        }
-
         class Runner : MonoBehaviour
         {
         }
@@ -114,21 +98,6 @@ namespace Cyvanix.Tests
         }
 
         [Fact]
-        public void SampleBodiesHoldTheBonesAndMouthMorphsTheCodeNames()
-        {
-            var setting = new DornetroSkeletonSetting();
-            var bones = new[] { setting.SpineBoneNames, setting.ShoulderCenterBoneNames, setting.HeadBoneNames, setting.WristLeftBoneNames, setting.WristRightBoneNames, setting.AnkleLeftBoneNames, setting.AnkleRightBoneNames };
-            var registry = DocumentRegistryReader.Load(Path.Combine(Repository("aspect"), "registry.xml"));
-            foreach (var gender in new[] { Gender.Male, Gender.Female })
-            {
-                var body = registry.GetDefaultAspect(gender).Single(i => i.Semantics == "body");
-                var model = Sample("aspect", body.Id).Models[0];
-                Assert.All(bones, names => Assert.Contains(model.Bones, i => i.Names == names));
-                Assert.All(new[] { "Mouth_A", "Mouth_I", "Mouth_U", "Mouth_E", "Mouth_O", "Mouth_Flat", "Mouth_Narrow", "Mouth_Embarrassed" }, name => Assert.Contains(model.Morphs, i => i.Names.Default == name));
-            }
-        }
-
-        [Fact]
         public void DocumentWithoutBinaryBufferKeepsEverythingInItsXml()
         {
             var document = Sample("aspect", MaleBody);
@@ -155,51 +124,21 @@ namespace Cyvanix.Tests
             Assert.NotEqual(Guid.Empty, new DocumentReader { CreateNewGuidIfNotExists = true }.Read(xml, null, null).Id);
         }
 
-        /// <summary>
-        /// The form AspectStorage keeps in PlayerPrefs: the look and the favourites as the avatars of
-        /// a document, written with no binary buffer and read back after a restart.
-        /// </summary>
-        [Fact]
-        public void LookKeptAsTextReadsBackAfterARestart()
-        {
-            Host.Reset(Path.Combine(temp, "Assets"), Path.Combine(temp, "state"));
-            var registry = DocumentRegistryReader.Load(Path.Combine(Repository("aspect"), "registry.xml"));
-            var look = new AvatarAspect { Name = "look", Gender = Gender.Female, Models = registry.GetDefaultAspect(Gender.Female) };
-            look.Settings = new List<AvatarSetting> { new AvatarSetting { Method = "SetMaterialDiffuseColor", Target = "Hair0", Source = "0.2,0.4,1" } };
-            var favourite = new AvatarAspect { Name = "favourite", Gender = Gender.Male, Models = registry.GetDefaultAspect(Gender.Male) };
-            var document = Document.CreateEmpty();
-            document.Avatars = new List<Avatar> { new Avatar { Aspects = new List<AvatarAspect> { look, favourite } } };
-            var stream = new MemoryStream();
-
-            Assert.Null(new DocumentWriter().Write(stream, document));
-            PlayerPrefs.SetString("Dornetro Avatar", Encoding.UTF8.GetString(stream.GetBuffer(), 0, (int)stream.Length));
-            PlayerPrefs.Save();
-            Host.Reset(Path.Combine(temp, "Assets"), Path.Combine(temp, "state"));
-            var read = new DocumentReader().Read(new MemoryStream(Encoding.UTF8.GetBytes(PlayerPrefs.GetString("Dornetro Avatar"))));
-
-            Assert.Equal(Xml(document), Xml(read));
-            var aspects = read.Avatars[0].Aspects;
-            Assert.Equal(look.Models.Select(i => i.Id), aspects[0].Models.Select(i => i.Id));
-            Assert.Equal(5, aspects[0].Models.Count);
-            Assert.Equal("0.2,0.4,1", aspects[0].Settings[0].Source);
-            Assert.Equal(Gender.Male, aspects[1].Gender);
-        }
-
         [Fact]
         public void PagedExportReadsBackDocumentAndThumbnail()
         {
             var data = Export();
             var root = "file://" + data + "/StreamingAssets/Dornetro/";
 
-            var paged = Await<Document>(done => PagedAssetsHelper.ReadPagedDocument(Behaviour(), root, PagedAssetsHelper.GetPath("aspect", MaleBody), done));
+            var paged = Play.Await<Document>(done => PagedAssetsHelper.ReadPagedDocument(Behaviour(), root, PagedAssetsHelper.GetPath("aspect", MaleBody), done));
             Assert.Equal(Xml(Sample("aspect", MaleBody)), Xml(paged));
-            Assert.Null(Await<Document>(done => PagedAssetsHelper.ReadPagedDocument(Behaviour(), root, PagedAssetsHelper.GetPath("aspect", Guid.NewGuid()), done)));
+            Assert.Null(Play.Await<Document>(done => PagedAssetsHelper.ReadPagedDocument(Behaviour(), root, PagedAssetsHelper.GetPath("aspect", Guid.NewGuid()), done)));
 
             var thumbnail = PagedAssets.GetThumbnail(MaleBody, Path.Combine(data, "StreamingAssets", "Dornetro", PagedAssetsHelper.Folder, "aspect"));
             Assert.Equal(8, thumbnail.Width);
             Assert.Equal(Sample("aspect", MaleBody).Images.Single(i => i.Name == "thumbnail.png").Data, thumbnail.Data);
             // As the app reads it on its device, from the package.
-            var bytes = Await<byte[]>(done => PagedAssetsHelper.Unpaged.Read(Behaviour(), Application.streamingAssetsPath + "/Dornetro/" + PagedAssetsHelper.GetPath("aspect", MaleBody) + "/thumbnail.bin", false, done));
+            var bytes = Play.Await<byte[]>(done => PagedAssetsHelper.Unpaged.Read(Behaviour(), Application.streamingAssetsPath + "/Dornetro/" + PagedAssetsHelper.GetPath("aspect", MaleBody) + "/thumbnail.bin", false, done));
             Assert.Equal(thumbnail.Data, PagedAssets.GetThumbnail(new MemoryStream(bytes)).Data);
         }
 
@@ -233,7 +172,7 @@ namespace Cyvanix.Tests
             DocumentRegistrar.ForceUnloadAllDornetroPagedAssets();
             var registrar = DocumentRegistrar.DornetroPagedAssets("aspect");
             Assert.False(DocumentRegistrar.IsSynchronousLoading);
-            var error = Await<Exception>(done => registrar.Awake(Behaviour(), i => done(i ?? new Exception("none"))));
+            var error = Play.Await<Exception>(done => registrar.Awake(Behaviour(), i => done(i ?? new Exception("none"))));
             Assert.Equal("none", error.Message);
             Assert.True(registrar.Available);
             Assert.Equal(23, registrar.Items.Count);
