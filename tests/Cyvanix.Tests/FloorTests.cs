@@ -208,10 +208,10 @@ namespace Cyvanix.Tests
         public void RestartWithTheSavedLookSetsThePhysicsUpOnce()
         {
             Start();
-            Frames(10);
+            Play.Frames(10);
             // The saved look and the document's own load overlap at start: one set-up of the bodies comes of them.
             Start(false);
-            Frames(10);
+            Play.Frames(10);
             Assert.Equal(6, Body.GetComponentsInChildren<DornetroRigidBody>().Length);
         }
 
