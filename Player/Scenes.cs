@@ -101,7 +101,8 @@ namespace Cyvanix.Player
             foreach (var request in Host.Find("Ads").GetComponentsInChildren<ProgressRequest>(true))
                 request.Indicator = avatar.Busy;
             BuildSplash(canvas, player, avatar.GenderSelector, controller);
-            AppSteroidScene.Build("Main");
+            var community = AppSteroidScene.Build("Main").GetComponent<FASLoader>();
+            ImageButton(canvas, "CommunityButton").onClick.AddListener(community.Go);
         }
     }
 }
