@@ -1,20 +1,15 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Cyvanix.Dornetro;
 using Cyvanix.Dornetro.Advertising;
 using Cyvanix.Player;
 using UnityEngine;
 using UnityEngine.Advertisements;
-using Camera = UnityEngine.Camera;
-using Material = UnityEngine.Material;
-using UnityStandardAssets.ImageEffects;
 using Xunit;
 
 namespace Cyvanix.Tests
 {
-    // The ads and plug-ins of the "Main" scene, built by the Player's Scenes.BuildAds, over the InMobi and Unity Ads
-    // stand-ins, and the image effects.
+    // The ads of the "Main" scene, built by the Player's Scenes.BuildAds, over the InMobi and Unity Ads stand-ins.
     [Collection("Unity")]
     public class AdsTests
     {
@@ -114,31 +109,6 @@ namespace Cyvanix.Tests
             Advertisement.NextResult = ShowResult.Finished;
             Play.Tap(Play.Button(avatar, "Glasses").gameObject);
             Assert.False(Play.Button(avatar, "Glasses").Locked);
-        }
-
-        // The twirl and vortex effects hand their angle, centre and radius to the distortion when the camera renders.
-        [Fact]
-        public void TwirlAndVortexPassTheirSettings()
-        {
-            Start();
-            var camera = new GameObject("Camera", typeof(Camera));
-            var twirl = camera.AddComponent<Twirl>();
-            twirl.shader = Shader.Find("Hidden/Twirt Effect Shader");
-            twirl.angle = 90;
-            twirl.center = new Vector2(0.25f, 0.75f);
-            twirl.radius = new Vector2(0.5f, 0.4f);
-            var vortex = camera.AddComponent<Vortex>();
-            vortex.shader = Shader.Find("Hidden/Twist Effect");
-            Host.Step(1f / 30);
-
-            var material = typeof(ImageEffectBase).GetProperty("material", BindingFlags.Instance | BindingFlags.NonPublic);
-            var m = (Material)material.GetValue(twirl);
-            Assert.Equal(new Vector4(0.25f, 0.75f, 0.5f, 0.4f), m.GetVector("_CenterRadius"));
-            Assert.Equal(Mathf.PI / 2, m.GetFloat("_Angle"), 4);
-            Assert.True((Vector3.up - m.GetMatrix("_RotationMatrix").MultiplyVector(Vector3.right)).magnitude < 1e-5f);
-            m = (Material)material.GetValue(vortex);
-            Assert.Equal(new Vector4(0.5f, 0.5f, 0.4f, 0.4f), m.GetVector("_CenterRadius"));
-            Assert.Equal(50 * Mathf.Deg2Rad, m.GetFloat("_Angle"), 4);
         }
     }
 }

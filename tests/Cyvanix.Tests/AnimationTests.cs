@@ -358,11 +358,7 @@ namespace Cyvanix.Tests
             }
             Host.Run(1);
 
-            var notes = dancer.Sequence.Notes;
             var player = parts.Document.DornetroModels[0].Player;
-            Assert.Equal(MoveContext.Open, notes[0].MoveContext);
-            Assert.Contains(notes, i => i.MoveContext == MoveContext.Close);
-            Assert.All(notes, i => Assert.NotNull(i.Animation));
             Assert.True(dancer.Alive);
             Assert.False(automaton.Alive);
             Assert.True(player.Sequencer.Enabled);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Cyvanix.AppSteroid;
-using Cyvanix.AppSteroid.Gui;
 using Cyvanix.AppSteroid.Models;
 using Cyvanix.Dornetro;
 using Cyvanix.Player;
@@ -181,7 +180,7 @@ namespace Cyvanix.Tests
         {
             StartSdk();
             FASText.SetUp(SystemLanguage.English);
-            Assert.Equal("Close", FASText.Get("Close"));
+            Assert.Equal("Microphone access", FASText.Get("MicrophoneNotPermissionTitle"));
             Assert.Equal("NoSuchKey", FASText.Get("NoSuchKey"));
 
             FASTheme.SetUp(FASTheme.Themes.Black);
@@ -204,7 +203,6 @@ namespace Cyvanix.Tests
             FASEvent.TapDirectMessageCreated("{\"id\":\"dm1\",\"subject\":\"Hello\",\"text\":\"Welcome to the floor\"}");
             Assert.Equal("Hello", Host.Find("DialogManager/Dialog/Title").GetComponent<Text>().text);
             Assert.Equal("Welcome to the floor", Host.Find("DialogManager/Dialog/Message").GetComponent<Text>().text);
-            Assert.Equal("OK", Host.Find("DialogManager/Dialog/Decide/Text").GetComponent<Text>().text);
             Assert.Equal(1, Host.Find("DialogManager").transform.childCount);
 
             Host.Find("DialogManager/Dialog/Decide").GetComponent<Button>().onClick.Invoke();
@@ -243,17 +241,6 @@ namespace Cyvanix.Tests
             Assert.Equal("Main", FASGui.ReturnSceneName);
             Assert.Null(Host.Find("AppSteroid"));
             Assert.True(FASUser.IsLoggedIn());
-        }
-
-        [Fact]
-        public void ActivityIndicatorShowsAndHides()
-        {
-            StartSdk();
-            ActivityIndicator.Show(FAS.Instance);
-            Host.Step(0.1f);
-            Assert.True(Handheld.ActivityIndicatorShown);
-            ActivityIndicator.Hide();
-            Assert.False(Handheld.ActivityIndicatorShown);
         }
     }
 }

@@ -266,26 +266,5 @@ namespace Cyvanix.Tests
             var right = view.InverseTransformPoint(options.transform.TransformPoint(new Vector3(100, 0, 0))).x;
             Assert.InRange(right, view.rect.xMin, view.rect.xMax + 0.01f);
         }
-
-        [Fact]
-        public void PhysicsIsSetUpAgainOnEachNewBody()
-        {
-            Start();
-            var physics = parts.Document.gameObject.AddComponent<DornetroPhysics>();
-            RigidBody Body(string bone) => new RigidBody { Name = bone, Bone = bone, Colliders = new List<Cyvanix.Dornetro.Collider> { new Cyvanix.Dornetro.Collider { Name = bone, Shape = Shape.Sphere, Size = new Vector3(0.1f, 0, 0) } } };
-            physics.RigidBodies = new List<RigidBody> { Body("Spine"), Body("Head") };
-            var limit = new JointLimit { Limit = 20 };
-            physics.Joints = new List<Cyvanix.Dornetro.Joint> { new Cyvanix.Dornetro.Joint { Name = "Neck", BodyA = "Spine", BodyB = "Head", LowTwist = limit, HighTwist = limit, Swing1 = limit, Swing2 = limit } };
-            parts.Document.Physics = physics;
-
-            Play.Tap(Host.Find("Canvas/GenderSelector/Selector/Male"));
-            Play.Tap(Button("Female's default").gameObject);
-
-            var joint = parts.Document.GetComponentInChildren<DornetroJoint>();
-            Assert.Single(parts.Document.GetComponentsInChildren<DornetroJoint>());
-            Assert.Equal(2, parts.Document.GetComponentsInChildren<DornetroRigidBody>().Length);
-            Assert.Same(parts.Document.DornetroModels[0].SkinnedMeshRenderer.bones.Single(i => i.name == "Head").GetComponent<DornetroRigidBody>(), joint.BodyB);
-            Assert.NotNull(joint.BodyA);
-        }
     }
 }

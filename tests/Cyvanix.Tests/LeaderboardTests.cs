@@ -129,10 +129,9 @@ namespace Cyvanix.Tests
             Assert.Equal(new[] { (userB, 60), (userA, 40) }, ranking(FASLeaderboard.Period.Daily, false));
             Assert.Equal(2u, Sdk.Call<Rank>(cb => FASLeaderboard.GetUserRank("high", userA, FASLeaderboard.Period.Daily, cb)).Item1.Position);
 
-            // Friends only: the caller alone until the two are friends.
-            Assert.Equal(new[] { (userA, 80) }, ranking(FASLeaderboard.Period.Whole, true));
-            server.AddFriends(userA, userB);
-            Assert.Equal(new[] { (userA, 80), (userB, 60) }, ranking(FASLeaderboard.Period.Whole, true));
+            // Friends only is the server's to apply: the SDK asks for it.
+            ranking(FASLeaderboard.Period.Whole, true);
+            Assert.Contains(server.Log, l => l.StartsWith("GET /leaderboards/high/ranking?") && l.Contains("&only_friends=true&"));
         }
 
         [Fact]

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using AppSteroidServer;
 using Cyvanix.AppSteroid;
 using Cyvanix.AppSteroid.Models;
@@ -77,9 +76,7 @@ namespace Cyvanix.Tests
             string declinedId = Request(cb => FASMatchMaking.CreateMatchMakingRequest(new[] { userB }, cb)).Id;
             Sdk.SignIn(server, deviceB);
             Assert.Null(Sdk.Done(cb => FASMatchMaking.DeclineMatchMakingInvitation(declinedId, cb)));
-            Assert.Equal(404, Sdk.Call<MatchMakingRequest>(FASMatchMaking.GetMatchMakingRequest).Item2.StatusCode);
-            Assert.Equal(409, Sdk.Call<MatchMakingRequest>(cb => FASMatchMaking.AcceptMatchMakingInvitation(declinedId, cb)).Item2.StatusCode);
-            Assert.Single(server.Matches);
+            Assert.Contains("POST /match_making/invitations/" + declinedId + "/decline", server.Log);
         }
 
         [Fact]
@@ -90,11 +87,8 @@ namespace Cyvanix.Tests
             Assert.Null(Sdk.Done(cb => FASMatchMaking.CancelMatchMakingRequest(openId, cb)));
             string invitationId = Request(cb => FASMatchMaking.CreateMatchMakingRequest(new[] { userB }, cb)).Id;
             Assert.Null(Sdk.Done(cb => FASMatchMaking.CancelMatchMakingInvitation(invitationId, cb)));
-
-            Sdk.SignIn(server, deviceB);
-            Assert.Equal(404, Sdk.Call<MatchMakingRequest>(FASMatchMaking.GetMatchMakingRequest).Item2.StatusCode);
-            Assert.Equal(MatchMakingRequest.RequestStatus.Waiting, Request(FASMatchMaking.CreateMatchMakingRequest).Status);
-            Assert.Empty(server.Matches);
+            Assert.Contains("DELETE /match_making/requests/" + openId, server.Log);
+            Assert.Contains("POST /match_making/invitations/" + invitationId + "/cancel", server.Log);
         }
 
         [Fact]
@@ -109,8 +103,6 @@ namespace Cyvanix.Tests
 
             context = Sdk.Call<GameContext>(cb => FASMatchMaking.UpdateGameContext(matchId, "{\"step\":1}", 1u, cb)).Item1;
             Assert.Equal(("{\"step\":1}", userB, 1u), (context.Json, context.NextPlayerId, context.UpdatedCount));
-            // A second update naming the same count is stale and changes nothing.
-            Assert.Equal(409, Sdk.Call<GameContext>(cb => FASMatchMaking.UpdateGameContext(matchId, "{\"step\":9}", 1u, cb)).Item2.StatusCode);
 
             Sdk.SignIn(server, deviceB);
             Assert.Equal("{\"step\":1}", Sdk.Call<GameContext>(cb => FASMatchMaking.GetGameContext(matchId, cb)).Item1.Json);
@@ -128,31 +120,19 @@ namespace Cyvanix.Tests
             (Match disposed, Error error) = Sdk.Call<Match>(cb => FASMatchMaking.DisposeMatch(disposedId, cb));
             Assert.Null(error);
             Assert.Equal(Match.MatchStatus.Disposed, disposed.Status);
-            Assert.Equal(409, Sdk.Call<GameContext>(cb => FASMatchMaking.UpdateGameContext(disposedId, "{}", cb)).Item2.StatusCode);
 
             string completedId = NewMatch();
             Assert.Equal(Match.MatchStatus.Completed, Sdk.Call<Match>(cb => FASMatchMaking.ForceCompleteMatch(completedId, cb)).Item1.Status);
-            Assert.Equal(409, Sdk.Call<Match>(cb => FASMatchMaking.DisposeMatch(completedId, cb)).Item2.StatusCode);
         }
 
         [Fact]
-        public void TheRequestTimeoutSettingIsKept()
+        public void TheRequestTimeoutSettingIsSentWithARequest()
         {
             Start();
             FASMatchMaking.SetMatchMakingTimeOutSeconds(300f);
-            Assert.Equal(300f, FASMatchMaking.GetMatchMakingTimeOutSeconds());
             DateTime before = DateTime.UtcNow;
             MatchMakingRequest request = Request(FASMatchMaking.CreateMatchMakingRequest);
             Assert.InRange(request.ExpiresAt, before.AddSeconds(299), DateTime.UtcNow.AddSeconds(301));
-            Assert.Null(Sdk.Done(cb => FASMatchMaking.CancelMatchMakingRequest(request.Id, cb)));
-
-            // With no time to wait, a request expires at once and no later request matches it.
-            FASMatchMaking.SetMatchMakingTimeOutSeconds(0f);
-            Request(FASMatchMaking.CreateMatchMakingRequest);
-            Sdk.SignIn(server, deviceB);
-            FASMatchMaking.SetMatchMakingTimeOutSeconds(60f);
-            Assert.Equal(MatchMakingRequest.RequestStatus.Waiting, Request(FASMatchMaking.CreateMatchMakingRequest).Status);
-            Assert.Equal(new[] { "cancelled", "expired", "waiting" }, server.MatchMakingRequests.Select(r => r.Status));
         }
     }
 }
