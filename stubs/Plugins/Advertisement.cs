@@ -1,6 +1,7 @@
 // Stand-in for the Unity Ads SDK 1.x (UnityEngine.Advertisements.Advertisement): the ad service is not rebuilt.
 // Supported on the Android device; initialised, an ad is ready after its precache, and a shown ad calls back on
-// the next frame with the result the host sets (Finished unless told otherwise). Nothing is paid.
+// the next frame with the result the host sets. No ad service, so no ad finishes (Failed) unless a test sets it.
+// Nothing is paid.
 using System;
 using System.Collections.Generic;
 
@@ -9,7 +10,7 @@ namespace UnityEngine.Advertisements
     public static class Advertisement
     {
         // Host setting: the result of the next shows.
-        public static ShowResult NextResult = ShowResult.Finished;
+        public static ShowResult NextResult = ShowResult.Failed;
 
         public static bool allowPrecache { get; set; }
         public static string GameId { get; private set; }
@@ -21,7 +22,7 @@ namespace UnityEngine.Advertisements
 
         public static void Reset()
         {
-            NextResult = ShowResult.Finished;
+            NextResult = ShowResult.Failed;
             allowPrecache = false;
             GameId = null;
             isInitialized = false;

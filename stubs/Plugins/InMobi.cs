@@ -1,7 +1,7 @@
-// Stand-in for the InMobi Unity plug-in (Android): the ad service is not rebuilt. An interstitial loads on the
-// next frame, or fails with the error the host sets; shown, it is dismissed on the next frame, or the user leaves
-// the app through it when the host says so. Nothing is paid. The events come on frames through the plug-in's
-// InMobiAndroidManager object, as the plug-in's messages do.
+// Stand-in for the InMobi Unity plug-in (Android): the ad service is not rebuilt. No ad service, so an
+// interstitial fails on the next frame with NO_FILL unless a test sets it to load (LoadError null); shown, it is
+// dismissed on the next frame, or the user leaves the app through it when the host says so. Nothing is paid. The
+// events come on frames through the plug-in's InMobiAndroidManager object, as the plug-in's messages do.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -20,7 +20,7 @@ public static class InMobiAndroid
 
     // Host settings: the error the next loads fail with (none: they load), and whether the user leaves the
     // app through a shown ad instead of closing it.
-    public static IMErrorCode? LoadError;
+    public static IMErrorCode? LoadError = IMErrorCode.NO_FILL;
     public static bool LeaveApplicationOnShow;
 
     // What the plug-in was asked for, for the host to see.
@@ -31,7 +31,7 @@ public static class InMobiAndroid
     public static void Reset()
     {
         state = "INIT";
-        LoadError = null;
+        LoadError = IMErrorCode.NO_FILL;
         LeaveApplicationOnShow = false;
         AppId = null;
         BannerShowing = false;
