@@ -9,8 +9,8 @@ namespace Cyvanix.Player
         /// <summary>
         /// The ads' part of the "Main" scene ("Ads"): the InMobi SDK with its banner, taken down while
         /// bannerBlocking is up, and its interstitial that unlocks a locked wardrobe item; under it ("Ads/UnityAds")
-        /// the Unity Ads SDK with its own interstitial and reaction. Returns the InMobi reaction; either reaction
-        /// can be the wardrobe's AspectListView.LockedItemReaction. Fields are set as the inspector would.
+        /// the Unity Ads SDK with its own interstitial and reaction. Returns the InMobi reaction, for the wardrobe's
+        /// AspectListView.LockedItemReaction. Fields are set as the inspector would.
         /// </summary>
         public static LockedItemReaction BuildAds(RectTransform bannerBlocking)
         {

@@ -94,10 +94,7 @@ namespace Cyvanix.Player
             avatar.ProgressIndicator.TargetAutomaton = body.GetComponent<DornetroAutomaton>();
             avatar.GenderSelector.WillBeStartedOnHideSelector = modes;
             Host.Find("Canvas/MediaPanel/AvatarOpen").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(controller.GoToMyRoom);
-            BuildAds((RectTransform)Host.Find("Canvas/Wardrobe/Expanded").transform);
-            // The Unity Ads reaction unlocks an item when its ad finishes; the InMobi one counts an ad as watched after
-            // five seconds of the wall clock, which the Player's frames don't take.
-            avatar.ListView.LockedItemReaction = Host.Find("Ads/UnityAds").GetComponent<LockedItemReaction>();
+            avatar.ListView.LockedItemReaction = BuildAds((RectTransform)Host.Find("Canvas/Wardrobe/Expanded").transform);
             foreach (var request in Host.Find("Ads").GetComponentsInChildren<ProgressRequest>(true))
                 request.Indicator = avatar.Busy;
             BuildSplash(canvas, player, avatar.GenderSelector, controller);
