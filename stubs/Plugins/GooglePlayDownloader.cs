@@ -1,6 +1,6 @@
 // Stand-in for the Google Play OBB Downloader plug-in: the app's expansion file lives in a folder of the
-// device's state; the Play Store delivers it with the install unless the host says otherwise, and FetchOBB
-// "downloads" it by writing it there.
+// device's state; the Play Store delivers it with the install (when that folder does not exist yet) unless the
+// host says otherwise, and FetchOBB "downloads" it by writing it there. A file deleted later stays missing.
 using System.IO;
 using UnityEngine;
 
@@ -17,7 +17,7 @@ public static class GooglePlayDownloader
     public static string GetExpansionFilePath()
     {
         var path = Path.Combine(Application.persistentDataPath, "Android", "obb");
-        if (DeliveredWithInstall)
+        if (DeliveredWithInstall && !Directory.Exists(path))
             Write(path);
         return path;
     }
