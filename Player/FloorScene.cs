@@ -12,11 +12,12 @@ namespace Cyvanix.Player
 {
     public static partial class Scenes
     {
-        /// <summary>The demo selector's and the shader tester's own scenes.</summary>
+        /// <summary>The demo selector's own scene and those of the tools it lists: the shader tester, the media store's test screen.</summary>
         public static void RegisterFloorScenes()
         {
             Host.RegisterScene("DemoSelector", BuildDemoSelector);
             Host.RegisterScene("ShaderTester", BuildShaderTester);
+            Host.RegisterScene("MediaStoreTest", BuildMediaStoreTest);
         }
 
         static Button FloorButton(string name, Transform parent, params UnityEngine.Events.UnityAction[] onClick)
@@ -254,6 +255,7 @@ namespace Cyvanix.Player
             {
                 new DemoSelector.Button { Name = "Dance and Music", Level = "Main", Description = "Dress the avatar and dance to the music." },
                 new DemoSelector.Button { Name = "Shader Tester", Level = "ShaderTester", Description = "Try the shaders on a model and an image." },
+                new DemoSelector.Button { Name = "Media Store Test", Level = "MediaStoreTest", Description = "List the device's music through the media store." },
             };
 
             var item = Ui("SelectorItem", null).AddComponent<SelectorItem>();

@@ -112,8 +112,22 @@ namespace Cyvanix.Player
 
             ImageButton(panel.transform, "AvatarOpen").gameObject.AddComponent<AvatarOpenButton>().Player = hub;
 
-            // The media store's test screen, a development tool, hidden until something shows it.
-            var storeTest = Ui("MediaStoreTest", canvas);
+            root.SetActive(true);
+            panel.SetActive(true);
+            return hub;
+        }
+
+        /// <summary>
+        /// The media store's test screen, a development tool in a scene of its own: the device's music listed with the
+        /// playlist's item button (its player has the favourites only, which the buttons add to), and the store's log.
+        /// </summary>
+        public static void BuildMediaStoreTest()
+        {
+            var player = Create("MediaPlayer", null).AddComponent<UniversalMediaPlayer>();
+            player.Playlist = player.gameObject.AddComponent<PlaylistTracker>();
+            Create("FavoriteMediaPlayer", player.transform).AddComponent<FavoriteMediaPlayer>();
+            var canvas = Create("Canvas", null, typeof(RectTransform), typeof(Canvas));
+            var storeTest = Ui("MediaStoreTest", canvas.transform);
             storeTest.SetActive(false);
             var test = storeTest.AddComponent<AndroidMediaStoreTest>();
             test.Text = Ui("Log", storeTest.transform).AddComponent<Text>();
@@ -121,12 +135,10 @@ namespace Cyvanix.Player
             test.AudioSource.playOnAwake = false;
             test.View = (RectTransform)Ui("View", storeTest.transform).transform;
             var storeItem = MediaPlaylistItem();
-            storeItem.Player = hub;
+            storeItem.Player = player;
             test.ItemPrefab = (RectTransform)storeItem.transform;
-
-            root.SetActive(true);
-            panel.SetActive(true);
-            return hub;
+            Create("EventSystem", null, typeof(UnityEngine.EventSystems.EventSystem));
+            storeTest.SetActive(true);
         }
 
         /// <summary>

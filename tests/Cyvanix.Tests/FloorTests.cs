@@ -361,7 +361,7 @@ namespace Cyvanix.Tests
         public void DemoSelectorOpensALevelAndGoesBack()
         {
             StartDemos();
-            Assert.Equal(new[] { "Dance and Music", "Shader Tester", "Motion Capture" }, Host.Find("DemoSelector/Canvas/ItemListView/ItemList").GetComponentsInChildren<SelectorItem>().Select(i => i.Name.text));
+            Assert.Equal(new[] { "Dance and Music", "Shader Tester", "Media Store Test", "Motion Capture" }, Host.Find("DemoSelector/Canvas/ItemListView/ItemList").GetComponentsInChildren<SelectorItem>().Select(i => i.Name.text));
             Assert.False(Host.Find("DemoSelector/Canvas/BackButton").activeSelf);
 
             Play.Tap(Item("Shader Tester").GetComponent<SelectorItem>().Button.gameObject);

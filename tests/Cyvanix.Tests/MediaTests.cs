@@ -373,14 +373,18 @@ namespace Cyvanix.Tests
             Assert.False(image.enabled);
         }
 
-        // The media store's test screen lists the device's music, and plays a track by Android's MediaPlayer
-        // and by Unity.
+        // The media store's test screen, a scene of its own, lists the device's music, and plays a track by Android's
+        // MediaPlayer and by Unity.
         [Fact]
         public void MediaStoreTestScreenListsAndPlays()
         {
-            Start(false);
+            Host.Reset(Assets, Play.NewState());
+            Host.Platform = RuntimePlatform.Android;
+            AndroidMediaDevice.Install();
+            Scenes.RegisterFloorScenes();
+            Application.LoadLevel("MediaStoreTest");
+            Host.Step(Program.FrameTime);
             var screen = Get<AndroidMediaStoreTest>("Canvas/MediaStoreTest");
-            screen.gameObject.SetActive(true);
             Play.Until(() => screen.View.childCount == 3);
             var items = screen.View.GetComponentsInChildren<PlaylistItemButton>().Select(b => (EmbeddedAudioItem)b.Item).ToList();
             Assert.Equal(new[] { "Midday Tone", "Sunrise Tone", "Sunset Tone" }, items.Select(i => i.Title));
