@@ -87,6 +87,15 @@ namespace Cyvanix.Player
                 dress.Transitions.Add(FloorTransition(standby.Name, false));
                 standby.Transitions.Add(FloorTransition("Dress", true));
                 automaton.Automaton.States.Add(dress);
+                // In the room too the avatar walks while Movement is over the walk threshold, and stands back when it stops.
+                var walk = automaton.Automaton.States.Find(i => i.Name == "WalkForward");
+                if (walk != null)
+                {
+                    dress.Transitions.Add(DanceTransition(walk.Name, AutomatonFunction.GreaterThan));
+                    var back = DanceTransition(dress.Name, AutomatonFunction.LessEqual);
+                    back.Conditions.AddRange(FloorTransition(dress.Name, true).Conditions);
+                    walk.Transitions.Insert(0, back);
+                }
             }
 
             // The camera frames the whole body, the face or the floor; double taps on the spine or head sensors pick them.
@@ -172,6 +181,8 @@ namespace Cyvanix.Player
             controller.Background = Create("Background", floor.transform);
             // On the dance floor a camera of its own follows the dancer in random strokes, over the main camera.
             var danceCamera = Create("DanceCamera", stage.transform, typeof(UnityEngine.Camera));
+            // Its rest pose between songs, taken when it wakes: the floor framing's place.
+            danceCamera.transform.localPosition = framing.Settings[2].Position;
             danceCamera.GetComponent<UnityEngine.Camera>().depth = 1;
             var strokes = danceCamera.AddComponent<DornetroDanceCameraAnimationGenerator>();
             strokes.Target = avatar;
