@@ -89,12 +89,18 @@ namespace Cyvanix.Player
                     Host.Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture), FrameTime);
                     break;
                 case "click":
-                    Send(arg, output, Click);
+                    var point = words.Length > 3 ? new Vector2(Number(words[2]), Number(words[3])) : (Vector2?)null;
+                    var count = words.Length > 4 ? int.Parse(words[4]) : 1;
+                    Send(arg, output, go => Press(Click(go, point, count).position, count, true));
+                    Host.Step(FrameTime);
+                    Press(Vector2.zero, 0, false);
                     break;
                 case "drag":
-                    var delta = new Vector2(float.Parse(words[2], System.Globalization.CultureInfo.InvariantCulture),
-                        float.Parse(words[3], System.Globalization.CultureInfo.InvariantCulture));
+                    var delta = new Vector2(Number(words[2]), Number(words[3]));
                     Send(arg, output, go => Drag(go, delta));
+                    break;
+                case "grid":
+                    GUILayout.SelectionGridChoice = int.Parse(arg);
                     break;
                 case "key":
                     Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true), true);
@@ -105,7 +111,8 @@ namespace Cyvanix.Player
                     Application.LoadLevel(arg);
                     break;
                 case "show":
-                    output.Write(Show(arg));
+                    var path = line.Trim().Substring(words[0].Length).Trim();
+                    output.Write(Show(path.Length == 0 ? null : path));
                     return true;
                 case "quit":
                     return false;
@@ -117,12 +124,19 @@ namespace Cyvanix.Player
             return true;
         }
 
-        /// <summary>A pointer at the middle of the object on the screen (UI objects sit in screen space).</summary>
-        static PointerEventData Pointer(GameObject go)
+        static float Number(string word)
+        {
+            return float.Parse(word, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>A pointer at the point, or at the middle of the object on the screen (UI objects sit in screen space).</summary>
+        static PointerEventData Pointer(GameObject go, Vector2? point = null)
         {
             var data = new PointerEventData(EventSystem.current);
             var rect = go.GetComponent<RectTransform>();
-            if (rect != null)
+            if (point.HasValue)
+                data.position = point.Value;
+            else if (rect != null)
             {
                 var corners = new Vector3[4];
                 rect.GetWorldCorners(corners);
@@ -141,16 +155,27 @@ namespace Cyvanix.Player
                 action(go);
         }
 
-        /// <summary>A tap on the object: the pointer goes down, up, and the object is clicked.</summary>
-        public static void Click(GameObject go)
+        /// <summary>A tap on the object, at the point on the screen (default: its middle) with the tap count: the pointer goes
+        /// down, up, and the object is clicked.</summary>
+        public static PointerEventData Click(GameObject go, Vector2? point = null, int count = 1)
         {
-            var data = Pointer(go);
+            var data = Pointer(go, point);
+            data.clickCount = count;
             ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler);
             ExecuteEvents.Execute(go, data, ExecuteEvents.pointerUpHandler);
             ExecuteEvents.Execute(go, data, ExecuteEvents.pointerClickHandler);
+            return data;
         }
 
-        /// <summary>A drag of the pointer across the object, in one move.</summary>
+        /// <summary>The finger on the screen at the point, or lifted, as Input polls it: the mouse button and one touch.</summary>
+        static void Press(Vector2 position, int count, bool down, Vector2 delta = default(Vector2))
+        {
+            Input.mousePosition = position;
+            Input.SetMouseButton(0, down);
+            Input.SetTouches(down ? new[] { new Touch { tapCount = count, deltaPosition = delta, phase = delta == Vector2.zero ? TouchPhase.Began : TouchPhase.Moved } } : new Touch[0]);
+        }
+
+        /// <summary>A drag of the pointer across the object, in one move; the finger is down for the frame of the move.</summary>
         public static void Drag(GameObject go, Vector2 delta)
         {
             var data = Pointer(go);
@@ -159,17 +184,19 @@ namespace Cyvanix.Player
             data.delta = delta;
             data.position += delta;
             ExecuteEvents.Execute(go, data, ExecuteEvents.dragHandler);
+            Press(data.position, 1, true, delta);
             Host.Step(FrameTime);
+            Press(data.position, 0, false);
             data.delta = Vector2.zero;
             ExecuteEvents.Execute(go, data, ExecuteEvents.pointerUpHandler);
             ExecuteEvents.Execute(go, data, ExecuteEvents.endDragHandler);
         }
 
-        /// <summary>The screen: the active objects below the path, their components, texts and values; siblings of one name
-        /// are told apart as Name#N, as Host.Find reads them.</summary>
+        /// <summary>The screen: its orientation, then the active objects below the path, their components, texts and values,
+        /// and where the objects that are not UI stand; siblings of one name are told apart as Name#N, as Host.Find reads them.</summary>
         public static string Show(string path)
         {
-            var text = new StringBuilder();
+            var text = new StringBuilder("Screen " + Screen.orientation + Environment.NewLine);
             var roots = path == null ? Host.Roots : new[] { Host.Find(path) }.Where(i => i != null);
             foreach (var root in roots)
                 Show(root.transform, 0, text);
@@ -187,14 +214,17 @@ namespace Cyvanix.Player
                 text.Append('#').Append(same.IndexOf(t) + 1);
             text.Append(" [");
             text.Append(string.Join(", ", t.GetComponents<Component>().Where(i => !(i is Transform)).Select(Describe)));
-            text.AppendLine("]");
+            text.Append("]");
+            if (!(t is RectTransform))
+                text.Append(" at ").Append(t.position);
+            text.AppendLine();
             foreach (Transform child in t)
                 Show(child, depth + 1, text);
         }
 
         static string Describe(Component c)
         {
-            var name = c.GetType().Name;
+            var name = c.GetType().Name + (c is Selectable && !((Selectable)c).interactable ? " (not interactable)" : "");
             if (c is Text)
                 return name + " \"" + ((Text)c).text + "\"";
             if (c is Slider)
@@ -203,6 +233,10 @@ namespace Cyvanix.Player
                 return name + " " + (((Toggle)c).isOn ? "on" : "off");
             if (c is Behaviour && !((Behaviour)c).enabled)
                 return name + " (off)";
+            if (c is UnityEngine.Camera)
+                return name + " fov " + ((UnityEngine.Camera)c).fieldOfView.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture);
+            if (c is Rigidbody)
+                return name + (((Rigidbody)c).isKinematic ? " kinematic" : " not kinematic");
             return name;
         }
     }

@@ -106,7 +106,7 @@ namespace Cyvanix.Tests
 
         void DoubleTap(Vector2 position)
         {
-            ExecuteEvents.Execute(Host.Find("Canvas/FloorUI/TouchPanel"), new PointerEventData(EventSystem.current) { clickCount = 2, position = position }, ExecuteEvents.pointerClickHandler);
+            Program.Execute(FormattableString.Invariant($"click Canvas/FloorUI/TouchPanel {position.x} {position.y} 2"), TextWriter.Null);
             Play.Frames(60);
         }
 
@@ -115,6 +115,19 @@ namespace Cyvanix.Tests
         void OpenFolder(string name)
         {
             Play.Tap(Play.Button(avatar, name).gameObject);
+        }
+
+        // The Player's screen: the orientation first, then what is below the path (the rest of the line), with a camera's
+        // field of view and where an object that is not UI stands.
+        [Fact]
+        public void ShowPrintsTheScreen()
+        {
+            Start();
+            var output = new StringWriter();
+            Program.Execute("show Main Camera", output);
+            var lines = output.ToString().Split(Environment.NewLine);
+            Assert.Equal("Screen Portrait", lines[0]);
+            Assert.Equal("Main Camera [Camera fov 35, AspectCameraController, Twirl (off), Vortex (off)] at (0.0, 0.9, -3.5)", lines[1]);
         }
 
         [Fact]
@@ -186,8 +199,7 @@ namespace Cyvanix.Tests
             Assert.False(hand.GetComponent<Rigidbody>().isKinematic);
             Assert.True(Automaton.Alive);
 
-            GUILayout.SelectionGridChoice = (int)RagdollMode.Ragdoll;
-            Play.Frames(1);
+            Program.Execute("grid " + (int)RagdollMode.Ragdoll, TextWriter.Null);
             Assert.False(head.GetComponent<Rigidbody>().isKinematic);
             Assert.False(spine.GetComponent<Rigidbody>().isKinematic);
             Assert.False(Automaton.Alive);

@@ -356,6 +356,17 @@ namespace Cyvanix.Tests
             Assert.True(Host.Find(Ui + "Player/Maximized").activeSelf);
         }
 
+        // The Player's tap holds the finger down for its frame, as on the device, so the idle time starts over.
+        [Fact]
+        public void TapCountsAsATouch()
+        {
+            Start(idle: true);
+            Host.Run(2f);
+            Program.Execute("click " + Controls + "Caption", TextWriter.Null);
+            Host.Run(1.5f);
+            Assert.True(Host.Find(Ui + "Player/Maximized").activeSelf);
+        }
+
         // The countdown shows its sprites one a second, then hides.
         [Fact]
         public void CountsDown()
