@@ -12,11 +12,12 @@ namespace Cyvanix.Player
 {
     public static partial class Scenes
     {
-        /// <summary>The demo selector's and the shader tester's own scenes.</summary>
+        /// <summary>The demo selector's own scene and those of the tools it lists: the shader tester, the media store's test screen.</summary>
         public static void RegisterFloorScenes()
         {
             Host.RegisterScene("DemoSelector", BuildDemoSelector);
             Host.RegisterScene("ShaderTester", BuildShaderTester);
+            Host.RegisterScene("MediaStoreTest", BuildMediaStoreTest);
         }
 
         static Button FloorButton(string name, Transform parent, params UnityEngine.Events.UnityAction[] onClick)
@@ -86,6 +87,15 @@ namespace Cyvanix.Player
                 dress.Transitions.Add(FloorTransition(standby.Name, false));
                 standby.Transitions.Add(FloorTransition("Dress", true));
                 automaton.Automaton.States.Add(dress);
+                // In the room too the avatar walks while Movement is over the walk threshold, and stands back when it stops.
+                var walk = automaton.Automaton.States.Find(i => i.Name == "WalkForward");
+                if (walk != null)
+                {
+                    dress.Transitions.Add(DanceTransition(walk.Name, AutomatonFunction.GreaterThan));
+                    var back = DanceTransition(dress.Name, AutomatonFunction.LessEqual);
+                    back.Conditions.AddRange(FloorTransition(dress.Name, true).Conditions);
+                    walk.Transitions.Insert(0, back);
+                }
             }
 
             // The camera frames the whole body, the face or the floor; double taps on the spine or head sensors pick them.
@@ -171,6 +181,8 @@ namespace Cyvanix.Player
             controller.Background = Create("Background", floor.transform);
             // On the dance floor a camera of its own follows the dancer in random strokes, over the main camera.
             var danceCamera = Create("DanceCamera", stage.transform, typeof(UnityEngine.Camera));
+            // Its rest pose between songs, taken when it wakes: the floor framing's place.
+            danceCamera.transform.localPosition = framing.Settings[2].Position;
             danceCamera.GetComponent<UnityEngine.Camera>().depth = 1;
             var strokes = danceCamera.AddComponent<DornetroDanceCameraAnimationGenerator>();
             strokes.Target = avatar;
@@ -254,6 +266,7 @@ namespace Cyvanix.Player
             {
                 new DemoSelector.Button { Name = "Dance and Music", Level = "Main", Description = "Dress the avatar and dance to the music." },
                 new DemoSelector.Button { Name = "Shader Tester", Level = "ShaderTester", Description = "Try the shaders on a model and an image." },
+                new DemoSelector.Button { Name = "Media Store Test", Level = "MediaStoreTest", Description = "List the device's music through the media store." },
             };
 
             var item = Ui("SelectorItem", null).AddComponent<SelectorItem>();

@@ -356,6 +356,17 @@ namespace Cyvanix.Tests
             Assert.True(Host.Find(Ui + "Player/Maximized").activeSelf);
         }
 
+        // The Player's tap holds the finger down for its frame, as on the device, so the idle time starts over.
+        [Fact]
+        public void TapCountsAsATouch()
+        {
+            Start(idle: true);
+            Host.Run(2f);
+            Program.Execute("click " + Controls + "Caption", TextWriter.Null);
+            Host.Run(1.5f);
+            Assert.True(Host.Find(Ui + "Player/Maximized").activeSelf);
+        }
+
         // The countdown shows its sprites one a second, then hides.
         [Fact]
         public void CountsDown()
@@ -373,14 +384,18 @@ namespace Cyvanix.Tests
             Assert.False(image.enabled);
         }
 
-        // The media store's test screen lists the device's music, and plays a track by Android's MediaPlayer
-        // and by Unity.
+        // The media store's test screen, a scene of its own, lists the device's music, and plays a track by Android's
+        // MediaPlayer and by Unity.
         [Fact]
         public void MediaStoreTestScreenListsAndPlays()
         {
-            Start(false);
+            Host.Reset(Assets, Play.NewState());
+            Host.Platform = RuntimePlatform.Android;
+            AndroidMediaDevice.Install();
+            Scenes.RegisterFloorScenes();
+            Application.LoadLevel("MediaStoreTest");
+            Host.Step(Program.FrameTime);
             var screen = Get<AndroidMediaStoreTest>("Canvas/MediaStoreTest");
-            screen.gameObject.SetActive(true);
             Play.Until(() => screen.View.childCount == 3);
             var items = screen.View.GetComponentsInChildren<PlaylistItemButton>().Select(b => (EmbeddedAudioItem)b.Item).ToList();
             Assert.Equal(new[] { "Midday Tone", "Sunrise Tone", "Sunset Tone" }, items.Select(i => i.Title));
