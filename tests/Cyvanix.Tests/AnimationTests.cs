@@ -258,10 +258,11 @@ namespace Cyvanix.Tests
             var animation = sounds.ProcessSuprasegmentals().ToMorphAnimation(0.05f);
             var player = new AnimationPlayer { Model = SampleBody(), MorphSampler = new MorphSampler { Animation = animation } };
 
-            Assert.Equal(0.4f, animation.Duration, 4);
+            // The clip ends with [i]'s ramp-down, so the mouth is closed where DornetroModel stops sampling.
+            Assert.Equal(0.45f, animation.Duration, 4);
             var a = player.Model.Morphs.Find(m => m.Names.Default == "Mouth_A");
             var i = player.Model.Morphs.Find(m => m.Names.Default == "Mouth_I");
-            foreach (var expected in new[] { new[] { 0.15f, 1, 0 }, new[] { 0.275f, 0.5f, 0.5f }, new[] { 0.35f, 0, 1 } })
+            foreach (var expected in new[] { new[] { 0.15f, 1, 0 }, new[] { 0.275f, 0.5f, 0.5f }, new[] { 0.35f, 0, 1 }, new[] { animation.Duration, 0, 0 } })
             {
                 player.Time = expected[0];
                 player.Update(0, 0);

@@ -86,7 +86,8 @@ namespace Cyvanix.Dornetro {
       return new Animation() {
         Items = new List<AnimationTimeline<AnimationKey>>(),
         MorphItems = dict.Values.ToList(),
-        Duration = origin,
+        // Ends with the last sound's ramp-down key, so the mouth is closed when the clip ends.
+        Duration = origin + transitionDuration,
       };
     }
 
