@@ -95,6 +95,7 @@ namespace Cyvanix.Tests
 
             Play.Tap(Host.Find("Canvas/Wardrobe/Expanded/Back"));
             Open("Options");
+            Assert.Equal(new[] { "Glasses", "No Glasses" }, Buttons.Select(i => i.Link.Name));
             Assert.True(Button("Glasses").Locked);
             Assert.False(Button("Glasses").LockableButton.interactable);
             Play.Tap(Host.Find("Canvas/Wardrobe/Expanded/Back"));

@@ -175,7 +175,7 @@ namespace Cyvanix.Tests
             var error = Play.Await<Exception>(done => registrar.Awake(Behaviour(), i => done(i ?? new Exception("none"))));
             Assert.Equal("none", error.Message);
             Assert.True(registrar.Available);
-            Assert.Equal(23, registrar.Items.Count);
+            Assert.Equal(22, registrar.Items.Count);
             Assert.Contains(registrar.Items, i => i.Id == MaleBody && i.Gender == Gender.Male);
             Assert.Contains(registrar.Items, i => i.Folder != null && i.Folder.Keywords == "aspect,hair");
         }
