@@ -69,6 +69,20 @@ namespace Cyvanix.Tests
         }
 
         [Fact]
+        public void AvatarLooksAroundAndBlinks()
+        {
+            Start();
+            Play.Tap(Host.Find("Canvas/GenderSelector/Selector/Male"));
+            var model = parts.Document.DornetroModels[0];
+            var morphs = model.Player.Model.Morphs;
+            var rest = model.Player.Model.Vertices.Select(i => i.Position).ToArray();
+            // A blink comes within 15 seconds; the lid closes within a frame.
+            Play.Until(() => morphs.Single(m => m.Names.Default == "Blink").Weight == 1, 16);
+            Assert.Contains(morphs, m => m.Names.Default.StartsWith("Eye_") && m.Weight > 0);
+            Assert.True(model.SkinnedMeshRenderer.sharedMesh.vertices.Zip(rest, (a, b) => (a - b).magnitude).Max() > 0.02f);
+        }
+
+        [Fact]
         public void WardrobeBrowsesEquipsGoesBackAndMarksItsButtons()
         {
             Start();

@@ -644,6 +644,9 @@ namespace Cyvanix.Dornetro
                 UpdateUnityMeshVisible(model);
 
                 player.Model = model;
+                // Gaze and blink run over the model's eye and blink morphs; a morph it lacks is left out.
+                player.MorphEye = new MorphEye { LeftMorph = FindMorph(model, "Eye_Left"), RightMorph = FindMorph(model, "Eye_Right"), UpMorph = FindMorph(model, "Eye_Up"), DownMorph = FindMorph(model, "Eye_Down") };
+                player.MorphWinker = new MorphBlinker { Morph = FindMorph(model, "Blink") };
 
                 Log(mesh.bounds);
 
@@ -665,6 +668,11 @@ namespace Cyvanix.Dornetro
 
             Log("converted");
             yield break;
+        }
+
+        static Morph FindMorph(Model model, string name)
+        {
+            return model.Morphs.Find(i => i.Names.Default == name || i.Names.Alternative == name);
         }
 
         private void ValidateVertexCorners(int vertexCount, int[][] meshTriangles, Document document)
