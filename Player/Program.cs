@@ -59,13 +59,18 @@ namespace Cyvanix.Player
 
         /// <summary>
         /// The editor's export step: the paged form of the Dornetro repository, made by the project's own
-        /// PagedAssets.CreateAsset when it is absent.
+        /// PagedAssets.CreateAsset when it is absent or older than a change to the repository (the export is not tracked).
         /// </summary>
         public static void ExportPagedAssets(string root)
         {
             var paged = Path.Combine(root, Cyvanix.Dornetro.PagedAssetsHelper.StreamingAssetsPath, Cyvanix.Dornetro.PagedAssetsHelper.Folder);
+            var repository = new DirectoryInfo(Path.Combine(root, "Assets", "Dornetro", "Repository"));
             if (Directory.Exists(paged))
-                return;
+            {
+                if (Directory.GetLastWriteTimeUtc(paged) >= repository.EnumerateFileSystemInfos("*", SearchOption.AllDirectories).Max(i => i.LastWriteTimeUtc))
+                    return;
+                Directory.Delete(paged, true);
+            }
             foreach (var kind in new[] { "aspect", "animation" })
             {
                 var output = Path.Combine(paged, kind);
