@@ -6,8 +6,9 @@ namespace Cyvanix.AppSteroid
 {
     /// <summary>
     /// The scene component that starts the SDK: it takes the settings asset (FASSettings in
-    /// Resources) as FASConfig.Instance and calls FAS.Init; once the host is provisioned it logs this
-    /// device's user in, retrying every 5 seconds until that succeeds.
+    /// Resources) as FASConfig.Instance and calls FAS.Init; once the host is provisioned and the app's
+    /// preference (the default user name a sign-up sends) is loaded, it logs this device's user in,
+    /// retrying every 5 seconds until that succeeds.
     /// </summary>
     public class CyvanixAppSteroid : MonoBehaviour
     {
@@ -26,7 +27,7 @@ namespace Cyvanix.AppSteroid
             {
                 yield break;
             }
-            while (!FAS.Initialized)
+            while (!FAS.Initialized || FAS.AppPreference.DefaultUserName == null)
             {
                 yield return null;
             }

@@ -28,6 +28,7 @@ namespace Cyvanix.Tests
             FASConfig.Instance = null;
             FAS.Host = string.Empty;
             FAS.OfficialUser = null;
+            FAS.AppPreference = new AppPreference();
             Server installed = AppSteroidScene.Install();
             if (server != null)
             {
@@ -51,6 +52,7 @@ namespace Cyvanix.Tests
             Assert.Equal(server.VideoUploadHost, FAS.VideoUploadHost);
             Assert.Equal(new[] { "GET /provisioning", "POST /users", "POST /sessions" }, server.Log.Select(l => l.Split('?')[0]).Where(l => !l.StartsWith("GET /apps")).Take(3));
             Assert.Equal(2, server.Users.Count);
+            Assert.Equal("Dancer", server.Users[FAS.CurrentUser.Id].Name);
             Assert.NotNull(FASConfig.Instance.regularFont);
 
             FAS first = FAS.Instance;
