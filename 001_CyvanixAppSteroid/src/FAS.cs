@@ -645,7 +645,7 @@ namespace Cyvanix.AppSteroid
         void OnDestroy()
         {
             // Saves time played since the last successful report so the next session can add it.
-            PlayerPrefs.SetFloat("unrepotedLaunchTime", Time.time - launchBaseTime);
+            PlayerPrefs.SetFloat("unrepotedLaunchTime", Time.time - launchBaseTime + unrepotedLaunchTime);
         }
 
         float launchBaseTime;

@@ -118,6 +118,21 @@ namespace Cyvanix.Tests
             Assert.Equal("Dancer", FASConfig.Instance.defaultUserName);
         }
 
+        // Two launches with no server to report to: the second keeps the first one's play time for the next report.
+        [Fact]
+        public void PlayTimeOfOfflineLaunchesAddsUp()
+        {
+            string state = Play.NewState();
+            for (int launch = 0; launch < 2; launch++)
+            {
+                StartSdk(state, new Server());
+                Host.Run(5f, 0.1f);
+                UnityEngine.Object.Destroy(FAS.Instance.gameObject);
+                Play.Frames(1);
+            }
+            Assert.InRange(PlayerPrefs.GetFloat("unrepotedLaunchTime"), 9.8f, 10.2f);
+        }
+
         [Fact]
         public void ExpiredTokenIsRenewedAndTheCallRetried()
         {
