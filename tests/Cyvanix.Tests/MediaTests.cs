@@ -267,6 +267,11 @@ namespace Cyvanix.Tests
             Play.Until(() => player.Time > 2.7f);
             Assert.Equal(DanceOnMediaSynchronizer.MediaTrackSection.Content, sync.Section);
             Assert.InRange(dancer.Time, 1.2f, 1.5f);
+            // Next and back in mid-track: the dance starts over with the music at once.
+            Click(Controls + "Next");
+            Play.Until(() => Title == "Sunrise Tone" && player.Time > 1f);
+            Click(Controls + "Previous");
+            Assert.Equal(-sync.TimeOffset, dancer.Time);
             Play.Until(() => player.Time > 3.4f);
             Assert.Equal(DanceOnMediaSynchronizer.MediaTrackSection.Outro, sync.Section);
             Assert.False(dancer.Alive);

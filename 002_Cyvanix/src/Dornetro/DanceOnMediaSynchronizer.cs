@@ -18,8 +18,8 @@ namespace Cyvanix.Dornetro
         DornetroDanceSequencePlayer DornetroDanceSequencePlayer;
 
         /// <summary>
-        /// Media time seen on the previous LateUpdate; the difference to the current media time is
-        /// how far the dance advances.
+        /// Media time seen on the previous LateUpdate or track change; the difference to the current
+        /// media time is how far the dance advances.
         /// </summary>
         float sourceTime;
 
@@ -177,7 +177,9 @@ namespace Cyvanix.Dornetro
         {
             DornetroDanceSequencePlayer._(destination =>
             {
-                var time = TimeOffset;
+                sourceTime = MediaPlayer._(i => i.Time, 0f);
+
+                var time = MediaTimeToDanceTime(sourceTime);
 
                 destination.Time = time;
 
