@@ -51,6 +51,7 @@ namespace Cyvanix.Tests
         static T Get<T>(string path) { return Host.Find(path).GetComponent<T>(); }
 
         // The root lists the folders and the device's music; a folder opens, and back returns to the root.
+        // Next then goes on from the playing track.
         [Fact]
         public void ListsMusicAndFoldersAndOpensOne()
         {
@@ -75,6 +76,8 @@ namespace Cyvanix.Tests
             Click(Ui + "Playlist/Back");
             Assert.False(Host.Find(Ui + "Playlist").activeSelf);
             Assert.True(Host.Find(Ui + "Player").activeSelf);
+            Click(Controls + "Next");
+            Assert.Equal("Sunrise Tone", Title);
         }
 
         // Play and pause, next and previous, the repeat styles kept in PlayerPrefs and followed at a track's end.

@@ -93,7 +93,8 @@ namespace Cyvanix.Dornetro
                 var items = listing.SelectMany(i => i.GetResult() ?? Enumerable.Empty<IMediaItem>()).ToList();
                 listing = null;
                 Playlist.Items = items;
-                Playlist.CurrentIndex = items.IndexOf(CurrentItem);
+                // Each listing makes new items: the current one is found again by its player and uri.
+                Playlist.CurrentIndex = items.FindIndex(i => i == CurrentItem || CurrentItem != null && CurrentItem.Uri != null && i.Player == CurrentItem.Player && i.Uri == CurrentItem.Uri);
                 PlaylistChanged._(i => i.Invoke());
                 if (PlayOnStart && CurrentItem == null)
                 {
