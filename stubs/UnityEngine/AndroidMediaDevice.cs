@@ -1,7 +1,8 @@
 // Stand-in for the Android device behind the Java bridge (UnityEngine.AndroidJavaObject), for the media store:
 // the Unity activity and its content resolver, android.net.Uri, the media store's audio table and its cursor,
 // answered from the device's music, a folder of WAV files (<persistentDataPath>/Music, filled from
-// Assets/DeviceMusic the first time it is read; title and artist from the file's INFO chunk), and
+// Assets/DeviceMusic the first time it is read; title and artist from the file's INFO chunk; each file keeps the
+// _id it was first given, kept in <persistentDataPath>/Music.ids), and
 // android.media.MediaPlayer, which plays a file by advancing its position with the game time (no sound is made).
 using System;
 using System.Collections.Generic;
@@ -80,7 +81,8 @@ namespace UnityEngine
             public int Position = -1;
         }
 
-        // The audio table: one row per WAV file, _id counting from 1 in file-name order. The uri names the table
+        // The audio table: one row per WAV file, _id its line in Music.ids, where a file new to the table is added (in
+        // file-name order), so a file keeps its id as on the device. The uri names the table
         // or one row of it; the selection is "column = value" or null; the order is a column name or null.
         static AndroidJavaObject Query(string uri, string[] projection, string selection, string sortOrder)
         {
@@ -95,7 +97,11 @@ namespace UnityEngine
                 }
             }
             var files = Directory.Exists(folder) ? Directory.GetFiles(folder, "*.wav").OrderBy(i => i, StringComparer.Ordinal).ToList() : new List<string>();
-            var rows = files.Select((f, i) => Row(f, i + 1)).Where(r => uri == AudioUri || uri == AudioUri + "/" + r[1]).ToList();
+            var ids = Path.Combine(Application.persistentDataPath, "Music.ids");
+            var known = File.Exists(ids) ? File.ReadAllLines(ids).ToList() : new List<string>();
+            known.AddRange(files.Select(Path.GetFileName).Where(i => !known.Contains(i)).ToList());
+            File.WriteAllLines(ids, known);
+            var rows = files.Select(f => Row(f, known.IndexOf(Path.GetFileName(f)) + 1)).Where(r => uri == AudioUri || uri == AudioUri + "/" + r[1]).ToList();
             if (selection != null)
             {
                 var parts = selection.Split('=');

@@ -184,7 +184,8 @@ namespace Cyvanix.Tests
             Assert.Equal("Sunrise Tone / ", Get<Text>(Controls + "Caption").text);
         }
 
-        // Favourites: added from the list, listed in their folder in the user's order, moved, kept, removed.
+        // Favourites: added from the list, listed in their folder in the user's order, moved, kept, removed, and
+        // kept when a song is added to the device.
         [Fact]
         public void AddsRemovesAndMovesFavorites()
         {
@@ -217,6 +218,14 @@ namespace Cyvanix.Tests
             Play.Until(() => player.Playlist.Items.Count == 1);
             Assert.Equal("Sunset Tone", player.Playlist.Items[0].Title);
             Assert.Equal(uri + "3", PlayerPrefs.GetString("FavoriteMediaPlayer.Items"));
+
+            // A song new to the device leaves the others' ids, so the favourite stays the same song.
+            File.Copy(Path.Combine(AndroidMediaDevice.MusicFolder, "01 Sunrise.wav"), Path.Combine(AndroidMediaDevice.MusicFolder, "00 Dawn.wav"));
+            Click(Ui + "Playlist/Back");
+            Play.Until(() => player.Playlist.Items.Count == 6);
+            player.Open(player.Playlist.Items.First(i => i.Title == "Favorites"));
+            Play.Until(() => player.Playlist.Items.Count == 1);
+            Assert.Equal("Sunset Tone", player.Playlist.Items[0].Title);
         }
 
         // The dance's start and end are where the music starts and stops, on the stereo jingle, whose music
