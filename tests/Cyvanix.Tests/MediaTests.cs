@@ -390,8 +390,8 @@ namespace Cyvanix.Tests
             Assert.False(image.enabled);
         }
 
-        // The media store's test screen lists the device's music, and plays a track by Android's MediaPlayer
-        // and by Unity.
+        // The media store's test screen lists the device's music, each row captioned, and plays a track by Android's
+        // MediaPlayer and by Unity.
         [Fact]
         public void MediaStoreTestScreenListsAndPlays()
         {
@@ -399,8 +399,10 @@ namespace Cyvanix.Tests
             var screen = Get<AndroidMediaStoreTest>("Canvas/MediaStoreTest");
             screen.gameObject.SetActive(true);
             Play.Until(() => screen.View.childCount == 3);
-            var items = screen.View.GetComponentsInChildren<PlaylistItemButton>().Select(b => (EmbeddedAudioItem)b.Item).ToList();
+            var rows = screen.View.GetComponentsInChildren<PlaylistItemButton>();
+            var items = rows.Select(b => (EmbeddedAudioItem)b.Item).ToList();
             Assert.Equal(new[] { "Midday Tone", "Sunrise Tone", "Sunset Tone" }, items.Select(i => i.Title));
+            Assert.Equal(items.Select(i => i.Title + " / "), rows.Select(b => b.Caption.GetComponent<Text>().text));
 
             screen.Play(items[1]);
             Assert.Equal(Path.Combine(AndroidMediaDevice.MusicFolder, "01 Sunrise.wav"), AndroidMediaDevice.Playing);

@@ -58,6 +58,7 @@ namespace Cyvanix.Dornetro.DanceAndMusic
 				
 				var button = item.GetComponent<PlaylistItemButton>();
 				button.Item = i;
+				button.Caption.Item = i;
 				button.Refresh();
 				List.Add( item );
 			}
