@@ -1,4 +1,5 @@
-// Not Unity's: the stand-in's host interface, for the Player and the tests (Unity's native host part: scenes, frames, data).
+// Stand-in for Unity's player: its scene list (RegisterScene), its frame loop (Step, Run) and its import of assets
+// (RegisterResource: what Resources.Load returns); the Player and the tests drive the stand-in through it.
 using System;
 using System.Linq;
 using System.Collections.Generic;

@@ -3,19 +3,14 @@ using UnityEngine;
 namespace Cyvanix.AppSteroid.Util
 {
     /// <summary>
-    /// Receives the device's low-memory warning, sent by the native side to this object by name, and
-    /// frees what the SDK no longer holds.
+    /// The object, lasting over scene loads, by whose name the native side would send the device's
+    /// low-memory warning; nothing here sends one, so it has no handler for it.
     /// </summary>
     public class MemoryWarningReciever : MonoBehaviour
     {
         void Awake()
         {
             DontDestroyOnLoad(gameObject);
-        }
-
-        void OnReceiveMemoryWarning(string message)
-        {
-            System.GC.Collect();
         }
     }
 }

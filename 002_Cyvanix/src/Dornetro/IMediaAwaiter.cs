@@ -2,7 +2,6 @@ namespace Cyvanix.Dornetro {
 	/// <summary>
 	/// Common handle for media work that may finish later; callers poll IsCompleted and then read
 	/// the result.
-	/// Handle to an asynchronous media operation that can be polled each frame.
 	/// </summary>
 	public interface IMediaAwaiter<out TResult> {
 		float Progress { get; }
