@@ -27,6 +27,7 @@ namespace Cyvanix.Tests
             FASConfig.Instance = null;
             FAS.Host = string.Empty;
             FAS.OfficialUser = null;
+            FAS.AppPreference = new AppPreference();
             Server installed = AppSteroidScene.Install();
             if (server != null)
             {
@@ -50,6 +51,7 @@ namespace Cyvanix.Tests
             Assert.Equal(server.VideoUploadHost, FAS.VideoUploadHost);
             Assert.Equal(new[] { "GET /provisioning", "POST /users", "POST /sessions" }, server.Log.Select(l => l.Split('?')[0]).Where(l => !l.StartsWith("GET /apps")).Take(3));
             Assert.Equal(2, server.Users.Count);
+            Assert.Equal("Dancer", server.Users[FAS.CurrentUser.Id].Name);
             Assert.NotNull(FASConfig.Instance.regularFont);
 
             FAS first = FAS.Instance;
@@ -113,6 +115,21 @@ namespace Cyvanix.Tests
             Play.Until(() => FAS.AppPreference.DefaultUserName != null);
             Assert.Equal("Dancer", FAS.AppPreference.DefaultUserName);
             Assert.Equal("Dancer", FASConfig.Instance.defaultUserName);
+        }
+
+        // Two launches with no server to report to: the second keeps the first one's play time for the next report.
+        [Fact]
+        public void PlayTimeOfOfflineLaunchesAddsUp()
+        {
+            string state = Play.NewState();
+            for (int launch = 0; launch < 2; launch++)
+            {
+                StartSdk(state, new Server());
+                Host.Run(5f, 0.1f);
+                UnityEngine.Object.Destroy(FAS.Instance.gameObject);
+                Play.Frames(1);
+            }
+            Assert.InRange(PlayerPrefs.GetFloat("unrepotedLaunchTime"), 9.8f, 10.2f);
         }
 
         [Fact]

@@ -51,6 +51,7 @@ namespace Cyvanix.Tests
         static T Get<T>(string path) { return Host.Find(path).GetComponent<T>(); }
 
         // The root lists the folders and the device's music; a folder opens, and back returns to the root.
+        // Next then goes on from the playing track.
         [Fact]
         public void ListsMusicAndFoldersAndOpensOne()
         {
@@ -75,6 +76,8 @@ namespace Cyvanix.Tests
             Click(Ui + "Playlist/Back");
             Assert.False(Host.Find(Ui + "Playlist").activeSelf);
             Assert.True(Host.Find(Ui + "Player").activeSelf);
+            Click(Controls + "Next");
+            Assert.Equal("Sunrise Tone", Title);
         }
 
         // Play and pause, next and previous, the repeat styles kept in PlayerPrefs and followed at a track's end.
@@ -181,7 +184,8 @@ namespace Cyvanix.Tests
             Assert.Equal("Sunrise Tone / ", Get<Text>(Controls + "Caption").text);
         }
 
-        // Favourites: added from the list, listed in their folder in the user's order, moved, kept, removed.
+        // Favourites: added from the list, listed in their folder in the user's order, moved, kept, removed, and
+        // kept when a song is added to the device.
         [Fact]
         public void AddsRemovesAndMovesFavorites()
         {
@@ -214,6 +218,14 @@ namespace Cyvanix.Tests
             Play.Until(() => player.Playlist.Items.Count == 1);
             Assert.Equal("Sunset Tone", player.Playlist.Items[0].Title);
             Assert.Equal(uri + "3", PlayerPrefs.GetString("FavoriteMediaPlayer.Items"));
+
+            // A song new to the device leaves the others' ids, so the favourite stays the same song.
+            File.Copy(Path.Combine(AndroidMediaDevice.MusicFolder, "01 Sunrise.wav"), Path.Combine(AndroidMediaDevice.MusicFolder, "00 Dawn.wav"));
+            Click(Ui + "Playlist/Back");
+            Play.Until(() => player.Playlist.Items.Count == 6);
+            player.Open(player.Playlist.Items.First(i => i.Title == "Favorites"));
+            Play.Until(() => player.Playlist.Items.Count == 1);
+            Assert.Equal("Sunset Tone", player.Playlist.Items[0].Title);
         }
 
         // The dance's start and end are where the music starts and stops, on the stereo jingle, whose music
@@ -267,6 +279,11 @@ namespace Cyvanix.Tests
             Play.Until(() => player.Time > 2.7f);
             Assert.Equal(DanceOnMediaSynchronizer.MediaTrackSection.Content, sync.Section);
             Assert.InRange(dancer.Time, 1.2f, 1.5f);
+            // Next and back in mid-track: the dance starts over with the music at once.
+            Click(Controls + "Next");
+            Play.Until(() => Title == "Sunrise Tone" && player.Time > 1f);
+            Click(Controls + "Previous");
+            Assert.Equal(-sync.TimeOffset, dancer.Time);
             Play.Until(() => player.Time > 3.4f);
             Assert.Equal(DanceOnMediaSynchronizer.MediaTrackSection.Outro, sync.Section);
             Assert.False(dancer.Alive);
@@ -384,8 +401,8 @@ namespace Cyvanix.Tests
             Assert.False(image.enabled);
         }
 
-        // The media store's test screen, a scene of its own, lists the device's music, and plays a track by Android's
-        // MediaPlayer and by Unity.
+        // The media store's test screen, a scene of its own, lists the device's music, each row captioned, and plays a
+        // track by Android's MediaPlayer and by Unity.
         [Fact]
         public void MediaStoreTestScreenListsAndPlays()
         {
@@ -397,8 +414,10 @@ namespace Cyvanix.Tests
             Host.Step(Program.FrameTime);
             var screen = Get<AndroidMediaStoreTest>("Canvas/MediaStoreTest");
             Play.Until(() => screen.View.childCount == 3);
-            var items = screen.View.GetComponentsInChildren<PlaylistItemButton>().Select(b => (EmbeddedAudioItem)b.Item).ToList();
+            var rows = screen.View.GetComponentsInChildren<PlaylistItemButton>();
+            var items = rows.Select(b => (EmbeddedAudioItem)b.Item).ToList();
             Assert.Equal(new[] { "Midday Tone", "Sunrise Tone", "Sunset Tone" }, items.Select(i => i.Title));
+            Assert.Equal(items.Select(i => i.Title + " / "), rows.Select(b => b.Caption.GetComponent<Text>().text));
 
             screen.Play(items[1]);
             Assert.Equal(Path.Combine(AndroidMediaDevice.MusicFolder, "01 Sunrise.wav"), AndroidMediaDevice.Playing);
