@@ -324,11 +324,6 @@ namespace Cyvanix.Dornetro
             element.SetAttribute(name, value.ToString(CultureInfo.InvariantCulture));
         }
 
-        public static void AppendAttribute(this XmlElement element, string name, int value)
-        {
-            element.SetAttribute(name, value.ToString(CultureInfo.InvariantCulture));
-        }
-
         #endregion
     }
 }
