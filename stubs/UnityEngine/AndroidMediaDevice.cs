@@ -99,8 +99,10 @@ namespace UnityEngine
             var files = Directory.Exists(folder) ? Directory.GetFiles(folder, "*.wav").OrderBy(i => i, StringComparer.Ordinal).ToList() : new List<string>();
             var ids = Path.Combine(Application.persistentDataPath, "Music.ids");
             var known = File.Exists(ids) ? File.ReadAllLines(ids).ToList() : new List<string>();
-            known.AddRange(files.Select(Path.GetFileName).Where(i => !known.Contains(i)).ToList());
-            File.WriteAllLines(ids, known);
+            var added = files.Select(Path.GetFileName).Where(i => !known.Contains(i)).ToList();
+            if (added.Count > 0)
+                File.AppendAllLines(ids, added);
+            known.AddRange(added);
             var rows = files.Select(f => Row(f, known.IndexOf(Path.GetFileName(f)) + 1)).Where(r => uri == AudioUri || uri == AudioUri + "/" + r[1]).ToList();
             if (selection != null)
             {
