@@ -182,6 +182,10 @@ namespace Cyvanix.Tests
             Assert.Empty(Sdk.List<Eventboard>(cb => FASLeaderboard.GetEventboardList("winter", cb)).Item1);
             Assert.Equal("spring-high", Assert.Single(Sdk.List<Eventboard>(FASLeaderboard.GetAllEventboardList).Item1).Id);
             Assert.Equal("High score", Sdk.Call<Eventboard>(cb => FASLeaderboard.GetEventboard("spring-high", cb)).Item1.Leaderboard.Name);
+            // A leaderboard the SDK can't read fails its eventboard, not only the leaderboard.
+            server.Leaderboards.Add(new LeaderboardRecord { Id = "monthly", AppId = Player.AppSteroidScene.AppId, Name = "Monthly", ScoreType = "monthly_score" });
+            server.Eventboards.Add(new EventboardRecord { Id = "spring-monthly", EventId = "spring", LeaderboardId = "monthly" });
+            Assert.Equal(Error.ErrorCode.InvalidJson, Sdk.Call<Eventboard>(cb => FASLeaderboard.GetEventboard("spring-monthly", cb)).Item2.Code);
 
             Assert.Equal(77, Assert.Single(Sdk.List<Score>(cb => FASLeaderboard.GetEventboardRanking("spring-high", cb)).Item1).Value);
             Assert.Equal(1u, Sdk.Call<Rank>(cb => FASLeaderboard.GetEventboardUserRank("spring-high", userId, cb)).Item1.Position);

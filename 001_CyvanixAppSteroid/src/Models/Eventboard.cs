@@ -64,7 +64,8 @@ namespace Cyvanix.AppSteroid.Models
 
         /// <summary>
         /// Every key is optional, so an empty dictionary gives an Eventboard with null Id,
-        /// Leaderboard and Event. A value of the wrong type throws and comes back as InvalidJson.
+        /// Leaderboard and Event. A value of the wrong type throws and comes back as InvalidJson,
+        /// and a leaderboard or event that fails to parse fails the eventboard with its error.
         /// </summary>
         public static Eventboard ParseEventboardDict(IDictionary dict, out Error error)
         {
@@ -81,17 +82,22 @@ namespace Cyvanix.AppSteroid.Models
                 {
                     IDictionary leaderboardDict = (IDictionary)dict["leaderboard"];
                     eventboard.Leaderboard = Leaderboard.ParseLeaderboardDictionary(leaderboardDict, out error);
+                    if (error != null)
+                    {
+                        return null;
+                    }
                 }
 
                 if (dict.Contains("event"))
                 {
                     IDictionary eventDict = (IDictionary)dict["event"];
                     eventboard.Event = GameEvent.ParseEventDict(eventDict, out error);
+                    if (error != null)
+                    {
+                        return null;
+                    }
                 }
 
-                // This clears any error set by the leaderboard or event parsers. A failure in
-                // either nested parse is therefore not reported, and the half-filled object is
-                // still returned.
                 error = null;
             }
             catch (Exception e)
