@@ -216,6 +216,10 @@ namespace Cyvanix.AppSteroid.Models
 					if (dict.Contains("meta"))
 					{
 						meta = ListMeta.ParseMetaDictionary((IDictionary)dict["meta"], out error);
+						if (error != null)
+						{
+							return false;
+						}
 					}
 					if (dict.Contains("apps"))
 					{

@@ -59,6 +59,10 @@ namespace Cyvanix.AppSteroid.Models
                     if (dict.Contains("meta"))
                     {
                         meta = ParseMetaDictionary((IDictionary)dict["meta"], out error);
+                        if (error != null)
+                        {
+                            return false;
+                        }
                     }
                     if (dict.Contains(listKey))
                     {
