@@ -172,9 +172,10 @@ namespace Cyvanix.AppSteroid.Models
 							app.GameGenres.Add(genre);
 						}
 						else {
-							// A failed genre clears the genres parsed so far, but later genres in
-							// the same list are still added.
+							// A failed genre clears the genres parsed so far, and later genres in
+							// the same list are not read.
 							app.GameGenres.Clear();
+							break;
 						}
 					}
 				}
