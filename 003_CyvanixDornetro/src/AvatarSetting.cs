@@ -47,7 +47,7 @@ namespace Cyvanix.Dornetro
             // throws IndexOutOfRangeException, text that is not a number throws FormatException,
             // and parts after the third are ignored.
             var temp = Source.Split(',');
-            var color = new Vector3(float.Parse(temp[0]), float.Parse(temp[1]), float.Parse(temp[2]));
+            var color = new Vector3(float.Parse(temp[0], CultureInfo.InvariantCulture), float.Parse(temp[1], CultureInfo.InvariantCulture), float.Parse(temp[2], CultureInfo.InvariantCulture));
             foreach (var model in document.Models)
             {
                 var meshes = model.Meshes;
@@ -69,7 +69,7 @@ namespace Cyvanix.Dornetro
         {
             // Source is a single number. It becomes the weight of every morph, in every model,
             // whose default name begins with Target.
-            var weight = float.Parse(Source);
+            var weight = float.Parse(Source, CultureInfo.InvariantCulture);
             foreach (var model in document.Models)
             {
                 var morphs = model.Morphs;
@@ -98,7 +98,7 @@ namespace Cyvanix.Dornetro
         public void SetMaterialAmbientColor(Document document, string startsWith)
         {
             var temp = Source.Split(',');
-            var color = new Vector3(float.Parse(temp[0]), float.Parse(temp[1]), float.Parse(temp[2]));
+            var color = new Vector3(float.Parse(temp[0], CultureInfo.InvariantCulture), float.Parse(temp[1], CultureInfo.InvariantCulture), float.Parse(temp[2], CultureInfo.InvariantCulture));
             foreach (var model in document.Models)
             {
                 var meshes = model.Meshes;
@@ -126,7 +126,7 @@ namespace Cyvanix.Dornetro
         public void SetMaterialSpecularColor(Document document, string startsWith)
         {
             var temp = Source.Split(',');
-            var color = new Vector3(float.Parse(temp[0]), float.Parse(temp[1]), float.Parse(temp[2]));
+            var color = new Vector3(float.Parse(temp[0], CultureInfo.InvariantCulture), float.Parse(temp[1], CultureInfo.InvariantCulture), float.Parse(temp[2], CultureInfo.InvariantCulture));
             foreach (var model in document.Models)
             {
                 var meshes = model.Meshes;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Cyvanix.Dornetro;
@@ -237,6 +238,30 @@ namespace Cyvanix.Tests
             AssertNear(new Vector3(1, 10.5f, 0), model.MorphVertices[1].Position);
             AssertNear(new Vector3(0, 16, 0), model.MorphVertices[3].Position);
             AssertNear(new Vector3(2, 15, 0), model.MorphVertices[5].Position);
+        }
+
+        [Fact]
+        public void AvatarSettingsReadTheirNumbersAlikeWhereTheDecimalSeparatorIsAComma()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            comma.NumberFormat.NumberGroupSeparator = ".";
+            CultureInfo.CurrentCulture = comma;
+            try
+            {
+                var parts = AvatarParts();
+                parts[1].Avatars[0].Aspects[0].Settings[0] = AvatarSetting.CreateHairColorSettings(new Vector3(0.75f, 0.5f, 0));
+                var avatar = Document.CreateEmpty();
+                avatar.IntegrateModel(parts);
+
+                Assert.Equal(0.5f, avatar.Models[0].Morphs[1].Weight);
+                Assert.Equal(new Vector3(0.75f, 0.5f, 0), (Vector3)avatar.Models[0].Meshes[1].Material.DiffuseColor);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
