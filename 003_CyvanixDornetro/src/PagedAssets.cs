@@ -9,7 +9,7 @@ namespace Cyvanix.Dornetro
     {
         /// <summary>
         /// Everything under the output registry's directory is deleted first, so it must not
-        /// contain the input registry or any item files it reads.
+        /// contain the input registry or any item files it reads. A missing directory is made.
         /// </summary>
         public static void CreateAsset(StringBuilder log, string inputRegistryFileName, string outputRegistryFileName)
         {
@@ -18,6 +18,7 @@ namespace Cyvanix.Dornetro
 
             // clear output directory: remove all files and directories
             var outputRootDir = new DirectoryInfo(outputRoot);
+            outputRootDir.Create();
             foreach (var file in outputRootDir.GetFiles()) file.Delete();
             foreach (var directory in outputRootDir.GetDirectories()) directory.Delete(true);
 

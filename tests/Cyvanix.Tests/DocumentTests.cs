@@ -143,6 +143,17 @@ namespace Cyvanix.Tests
         }
 
         [Fact]
+        public void ExportMakesItsOutputFolderWhenItIsMissing()
+        {
+            var output = Path.Combine(temp, "paged", "aspect");
+
+            PagedAssets.CreateAsset(new StringBuilder(), Path.Combine(Repository("aspect"), "registry.xml"), Path.Combine(output, "registry.xml"));
+
+            Assert.True(File.Exists(Path.Combine(output, "registry.xml")));
+            Assert.True(Directory.Exists(Path.Combine(output, MaleBody + Document.Extension)));
+        }
+
+        [Fact]
         public void DocumentLargerThanASliceIsJoinedFromItsSlices()
         {
             var document = Document.CreateEmpty();
