@@ -67,8 +67,10 @@ namespace Cyvanix.Dornetro
             long offset = 0;
             while (offset < count)
             {
-                // The same holds here if the entry ends before its recorded uncompressed size.
-                offset += stream.Read(bytes, (int)offset, (int)Math.Min(count - offset, int.MaxValue));
+                // An entry that ends before its recorded uncompressed size fails the load.
+                var read = stream.Read(bytes, (int)offset, (int)Math.Min(count - offset, int.MaxValue));
+                if (read == 0) throw new EndOfStreamException();
+                offset += read;
             }
             return bytes;
         }
