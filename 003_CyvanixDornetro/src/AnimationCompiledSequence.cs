@@ -105,11 +105,11 @@ namespace Cyvanix.Dornetro
         /// <returns></returns>
         public static int GetAngleIndex(Vector3 translation)
         {
-            // The angle is measured from -z towards +x and split into 16 sectors of 22 degrees.
-            // Adding 16 and masking with 15 wraps negative values into 0..15. (1,0,0) gives 90/22
-            // + 16 = 20.09, so index 4; (-1,0,0) gives 11.
+            // The angle is measured from -z towards +x and split into 16 sectors of 22.5 degrees.
+            // Adding 16 and masking with 15 wraps negative values into 0..15. (1,0,0) gives 90/22.5
+            // + 16 = 20, so index 4; (-1,0,0) gives 12.
             var angle = (float)Math.Atan2(translation.x, -translation.z);
-            return (int)((Helper.ToDegrees(angle) / 22.0f) + 16) & 15;
+            return (int)((Helper.ToDegrees(angle) / 22.5f) + 16) & 15;
         }
 
         /// <summary>
