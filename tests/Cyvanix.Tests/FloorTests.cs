@@ -159,6 +159,17 @@ namespace Cyvanix.Tests
         }
 
         [Fact]
+        public void SettingOfABoneTheAvatarLacksGetsNoSensor()
+        {
+            Start();
+            Play.Frames(10);
+            Framing.Settings.Add(new AspectCameraSetting { Name = "Tail", KeywordsGroups = new System.Collections.Generic.List<string>(), SensorBone = "Tail", SensorRadius = 0.3f });
+            avatar.AvatarAspect.Apply(avatar.AvatarAspect.Registrar.Items.Single(i => i.Name == "Glasses"));
+            Play.Frames(10);
+            Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<AvatarBodyPartSensor>(), i => i.name == "Tail");
+        }
+
+        [Fact]
         public void AvatarWalksByDragAndTurnsByTouch()
         {
             Start();

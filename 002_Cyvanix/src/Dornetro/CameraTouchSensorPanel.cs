@@ -67,6 +67,9 @@ namespace Cyvanix.Dornetro
                 var setting_ = setting;
                 Func<Transform, bool> selector = i => i.name == setting_.SensorBone;
                 var bone = transforms.FirstOrDefault(selector);
+                // A bone the current avatar lacks gets no sensor either.
+                if (bone == null)
+                    continue;
 
                 var sensor = GameObject.CreatePrimitive(PrimitiveType.Sphere);
                 DornetroHelper.Apply<MeshRenderer>(sensor, i => i.enabled = SensorMeshVisible);
