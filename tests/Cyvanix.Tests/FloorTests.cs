@@ -190,6 +190,30 @@ namespace Cyvanix.Tests
         }
 
         [Fact]
+        public void TouchBeforeTheAutomatonIsSetUpWritesNothing()
+        {
+            Start();
+            Play.Frames(10);
+            var inner = Automaton.Automaton;
+            Automaton.Automaton = null;
+            var log = new StringWriter();
+            var console = Host.Log;
+            Host.Log = log;
+            try
+            {
+                Input.SetTouches(new Touch { deltaPosition = new Vector2(30, 0), tapCount = 1, phase = TouchPhase.Moved });
+                Play.Frames(1);
+            }
+            finally
+            {
+                Input.SetTouches();
+                Host.Log = console;
+                Automaton.Automaton = inner;
+            }
+            Assert.DoesNotContain("DornetroInputParameterBridge", log.ToString());
+        }
+
+        [Fact]
         public void PhysicsIsSetUpAndRagdollModesSwitch()
         {
             Start();

@@ -79,8 +79,8 @@ namespace Cyvanix.Dornetro
 
 		private void Update()
 		{
-			// Axes and buttons are written only when the inner automaton exists, but the touch and
-			// GUI writes below have no such check.
+			// Axes and buttons, like the touch and GUI writes below, are written only when the inner
+			// automaton exists.
 			if (this.Automaton.Automaton != null)
 			{
 				if (this.AxesEnabled && this.Axes != null)
@@ -90,7 +90,7 @@ namespace Cyvanix.Dornetro
 			}
 			// Touch deltas overwrite the axis values written just above, so on a touch frame the
 			// first finger's movement drives Horizontal and Vertical.
-			if (this.MoveByTouch)
+			if (this.MoveByTouch && this.Automaton.Automaton != null)
 			{
 				if (Input.touchCount > 0)
 				{
@@ -100,7 +100,7 @@ namespace Cyvanix.Dornetro
 					this.Automaton.Automaton.Set("Vertical", touch.deltaPosition.y);
 				}
 			}
-			if (this.ShowGUI && this.GuiButtons != null)
+			if (this.ShowGUI && this.GuiButtons != null && this.Automaton.Automaton != null)
 			{
 				this.GuiButtons.ForEach(b =>
 				{
