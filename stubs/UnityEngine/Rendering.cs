@@ -413,6 +413,12 @@ namespace UnityEngine
             set { _aspect = value; }
         }
 
+        // Back to the aspect of the screen or target texture.
+        public void ResetAspect()
+        {
+            _aspect = null;
+        }
+
         public void CopyFrom(Camera other)
         {
             fieldOfView = other.fieldOfView;

@@ -318,6 +318,21 @@ namespace Cyvanix.Tests
             Assert.Null(AndroidGalleryDevice.Shared);
         }
 
+        [Fact]
+        public void SnapshotOfItsSourceCameraLeavesTheViewAsItWas()
+        {
+            Start();
+            var snapshot = Host.Find("Floor/SnapshotCamera").GetComponent<Snapshot>();
+            var view = snapshot.GetComponent<UnityEngine.Camera>();
+            view.enabled = true;
+            snapshot.SourceCamera = view;
+            var aspect = view.aspect;
+            snapshot.Capture();
+            Play.Frames(5);
+            Assert.Equal(aspect, view.aspect);
+            Assert.True(view.enabled);
+        }
+
         Toggle Effect(string name) => Host.Find("Canvas/FloorUI/TopMenu/" + name + "Toggle").GetComponent<Toggle>();
 
         [Fact]

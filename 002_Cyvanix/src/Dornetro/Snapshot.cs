@@ -49,6 +49,9 @@ namespace Cyvanix.Dornetro
 		public void Release ()
 		{
 			if (texture != null) {
+				// The sprite over this texture goes with it.
+				if (SnapshotImage != null && SnapshotImage.sprite != null && SnapshotImage.sprite.texture == texture)
+					Destroy (SnapshotImage.sprite);
 				Destroy (texture);
 				texture = null;
 			}
@@ -106,8 +109,10 @@ namespace Cyvanix.Dornetro
 
 			EndCapture ();
 
-			DornetroHelper._ (SnapshotCamera,
-				camera => camera.enabled = false);
+			// As in Close, the source camera stays enabled so the main view keeps rendering.
+			if (SnapshotCamera != SourceCamera)
+				DornetroHelper._ (SnapshotCamera,
+					camera => camera.enabled = false);
 
 			coroutine = null;
 		}
@@ -124,6 +129,7 @@ namespace Cyvanix.Dornetro
 			texture.Apply ();
 			if (Logging)
 				Debug.Log ("Applied");
+			Destroy (SnapshotImage.sprite);
 			SnapshotImage.sprite = Sprite.Create (
 				texture, new Rect (0, 0, texture.width, texture.height), new Vector2 (0.5f, 0.5f));
 			SnapshotImage.sprite.name = "snapshot";
@@ -227,7 +233,7 @@ namespace Cyvanix.Dornetro
 						Destroy (target);
 
 					// Reset incorrect aspect.
-					camera.aspect = 1.0f;
+					camera.ResetAspect ();
 				}
 			});
 		}
