@@ -343,7 +343,7 @@ namespace Cyvanix.Dornetro
 			});
 		}
 
-		void Stop()
+		void OnDestroy()
 		{
 			DornetroDocument._(i => {
 				i.DocumentUpdated -= OnDocumentUpdated;

@@ -35,6 +35,13 @@ namespace Cyvanix.Dornetro
                 else
                 animationLoaded = true ; }
 
+    void OnDestroy ( )
+            {
+                if ( TargetDocument != null )
+                TargetDocument . DocumentUpdated -= DocumentUpdated ;
+                if ( TargetAutomaton != null )
+                TargetAutomaton . AnimationLoaded -= AnimationLoaded ; }
+
     void DocumentUpdated ( )
             {
                 documentUpdated = true ;

@@ -41,7 +41,7 @@ namespace Cyvanix.Dornetro {
       });
     }
 
-    void Stop() {
+    void OnDestroy() {
       GetComponent<DornetroAutomaton>()._(i => {
         i.AspectUpdated -= this.AspectUpdated;
       });

@@ -25,10 +25,9 @@ namespace Cyvanix.Dornetro {
 		}
 
 		/// <summary>
-		/// Stop is not a Unity message, so these handlers are removed only when Stop is called
-		/// explicitly.
+		/// The handlers are removed when this component is destroyed, as the automaton may live on.
 		/// </summary>
-		void Stop () {
+		void OnDestroy () {
 			if (DornetroAutomaton != null) {
 				DornetroAutomaton.StateEntered -= OnEnteredState;
 				DornetroAutomaton.StateLeaving -= OnLeavingState;
