@@ -18,9 +18,9 @@ namespace Cyvanix.Dornetro
 
         public static void Remove(Component c)
         {
-            // In the editor the object is destroyed at once, because the deferred Destroy does not
-            // run while the editor is not playing.
-            if (Application.isEditor)
+            // In the editor, while not playing, the object is destroyed at once, because the
+            // deferred Destroy does not run then.
+            if (Application.isEditor && !Application.isPlaying)
             {
                 DestroyImmediate(c);
             }
