@@ -159,6 +159,17 @@ namespace Cyvanix.Tests
         }
 
         [Fact]
+        public void SettingOfABoneTheAvatarLacksGetsNoSensor()
+        {
+            Start();
+            Play.Frames(10);
+            Framing.Settings.Add(new AspectCameraSetting { Name = "Tail", KeywordsGroups = new System.Collections.Generic.List<string>(), SensorBone = "Tail", SensorRadius = 0.3f });
+            avatar.AvatarAspect.Apply(avatar.AvatarAspect.Registrar.Items.Single(i => i.Name == "Glasses"));
+            Play.Frames(10);
+            Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<AvatarBodyPartSensor>(), i => i.name == "Tail");
+        }
+
+        [Fact]
         public void AvatarWalksByDragAndTurnsByTouch()
         {
             Start();
@@ -176,6 +187,30 @@ namespace Cyvanix.Tests
             Play.Frames(1);
             Input.SetTouches();
             Assert.Equal(30 / 30f, Body.transform.localRotation.eulerAngles.y, 2);
+        }
+
+        [Fact]
+        public void TouchBeforeTheAutomatonIsSetUpWritesNothing()
+        {
+            Start();
+            Play.Frames(10);
+            var inner = Automaton.Automaton;
+            Automaton.Automaton = null;
+            var log = new StringWriter();
+            var console = Host.Log;
+            Host.Log = log;
+            try
+            {
+                Input.SetTouches(new Touch { deltaPosition = new Vector2(30, 0), tapCount = 1, phase = TouchPhase.Moved });
+                Play.Frames(1);
+            }
+            finally
+            {
+                Input.SetTouches();
+                Host.Log = console;
+                Automaton.Automaton = inner;
+            }
+            Assert.DoesNotContain("DornetroInputParameterBridge", log.ToString());
         }
 
         [Fact]
@@ -281,6 +316,21 @@ namespace Cyvanix.Tests
             snapshot.Share();
             Assert.False(Directory.Exists(Path.Combine(state, "Gallery")));
             Assert.Null(AndroidGalleryDevice.Shared);
+        }
+
+        [Fact]
+        public void SnapshotOfItsSourceCameraLeavesTheViewAsItWas()
+        {
+            Start();
+            var snapshot = Host.Find("Floor/SnapshotCamera").GetComponent<Snapshot>();
+            var view = snapshot.GetComponent<UnityEngine.Camera>();
+            view.enabled = true;
+            snapshot.SourceCamera = view;
+            var aspect = view.aspect;
+            snapshot.Capture();
+            Play.Frames(5);
+            Assert.Equal(aspect, view.aspect);
+            Assert.True(view.enabled);
         }
 
         Toggle Effect(string name) => Host.Find("Canvas/FloorUI/TopMenu/" + name + "Toggle").GetComponent<Toggle>();
