@@ -228,6 +228,46 @@ namespace Cyvanix.Tests
             Assert.Equal("Sunset Tone", player.Playlist.Items[0].Title);
         }
 
+        // The playlist's thumbnails: the Jingles folder's and the Favorites folder's (first and last in the list).
+        static Sprite Thumbnails()
+        {
+            var sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+            Get<EmbeddedAudioPlayer>("MediaPlayer/EmbeddedAudioPlayer").Items[0].thumbnail = sprite;
+            Get<FavoriteMediaPlayer>("MediaPlayer/FavoriteMediaPlayer").Thumbnail = sprite;
+            return sprite;
+        }
+
+        // A list view that loads over a listed playlist (Awake, then OnEnable) gives every button its thumbnail.
+        [Fact]
+        public void LoadedListShowsEveryThumbnail()
+        {
+            Start();
+            var sprite = Thumbnails();
+            var go = new GameObject("View");
+            go.SetActive(false);
+            var view = go.AddComponent<PlaylistView>();
+            view.Player = player;
+            view.ItemButtonPrefab = Get<PlaylistView>(Ui + "Playlist/Items").ItemButtonPrefab;
+            go.SetActive(true);
+            Host.Run(0.5f);
+            Assert.Same(sprite, go.GetComponentsInChildren<PlaylistItemButton>().Last().Thumbnail.sprite);
+        }
+
+        // The list closed while its thumbnails are being shown, and opened again, shows the rest.
+        [Fact]
+        public void ReopenedListShowsEveryThumbnail()
+        {
+            Start();
+            var sprite = Thumbnails();
+            Click(Controls + "Playlist");
+            Host.Step(1f / 30);
+            Click(Ui + "Playlist/Back");
+            Click(Controls + "Playlist");
+            Host.Run(0.5f);
+            Assert.Same(sprite, Item("Jingles").Thumbnail.sprite);
+            Assert.Same(sprite, Item("Favorites").Thumbnail.sprite);
+        }
+
         // The dance's start and end are where the music starts and stops, on the stereo jingle, whose music
         // begins in the second block of frames and ends inside the last one.
         [Fact]

@@ -59,11 +59,11 @@ namespace Cyvanix.Dornetro
 		/// </summary>
 		public void StartRefreshThubmails()
 		{
-			StopRefreshThubmails();
-			// The refreshingThumbnails flag makes enabling the object again skip a new pass; only
-			// Refresh clears it.
+			// The refreshingThumbnails flag makes enabling the object again keep a running pass and
+			// skip a finished one; Refresh clears it, and so does OnDisable when it stops a pass.
 			if (gameObject.activeInHierarchy && !refreshingThumbnails)
 			{
+				StopRefreshThubmails();
 				refreshingThumbnails = true;
 				refreshThubmailsCorotuine = StartCoroutine(RefreshThubmailsCoroutine());
 			}
@@ -85,6 +85,7 @@ namespace Cyvanix.Dornetro
 				// of starting them all at once.
 				yield return new WaitForSeconds(IntervalSecondsPerThumbnail);
 			}
+			refreshThubmailsCorotuine = null;
 		}
 
 		/// <summary>
@@ -111,6 +112,18 @@ namespace Cyvanix.Dornetro
 		void OnEnable()
 		{
 			StartRefreshThubmails();
+		}
+
+		/// <summary>
+		/// 不可能にされたときに発生する。
+		/// </summary>
+		void OnDisable()
+		{
+			// Deactivating the object stops a running pass, so it runs again when enabled.
+			if (refreshThubmailsCorotuine != null)
+			{
+				refreshingThumbnails = false;
+			}
 		}
 
 		/// <summary>
