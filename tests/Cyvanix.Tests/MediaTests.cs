@@ -268,6 +268,50 @@ namespace Cyvanix.Tests
             Assert.Same(sprite, Item("Favorites").Thumbnail.sprite);
         }
 
+        // A thumbnail that comes later is shown though the button refreshes while it is coming.
+        [Fact]
+        public void LateThumbnailIsShownAfterARefresh()
+        {
+            Start();
+            Click(Controls + "Playlist");
+            Host.Run(0.5f);
+            var button = Item("Jingles");
+            var late = new LateItem { Sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero) };
+            button.Item = late;
+            button.RefreshThubmnail();
+            button.Refresh();
+            late.Done = true;
+            Host.Run(0.5f);
+            Assert.Same(late.Sprite, button.Thumbnail.sprite);
+        }
+
+        // An item whose thumbnail comes later, as one read from a server would.
+        class LateItem : IMediaItem, IMediaAwaiter<Sprite>
+        {
+            public Sprite Sprite;
+            public bool Done;
+            public float Progress => 0;
+            public bool IsCompleted => Done;
+            public Sprite GetResult() => Sprite;
+            public void Cancel() { }
+            public IMediaAwaiter<Sprite> GetThumbnail() => this;
+            public bool IsFolder => false;
+            public IMediaAwaiter<System.Collections.Generic.IEnumerable<IMediaItem>> GetItems() => null;
+            public float Duration => 0;
+            public string Title => "Late";
+            public string Artist => null;
+            public string Description => null;
+            public string Uri => null;
+            public string MoviePageUri => null;
+            public object Clip => null;
+            public IMediaPlayer Player => null;
+            public string PlayerName => null;
+            public bool CanPlayDirect => true;
+            public bool CanAddToFavorite => false;
+            public bool CanRemoveFromFavorite => false;
+            public DanceSetting CurrentDanceSetting { get; set; }
+        }
+
         // The dance's start and end are where the music starts and stops, on the stereo jingle, whose music
         // begins in the second block of frames and ends inside the last one.
         [Fact]

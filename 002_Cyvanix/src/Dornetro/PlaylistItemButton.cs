@@ -199,11 +199,11 @@ namespace Cyvanix.Dornetro
 			// they can be removed.
 			RemoveButton._(i => i.gameObject.SetActive((isFavored || !Item.CanPlayDirect) && Item.CanRemoveFromFavorite));
 			DornetroHelper.Apply<Button>(this, i => {
-				// Toggling the object inactive and active around the change presumably forces the
-				// button to redraw its interactable state; whether it is needed is not shown here.
-				i.gameObject.SetActive(false);
+				// Toggling the button off and on around the change presumably forces it to redraw
+				// its interactable state; the object stays active, so a thumbnail fetch goes on.
+				i.enabled = false;
 				i.interactable = Item.CanPlayDirect;
-				i.gameObject.SetActive(true);
+				i.enabled = true;
 			});
 			MovePanel._(i => i.gameObject.SetActive(Movable));
 		}
