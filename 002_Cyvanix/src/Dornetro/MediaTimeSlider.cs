@@ -141,12 +141,12 @@ namespace Cyvanix.Dornetro
 				});
 			});
 
-			ApplyPlayerTime();
-
-			// While the pointer holds the bar, the Pause issued by OnPointerDown must not hide the
-			// panel under the finger.
+			// While the pointer holds the bar, the slider follows the pointer, and the Pause issued
+			// by OnPointerDown must not hide the panel under the finger.
 			if (pointerCaptured)
 				return;
+
+			ApplyPlayerTime();
 
 			var player = Player.CurrentPlayer;
 			switch (player.State)
@@ -166,8 +166,10 @@ namespace Cyvanix.Dornetro
 		/// </summary>
 		private void Update()
 		{
-			// Writing the player time into the slider every frame also runs during a drag, so
-			// OnDrag reads a value that may have been reset from the player.
+			// While the pointer holds the bar, the slider follows the pointer, not the player.
+			if (pointerCaptured)
+				return;
+
 			ApplyPlayerTime();
 		}
 
