@@ -49,10 +49,11 @@ namespace Cyvanix.Dornetro.DanceAndMusic
 			
 			try {
 				cursor = AndroidActivity.contentResolver.Call<AndroidJavaObject>( "query", contentUri, null, null, null, null );
+				if( cursor == null ) return null;
 
 				var column_index = cursor.Call<int>( "getColumnIndexOrThrow", "_data" );
-				// The row is read whether or not moveToFirst found one.
-				cursor.Call<bool>( "moveToFirst" );
+				// No row gives no path.
+				if( !cursor.Call<bool>( "moveToFirst" ) ) return null;
 				return cursor.Call<string>( "getString", column_index );
 			}
 			finally {
@@ -72,6 +73,7 @@ namespace Cyvanix.Dornetro.DanceAndMusic
 			WWW www = new WWW( uri );
 			yield return www;
 			item.clip = www.audioClip;
+			www.Dispose();
 			Debug.Log("End Import: " + ( (item.clip != null) ? "success" : "failure" ) );
 		}
 

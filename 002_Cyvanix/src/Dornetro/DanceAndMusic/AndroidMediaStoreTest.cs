@@ -82,6 +82,7 @@ namespace Cyvanix.Dornetro.DanceAndMusic
 			WWW www = new WWW( uri );
 			yield return www;
 			AudioSource.clip = www.audioClip;
+			www.Dispose();
 			AudioSource.Play();
 		}
 		public void PlayByUnity( EmbeddedAudioItem item )
