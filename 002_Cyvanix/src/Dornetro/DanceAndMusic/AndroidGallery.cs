@@ -86,9 +86,13 @@ namespace Cyvanix.Dornetro.DanceAndMusic {
 				// insert can return null, in which case openOutputStream fails.
 				var uri = resolver.Call<AndroidJavaObject>("insert", EXTERNAL_CONTENT_URI, values);
 				using(var os = resolver.Call<AndroidJavaObject>("openOutputStream", uri)) {
-					os.Call("write", pngData);
-					if (os != null) {
-						os.Call("close");
+					try {
+						os.Call("write", pngData);
+					}
+					finally {
+						if (os != null) {
+							os.Call("close");
+						}
 					}
 				}
 				return uri;
