@@ -148,9 +148,8 @@ namespace Cyvanix.Dornetro
 						for (int i = 0; i < len; i++)
 						{
 							// The larger of the held value and the new value is kept, which gives
-							// fast attack and slow decay. With a Sustain of 0.6, while playing, a
-							// new peak is multiplied twice per sampling step, to 0.36 of itself.
-							samples[i] = Mathf.Max(samples[i], sourceSamples[i]) * Sustain;
+							// fast attack and slow decay; the loop below decays it by Sustain.
+							samples[i] = Mathf.Max(samples[i], sourceSamples[i]);
 						}
 					}
 					for (int i = 0; i < len; i++)
