@@ -54,12 +54,13 @@ namespace Cyvanix.Dornetro
 			// The prefix is cut before splitting, so relPath keeps its leading slash and index 0
 			// is always empty. Example: "Assets/Dornetro/Repository/sub/test.fren" gives
 			// "/sub/test.fren", which splits into "", "sub", "test.fren" and returns
-			// "Assets/Dornetro/Repository/sub".
+			// "Assets/Dornetro/Repository/sub". A file in the root folder, "/test.fren", splits
+			// into "", "test.fren" and gives the root folder.
 			var relPath = path.Substring(RelativePath.Length).Replace('\\', '/');
 			//第一階層のフォルダ名を返却する。
 			//最初のフォルダ名を探す
 			var splitDirs = relPath.Split('/');
-			if (splitDirs.Length > 1)
+			if (splitDirs.Length > 2)
 			{
 				return RelativePath+"/"+splitDirs[1];
 			}
