@@ -179,5 +179,38 @@ namespace Cyvanix.Tests
             Assert.Contains(registrar.Items, i => i.Id == MaleBody && i.Gender == Gender.Male);
             Assert.Contains(registrar.Items, i => i.Folder != null && i.Folder.Keywords == "aspect,hair");
         }
+
+        [Fact]
+        public void RegistrarReadsItsRegistryAgainOnAForcedReload()
+        {
+            var folder = Path.Combine(Export(), "StreamingAssets", "Dornetro", PagedAssetsHelper.Folder);
+            DornetroAssetSettingsHelper.Set(new DornetroAssetSettings { Style = AssetStyle.StreamingAssets });
+            DocumentRegistrar.ForceUnloadAllDornetroPagedAssets();
+            var registrar = DocumentRegistrar.DornetroPagedAssets("aspect");
+            Play.Await<Exception>(done => registrar.Awake(Behaviour(), done));
+            File.Copy(Path.Combine(folder, "animation", "registry.xml"), Path.Combine(folder, "aspect", "registry.xml"), true);
+
+            Play.Await<Exception>(done => registrar.Awake(Behaviour(), done, true));
+
+            Assert.Contains(registrar.Items, i => i.Name == "DanceClap");
+            Assert.DoesNotContain(registrar.Items, i => i.Id == MaleBody);
+        }
+
+        [Fact]
+        public void RegistrarWithoutItsRegistryHasNoItems()
+        {
+            Export();
+            DornetroAssetSettingsHelper.Set(new DornetroAssetSettings { Style = AssetStyle.StreamingAssets });
+            DocumentRegistrar.ForceUnloadAllDornetroPagedAssets();
+
+            Assert.Null(DocumentRegistrar.DornetroPagedAssets("missing").Items);
+        }
+
+        [Fact]
+        public void RepositorySubfolderOfADocumentInTheRootIsTheRoot()
+        {
+            Assert.Equal(DornetroRepository.RelativePath + "/sub", DornetroRepository.GetRepositorySubfolder(DornetroRepository.RelativePath + "/sub/test.fren", false));
+            Assert.Equal(DornetroRepository.RelativePath, DornetroRepository.GetRepositorySubfolder(DornetroRepository.RelativePath + "/test.fren", false));
+        }
     }
 }

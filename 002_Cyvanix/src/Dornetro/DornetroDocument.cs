@@ -113,16 +113,17 @@ namespace Cyvanix.Dornetro
         /// </summary>
         private    void DoAwokeActions()
         {
-            try
-            {
-                // The first callback that throws stops the rest; those are then dropped when the
-                // queue is cleared below. The error is only logged.
-                awokeActions._(i => i());
-            }
-            catch (Exception ex)
-            {
-                Debug.LogError(ex);
-            }
+            // Each callback runs on its own, so one that throws is logged and the rest still run.
+            if (awokeActions != null)
+                foreach (Action action in awokeActions.GetInvocationList())
+                    try
+                    {
+                        action();
+                    }
+                    catch (Exception ex)
+                    {
+                        Debug.LogError(ex);
+                    }
             // Clearing the queue after the flush means each queued action runs at most once.
             awokeActions = null;
         }
@@ -268,7 +269,8 @@ namespace Cyvanix.Dornetro
         {
             get
             {
-                return Get().Items;
+                // Null while the registry is missing or failed to load, as Get() gives then.
+                return Get()._(i => i.Items);
             }
         }
 
@@ -283,8 +285,9 @@ namespace Cyvanix.Dornetro
             lock (this)
             {
                 // Callers arriving while a load is in progress are queued. They get a null
-                // exception even if that load later fails.
-                if (awoke)
+                // exception even if that load later fails. A forced reload goes on past an awoken
+                // registrar.
+                if (awoke && !forceReload)
                 {
                     if (result != null)
                         result(null);
@@ -716,8 +719,9 @@ namespace Cyvanix.Dornetro
 
         public static void      Set(DornetroAssetSettings value)
         {
-            // Set does not mark the settings as loaded, so a later first read of Style can
-            // overwrite the value set here.
+            // Set marks the settings as loaded, so a later first read of Style keeps the value set
+            // here.
+            loaded = true;
             settings = value;
         }
 
