@@ -24,6 +24,7 @@ namespace Cyvanix.Tests
         static readonly Guid FemaleShortHair = new Guid("199811bc-b0c4-dcc7-b454-72ee73b860ca");
         static readonly Guid FemaleLongHair = new Guid("03a68749-ffa2-184b-328d-858f2757deb7");
         static readonly Guid MaleLongHair = new Guid("dab9b2a3-1b02-1dbb-ece0-828c2bfeb988");
+        static readonly Guid DanceClap = new Guid("1f4af032-883e-bd9a-bcf1-b42a2c7e35e2");
 
         readonly string state = Play.NewState();
         AvatarParts parts;
@@ -80,6 +81,17 @@ namespace Cyvanix.Tests
             Play.Until(() => morphs.Single(m => m.Names.Default == "Blink").Weight == 1, 16);
             Assert.Contains(morphs, m => m.Names.Default.StartsWith("Eye_") && m.Weight > 0);
             Assert.True(model.SkinnedMeshRenderer.sharedMesh.vertices.Zip(rest, (a, b) => (a - b).magnitude).Max() > 0.02f);
+        }
+
+        [Fact]
+        public void AnimationLoadsFromItsAsset()
+        {
+            Start();
+            Play.Tap(Host.Find("Canvas/GenderSelector/Selector/Male"));
+
+            parts.Document.LoadAnimationFromAsset(DanceClap);
+
+            Play.Until(() => parts.Document.DornetroModels[0].dornetroAnimation?.Name == "DanceClap");
         }
 
         [Fact]
@@ -229,6 +241,21 @@ namespace Cyvanix.Tests
             Play.Frames(5);
 
             Assert.Equal(new[] { true, true }, shown);
+            Assert.False(busy.activeSelf);
+        }
+
+        [Fact]
+        public void LoadingIndicatorGoesWhenTheAvatarFileIsMissing()
+        {
+            Start();
+            var busy = Host.Find("Canvas/Busy");
+
+            // On the device, through the package; then elsewhere, from the file system.
+            parts.Document.LoadAvatarDocument("missing.fren");
+            Play.Frames(5);
+            Assert.False(busy.activeSelf);
+            Host.Platform = RuntimePlatform.WindowsPlayer;
+            parts.Document.LoadAvatarDocument("missing.fren");
             Assert.False(busy.activeSelf);
         }
 

@@ -161,10 +161,10 @@ namespace Cyvanix.Dornetro
         public void LoadAnimationFromAsset(Guid id)
         {
             paged = true;
-            // The computed path is not used: LoadSequence reads sequencePath instead.
+            // The path is passed on directly; sequencePath is not changed.
             var path = PagedAssetsHelper.GetPath("animation", id);
 
-            LoadSequence();
+            Do(LoadSequenceDocument(DornetroPagedAssetsUri, path));
         }
 
         /// <summary>
@@ -320,9 +320,9 @@ namespace Cyvanix.Dornetro
         {
             PagedAssetsHelper.ReadPagedDocument(this, root, path, result =>
             {
-                // Indexes the first animation without a check; a document with no animations
-                // throws here, unlike the FirstOrDefault path below.
-                SetAnimation(result.Animations[0]);
+                // A missing document sets nothing; one with no animations sets none, as the path
+                // below does.
+                result._(i => SetAnimation(i.Animations.FirstOrDefault()));
             });
         }
 
@@ -346,6 +346,7 @@ namespace Cyvanix.Dornetro
 
             ShowLog("LoadSequenceDocument 1");
 
+            using (www)
             using (var stream = new MemoryStream(www.bytes))
             {
                 // The archive is expected to hold index.xml and index.bin at its top level.
@@ -407,10 +408,21 @@ namespace Cyvanix.Dornetro
             yield return www;
 
             Document document;
-            // The whole response is buffered in memory before parsing.
-            using (var stream = new MemoryStream(www.bytes))
+            // The whole response is buffered in memory before parsing. A failed read still
+            // completes the pair opened by DocumentUpdating.
+            try
             {
-                document = DocumentZip.Load(stream, root);
+                using (www)
+                using (var stream = new MemoryStream(www.bytes))
+                {
+                    document = DocumentZip.Load(stream, root);
+                }
+            }
+            catch (Exception ex)
+            {
+                ShowLogException(ex);
+                documentUpdated._(i => i.Invoke());
+                yield break;
             }
 
             UpdateInfo(document, root, path, false);
@@ -507,6 +519,13 @@ namespace Cyvanix.Dornetro
                     {
                         PagedAssetsHelper.ReadPagedDocument(this, root, fileName, result =>
                         {
+                            // A missing document still completes the pair opened by
+                            // DocumentUpdating.
+                            if (result == null)
+                            {
+                                documentUpdated._(i => i.Invoke());
+                                return;
+                            }
                             if (CoordinateHelper.Use)
                             {
                                 CoordinateHelper.ConvertsCoordinate(result);
@@ -526,6 +545,8 @@ namespace Cyvanix.Dornetro
             }
             catch (Exception ex) {
                 ShowLogException(ex);
+                // A failed load still completes the pair opened by DocumentUpdating.
+                documentUpdated._(i => i.Invoke());
             }
         }
 
@@ -548,8 +569,8 @@ namespace Cyvanix.Dornetro
                     "N/A", "N/A"));
             }
             catch (Exception ex) {
-                // ShowLog always returns true, so the exception is swallowed after it is passed to
-                // ShowLog.
+                // ShowLog always returns true, so the exception is logged here and not thrown.
+                ShowLogException(ex);
                 if (!ShowLog(ex.ToString()))
                     throw;
             }
