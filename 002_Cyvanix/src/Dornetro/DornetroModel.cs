@@ -123,8 +123,8 @@ namespace Cyvanix.Dornetro
             UnloadTextures();
             DornetroHelper.Apply(this, (SkinnedMeshRenderer i) =>
             {
-                i.sharedMesh = null;
                 UnityEngine.Mesh v = i.sharedMesh;
+                i.sharedMesh = null;
                 Unload(v);
                 foreach (var sharedMaterial in i.sharedMaterials)
                 {
