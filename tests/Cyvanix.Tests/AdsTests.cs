@@ -97,9 +97,15 @@ namespace Cyvanix.Tests
             Assert.Equal(2, InMobiAndroid.InterstitialsShown);
             Assert.False(Play.Button(avatar, "Male Long Hair").Locked);
 
-            avatar.ListView.LockedItemReaction = Host.Find("Ads/UnityAds").GetComponent<DanceAndMusicLockedItemReactionByUnityAds>();
+            // The next ad, closed at once, does not count as the earlier one's leaving.
+            InMobiAndroid.LeaveApplicationOnShow = false;
             Play.Tap(Host.Find("Canvas/Wardrobe/Expanded/Back"));
             Play.Tap(Play.Button(avatar, "Options").gameObject);
+            Play.Tap(Play.Button(avatar, "Glasses").gameObject);
+            Assert.Equal(3, InMobiAndroid.InterstitialsShown);
+            Assert.True(Play.Button(avatar, "Glasses").Locked);
+
+            avatar.ListView.LockedItemReaction = Host.Find("Ads/UnityAds").GetComponent<DanceAndMusicLockedItemReactionByUnityAds>();
             var glasses = Play.Button(avatar, "Glasses");
             Assert.True(glasses.Locked);
             Advertisement.NextResult = ShowResult.Skipped;

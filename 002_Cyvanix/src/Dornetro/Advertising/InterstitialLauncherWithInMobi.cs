@@ -33,6 +33,7 @@ namespace Cyvanix.Dornetro.Advertising {
 
 			Loading = true;
 			StartTime = DateTime.Now;
+			LastShowWatched = false;
 			this.result = result;
 			// These handlers stay subscribed until EndShow sees a pending result.
 			InMobiAndroidManager.onInterstitialLoadedEvent += onInterstitialLoadedEvent;
