@@ -96,6 +96,10 @@ namespace Cyvanix.Tests
             Assert.Equal(new[] { "Female Short Hair", "Female Long Hair" }, Buttons.Select(i => i.Link.Name));
             Assert.True(Button("Female Short Hair").Equipped);
             Assert.True(Button("Female Short Hair").Selected);
+            // A refresh selects the new listing's equipped button, not the old one about to go.
+            parts.ListView.RefreshFolder();
+            Play.Frames(1);
+            Assert.True(Button("Female Short Hair").Selected);
             Assert.False(Button("Female Long Hair").Locked);
             Assert.Equal("Female Short Hair", Host.Find("Canvas/Wardrobe/Expanded/Inspector/Name").GetComponent<Text>().text);
             Play.Frames(10);

@@ -291,8 +291,9 @@ namespace Cyvanix.Dornetro
 			thumbnailLoader._( i=>{i.Clear( );} );
 			foreach( var i in Buttons )
 			{
-				// Destroy is deferred to the end of the frame, so the old buttons still appear in
-				// Buttons until then.
+				// Destroy is deferred to the end of the frame, so the old buttons are deactivated to
+				// leave Buttons now.
+				i.gameObject.SetActive( false );
 				Destroy( i.gameObject );
 			}
 		}
