@@ -674,8 +674,8 @@ namespace Cyvanix.Dornetro
 				case 2:		//clear
 					if( button.Aspect!=null&&!string.IsNullOrEmpty( button.Aspect.Name ) )
 					{
-						// Cleared in memory only; nothing is saved here.
 						button.Aspect.Models.Clear( );
+						OnFavoriteSet( );
 						UpdateFavoriteThumbnail( button );
 					}
 				break;
