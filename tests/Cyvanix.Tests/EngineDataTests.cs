@@ -134,6 +134,8 @@ namespace Cyvanix.Tests
             Assert.Equal(new[] { "Body", "Cap", "Dress", "Long hair" }, names(aspect));
             aspect = registry.Change(Gender.Female, aspect, registry.Items.Find(i => i.Name == "No hat"));
             Assert.Equal(new[] { "Body", "Dress", "Long hair" }, names(aspect));
+            aspect = registry.Change(Gender.Female, aspect, new List<DocumentLink> { registry.Items.Find(i => i.Name == "Bob"), registry.Items.Find(i => i.Name == "Cap") });
+            Assert.Equal(new[] { "Bob", "Body", "Cap", "Dress" }, names(aspect));
             Assert.Equal(new[] { "Body", "Jeans", "Shirt", "Short hair" }, names(registry.GetDefaultAspect(Gender.Male)));
         }
 

@@ -245,7 +245,9 @@ namespace Cyvanix.Dornetro
         public static List<DocumentLink> Change(this DocumentRegistry registry, Gender gender, List<DocumentLink> aspects, List<DocumentLink> newAspects)
         {
             var workingAspects = registry.GetDefaultAspect(gender);
-            workingAspects.Change(newAspects);
+            var changedAspects = new List<DocumentLink>(aspects);
+            changedAspects.Change(newAspects);
+            workingAspects.Change(changedAspects);
 
             return workingAspects;
         }
