@@ -268,6 +268,21 @@ namespace Cyvanix.Tests
             Assert.Contains(FemaleBody, aspect.Aspect.Models.Select(i => i.Id));
         }
 
+        // An optional object is hidden only when it is meant for debug builds (the app is a release build).
+        [Fact]
+        public void OptionalObjectIsHiddenOnlyWhenMeantForDebugBuilds()
+        {
+            Host.Reset(Path.Combine(Program.FindRoot(), "Assets"), state);
+            var shown = new GameObject("Shown");
+            shown.AddComponent<Optional>();
+            var debug = new GameObject("Debug");
+            debug.SetActive(false);
+            debug.AddComponent<Optional>().OnlyOnDebugBuild = true;
+            debug.SetActive(true);
+            Assert.True(shown.activeSelf);
+            Assert.False(debug.activeSelf);
+        }
+
         [Fact]
         public void SelectingAButtonScrollsItIntoView()
         {

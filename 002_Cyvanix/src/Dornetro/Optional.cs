@@ -7,8 +7,8 @@ namespace Cyvanix.Dornetro{
 
 		void Awake ()
 		{
-			// Active only when flagged and running a debug build; otherwise it is always hidden.
-			this.gameObject.SetActive(OnlyOnDebugBuild && Debug.isDebugBuild);
+			// Hidden only when flagged and not running a debug build; otherwise it is always shown.
+			this.gameObject.SetActive(!OnlyOnDebugBuild || Debug.isDebugBuild);
 		}
 	}
 }
