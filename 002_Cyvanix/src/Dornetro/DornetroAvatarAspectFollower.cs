@@ -60,7 +60,7 @@ namespace Cyvanix.Dornetro
                 if ( i . Aspect == null )
                 i . Aspect = new AvatarAspect ( ) { Gender = i . Gender , Models = new List < DocumentLink > ( ) } ;
                 if ( FollowsGender )
-                i . Gender = i . Aspect . Gender = Leader . Gender ;
+                Leader . _ ( l => { i . Gender = i . Aspect . Gender = l . Gender ; } ) ;
                 // At most MaximumSelectedItemsOnRefresh matches are taken; with the default of 1
                 // only the first match is worn.
                 AspectHelper . Change (
