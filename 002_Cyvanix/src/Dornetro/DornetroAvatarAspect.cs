@@ -214,6 +214,7 @@ namespace Cyvanix.Dornetro
             }
             else
             {
+                if (Aspect == null) Aspect = new AvatarAspect { Gender = Gender, Models = new List<DocumentLink>() };
                 // Change receives the gender and current models along with the new link; the
                 // simple mode instead replaces the whole outfit with the single item.
                 if (!SimpleSingleApplying)
