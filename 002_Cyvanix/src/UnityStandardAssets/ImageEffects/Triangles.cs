@@ -9,6 +9,7 @@ namespace UnityStandardAssets.ImageEffects {
 		
 		static Mesh[] meshes;
 		static int currentTris;
+		static int currentWidth;
 
 		/// <summary>
 		/// False when any cached mesh slot is null, so GetMeshes rebuilds the whole set.
@@ -42,17 +43,18 @@ namespace UnityStandardAssets.ImageEffects {
 
 		static Mesh[] GetMeshes (int totalWidth, int totalHeight)  {
 
-			// The cache is keyed only on the product width*height, not on the two sizes
-			// separately.
-			if (HasMeshes() && currentTris==(totalWidth*totalHeight))
+			// The cache is keyed on the product width*height and the width, so on both sizes.
+			if (HasMeshes() && currentTris==(totalWidth*totalHeight) && currentWidth==totalWidth)
 				return meshes;
 				
 			int maxLimit = 21666; // magic number reducing to absolutely safe 65534 / 3
 			int tris = (totalWidth) * (totalHeight);
 			currentTris = tris;
+			currentWidth = totalWidth;
 
 			// Ceiling division, e.g. 50000 triangles gives 3 meshes of 21666, 21666 and 2668.
 			int iterations = Mathf.CeilToInt(1.0f*(tris)/(1.0f*(maxLimit)));
+			Cleanup ();
 			meshes = new Mesh[iterations];
 
 			int i = 0;
