@@ -108,6 +108,10 @@ namespace Cyvanix.Tests
             Assert.Equal(new[] { "Female Short Hair", "Female Long Hair" }, Buttons.Select(i => i.Link.Name));
             Assert.True(Button("Female Short Hair").Equipped);
             Assert.True(Button("Female Short Hair").Selected);
+            // A refresh selects the new listing's equipped button, not the old one about to go.
+            parts.ListView.RefreshFolder();
+            Play.Frames(1);
+            Assert.True(Button("Female Short Hair").Selected);
             Assert.False(Button("Female Long Hair").Locked);
             Assert.Equal("Female Short Hair", Host.Find("Canvas/Wardrobe/Expanded/Inspector/Name").GetComponent<Text>().text);
             Play.Frames(10);
@@ -289,6 +293,21 @@ namespace Cyvanix.Tests
             go.SetActive(true);
             Play.Frames(1);
             Assert.Contains(FemaleBody, aspect.Aspect.Models.Select(i => i.Id));
+        }
+
+        // An optional object is hidden only when it is meant for debug builds (the app is a release build).
+        [Fact]
+        public void OptionalObjectIsHiddenOnlyWhenMeantForDebugBuilds()
+        {
+            Host.Reset(Path.Combine(Program.FindRoot(), "Assets"), state);
+            var shown = new GameObject("Shown");
+            shown.AddComponent<Optional>();
+            var debug = new GameObject("Debug");
+            debug.SetActive(false);
+            debug.AddComponent<Optional>().OnlyOnDebugBuild = true;
+            debug.SetActive(true);
+            Assert.True(shown.activeSelf);
+            Assert.False(debug.activeSelf);
         }
 
         [Fact]

@@ -291,8 +291,9 @@ namespace Cyvanix.Dornetro
 			thumbnailLoader._( i=>{i.Clear( );} );
 			foreach( var i in Buttons )
 			{
-				// Destroy is deferred to the end of the frame, so the old buttons still appear in
-				// Buttons until then.
+				// Destroy is deferred to the end of the frame, so the old buttons are deactivated to
+				// leave Buttons now.
+				i.gameObject.SetActive( false );
 				Destroy( i.gameObject );
 			}
 		}
@@ -673,8 +674,8 @@ namespace Cyvanix.Dornetro
 				case 2:		//clear
 					if( button.Aspect!=null&&!string.IsNullOrEmpty( button.Aspect.Name ) )
 					{
-						// Cleared in memory only; nothing is saved here.
 						button.Aspect.Models.Clear( );
+						OnFavoriteSet( );
 						UpdateFavoriteThumbnail( button );
 					}
 				break;
