@@ -335,6 +335,7 @@ namespace Cyvanix.Tests
             AvatarParts parts = null;
             DornetroAutomaton automaton = null;
             DornetroDanceSequencePlayer dancer = null;
+            DornetroDanceSequenceGenerator generator = null;
             Play.Scene(Play.NewState(), canvas =>
             {
                 parts = Scenes.BuildAvatar(canvas);
@@ -344,13 +345,17 @@ namespace Cyvanix.Tests
                 automaton.Automaton.States = DocumentRegistryReader.Load(Path.Combine(Repository("animation"), "registry.xml")).Items
                     .Select(i => new AutomatonState { Name = i.Name, IsDefault = i.Name == "Idle", AnimationLink = i.Id }).ToList();
                 dancer = body.AddComponent<DornetroDanceSequencePlayer>();
-                var generator = body.AddComponent<DornetroDanceSequenceGenerator>();
-                generator.DanceSequenceGeneratorSetting = new DanceSequenceGeneratorSetting { TargetDuration = 20 };
+                generator = body.AddComponent<DornetroDanceSequenceGenerator>();
+                generator.DanceSequenceGeneratorSetting = new DanceSequenceGeneratorSetting { TargetDuration = 100000 };
                 generator.PlayOnSequenceGenerated = true;
                 body.SetActive(true);
             });
             Program.Click(Host.Find("Canvas/GenderSelector/Selector/Male"));
             for (var i = 0; i < 300 && !(automaton.LoadedAnimations.Count() == 22 && parts.Document.DornetroModels.Count > 0); i++) Host.Step(1f / 30);
+            // The animations load again while a long routine is being made: it gives way to one of the new setting.
+            generator.DanceSequenceGeneratorSetting.TargetDuration = 20;
+            generator.ApplySettings();
+            automaton.LoadAnimations();
             // The generator works on a pool thread; its Update takes the result on a later frame.
             for (var i = 0; i < 200000 && dancer.Sequence == null; i++)
             {
@@ -360,6 +365,7 @@ namespace Cyvanix.Tests
             Host.Run(1);
 
             var player = parts.Document.DornetroModels[0].Player;
+            Assert.InRange(dancer.Sequence.Duration, 20, 100);
             Assert.True(dancer.Alive);
             Assert.False(automaton.Alive);
             Assert.True(player.Sequencer.Enabled);

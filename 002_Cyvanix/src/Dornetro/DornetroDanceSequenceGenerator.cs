@@ -256,6 +256,13 @@ namespace Cyvanix.Dornetro
 
             documentLoaded = true;
 
+            // The worker reads Document while it generates, so a running generation is cancelled
+            // before Document changes; OnChanged below may start a new one.
+            if (awaiter != null)
+            {
+                awaiter.Cancel();
+                awaiter = null;
+            }
             Document.Models.Clear();
 
             // to Model
@@ -290,6 +297,12 @@ namespace Cyvanix.Dornetro
 
             animationLoaded = true;
 
+            // As for the model, a running generation is cancelled before Document changes.
+            if (awaiter != null)
+            {
+                awaiter.Cancel();
+                awaiter = null;
+            }
             // Replaces rather than appends, so a reload does not leave duplicate animations
             // behind.
             Document.Animations.Clear();
