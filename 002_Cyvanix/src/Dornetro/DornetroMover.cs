@@ -61,8 +61,8 @@ namespace Cyvanix.Dornetro {
 					velocity += vertical.FloatValue * Power * deltaTime;
 					// Drag scales by Time.deltaTime rather than deltaTime, so each step keeps 1 -
 					// Drag*dt of the speed; with Drag 5 at 60 fps that is about 0.917. A frame
-					// time of 0.2 s or more makes the factor zero or negative.
-					velocity *= 1f - Drag * Time.deltaTime;
+					// time of 0.2 s or more stops the mover rather than turning it round.
+					velocity *= Mathf.Max(0f, 1f - Drag * Time.deltaTime);
 					if(BackwardEnabled) {
 						velocity = Mathf.Clamp (velocity, -SpeedLimit, SpeedLimit);
 					} else {
