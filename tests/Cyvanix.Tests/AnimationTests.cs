@@ -360,7 +360,7 @@ namespace Cyvanix.Tests
             for (var i = 0; i < 200000 && dancer.Sequence == null; i++)
             {
                 Host.Step(0);
-                System.Threading.Thread.Yield();
+                System.Threading.Thread.Sleep(1);
             }
             Host.Run(1);
 
