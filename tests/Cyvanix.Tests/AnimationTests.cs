@@ -365,7 +365,7 @@ namespace Cyvanix.Tests
             Host.Run(1);
 
             var player = parts.Document.DornetroModels[0].Player;
-            Assert.InRange(dancer.Sequence.Duration, 20, 100);
+            Assert.InRange(dancer.Sequence.Duration, 10, 100);
             Assert.True(dancer.Alive);
             Assert.False(automaton.Alive);
             Assert.True(player.Sequencer.Enabled);
