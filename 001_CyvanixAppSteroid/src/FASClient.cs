@@ -12,7 +12,7 @@ namespace Cyvanix.AppSteroid
         public FASClient(FAS fas)
         {
             AccessToken = new AccessToken();
-            UserServece = new UserService(this);
+            UserService = new UserService(this);
             AdvertisementService = new AdvertisementService(this);
             AppsService = new AppsService(this);
             CustomMessageService = new CustomMessageService(this);
@@ -28,7 +28,7 @@ namespace Cyvanix.AppSteroid
         public User User { get; set; }
         public AccessToken AccessToken { get; protected set; }
 
-        public UserService UserServece { get; protected set; }
+        public UserService UserService { get; protected set; }
         public AdvertisementService AdvertisementService { get; protected set; }
         public AppsService AppsService { get; protected set; }
         public CustomMessageService CustomMessageService { get; protected set; }

@@ -7,17 +7,17 @@ namespace Cyvanix.AppSteroid
     {
         public static bool IsLoggedIn()
         {
-            return FAS.Instance.Client.UserServece.IsLoggedIn();
+            return FAS.Instance.Client.UserService.IsLoggedIn();
         }
 
         public static void GetOfficialUser(Action<User, Error> callback)
         {
-            FAS.Instance.Client.UserServece.GetOfficialUser(callback);
+            FAS.Instance.Client.UserService.GetOfficialUser(callback);
         }
 
         public static void LogOut()
         {
-            FAS.Instance.Client.UserServece.LogOut();
+            FAS.Instance.Client.UserService.LogOut();
         }
 
         /// <summary>
@@ -25,7 +25,7 @@ namespace Cyvanix.AppSteroid
         /// </summary>
         public static void GetAccount(Action<User, Error> callback)
         {
-            FAS.Instance.Client.UserServece.GetAccount(callback);
+            FAS.Instance.Client.UserService.GetAccount(callback);
         }
 
         /// <summary>
@@ -33,12 +33,12 @@ namespace Cyvanix.AppSteroid
         /// </summary>
         public static void SendStats(uint launchCount, uint launchTime, Action<User, Error> callback)
         {
-            FAS.Instance.Client.UserServece.SendStats(launchCount, launchTime, callback);
+            FAS.Instance.Client.UserService.SendStats(launchCount, launchTime, callback);
         }
 
         public static void RelogIn(Action<Error> callback)
         {
-            FAS.Instance.Client.UserServece.ReLogIn(callback);
+            FAS.Instance.Client.UserService.ReLogIn(callback);
         }
     }
 }

@@ -20,7 +20,7 @@ namespace Cyvanix.AppSteroid.Services
 			// Requests need a valid session token, so an expired one is renewed first and the same
 			// call is made again with the same arguments.
 			if (!this.client.AccessToken.IsValid()) {
-				this.client.UserServece.ReLogIn((Error loginError) => {
+				this.client.UserService.ReLogIn((Error loginError) => {
 					if (loginError == null)
 					{
 						// Retries after a successful login; if ReLogIn succeeds but the token
@@ -73,7 +73,7 @@ namespace Cyvanix.AppSteroid.Services
 		public void GetThreadList(uint count, Action<IList<Thread>, ListMeta, Error> callback)
 		{
 			if (!this.client.AccessToken.IsValid()) {
-				this.client.UserServece.ReLogIn((Error loginError) => {
+				this.client.UserService.ReLogIn((Error loginError) => {
 					if (loginError == null)
 					{
 						this.GetThreadList(count, callback); 
@@ -117,7 +117,7 @@ namespace Cyvanix.AppSteroid.Services
 		public void GetVideoList(uint count, Action<IList<Video>, ListMeta, Error> callback)
 		{
 			if (!this.client.AccessToken.IsValid()) {
-				this.client.UserServece.ReLogIn((Error loginError) => {
+				this.client.UserService.ReLogIn((Error loginError) => {
 					if (loginError == null)
 					{
 						this.GetVideoList(count, callback); 
@@ -160,7 +160,7 @@ namespace Cyvanix.AppSteroid.Services
 		public void GetEventList(uint? count, Action<IList<GameEvent>, ListMeta, Error> callback)
 		{
 			if (!this.client.AccessToken.IsValid()) {
-				this.client.UserServece.ReLogIn((Error loginError) => {
+				this.client.UserService.ReLogIn((Error loginError) => {
 					if (loginError == null)
 					{
 						this.GetEventList(count, callback); 

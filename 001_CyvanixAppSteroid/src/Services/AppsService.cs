@@ -21,7 +21,7 @@ namespace Cyvanix.AppSteroid.Services
 			// An invalid token triggers a re-login and then the same request again; a failed login
 			// reports NotLogIn with a null app.
 			if (!this.client.AccessToken.IsValid()) {
-				this.client.UserServece.ReLogIn((Error loginError) => {
+				this.client.UserService.ReLogIn((Error loginError) => {
 					if (loginError == null)
 					{
 						this.GetApp(appId, callback); 
@@ -65,7 +65,7 @@ namespace Cyvanix.AppSteroid.Services
 		public void GetThreadList(uint page, uint? perPage, string appId, Action<IList<Thread>, ListMeta, Error> callback)
 		{
 			if (!this.client.AccessToken.IsValid()) {
-				this.client.UserServece.ReLogIn((Error loginError) => {
+				this.client.UserService.ReLogIn((Error loginError) => {
 					if (loginError == null)
 					{
 						// Retries with the same page, perPage and appId once the login has
@@ -118,7 +118,7 @@ namespace Cyvanix.AppSteroid.Services
 		public void GetVideoList(string appId, uint page, uint? perPage, string query, Action<IList<Video>, ListMeta, Error> callback)
 		{
 			if (!this.client.AccessToken.IsValid()) {
-				this.client.UserServece.ReLogIn((Error loginError) => {
+				this.client.UserService.ReLogIn((Error loginError) => {
 					if (loginError == null)
 					{
 						this.GetVideoList(appId, page, perPage, query, callback); 
@@ -168,7 +168,7 @@ namespace Cyvanix.AppSteroid.Services
 		public void GetEventList(uint page, uint? perPage, string appId, Action<IList<GameEvent>, ListMeta, Error> callback)
 		{
 			if (!this.client.AccessToken.IsValid()) {
-				this.client.UserServece.ReLogIn((Error loginError) => {
+				this.client.UserService.ReLogIn((Error loginError) => {
 					if (loginError == null)
 					{
 						this.GetEventList(page, perPage, appId, callback); 

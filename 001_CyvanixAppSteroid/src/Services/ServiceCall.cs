@@ -16,7 +16,7 @@ namespace Cyvanix.AppSteroid.Services
         {
             if (!client.AccessToken.IsValid())
             {
-                client.UserServece.ReLogIn((Error loginError) =>
+                client.UserService.ReLogIn((Error loginError) =>
                 {
                     if (loginError == null)
                     {
