@@ -40,7 +40,7 @@ namespace Cyvanix.AppSteroid
         /// <summary>
         /// Request header field accept.
         /// </summary>
-        public static readonly string ReqestHeaderFieldAccept = "Accept";
+        public static readonly string RequestHeaderFieldAccept = "Accept";
         /// <summary>
         /// Header accept media type.
         /// </summary>

@@ -41,7 +41,7 @@ namespace Cyvanix.AppSteroid.Services
 				ListMeta meta = null;
 				
 				WebClientRequest request = new WebClientRequest ();
-    			request.Headers.Add (FAS.ReqestHeaderFieldAccept, FAS.HeaderAcceptMediaType);
+    			request.Headers.Add (FAS.RequestHeaderFieldAccept, FAS.HeaderAcceptMediaType);
 				request.Headers.Add (FAS.HeaderSessionToken, this.client.AccessToken.Token);
 				request.Headers.Add (FAS.HeaderApplicationId, FASConfig.Instance.appId);
 				request.Headers.Add (FAS.HeaderSDKVersion, FAS.PlatformAndroid + "/" + FAS.Version);
@@ -90,7 +90,7 @@ namespace Cyvanix.AppSteroid.Services
 				ListMeta meta = null;
 				
 				WebClientRequest request = new WebClientRequest ();
-    			request.Headers.Add (FAS.ReqestHeaderFieldAccept, FAS.HeaderAcceptMediaType);
+    			request.Headers.Add (FAS.RequestHeaderFieldAccept, FAS.HeaderAcceptMediaType);
 				request.Headers.Add (FAS.HeaderSessionToken, this.client.AccessToken.Token);
 				request.Headers.Add (FAS.HeaderApplicationId, FASConfig.Instance.appId);
 				request.Headers.Add (FAS.HeaderSDKVersion, FAS.PlatformAndroid + "/" + FAS.Version);
@@ -134,7 +134,7 @@ namespace Cyvanix.AppSteroid.Services
 				ListMeta meta = null;
 				
 				WebClientRequest request = new WebClientRequest ();
-    			request.Headers.Add (FAS.ReqestHeaderFieldAccept, FAS.HeaderAcceptMediaType);
+    			request.Headers.Add (FAS.RequestHeaderFieldAccept, FAS.HeaderAcceptMediaType);
 				request.Headers.Add (FAS.HeaderSessionToken, this.client.AccessToken.Token);
 				request.Headers.Add (FAS.HeaderApplicationId, FASConfig.Instance.appId);
 				request.Headers.Add (FAS.HeaderSDKVersion, FAS.PlatformAndroid + "/" + FAS.Version);
@@ -177,7 +177,7 @@ namespace Cyvanix.AppSteroid.Services
 				ListMeta meta = null;
 				
 				WebClientRequest request = new WebClientRequest ();
-    			request.Headers.Add (FAS.ReqestHeaderFieldAccept, FAS.HeaderAcceptMediaType);
+    			request.Headers.Add (FAS.RequestHeaderFieldAccept, FAS.HeaderAcceptMediaType);
 				request.Headers.Add (FAS.HeaderSessionToken, this.client.AccessToken.Token);
 				request.Headers.Add (FAS.HeaderApplicationId, FASConfig.Instance.appId);
 				request.Headers.Add (FAS.HeaderSDKVersion, FAS.PlatformAndroid + "/" + FAS.Version);

@@ -37,7 +37,7 @@ namespace Cyvanix.AppSteroid.Services
 				Error error = null;
 				
 				WebClientRequest request = new WebClientRequest ();
-				request.Headers.Add (FAS.ReqestHeaderFieldAccept, FAS.HeaderAcceptMediaType);
+				request.Headers.Add (FAS.RequestHeaderFieldAccept, FAS.HeaderAcceptMediaType);
 				request.Headers.Add (FAS.HeaderSessionToken, this.client.AccessToken.Token);
 				request.Headers.Add (FAS.HeaderApplicationId, FASConfig.Instance.appId);
 				request.Headers.Add (FAS.HeaderSDKVersion, FAS.PlatformAndroid + "/" + FAS.Version);
@@ -84,7 +84,7 @@ namespace Cyvanix.AppSteroid.Services
 				ListMeta meta = null;
 
 				WebClientRequest request = new WebClientRequest ();
-				request.Headers.Add (FAS.ReqestHeaderFieldAccept, FAS.HeaderAcceptMediaType);
+				request.Headers.Add (FAS.RequestHeaderFieldAccept, FAS.HeaderAcceptMediaType);
 				request.Headers.Add (FAS.HeaderSessionToken, this.client.AccessToken.Token);
 				request.Headers.Add (FAS.HeaderApplicationId, FASConfig.Instance.appId);
 				request.Headers.Add (FAS.HeaderSDKVersion, FAS.PlatformAndroid + "/" + FAS.Version);
@@ -135,7 +135,7 @@ namespace Cyvanix.AppSteroid.Services
 				ListMeta meta = null;
 				
 				WebClientRequest request = new WebClientRequest ();
-				request.Headers.Add (FAS.ReqestHeaderFieldAccept, FAS.HeaderAcceptMediaType);
+				request.Headers.Add (FAS.RequestHeaderFieldAccept, FAS.HeaderAcceptMediaType);
 				request.Headers.Add (FAS.HeaderSessionToken, this.client.AccessToken.Token);
 				request.Headers.Add (FAS.HeaderApplicationId, FASConfig.Instance.appId);
 				request.Headers.Add (FAS.HeaderSDKVersion, FAS.PlatformAndroid + "/" + FAS.Version);
@@ -185,7 +185,7 @@ namespace Cyvanix.AppSteroid.Services
 				ListMeta meta = null;
 				
 				WebClientRequest request = new WebClientRequest ();
-				request.Headers.Add (FAS.ReqestHeaderFieldAccept, FAS.HeaderAcceptMediaType);
+				request.Headers.Add (FAS.RequestHeaderFieldAccept, FAS.HeaderAcceptMediaType);
 				request.Headers.Add (FAS.HeaderSessionToken, this.client.AccessToken.Token);
 				request.Headers.Add (FAS.HeaderApplicationId, FASConfig.Instance.appId);
 				request.Headers.Add (FAS.HeaderSDKVersion, FAS.PlatformAndroid + "/" + FAS.Version);

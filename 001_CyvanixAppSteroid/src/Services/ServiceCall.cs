@@ -55,7 +55,7 @@ namespace Cyvanix.AppSteroid.Services
         public static WebClientRequest NewRequest(string url, string token)
         {
             WebClientRequest request = new WebClientRequest();
-            request.Headers.Add(FAS.ReqestHeaderFieldAccept, FAS.HeaderAcceptMediaType);
+            request.Headers.Add(FAS.RequestHeaderFieldAccept, FAS.HeaderAcceptMediaType);
             if (token != null)
             {
                 request.Headers.Add(FAS.HeaderSessionToken, token);
