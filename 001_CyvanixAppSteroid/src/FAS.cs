@@ -428,7 +428,7 @@ namespace Cyvanix.AppSteroid
         {
             GetProvisioning();
             // Play time saved by OnDestroy in the last session is added to the next report.
-            unrepotedLaunchTime = PlayerPrefs.GetFloat("unrepotedLaunchTime", 0.0f);
+            unreportedLaunchTime = PlayerPrefs.GetFloat("unrepotedLaunchTime", 0.0f);
             if (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android)
             {
                 if (FASConfig.Instance.registerPushRequestOnStart)
@@ -612,7 +612,7 @@ namespace Cyvanix.AppSteroid
                 }
                 else
                 {
-                    float deltaTime = Time.time - launchBaseTime + unrepotedLaunchTime;
+                    float deltaTime = Time.time - launchBaseTime + unreportedLaunchTime;
 
                     if (deltaTime < 0)
                     {
@@ -629,7 +629,7 @@ namespace Cyvanix.AppSteroid
                             // totals, so nothing is counted twice.
                             launchBaseTime = Time.time;
                             launchCount = 0;
-                            unrepotedLaunchTime = 0;
+                            unreportedLaunchTime = 0;
                             PlayerPrefs.SetFloat("unrepotedLaunchTime", 0f);
                         }
                         else
@@ -645,13 +645,13 @@ namespace Cyvanix.AppSteroid
         void OnDestroy()
         {
             // Saves time played since the last successful report so the next session can add it.
-            PlayerPrefs.SetFloat("unrepotedLaunchTime", Time.time - launchBaseTime + unrepotedLaunchTime);
+            PlayerPrefs.SetFloat("unrepotedLaunchTime", Time.time - launchBaseTime + unreportedLaunchTime);
         }
 
         float launchBaseTime;
         uint launchCount;
 
-        float unrepotedLaunchTime;
+        float unreportedLaunchTime;
 
         public bool environmentChanged = false;
 
@@ -691,7 +691,7 @@ namespace Cyvanix.AppSteroid
         /// <summary>
         /// Id of the last message shown, so the same message is not shown twice.
         /// </summary>
-        static string shownDirecetMessageId = string.Empty;
+        static string shownDirectMessageId = string.Empty;
 
         void OnTapDirectMessageCreated(DirectMessage dm)
         {
@@ -701,12 +701,12 @@ namespace Cyvanix.AppSteroid
                 return;
             }
 
-            if (shownDirecetMessageId == dm.Id)
+            if (shownDirectMessageId == dm.Id)
             {
                 return;
             }
 
-            shownDirecetMessageId = dm.Id;
+            shownDirectMessageId = dm.Id;
 
             // On iOS the message is fetched by id before it is shown. On Android the tapped
             // message's own subject and text are used directly.
