@@ -94,9 +94,9 @@ namespace Cyvanix.AppSteroid
         /// Sets only the minimum player count; the maximum, invitees, message and segment are sent
         /// as null, and the recipient is Everyone.
         /// </summary>
-        public static void CreateMatchMakingRequest(uint? minNumberOfPlaysers, Action<MatchMakingRequest, Error> callback)
+        public static void CreateMatchMakingRequest(uint? minNumberOfPlayers, Action<MatchMakingRequest, Error> callback)
         {
-            FAS.Instance.Client.MatchMakingService.CreateMatchMakingRequest(minNumberOfPlaysers, null, null, null, null, Recipient.Everyone, callback);
+            FAS.Instance.Client.MatchMakingService.CreateMatchMakingRequest(minNumberOfPlayers, null, null, null, null, Recipient.Everyone, callback);
         }
 
         public static void CreateMatchMakingRequest(string[] inviteUsers, Action<MatchMakingRequest, Error> callback)
@@ -133,37 +133,37 @@ namespace Cyvanix.AppSteroid
         /// <summary>
         /// The maximum is passed as null, so only the minimum constrains the player count.
         /// </summary>
-        public static void CreateMatchMakingRequest(uint? minNumberOfPlaysers, string[] inviteUsers, string invitationMessage, string segment, Action<MatchMakingRequest, Error> callback)
+        public static void CreateMatchMakingRequest(uint? minNumberOfPlayers, string[] inviteUsers, string invitationMessage, string segment, Action<MatchMakingRequest, Error> callback)
         {
-            FAS.Instance.Client.MatchMakingService.CreateMatchMakingRequest(minNumberOfPlaysers, null, inviteUsers, invitationMessage, segment, Recipient.Everyone, callback);
+            FAS.Instance.Client.MatchMakingService.CreateMatchMakingRequest(minNumberOfPlayers, null, inviteUsers, invitationMessage, segment, Recipient.Everyone, callback);
         }
 
         /// <summary>
         /// Every overload except the next one sends Recipient.Everyone; use the next one to limit
         /// the invitation to friends.
         /// </summary>
-        public static void CreateMatchMakingRequest(uint? minNumberOfPlaysers, uint? maxNumberOfPlaysers
+        public static void CreateMatchMakingRequest(uint? minNumberOfPlayers, uint? maxNumberOfPlayers
             , string[] inviteUsers, string invitationMessage, string segment, Action<MatchMakingRequest, Error> callback)
         {
-            FAS.Instance.Client.MatchMakingService.CreateMatchMakingRequest(minNumberOfPlaysers, maxNumberOfPlaysers, inviteUsers, invitationMessage, segment, Recipient.Everyone, callback);
+            FAS.Instance.Client.MatchMakingService.CreateMatchMakingRequest(minNumberOfPlayers, maxNumberOfPlayers, inviteUsers, invitationMessage, segment, Recipient.Everyone, callback);
         }
 
         /// <summary>
         /// 参加可能なユーザの種類を指定してMatchMakingRequestを登録する
         /// </summary>
-        /// <param name="minNumberOfPlaysers">参加するプレイヤーの最小人数</param>
-        /// <param name="maxNumberOfPlaysers">参加するプレイヤーの最大人数</param>
+        /// <param name="minNumberOfPlayers">参加するプレイヤーの最小人数</param>
+        /// <param name="maxNumberOfPlayers">参加するプレイヤーの最大人数</param>
         /// <param name="inviteUsers">招待するユーザー</param>
         /// <param name="invitationMessage">表示されるメッセージ</param>
         /// <param name="segment">Segment</param>
-        /// <param name="recipent">招待するユーザの種類</param>
+        /// <param name="recipient">招待するユーザの種類</param>
         /// <param name="callback"></param>
-        public static void CreateMatchMakingRequest(uint? minNumberOfPlaysers, uint? maxNumberOfPlaysers
-            , string[] inviteUsers, string invitationMessage, string segment, Recipient recipent, Action<MatchMakingRequest, Error> callback)
+        public static void CreateMatchMakingRequest(uint? minNumberOfPlayers, uint? maxNumberOfPlayers
+            , string[] inviteUsers, string invitationMessage, string segment, Recipient recipient, Action<MatchMakingRequest, Error> callback)
         {
             // This is the only path that passes a caller-chosen Recipient.
-            FAS.Instance.Client.MatchMakingService.CreateMatchMakingRequest(minNumberOfPlaysers, maxNumberOfPlaysers, inviteUsers, invitationMessage 
-                , segment, recipent, callback);
+            FAS.Instance.Client.MatchMakingService.CreateMatchMakingRequest(minNumberOfPlayers, maxNumberOfPlayers, inviteUsers, invitationMessage 
+                , segment, recipient, callback);
         }
 
         /// <summary>
