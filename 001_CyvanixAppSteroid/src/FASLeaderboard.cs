@@ -364,10 +364,7 @@ namespace Cyvanix.AppSteroid
         /// <param name="span">Scalculated period</param>
         public static void GetRanking(string leaderboardId, Period span, bool onlyFriends, Action<IList<Score>, ListMeta, Error> callback)
         {
-            // The local copy only renames span to period. Enum values are copied, so this has no
-            // effect on the caller.
-            Period period = span;
-            FAS.Instance.Client.LeaderboardService.GetRanking(leaderboardId, period, onlyFriends, LeaderboardService.DefaultPageNumber, callback);
+            FAS.Instance.Client.LeaderboardService.GetRanking(leaderboardId, span, onlyFriends, LeaderboardService.DefaultPageNumber, callback);
         }
 
         /// <summary>
@@ -388,8 +385,7 @@ namespace Cyvanix.AppSteroid
         /// <param name="period">Scalculated period</param>
         public static void GetRanking(string leaderboardId, Period period, Action<IList<Score>, ListMeta, Error> callback)
         {
-            Period span = period;
-            FAS.Instance.Client.LeaderboardService.GetRanking(leaderboardId, span, false, LeaderboardService.DefaultPageNumber, callback);
+            FAS.Instance.Client.LeaderboardService.GetRanking(leaderboardId, period, false, LeaderboardService.DefaultPageNumber, callback);
         }
 
         /// <summary>
@@ -442,10 +438,9 @@ namespace Cyvanix.AppSteroid
         /// <seealso cref="GetRanking(string, Period, bool, uint, Action{IList{Score}, ListMeta, Error})"/>
         public static void GetRanking(string leaderboardId, Period span, bool onlyFriends, uint page, Action<IList<Score>, Error> callback)
         {
-            Period period = span;
             // The onlyFriends flag and the page are forwarded as given. Only the ListMeta is
             // removed before the callback.
-            FAS.Instance.Client.LeaderboardService.GetRanking(leaderboardId, period, onlyFriends, page, (scores, meta, error) =>
+            FAS.Instance.Client.LeaderboardService.GetRanking(leaderboardId, span, onlyFriends, page, (scores, meta, error) =>
             {
                 callback(scores, error);
             });
@@ -459,8 +454,7 @@ namespace Cyvanix.AppSteroid
         /// <seealso cref="LeaderboardService.GetRanking"/>
         public static void GetRanking(string leaderboardId, Period span, bool onlyFriends, uint page, Action<IList<Score>, ListMeta, Error> callback)
         {
-            Period period = span;
-            FAS.Instance.Client.LeaderboardService.GetRanking(leaderboardId, period, onlyFriends, page, callback);
+            FAS.Instance.Client.LeaderboardService.GetRanking(leaderboardId, span, onlyFriends, page, callback);
         }
 
         /// <summary>
@@ -469,8 +463,7 @@ namespace Cyvanix.AppSteroid
         /// <param name="span">Scalculated period</param>
         public static void GetRanking(string leaderboardId, Period span, uint page, Action<IList<Score>, Error> callback)
         {
-            Period period = span;
-            FAS.Instance.Client.LeaderboardService.GetRanking(leaderboardId, period, false, page, (scores, meta, error) =>
+            FAS.Instance.Client.LeaderboardService.GetRanking(leaderboardId, span, false, page, (scores, meta, error) =>
             {
                 callback(scores, error);
             });
@@ -483,8 +476,7 @@ namespace Cyvanix.AppSteroid
         /// <seealso cref="GetRanking(string, Period, bool, uint, Action{IList{Score}, ListMeta, Error})"/>
         public static void GetRanking(string leaderboardId, Period span, uint page, Action<IList<Score>, ListMeta, Error> callback)
         {
-            Period period = span;
-            FAS.Instance.Client.LeaderboardService.GetRanking(leaderboardId, period, false, page, callback);
+            FAS.Instance.Client.LeaderboardService.GetRanking(leaderboardId, span, false, page, callback);
         }
 
         /// <summary>
@@ -535,10 +527,9 @@ namespace Cyvanix.AppSteroid
         /// <seealso cref="LeaderboardService.GetUserRanking"/>
         public static void GetUserRank(string leaderboardId, string userId, Period span, bool onlyFriends, Action<Rank, Error> callback)
         {
-            Period period = span;
             // The user rank uses the period and friends filter given here. It has no page, because
             // the service returns a single Rank.
-            FAS.Instance.Client.LeaderboardService.GetUserRanking(leaderboardId, userId, period, onlyFriends, callback);
+            FAS.Instance.Client.LeaderboardService.GetUserRanking(leaderboardId, userId, span, onlyFriends, callback);
         }
 
         /// <summary>
@@ -550,8 +541,7 @@ namespace Cyvanix.AppSteroid
         {
             // The obsolete GetUserRanking overloads forward exactly as the matching GetUserRank
             // ones do. Keep each pair in step when changing either.
-            Period period = span;
-            FAS.Instance.Client.LeaderboardService.GetUserRanking(leaderboardId, userId, period, onlyFriends, callback);
+            FAS.Instance.Client.LeaderboardService.GetUserRanking(leaderboardId, userId, span, onlyFriends, callback);
         }
 
         /// <summary>
@@ -560,9 +550,8 @@ namespace Cyvanix.AppSteroid
         /// <seealso cref="GetUserRank(string, string, Period, bool, Action{Rank, Error})"/>
         public static void GetUserRank(string leaderboardId, string userId, Period span, Action<Rank, Error> callback)
         {
-            Period period = span;
             // Leaving out onlyFriends ranks the user among all players.
-            FAS.Instance.Client.LeaderboardService.GetUserRanking(leaderboardId, userId, period, false, callback);
+            FAS.Instance.Client.LeaderboardService.GetUserRanking(leaderboardId, userId, span, false, callback);
         }
 
         /// <summary>
@@ -572,8 +561,7 @@ namespace Cyvanix.AppSteroid
         [Obsolete("Please use GetUserRank")]
         public static void GetUserRanking(string leaderboardId, string userId, Period span, Action<Rank, Error> callback)
         {
-            Period period = span;
-            FAS.Instance.Client.LeaderboardService.GetUserRanking(leaderboardId, userId, period, false, callback);
+            FAS.Instance.Client.LeaderboardService.GetUserRanking(leaderboardId, userId, span, false, callback);
         }
 
         /// <summary>
