@@ -712,9 +712,7 @@ namespace Cyvanix.AppSteroid
             // message's own subject and text are used directly.
             if (Application.platform == RuntimePlatform.IPhonePlayer)
             {
-                string id = dm.Id;
-
-                FASDirectMessage.GetDirectMessage(id, (DirectMessage _dm, Models.Error _error) => {
+                FASDirectMessage.GetDirectMessage(dm.Id, (DirectMessage _dm, Models.Error _error) => {
                     if (_error == null)
                     {
                         DialogManager.Instance.SetLabel("OK", "OK", "OK");

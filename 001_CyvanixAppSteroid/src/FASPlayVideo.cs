@@ -97,8 +97,7 @@ namespace Cyvanix.AppSteroid
         {
             // Caps the value at 30, e.g. 45 gives 30 and 10 gives 10. There is no lower bound, so
             // zero or a negative value is stored as given.
-            var maxRecordingSec = Mathf.Min(RecordingMaxTime, sec);
-            recordingMaxTime = maxRecordingSec;
+            recordingMaxTime = Mathf.Min(RecordingMaxTime, sec);
         }
 
         /// <summary>
