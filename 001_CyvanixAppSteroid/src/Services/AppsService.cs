@@ -21,7 +21,7 @@ namespace Cyvanix.AppSteroid.Services
 			// An invalid token triggers a re-login and then the same request again; a failed login
 			// reports NotLogIn with a null app.
 			if (!this.client.AccessToken.IsValid()) {
-				this.client.UserServece.ReLogIn((Error loginError) => {
+				this.client.UserService.ReLogIn((Error loginError) => {
 					if (loginError == null)
 					{
 						this.GetApp(appId, callback); 
@@ -37,7 +37,7 @@ namespace Cyvanix.AppSteroid.Services
 				Error error = null;
 				
 				WebClientRequest request = new WebClientRequest ();
-				request.Headers.Add (FAS.ReqestHeaderFieldAccept, FAS.HeaderAcceptMediaType);
+				request.Headers.Add (FAS.RequestHeaderFieldAccept, FAS.HeaderAcceptMediaType);
 				request.Headers.Add (FAS.HeaderSessionToken, this.client.AccessToken.Token);
 				request.Headers.Add (FAS.HeaderApplicationId, FASConfig.Instance.appId);
 				request.Headers.Add (FAS.HeaderSDKVersion, FAS.PlatformAndroid + "/" + FAS.Version);
@@ -65,7 +65,7 @@ namespace Cyvanix.AppSteroid.Services
 		public void GetThreadList(uint page, uint? perPage, string appId, Action<IList<Thread>, ListMeta, Error> callback)
 		{
 			if (!this.client.AccessToken.IsValid()) {
-				this.client.UserServece.ReLogIn((Error loginError) => {
+				this.client.UserService.ReLogIn((Error loginError) => {
 					if (loginError == null)
 					{
 						// Retries with the same page, perPage and appId once the login has
@@ -84,7 +84,7 @@ namespace Cyvanix.AppSteroid.Services
 				ListMeta meta = null;
 
 				WebClientRequest request = new WebClientRequest ();
-				request.Headers.Add (FAS.ReqestHeaderFieldAccept, FAS.HeaderAcceptMediaType);
+				request.Headers.Add (FAS.RequestHeaderFieldAccept, FAS.HeaderAcceptMediaType);
 				request.Headers.Add (FAS.HeaderSessionToken, this.client.AccessToken.Token);
 				request.Headers.Add (FAS.HeaderApplicationId, FASConfig.Instance.appId);
 				request.Headers.Add (FAS.HeaderSDKVersion, FAS.PlatformAndroid + "/" + FAS.Version);
@@ -118,7 +118,7 @@ namespace Cyvanix.AppSteroid.Services
 		public void GetVideoList(string appId, uint page, uint? perPage, string query, Action<IList<Video>, ListMeta, Error> callback)
 		{
 			if (!this.client.AccessToken.IsValid()) {
-				this.client.UserServece.ReLogIn((Error loginError) => {
+				this.client.UserService.ReLogIn((Error loginError) => {
 					if (loginError == null)
 					{
 						this.GetVideoList(appId, page, perPage, query, callback); 
@@ -135,7 +135,7 @@ namespace Cyvanix.AppSteroid.Services
 				ListMeta meta = null;
 				
 				WebClientRequest request = new WebClientRequest ();
-				request.Headers.Add (FAS.ReqestHeaderFieldAccept, FAS.HeaderAcceptMediaType);
+				request.Headers.Add (FAS.RequestHeaderFieldAccept, FAS.HeaderAcceptMediaType);
 				request.Headers.Add (FAS.HeaderSessionToken, this.client.AccessToken.Token);
 				request.Headers.Add (FAS.HeaderApplicationId, FASConfig.Instance.appId);
 				request.Headers.Add (FAS.HeaderSDKVersion, FAS.PlatformAndroid + "/" + FAS.Version);
@@ -168,7 +168,7 @@ namespace Cyvanix.AppSteroid.Services
 		public void GetEventList(uint page, uint? perPage, string appId, Action<IList<GameEvent>, ListMeta, Error> callback)
 		{
 			if (!this.client.AccessToken.IsValid()) {
-				this.client.UserServece.ReLogIn((Error loginError) => {
+				this.client.UserService.ReLogIn((Error loginError) => {
 					if (loginError == null)
 					{
 						this.GetEventList(page, perPage, appId, callback); 
@@ -185,7 +185,7 @@ namespace Cyvanix.AppSteroid.Services
 				ListMeta meta = null;
 				
 				WebClientRequest request = new WebClientRequest ();
-				request.Headers.Add (FAS.ReqestHeaderFieldAccept, FAS.HeaderAcceptMediaType);
+				request.Headers.Add (FAS.RequestHeaderFieldAccept, FAS.HeaderAcceptMediaType);
 				request.Headers.Add (FAS.HeaderSessionToken, this.client.AccessToken.Token);
 				request.Headers.Add (FAS.HeaderApplicationId, FASConfig.Instance.appId);
 				request.Headers.Add (FAS.HeaderSDKVersion, FAS.PlatformAndroid + "/" + FAS.Version);
