@@ -295,7 +295,7 @@ namespace Cyvanix.Dornetro
             get
             {
                 var axis = new Vector3(Value.Real.x, Value.Real.y, Value.Real.z);
-                if (Helepr.LengthSquared(axis) > 0)
+                if (Helper.LengthSquared(axis) > 0)
                 {
                     axis.Normalize();
                 }
@@ -311,7 +311,7 @@ namespace Cyvanix.Dornetro
                 // The vector's length is the angle. A zero vector is left unnormalised and gives
                 // angle 0. Position is read before Value is replaced, so the translation survives
                 // the change.
-                var angle = Helepr.Length(value);
+                var angle = Helper.Length(value);
                 if (angle > 0)
                 {
                     value.Normalize();

@@ -12,7 +12,7 @@ namespace Cyvanix.Dornetro
     /// Math in the row-vector layout of the documents (translation in m30..m32), list and text
     /// helpers, and the XML attribute helpers of the registry and settings files.
     /// </summary>
-    public static class Helper
+    public static partial class Helper
     {
         #region Math
 

@@ -176,7 +176,7 @@ namespace Cyvanix.Dornetro
 
             CameraGoalPosition = Stroke.Position1;
             // Zero when the stroke is a single point.
-            CameraSpeed = Helepr.Length(tangent1 - Stroke.Position1) / Duration;
+            CameraSpeed = Helper.Length(tangent1 - Stroke.Position1) / Duration;
 
             // Head 5/15, shoulder center 3/15, spine 3/15 (0, 13, 14), each ankle and wrist 1/15.
             switch (Random.Next(15))
@@ -252,7 +252,7 @@ namespace Cyvanix.Dornetro
             Helper.Subtract(ref CameraGoalPosition, ref position, out check);
 
             // Skips normalizing a zero vector when already at the goal.
-            if (Helepr.LengthSquared(check) > 0)
+            if (Helper.LengthSquared(check) > 0)
             {
                 check.Normalize();
                 position += check * CameraSpeed;
@@ -281,7 +281,7 @@ namespace Cyvanix.Dornetro
             var check = new Vector3();
             Helper.Subtract(ref TargetGoalPosition, ref position, out check);
 
-            if (Helepr.LengthSquared(check) > 0)
+            if (Helper.LengthSquared(check) > 0)
             {
                 check.Normalize();
                 position += check * CameraTargetSpeed;

@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace Cyvanix.Dornetro
 {
-	public static class Helepr
+	public static partial class Helper
 	{
 		/// <summary>
 		/// Length of Vector
