@@ -5,7 +5,7 @@ using System.Xml;
 
 namespace Cyvanix.Dornetro
 {
-    public static class DocumentRegistryHelper1
+    public static class DocumentRegistryHelper
     {
         public static void Save(this DocumentRegistry links, string fileName)
         {
