@@ -385,7 +385,7 @@ namespace Cyvanix.Dornetro
         public static implicit operator RefVector4(Vector4 value) { return new RefVector4 { Value = value }; }
     }
 
-    public class RefQuatenion
+    public class RefQuaternion
     {
         public Quaternion Value;
 
@@ -398,8 +398,8 @@ namespace Cyvanix.Dornetro
         [XmlIgnore]
         public float W { get { return Value.w; } set { Value.w = value; } }
 
-        public static implicit operator Quaternion(RefQuatenion value) { return value.Value; }
-        public static implicit operator RefQuatenion(Quaternion value) { return new RefQuatenion { Value = value }; }
+        public static implicit operator Quaternion(RefQuaternion value) { return value.Value; }
+        public static implicit operator RefQuaternion(Quaternion value) { return new RefQuaternion { Value = value }; }
     }
 
     /// <summary>
