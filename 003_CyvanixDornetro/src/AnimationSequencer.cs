@@ -25,9 +25,9 @@ namespace Cyvanix.Dornetro
         public AnimationSequence SourceSequence { get; protected set; }
 
         /// <summary>
-        /// Sets the animation sequnece.
+        /// Sets the animation sequence.
         /// </summary>
-        public void SetAnimationSequnece(AnimationSequence sequence, AnimationPlayer player)
+        public void SetAnimationSequence(AnimationSequence sequence, AnimationPlayer player)
         {
             // Compile must run first, because UpdateTransform reads the Offset and Duration it
             // sets. Notes whose Animation is still null are sampled at the rest pose.

@@ -203,7 +203,7 @@ namespace Cyvanix.Tests
 
             // As DornetroDocument.SetSequence and DornetroModel.SetSequence join it.
             AnimationSequencer.ResolveAnimations(document, sequence);
-            player.Sequencer.SetAnimationSequnece(sequence, player);
+            player.Sequencer.SetAnimationSequence(sequence, player);
             player.Sequencer.Enabled = true;
 
             Assert.Equal(3.5f, sequence.Duration);

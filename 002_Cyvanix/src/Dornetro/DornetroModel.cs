@@ -1036,7 +1036,7 @@ namespace Cyvanix.Dornetro
         }
         public void SetSequence(AnimationSequence sequence)
         {
-            Player.Sequencer.SetAnimationSequnece(sequence, Player);
+            Player.Sequencer.SetAnimationSequence(sequence, Player);
             // Turning the sequencer on disables the wrap-around loop in UpdateInternal.
             Player.Sequencer.Enabled = true;
             Player.AnimationSampler.Animation = null;
