@@ -22,7 +22,7 @@ namespace Cyvanix.Dornetro
     /// </summary>
     public class DocumentWriter : IDisposable
     {
-        public bool UserBinaryBuffer { get; set; }
+        public bool UseBinaryBuffer { get; set; }
         public bool UseXmlDeclaration { get; set; }
         public bool UseLayoutsCollection { get; set; }
 
@@ -34,7 +34,7 @@ namespace Cyvanix.Dornetro
         /// </summary>
         public MemoryStream Write(Stream xml, Document document)
         {
-            var output = UserBinaryBuffer ? new MemoryStream() : null;
+            var output = UseBinaryBuffer ? new MemoryStream() : null;
             binary = output == null ? null : new BinaryWriter(output);
             var xmlDocument = new XmlDocument();
             WriteObject(xmlDocument.AppendChild("Document"), document);

@@ -100,7 +100,7 @@ namespace Cyvanix.Dornetro
             var xmlStream = new MemoryStream();
             using (var writer = new DocumentWriter
             {
-                UserBinaryBuffer = useBinaryBuffer,
+                UseBinaryBuffer = useBinaryBuffer,
                 UseXmlDeclaration = useXmlDeclaration,
                 UseLayoutsCollection = useLayoutsCollection
             })
@@ -128,7 +128,7 @@ namespace Cyvanix.Dornetro
         {
             using (var writer = new DocumentWriter
             {
-                UserBinaryBuffer = useBinaryBuffer,
+                UseBinaryBuffer = useBinaryBuffer,
                 UseXmlDeclaration = useXmlDeclaration,
                 UseLayoutsCollection = useLayoutsCollection
             })

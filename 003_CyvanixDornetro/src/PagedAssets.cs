@@ -86,7 +86,7 @@ namespace Cyvanix.Dornetro
             using (var writer = new DocumentWriter
             {
                 UseLayoutsCollection = true,
-                UserBinaryBuffer = true,
+                UseBinaryBuffer = true,
                 UseXmlDeclaration = true
             })
             {
