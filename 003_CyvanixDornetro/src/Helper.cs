@@ -67,7 +67,7 @@ namespace Cyvanix.Dornetro
         /// <summary>
         /// 1/√(x²+y²+z²), the factor that normalises the vector; NaN for the zero vector.
         /// </summary>
-        public static float ReciprocalLengthSquared(float x, float y, float z)
+        public static float ReciprocalLength(float x, float y, float z)
         {
             var lengthSquared = x * x + y * y + z * z;
             return lengthSquared > 0 ? 1f / (float)Math.Sqrt(lengthSquared) : float.NaN;

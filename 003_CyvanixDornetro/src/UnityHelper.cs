@@ -49,9 +49,7 @@ namespace Cyvanix.Dornetro
             var x2 = x0 - cameraTarget.x;
             var y2 = y0 - cameraTarget.y;
             var z2 = z0 - cameraTarget.z;
-            // The name says reciprocal of the squared length; the NaN check catches the
-            // zero-vector case only if that helper returns NaN for it.
-            var num = Helper.ReciprocalLengthSquared(x2, y2, z2);
+            var num = Helper.ReciprocalLength(x2, y2, z2);
 
             if (float.IsNaN(num))
             {
@@ -69,7 +67,7 @@ namespace Cyvanix.Dornetro
             var x1 = cameraUpVector.x;
             var y1 = cameraUpVector.y;
             var z1 = cameraUpVector.z;
-            var num2 = Helper.ReciprocalLengthSquared(x1, y1, z1);
+            var num2 = Helper.ReciprocalLength(x1, y1, z1);
 
             if (float.IsNaN(num2))
             {
@@ -88,7 +86,7 @@ namespace Cyvanix.Dornetro
             var x = y1*z2 - z1*y2;
             var y = z1*x2 - x1*z2;
             var z = x1*y2 - y1*x2;
-            var num3 = Helper.ReciprocalLengthSquared(x, y, z);
+            var num3 = Helper.ReciprocalLength(x, y, z);
 
             if (float.IsNaN(num3))
             {
@@ -108,7 +106,7 @@ namespace Cyvanix.Dornetro
             x1 = y2*z - z2*y;
             y1 = z2*x - x2*z;
             z1 = x2*y - y2*x;
-            num2 = Helper.ReciprocalLengthSquared(x1, y1, z1);
+            num2 = Helper.ReciprocalLength(x1, y1, z1);
 
             x1 *= num2;
             y1 *= num2;
