@@ -51,7 +51,7 @@ namespace Cyvanix.Dornetro
         /// <summary>
         /// Mirrors the document's models, cameras and animations in place.
         /// </summary>
-        public static void ConvertsCoordinate(Document document)
+        public static void ConvertCoordinate(Document document)
         {
             document.Models.ForEach(model =>
             {

@@ -125,7 +125,7 @@ namespace Cyvanix.Dornetro
                 }
                 if (CoordinateHelper.Use)
                 {
-                    CoordinateHelper.ConvertsCoordinate(document);
+                    CoordinateHelper.ConvertCoordinate(document);
                 }
 
                 if (log != null && log.Length > 0)
@@ -528,7 +528,7 @@ namespace Cyvanix.Dornetro
                             }
                             if (CoordinateHelper.Use)
                             {
-                                CoordinateHelper.ConvertsCoordinate(result);
+                                CoordinateHelper.ConvertCoordinate(result);
                             }
 
                             this.UpdateInfo(result, root, fileName, false);
