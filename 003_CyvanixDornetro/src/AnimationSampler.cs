@@ -46,21 +46,21 @@ namespace Cyvanix.Dornetro
 
                 var maxIndex = timeline.Items.Count - 1;
                 var index = timeline[time];
-                var tf = timeline.Items[(index - 1).Clamp(0, maxIndex)];
-                var ti = timeline.Items[index.Clamp(0, maxIndex)];
+                var previousKey = timeline.Items[(index - 1).Clamp(0, maxIndex)];
+                var nextKey = timeline.Items[index.Clamp(0, maxIndex)];
 
-                var rotation = ti.Spatial.Value.Real;
-                var position = ti.Spatial.Position;
-                var timeSpan = ti.Time - tf.Time;
-                if (tf != ti && timeSpan > 0)
+                var rotation = nextKey.Spatial.Value.Real;
+                var position = nextKey.Spatial.Position;
+                var timeSpan = nextKey.Time - previousKey.Time;
+                if (previousKey != nextKey && timeSpan > 0)
                 {
-                    var amount = (time - tf.Time) / timeSpan;
-                    var curve = ti.CurveQuad ?? CurveQuad.Default;
-                    var from = tf.Spatial.Position;
+                    var amount = (time - previousKey.Time) / timeSpan;
+                    var curve = nextKey.CurveQuad ?? CurveQuad.Default;
+                    var from = previousKey.Spatial.Position;
                     position.x = Mathf.Lerp(from.x, position.x, curve.XTranslation.Sample(amount));
                     position.y = Mathf.Lerp(from.y, position.y, curve.YTranslation.Sample(amount));
                     position.z = Mathf.Lerp(from.z, position.z, curve.ZTranslation.Sample(amount));
-                    rotation = Quaternion.Slerp(tf.Spatial.Value.Real, rotation, curve.Rotation.Sample(amount));
+                    rotation = Quaternion.Slerp(previousKey.Spatial.Value.Real, rotation, curve.Rotation.Sample(amount));
                 }
 
                 // The rest pose as Model.ResetBones sets it.

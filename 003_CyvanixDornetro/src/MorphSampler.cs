@@ -40,23 +40,23 @@ namespace Cyvanix.Dornetro
                     if (maxIndex >= 0)
                     {
                         var index = timeline[time];
-                        var tf = timeline.Items[(index - 1).Clamp(0, maxIndex)];
-                        var ti = timeline.Items[(index).Clamp(0, maxIndex)];
+                        var previousKey = timeline.Items[(index - 1).Clamp(0, maxIndex)];
+                        var nextKey = timeline.Items[(index).Clamp(0, maxIndex)];
 
-                        float f3;
+                        float weight;
                         // Before the first key or after the last, the end key's weight is held.
-                        if (tf == ti)
-                            f3 = ti.Weight;
+                        if (previousKey == nextKey)
+                            weight = nextKey.Weight;
                         else
                         {
                             // This has no zero-span guard: two distinct keys at the same time
                             // would give NaN or infinity.
-                            var timeOffset = (time - tf.Time) / (ti.Time - tf.Time);
+                            var timeOffset = (time - previousKey.Time) / (nextKey.Time - previousKey.Time);
 
-                            f3 = tf.Weight.Lerp(ti.Weight, timeOffset);
+                            weight = previousKey.Weight.Lerp(nextKey.Weight, timeOffset);
                         }
 
-                        morph.Weight = f3;
+                        morph.Weight = weight;
                     }
                 }
             }

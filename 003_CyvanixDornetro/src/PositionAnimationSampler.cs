@@ -65,28 +65,28 @@ namespace Cyvanix.Dornetro
                 return Vector3Helper.Zero;
 
             var index = timeline[time];
-            var tf = timeline.Items[(index - 1).Clamp(0, maxIndex)];
-            var ti = timeline.Items[index.Clamp(0, maxIndex)];
+            var previousKey = timeline.Items[(index - 1).Clamp(0, maxIndex)];
+            var nextKey = timeline.Items[index.Clamp(0, maxIndex)];
 
-            var f3 = Vector3.zero;
+            var position = Vector3.zero;
 
             // At or beyond either end both clamped indices reach the same key, so that key is
             // held.
-            if (tf == ti)
-                f3 = (Vector3)ti.Position;
+            if (previousKey == nextKey)
+                position = (Vector3)nextKey.Position;
             else
             {
-                var tff = timeline.Items[(index - 2).Clamp(0, maxIndex)];
-                var tt = timeline.Items[(index + 1).Clamp(0, maxIndex)];
+                var keyBeforePrevious = timeline.Items[(index - 2).Clamp(0, maxIndex)];
+                var keyAfterNext = timeline.Items[(index + 1).Clamp(0, maxIndex)];
 
-                var timeSpan = ti.Time - tf.Time;
+                var timeSpan = nextKey.Time - previousKey.Time;
                 // Guards a zero time span between two distinct keys.
-                var timeOffset = timeSpan == 0 ? 0 : (time - tf.Time) / timeSpan;
+                var timeOffset = timeSpan == 0 ? 0 : (time - previousKey.Time) / timeSpan;
 
-                Helper.CatmullRom(ref tff.Position.Value, ref tf.Position.Value, ref ti.Position.Value, ref tt.Position.Value, timeOffset, out f3);
+                Helper.CatmullRom(ref keyBeforePrevious.Position.Value, ref previousKey.Position.Value, ref nextKey.Position.Value, ref keyAfterNext.Position.Value, timeOffset, out position);
             }
 
-            return f3;
+            return position;
         }
 
         public IPositionAnimationBuilder Builder { get; set; }
