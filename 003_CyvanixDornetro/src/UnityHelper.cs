@@ -49,9 +49,9 @@ namespace Cyvanix.Dornetro
             var x2 = x0 - cameraTarget.x;
             var y2 = y0 - cameraTarget.y;
             var z2 = z0 - cameraTarget.z;
-            var num = Helper.ReciprocalLength(x2, y2, z2);
+            var backwardScale = Helper.ReciprocalLength(x2, y2, z2);
 
-            if (float.IsNaN(num))
+            if (float.IsNaN(backwardScale))
             {
                 x2 = 0;
                 y2 = 0;
@@ -59,17 +59,17 @@ namespace Cyvanix.Dornetro
             }
             else
             {
-                x2 *= num;
-                y2 *= num;
-                z2 *= num;
+                x2 *= backwardScale;
+                y2 *= backwardScale;
+                z2 *= backwardScale;
             }
 
             var x1 = cameraUpVector.x;
             var y1 = cameraUpVector.y;
             var z1 = cameraUpVector.z;
-            var num2 = Helper.ReciprocalLength(x1, y1, z1);
+            var upScale = Helper.ReciprocalLength(x1, y1, z1);
 
-            if (float.IsNaN(num2))
+            if (float.IsNaN(upScale))
             {
                 x1 = 0;
                 y1 = 1;
@@ -77,18 +77,18 @@ namespace Cyvanix.Dornetro
             }
             else
             {
-                x1 *= num2;
-                y1 *= num2;
-                z1 *= num2;
+                x1 *= upScale;
+                y1 *= upScale;
+                z1 *= upScale;
             }
 
             // x, y, z is the right axis, up crossed with the backward direction.
             var x = y1*z2 - z1*y2;
             var y = z1*x2 - x1*z2;
             var z = x1*y2 - y1*x2;
-            var num3 = Helper.ReciprocalLength(x, y, z);
+            var rightScale = Helper.ReciprocalLength(x, y, z);
 
-            if (float.IsNaN(num3))
+            if (float.IsNaN(rightScale))
             {
                 x = 1;
                 y = 0;
@@ -96,9 +96,9 @@ namespace Cyvanix.Dornetro
             }
             else
             {
-                x *= num3;
-                y *= num3;
-                z *= num3;
+                x *= rightScale;
+                y *= rightScale;
+                z *= rightScale;
             }
 
             // Up is recomputed as backward crossed with right so the three axes are mutually
@@ -106,11 +106,11 @@ namespace Cyvanix.Dornetro
             x1 = y2*z - z2*y;
             y1 = z2*x - x2*z;
             z1 = x2*y - y2*x;
-            num2 = Helper.ReciprocalLength(x1, y1, z1);
+            upScale = Helper.ReciprocalLength(x1, y1, z1);
 
-            x1 *= num2;
-            y1 *= num2;
-            z1 *= num2;
+            x1 *= upScale;
+            y1 *= upScale;
+            z1 *= upScale;
 
             // The last row is minus the dot product of the eye with each axis, moving the eye to
             // the origin; for eye (0,0,5) looking at the origin this row is (0,0,-5,1).
@@ -156,15 +156,15 @@ namespace Cyvanix.Dornetro
             var m21 = matrix.m21;
             var m22 = matrix.m22;
 
-            var num1 = 1 + m00;
-            var num2 = 1 - m00;
-            var num3 = m11 + m22;
-            var num4 = m11 - m22;
+            var onePlusM00 = 1 + m00;
+            var oneMinusM00 = 1 - m00;
+            var m11PlusM22 = m11 + m22;
+            var m11MinusM22 = m11 - m22;
 
-            result.w = Mathf.Sqrt(Mathf.Max(0f, num1 + num3))*0.5f;
-            result.x = Mathf.Sqrt(Mathf.Max(0f, num1 - num3))*0.5f*Math.Sign(m12 - m21);
-            result.y = Mathf.Sqrt(Mathf.Max(0f, num2 + num4))*0.5f*Math.Sign(m20 - m02);
-            result.z = Mathf.Sqrt(Mathf.Max(0f, num2 - num4))*0.5f*Math.Sign(m01 - m10);
+            result.w = Mathf.Sqrt(Mathf.Max(0f, onePlusM00 + m11PlusM22))*0.5f;
+            result.x = Mathf.Sqrt(Mathf.Max(0f, onePlusM00 - m11PlusM22))*0.5f*Math.Sign(m12 - m21);
+            result.y = Mathf.Sqrt(Mathf.Max(0f, oneMinusM00 + m11MinusM22))*0.5f*Math.Sign(m20 - m02);
+            result.z = Mathf.Sqrt(Mathf.Max(0f, oneMinusM00 - m11MinusM22))*0.5f*Math.Sign(m01 - m10);
         }
     }
 }
