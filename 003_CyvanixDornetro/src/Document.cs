@@ -202,16 +202,16 @@ namespace Cyvanix.Dornetro
         {
             // Takes the first avatar of each source, then that avatar's first aspect, and keeps
             // only non-null Settings lists; a source whose Avatars or Aspects is null throws here.
-            var lis = sourceDocuments.SelectMany(c => c.Avatars.Take(1).Where(i => i != null), (c, d) => new { c, d })
-                .SelectMany(a => a.d.Aspects.Take(1).Where(i => i != null), (a, e) => new { a, e })
-                .Where(a => a.e.Settings != null)
-                .Select(a => a.e.Settings);
+            var sourceSettings = sourceDocuments.SelectMany(source => source.Avatars.Take(1).Where(i => i != null), (source, avatar) => new { source, avatar })
+                .SelectMany(sourceAvatar => sourceAvatar.avatar.Aspects.Take(1).Where(i => i != null), (sourceAvatar, aspect) => new { sourceAvatar, aspect })
+                .Where(i => i.aspect.Settings != null)
+                .Select(i => i.aspect.Settings);
 
-            var li = lis.ToList();
+            var settingLists = sourceSettings.ToList();
             var list = new List<Avatar>();
             // All collected settings are flattened into one aspect of a single new avatar, which
             // replaces any avatars this document had.
-            list.Add(new Avatar() { Aspects = new List<AvatarAspect>() { new AvatarAspect() { Settings = li.SelectMany(i => i).ToList() } } });
+            list.Add(new Avatar() { Aspects = new List<AvatarAspect>() { new AvatarAspect() { Settings = settingLists.SelectMany(i => i).ToList() } } });
             Avatars = list;
             // Settings are applied from each source's own avatars, not from the merged list, so
             // every source is passed as the context for its own settings.
