@@ -46,8 +46,8 @@ namespace Cyvanix.Dornetro
             // Source is expected as "r,g,b", for example "0.2,0.4,1". Fewer than three parts
             // throws IndexOutOfRangeException, text that is not a number throws FormatException,
             // and parts after the third are ignored.
-            var temp = Source.Split(',');
-            var color = new Vector3(float.Parse(temp[0], CultureInfo.InvariantCulture), float.Parse(temp[1], CultureInfo.InvariantCulture), float.Parse(temp[2], CultureInfo.InvariantCulture));
+            var parts = Source.Split(',');
+            var color = new Vector3(float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture), float.Parse(parts[2], CultureInfo.InvariantCulture));
             foreach (var model in document.Models)
             {
                 var meshes = model.Meshes;
@@ -97,8 +97,8 @@ namespace Cyvanix.Dornetro
         /// <param name="document">The document.</param>
         public void SetMaterialAmbientColor(Document document, string startsWith)
         {
-            var temp = Source.Split(',');
-            var color = new Vector3(float.Parse(temp[0], CultureInfo.InvariantCulture), float.Parse(temp[1], CultureInfo.InvariantCulture), float.Parse(temp[2], CultureInfo.InvariantCulture));
+            var parts = Source.Split(',');
+            var color = new Vector3(float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture), float.Parse(parts[2], CultureInfo.InvariantCulture));
             foreach (var model in document.Models)
             {
                 var meshes = model.Meshes;
@@ -125,8 +125,8 @@ namespace Cyvanix.Dornetro
         /// <param name="document">The document.</param>
         public void SetMaterialSpecularColor(Document document, string startsWith)
         {
-            var temp = Source.Split(',');
-            var color = new Vector3(float.Parse(temp[0], CultureInfo.InvariantCulture), float.Parse(temp[1], CultureInfo.InvariantCulture), float.Parse(temp[2], CultureInfo.InvariantCulture));
+            var parts = Source.Split(',');
+            var color = new Vector3(float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture), float.Parse(parts[2], CultureInfo.InvariantCulture));
             foreach (var model in document.Models)
             {
                 var meshes = model.Meshes;

@@ -533,7 +533,7 @@ namespace Cyvanix.Dornetro
 		/// </summary>
 		public void LimitBonesMovement(float boneSpeedLimitPerFrame, float boneAngleChangeLimitPerFrame)
 		{
-			DualQuaternion temp;
+			DualQuaternion change;
 			Matrix4x4 matrix;
 			Vector3 axis;
 			float angle;
@@ -545,11 +545,11 @@ namespace Cyvanix.Dornetro
 			{
 				// Finds this frame's change as the previous transform's inverse times the current
 				// one, then clamps that change.
-				DualQuaternion.Invert(ref bone.PreviousTransform.Value, out temp);
-				DualQuaternion.Multiply(ref temp, ref bone.Transform.Value, out temp);
-				Helper.CreateMatrixFromDualQuaternion(ref temp, out matrix);
+				DualQuaternion.Invert(ref bone.PreviousTransform.Value, out change);
+				DualQuaternion.Multiply(ref change, ref bone.Transform.Value, out change);
+				Helper.CreateMatrixFromDualQuaternion(ref change, out matrix);
 
-				Helper.GetAxisAngle(ref temp.Real, out axis, out angle);
+				Helper.GetAxisAngle(ref change.Real, out axis, out angle);
 				angle = Helper.Clamp(angle, -boneAngleChangeLimitPerFrame, boneAngleChangeLimitPerFrame);
 				// The rotation is rebuilt only when the clamp hit a limit; otherwise the original
 				// rotation is kept unchanged.
@@ -559,7 +559,7 @@ namespace Cyvanix.Dornetro
 				}
 				else
 				{
-					rotation = temp.Real;
+					rotation = change.Real;
 				}
 
 				translation = Helper.Translation(matrix);
@@ -575,10 +575,10 @@ namespace Cyvanix.Dornetro
 					translation *= translationLength;
 				}
 
-				temp = DualQuaternion.CreateFromRotationPosition(rotation, translation);
+				change = DualQuaternion.CreateFromRotationPosition(rotation, translation);
 				// The limited change is applied on top of the previous transform, and the world
 				// transform is marked for recompute.
-				DualQuaternion.Multiply(ref bone.PreviousTransform.Value, ref temp, out bone.Transform.Value);
+				DualQuaternion.Multiply(ref bone.PreviousTransform.Value, ref change, out bone.Transform.Value);
 				bone.ValidWorldTransform = false;
 			}
 
