@@ -141,25 +141,25 @@ namespace Cyvanix.Dornetro
             // Height is dropped, so only ground-plane movement carries over.
             ApplyPoseWithoutNoteTransform(player, previous.Duration + previous.Offset, previous);
             player.Model.UpdateBones();
-            var a = spineBone.WorldTransform.Value;
+            var previousEnd = spineBone.WorldTransform.Value;
 
             ApplyPoseWithoutNoteTransform(player, current.Offset, current);
             player.Model.UpdateBones();
-            var b = spineBone.WorldTransform.Value;
+            var currentStart = spineBone.WorldTransform.Value;
 
-            var vb = Helper.Translation(a.AsMatrix);
-            var vi = Helper.Translation(b.AsMatrix);
-            vb.y = 0;
-            vi.y = 0;
+            var previousPosition = Helper.Translation(previousEnd.AsMatrix);
+            var currentPosition = Helper.Translation(currentStart.AsMatrix);
+            previousPosition.y = 0;
+            currentPosition.y = 0;
 
-            a = DualQuaternion.CreateFromRotationPosition(CreateRotationFromAngleIndex(0), vb);
-            b = DualQuaternion.CreateFromRotationPosition(CreateRotationFromAngleIndex(0), vi);
+            previousEnd = DualQuaternion.CreateFromRotationPosition(CreateRotationFromAngleIndex(0), previousPosition);
+            currentStart = DualQuaternion.CreateFromRotationPosition(CreateRotationFromAngleIndex(0), currentPosition);
 
-            // Both ends use the index-0 rotation, so inverse(b)·a reduces to the spine's
-            // positional offset between the two samples.
+            // Both ends use the index-0 rotation, so inverse(currentStart)·previousEnd reduces to
+            // the spine's positional offset between the two samples.
             DualQuaternion inverted, result;
-            DualQuaternion.Invert(ref b, out inverted);
-            DualQuaternion.Multiply(ref inverted, ref a, out result);
+            DualQuaternion.Invert(ref currentStart, out inverted);
+            DualQuaternion.Multiply(ref inverted, ref previousEnd, out result);
 
             // The previous note's position is carried over, but not its rotation. This note's
             // facing from AngleIndex comes next, followed by the spine offset.
