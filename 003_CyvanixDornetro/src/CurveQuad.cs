@@ -57,10 +57,10 @@ namespace Cyvanix.Dornetro
 
             var coefficient_b2 = Y0 * Division * DivisionRange;
             var coefficient_c2 = Y1 * Division * DivisionRange;
-            var t3 = t * t;
+            var tSquared = t * t;
 
             // The eased value is y(t) at the parameter found for x.
-            return (1 + coefficient_b2 - coefficient_c2) * t3 * t + (coefficient_c2 - (coefficient_b2 + coefficient_b2)) * t3 + coefficient_b2 * t;
+            return (1 + coefficient_b2 - coefficient_c2) * tSquared * t + (coefficient_c2 - (coefficient_b2 + coefficient_b2)) * tSquared + coefficient_b2 * t;
         }
     }
 
