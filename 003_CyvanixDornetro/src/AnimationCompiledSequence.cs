@@ -109,7 +109,7 @@ namespace Cyvanix.Dornetro
             // Adding 16 and masking with 15 wraps negative values into 0..15. (1,0,0) gives 90/22.5
             // + 16 = 20, so index 4; (-1,0,0) gives 12.
             var angle = (float)Math.Atan2(translation.x, -translation.z);
-            return (int)((Helper.ToDegrees(angle) / 22.5f) + 16) & 15;
+            return (int)(Helper.ToDegrees(angle) / 22.5f + 16) & 15;
         }
 
         /// <summary>
@@ -121,7 +121,7 @@ namespace Cyvanix.Dornetro
         {
             // '+' binds tighter than '>>', so this is ((index + 1) >> 1) * -45 degrees about up.
             // Index 0 gives 0°, 1 and 2 give -45°, and 3 and 4 give -90°.
-            return QuaternionHelper.CreateFromAxisAngle(Vector3Helper.Up, Helper.ToRadians(((angleIndex + 1 >> 1) * -45)));
+            return QuaternionHelper.CreateFromAxisAngle(Vector3Helper.Up, Helper.ToRadians((angleIndex + 1 >> 1) * -45));
         }
 
         private static void UpdateTransform(AnimationPlayer player, AnimationNote previous, AnimationNote current)

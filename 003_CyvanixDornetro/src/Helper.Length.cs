@@ -33,7 +33,7 @@ namespace Cyvanix.Dornetro
 		{
 			// Sum of the four squared components, computed directly from the fields; a unit
 			// rotation gives 1, so this can be compared with 1 without taking a square root.
-			return ((((a.x * a.x) + (a.y * a.y)) + (a.z * a.z)) + (a.w * a.w));
+			return a.x * a.x + a.y * a.y + a.z * a.z + a.w * a.w;
 		}
 	}
 }

@@ -41,7 +41,7 @@ namespace Cyvanix.Dornetro
                     {
                         var index = timeline[time];
                         var previousKey = timeline.Items[(index - 1).Clamp(0, maxIndex)];
-                        var nextKey = timeline.Items[(index).Clamp(0, maxIndex)];
+                        var nextKey = timeline.Items[index.Clamp(0, maxIndex)];
 
                         float weight;
                         // Before the first key or after the last, the end key's weight is held.

@@ -17,7 +17,7 @@ namespace Cyvanix.Dornetro
 
             for (int i = 0; i < model.Bones.Count; i++)
             {
-                Transforms[i] = (DualQuaternion) model.Bones[i].Transform;
+                Transforms[i] = model.Bones[i].Transform;
             }
         }
 

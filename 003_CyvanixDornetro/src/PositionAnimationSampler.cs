@@ -73,7 +73,7 @@ namespace Cyvanix.Dornetro
             // At or beyond either end both clamped indices reach the same key, so that key is
             // held.
             if (previousKey == nextKey)
-                position = (Vector3)nextKey.Position;
+                position = nextKey.Position;
             else
             {
                 var keyBeforePrevious = timeline.Items[(index - 2).Clamp(0, maxIndex)];
