@@ -28,9 +28,7 @@ namespace Cyvanix.Dornetro
 
             if (Items.HasInRange(index))
             {
-                var temp = Items[index];
-
-                if (Math.Abs(temp.Time - time) < 0.00001f)
+                if (Math.Abs(Items[index].Time - time) < 0.00001f)
                 {
                     Items[index] = value;
                     return;
