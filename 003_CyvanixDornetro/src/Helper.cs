@@ -35,12 +35,12 @@ namespace Cyvanix.Dornetro
 
         public static float ToDegrees(float radians)
         {
-            return radians * (180f / (float)Math.PI);
+            return radians * (180f / Mathf.PI);
         }
 
         public static float ToRadians(float degrees)
         {
-            return degrees * ((float)Math.PI / 180f);
+            return degrees * Mathf.Deg2Rad;
         }
 
         public static void Swap<T>(ref T a, ref T b)
