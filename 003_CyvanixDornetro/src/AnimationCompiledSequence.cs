@@ -5,9 +5,9 @@ using System.Collections.Generic;
 namespace Cyvanix.Dornetro
 {
     /// <summary>
-    /// An compiled animations's sequence optimized for play.
+    /// A compiled animation sequence optimized for play.
     /// </summary>
-    /// <remarks>This class don't know the meshes or any instance scene object.</remarks>
+    /// <remarks>This class doesn't know the meshes or any instance scene object.</remarks>
     public class AnimationCompiledSequence
     {
         /// <summary>

@@ -175,7 +175,7 @@ namespace Cyvanix.Dornetro
         }
 
         /// <summary>
-        /// Referneces the material.
+        /// References the material.
         /// </summary>
         /// <param name="document">The document.</param>
         public void ReferenceMaterial(Document document, Document sourceDocument)

@@ -74,7 +74,7 @@ namespace Cyvanix.Dornetro
     }
 
     /// <summary>
-    /// Quried for folder search.
+    /// Query for folder search.
     /// </summary>
     public class FolderQuery
     {

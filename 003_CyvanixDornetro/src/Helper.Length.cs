@@ -7,7 +7,7 @@ namespace Cyvanix.Dornetro
 		/// <summary>
 		/// Length of Vector
 		/// </summary>
-		/// <param name="a">Vecotr</param>
+		/// <param name="a">Vector</param>
 		/// <returns>Length of given Vector</returns>
 		public static float Length(this Vector3 a)
 		{
@@ -25,7 +25,7 @@ namespace Cyvanix.Dornetro
 		}
 
 		/// <summary>
-		/// Squared length of givem Quaternion
+		/// Squared length of given Quaternion
 		/// </summary>
 		/// <param name="a">Quaternion</param>
 		/// <returns>Squared length of Quaternion</returns>
