@@ -5,9 +5,9 @@ using System.Collections.Generic;
 namespace Cyvanix.Dornetro
 {
     /// <summary>
-    /// An compiled animations's sequence optimized for play.
+    /// A compiled animation sequence optimized for play.
     /// </summary>
-    /// <remarks>This class don't know the meshes or any instance scene object.</remarks>
+    /// <remarks>This class doesn't know the meshes or any instance scene object.</remarks>
     public class AnimationCompiledSequence
     {
         /// <summary>
@@ -109,7 +109,7 @@ namespace Cyvanix.Dornetro
             // Adding 16 and masking with 15 wraps negative values into 0..15. (1,0,0) gives 90/22.5
             // + 16 = 20, so index 4; (-1,0,0) gives 12.
             var angle = (float)Math.Atan2(translation.x, -translation.z);
-            return (int)((Helper.ToDegrees(angle) / 22.5f) + 16) & 15;
+            return (int)(Helper.ToDegrees(angle) / 22.5f + 16) & 15;
         }
 
         /// <summary>
@@ -121,7 +121,7 @@ namespace Cyvanix.Dornetro
         {
             // '+' binds tighter than '>>', so this is ((index + 1) >> 1) * -45 degrees about up.
             // Index 0 gives 0°, 1 and 2 give -45°, and 3 and 4 give -90°.
-            return QuaternionHelper.CreateFromAxisAngle(Vector3Helper.Up, Helper.ToRadians(((angleIndex + 1 >> 1) * -45)));
+            return QuaternionHelper.CreateFromAxisAngle(Vector3Helper.Up, Helper.ToRadians((angleIndex + 1 >> 1) * -45));
         }
 
         private static void UpdateTransform(AnimationPlayer player, AnimationNote previous, AnimationNote current)
@@ -141,25 +141,25 @@ namespace Cyvanix.Dornetro
             // Height is dropped, so only ground-plane movement carries over.
             ApplyPoseWithoutNoteTransform(player, previous.Duration + previous.Offset, previous);
             player.Model.UpdateBones();
-            var a = spineBone.WorldTransform.Value;
+            var previousEnd = spineBone.WorldTransform.Value;
 
             ApplyPoseWithoutNoteTransform(player, current.Offset, current);
             player.Model.UpdateBones();
-            var b = spineBone.WorldTransform.Value;
+            var currentStart = spineBone.WorldTransform.Value;
 
-            var vb = Helper.Translation(a.AsMatrix);
-            var vi = Helper.Translation(b.AsMatrix);
-            vb.y = 0;
-            vi.y = 0;
+            var previousPosition = Helper.Translation(previousEnd.AsMatrix);
+            var currentPosition = Helper.Translation(currentStart.AsMatrix);
+            previousPosition.y = 0;
+            currentPosition.y = 0;
 
-            a = DualQuaternion.CreateFromRotationPosition(CreateRotationFromAngleIndex(0), vb);
-            b = DualQuaternion.CreateFromRotationPosition(CreateRotationFromAngleIndex(0), vi);
+            previousEnd = DualQuaternion.CreateFromRotationPosition(CreateRotationFromAngleIndex(0), previousPosition);
+            currentStart = DualQuaternion.CreateFromRotationPosition(CreateRotationFromAngleIndex(0), currentPosition);
 
-            // Both ends use the index-0 rotation, so inverse(b)·a reduces to the spine's
-            // positional offset between the two samples.
+            // Both ends use the index-0 rotation, so inverse(currentStart)·previousEnd reduces to
+            // the spine's positional offset between the two samples.
             DualQuaternion inverted, result;
-            DualQuaternion.Invert(ref b, out inverted);
-            DualQuaternion.Multiply(ref inverted, ref a, out result);
+            DualQuaternion.Invert(ref currentStart, out inverted);
+            DualQuaternion.Multiply(ref inverted, ref previousEnd, out result);
 
             // The previous note's position is carried over, but not its rotation. This note's
             // facing from AngleIndex comes next, followed by the spine offset.

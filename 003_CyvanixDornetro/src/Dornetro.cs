@@ -74,7 +74,7 @@ namespace Cyvanix.Dornetro
     }
 
     /// <summary>
-    /// Quried for folder search.
+    /// Query for folder search.
     /// </summary>
     public class FolderQuery
     {
@@ -295,7 +295,7 @@ namespace Cyvanix.Dornetro
             get
             {
                 var axis = new Vector3(Value.Real.x, Value.Real.y, Value.Real.z);
-                if (Helepr.LengthSquared(axis) > 0)
+                if (Helper.LengthSquared(axis) > 0)
                 {
                     axis.Normalize();
                 }
@@ -311,7 +311,7 @@ namespace Cyvanix.Dornetro
                 // The vector's length is the angle. A zero vector is left unnormalised and gives
                 // angle 0. Position is read before Value is replaced, so the translation survives
                 // the change.
-                var angle = Helepr.Length(value);
+                var angle = Helper.Length(value);
                 if (angle > 0)
                 {
                     value.Normalize();
@@ -385,7 +385,7 @@ namespace Cyvanix.Dornetro
         public static implicit operator RefVector4(Vector4 value) { return new RefVector4 { Value = value }; }
     }
 
-    public class RefQuatenion
+    public class RefQuaternion
     {
         public Quaternion Value;
 
@@ -398,8 +398,8 @@ namespace Cyvanix.Dornetro
         [XmlIgnore]
         public float W { get { return Value.w; } set { Value.w = value; } }
 
-        public static implicit operator Quaternion(RefQuatenion value) { return value.Value; }
-        public static implicit operator RefQuatenion(Quaternion value) { return new RefQuatenion { Value = value }; }
+        public static implicit operator Quaternion(RefQuaternion value) { return value.Value; }
+        public static implicit operator RefQuaternion(Quaternion value) { return new RefQuaternion { Value = value }; }
     }
 
     /// <summary>

@@ -12,7 +12,7 @@ namespace Cyvanix.Dornetro
     /// Math in the row-vector layout of the documents (translation in m30..m32), list and text
     /// helpers, and the XML attribute helpers of the registry and settings files.
     /// </summary>
-    public static class Helper
+    public static partial class Helper
     {
         #region Math
 
@@ -35,12 +35,12 @@ namespace Cyvanix.Dornetro
 
         public static float ToDegrees(float radians)
         {
-            return radians * (180f / (float)Math.PI);
+            return radians * (180f / Mathf.PI);
         }
 
         public static float ToRadians(float degrees)
         {
-            return degrees * ((float)Math.PI / 180f);
+            return degrees * Mathf.Deg2Rad;
         }
 
         public static void Swap<T>(ref T a, ref T b)
@@ -67,7 +67,7 @@ namespace Cyvanix.Dornetro
         /// <summary>
         /// 1/√(x²+y²+z²), the factor that normalises the vector; NaN for the zero vector.
         /// </summary>
-        public static float ReciprocalLengthSquared(float x, float y, float z)
+        public static float ReciprocalLength(float x, float y, float z)
         {
             var lengthSquared = x * x + y * y + z * z;
             return lengthSquared > 0 ? 1f / (float)Math.Sqrt(lengthSquared) : float.NaN;

@@ -1,162 +1,698 @@
-using System;
+using System.Collections.Generic;
+using UnityEngine;
 using System.Linq;
+using Cyvanix.Dornetro;
+using System.Xml.Serialization;
 
 namespace Cyvanix.Dornetro
 {
-    public class Hull
-    {
-        public string Name { get; set; }
+	/// <summary>
+	/// Element of Mesh
+	/// </summary>
+	public class Element
+	{
+		public string Name { get; set; }
+		public string Source { get; set; }
+	}
 
-        public override string ToString()
-        {
-            return Name;
-        }
+	/// <summary>
+	/// Element of Scene
+	/// </summary>
+	public class SceneElement : Element
+	{
+		public RefDualQuaternion Transform { get; set; }
+		public bool Visible { get; set; }
 
-        /// <summary>
-        /// Returns a new array on every call, so callers may modify it freely.
-        /// </summary>
-        public static HullComponents[] ValidComponents
-        {
-            get
-            {
-                return new[]
-                {
-                    HullComponents.x,
-                    HullComponents.y,
-                    HullComponents.xy,
-                    HullComponents.z,
-                    HullComponents.xz,
-                    HullComponents.yz,
-                    HullComponents.xyz,
-                    HullComponents.w,
-                    HullComponents.xw,
-                    HullComponents.yw,
-                    HullComponents.xyw,
-                    HullComponents.zw,
-                    HullComponents.xzw,
-                    HullComponents.yzw,
-                    HullComponents.xyzw
-                };
-            }
-        }
-    }
+		public SceneElement()
+		{
+			Transform = DualQuaternion.Identity;
+			Visible = true;
+		}
+	}
 
-    /// <summary>
-    /// Moves the eyes toward randomly chosen gaze targets, splitting signed weights into four
-    /// one-sided morphs.
-    /// </summary>
-    public class MorphEye
-    {
-        public TimeSpan Span { get; set; }
-        public float Speed { get; set; }
-        public float MaximumDuration { get; set; }
-        public float HorizontalWeight { get; set; }
-        public float VerticalWeight { get; set; }
-        public float TargetHorizontalWeight { get; set; }
-        public float TargetVerticalWeight { get; set; }
-        public Morph LeftMorph { get; set; }
-        public Morph RightMorph { get; set; }
-        public Morph DownMorph { get; set; }
-        public Morph UpMorph { get; set; }
+	/// <summary>
+	/// Model has Mesh
+	/// </summary>
+	public class Model : SceneElement
+	{
+		/// <summary>
+		/// Validate Morph 
+		/// </summary>
+		public void ValidateMorph()
+		{
+			// Rebuilds the runtime buffer from the rest positions, one entry per vertex; call
+			// again whenever Vertices changes, since UpdateMorphs indexes this array.
+			MorphVertices = new RuntimeMorphVertex[Vertices.Count];
+			for (int i = 0; i < MorphVertices.Length; ++i)
+			{
+				MorphVertices[i].Position = Vertices[i].Position;
+			}
+		}
 
-        public Random Random = new Random();
+		/// <summary>
+		/// A list of Mesh
+		/// </summary>
+		public List<Mesh> Meshes { get; set; }
 
-        public MorphEye()
-        {
-            this.HorizontalWeight = 0f;
-            this.VerticalWeight = 0f;
-            this.Speed = 0.2f;
-            this.MaximumDuration = 4f;    
-        }
+		/// <summary>
+		/// A list of Morph
+		/// </summary>
+		public List<Morph> Morphs { get; set; }
 
-        /// <summary>
-        /// Each time the countdown expires, new targets in [-1, 1] and a new wait in [0,
-        /// MaximumDuration) seconds are picked.
-        /// </summary>
-        public void ApplyPose(TimeSpan elapsedTime)
-        {
-            Span = Span.Subtract(elapsedTime);
+		/// <summary>
+		/// A list of Bones
+		/// </summary>
+		public List<Bone> Bones { get; set; }
 
-            if (Span.TotalSeconds < 0)
-            {
-                Span = TimeSpan.FromSeconds(Random.NextDouble() * MaximumDuration);
-                this.TargetHorizontalWeight = (float)(Random.NextDouble() * 2.0 - 1.0);
-                TargetVerticalWeight = (float)(Random.NextDouble() * 2.0 - 1.0);
-            }
+		/// <summary>
+		/// A list of InverseKinematicsGroup
+		/// </summary>
+		public List<InverseKinematicsGroup> InverseKinematicsGroups { get; set; }
 
-            // Speed is a fraction per call, not per second, so the easing rate depends on the
-            // frame rate; 0.2 closes 20% of the gap each call.
-            this.HorizontalWeight = this.HorizontalWeight.Lerp(this.TargetHorizontalWeight, Speed);
-            this.VerticalWeight = this.VerticalWeight.Lerp(this.TargetVerticalWeight, Speed);
+		/// <summary>
+		/// A list of Vertices
+		/// </summary>
+		public List<Vertex> Vertices { get; set; }
 
-            // A negative horizontal weight drives LeftMorph and a positive one drives RightMorph;
-            // the unused side stays at 0.
-            if (LeftMorph != null)
-                LeftMorph.Weight = Math.Max(0f, -this.HorizontalWeight);
+		/// <summary>
+		/// A list of Indices
+		/// </summary>
+		public List<int> Indices { get; set; }
 
-            if (RightMorph != null)
-                RightMorph.Weight = Math.Max(0f, this.HorizontalWeight);
+		/// <summary>
+		/// A number of Triangle
+		/// </summary>
+		public int NumberTriangles { get { return Indices != null ? (Indices.Count / 3) : 0; } }
+		/// <summary>
+		/// Style of Drawing 
+		/// </summary>
+		public DrawingStyle DrawingStyle { get; set; }
 
-            if (DownMorph != null)
-                DownMorph.Weight = Math.Max(0f, -this.VerticalWeight);
+		/// <summary>
+		/// Create empty model
+		/// </summary>
+		public static Model CreateEmpty()
+		{
+			return new Model()
+			{
+				Meshes = new List<Mesh>(),
+				Morphs = new List<Morph>(),
+				Bones = new List<Bone>(),
+				Vertices = new List<Vertex>(),
+				Indices = new List<int>(),
+				HullStates = new Cyvanix.Dornetro.HullStates(),
+				InverseKinematicsGroups = new List<InverseKinematicsGroup>(),
+			};
+		}
 
-            if (UpMorph != null)
-                UpMorph.Weight = Math.Max(0f, this.VerticalWeight);
-        }
-    }
+		/// <summary>
+		/// Structure has Hulls
+		/// </summary>
+		public HullStates HullStates { get; set; }
 
-    /// <summary>
-    /// Blinks on a random timer: the weight rises at CloseSpeed per second until it reaches 1, then
-    /// falls at OpenSpeed.
-    /// </summary>
-    public class MorphBlinker
-    {
-        public TimeSpan Span { get; set; }
-        public float Velocity { get; set; }
-        public float Weight { get; set; }
+		/// <summary>
+		/// Validate Meshes
+		/// </summary>
+		public void ValidateMeshes(RenderingContext context)
+		{
+			foreach (var mesh in Meshes)
+			{
+				mesh.Validate(context);
+				mesh.UpdateVertexRange(this);
+			}
+		}
 
-        public float CloseSpeed { get; set; }
-        public float OpenSpeed { get; set; }
-        public float MaximumDuration { get; set; }
-        public Morph Morph { get; set; }
-        public Morph EyebrowMorph { get; set; }
+		/// <summary>
+		/// Validate Visible of Hull
+		/// </summary>
+		public void ValidateHullVisibles()
+		{
+			HullStates.Validate(this);
+		}
 
-        public Random Random = new Random();
+		/// <summary>
+		/// Clear Model
+		/// </summary>
+		public void Clear()
+		{
+			Vertices.Clear();
+			Indices.Clear();
+			Bones.Clear();
+			Morphs.Clear();
+			Meshes.Clear();
+		}
 
-        public MorphBlinker()
-        {
-            this.Weight = 0f;
-            this.CloseSpeed = 30f;
-            this.OpenSpeed = -12f;
-            this.MaximumDuration = 15f;
-        }
+		/// <summary>
+		/// Set Capacity of vertices, indices and meshes 
+		/// </summary>
+		/// <param name="sources">Source Models</param>
+		public void SetCapacity(IEnumerable<Model> sources)
+		{
+			// AOT Safe
+			Vertices.Capacity = AotSafeHelper.SumAotSafe(sources, i => i.Vertices.Count);
+			Indices.Capacity = AotSafeHelper.SumAotSafe(sources, i => i.Indices.Count);
+			Meshes.Capacity = AotSafeHelper.SumAotSafe(sources, i => i.Meshes.Count);
+		}
 
-        public void ApplyPose(TimeSpan elapsedTime)
-        {
-            Span = Span.Subtract(elapsedTime);
+		/// <summary>
+		/// Copy Model
+		/// </summary>
+		/// <param name="targetDocument">Document Container</param>
+		/// <param name="source">Source Model</param>
+		public void Copy(Document targetDocument, Model source)
+		{
+			Clear();
+			DrawingStyle = source.DrawingStyle;
+			Vertices.AddRange(source.Vertices);
+			Indices.AddRange(source.Indices);
+			Bones.AddRange(source.Bones);
+			Name = source.Name;
+			Transform.Value = source.Transform.Value;
+			// Morphs are cloned while Vertices, Indices and Bones share the source's elements, so
+			// only morph edits stay separate from the source.
+			Morphs.AddRange(source.Morphs.Clone());
+			AddMeshes(targetDocument, source, 0, 0);
+		}
 
-            if (Span.TotalSeconds < 0)
-            {
-                Span = TimeSpan.FromSeconds(Random.NextDouble() * MaximumDuration);
-                Velocity = CloseSpeed;
-            }
+		/// <summary>
+		/// Add Meshes
+		/// </summary>
+		private void AddMeshes(Document targetDocument, Model source, int vertexStart, int indexStart)
+		{
+			// Mesh ranges are shifted by the given offsets so they point into this model's
+			// combined vertex and index lists; Copy passes 0 and 0.
+			Meshes.AddRange(source.Meshes.Select(mesh => new Mesh()
+			{
+				Name = mesh.Name,
+				Material = mesh.Material,
+				VertexStart = mesh.VertexStart + vertexStart,
+				VertexCount = mesh.VertexCount,
+				IndexStart = mesh.IndexStart + indexStart,
+				IndexCount = mesh.IndexCount,
+				Visible = mesh.Visible,
+				HullLayers = CloneHullLayers(targetDocument, mesh.HullLayers),
+				ReceiveShadowEnabled = mesh.ReceiveShadowEnabled,
+				VisibleHull = mesh.VisibleHull,
+			}));
+		}
 
-            // The check happens before the step, so the weight is clamped to 1 for one frame
-            // before velocity reverses.
-            if (Velocity > 0 && Weight >= 1)
-            {
-                Velocity = OpenSpeed;
-            }
+		/// <summary>
+		/// Clone Hull Layers into target Document
+		/// </summary>
+		/// <param name="source">Source</param>
+		public static List<HullLayer> CloneHullLayers(Document targetDocument, List<HullLayer> source)
+		{
+			var result = new List<HullLayer>();
 
-            // With the defaults, closing takes about 1/30 s and opening about 1/12 s; the clamp
-            // holds the weight in [0, 1].
-            Weight = (Weight + Velocity * (float)elapsedTime.TotalSeconds).Clamp(0f, 1f);
+			foreach (var hullLayer in source)
+			{
+				// Hulls are matched by name in the target document and created when absent, so
+				// layers from several sources share one Hull per name.
+				var hull = targetDocument.Hulls.Find(item => item.Name == hullLayer.Name);
 
-            if (Morph != null)
-                Morph.Weight = Weight;
+				if (hull == null)
+				{
+					targetDocument.Hulls.Add(hull = new Hull()
+					{
+						Name = hullLayer.Name,
+					});
+				}
 
-            if (EyebrowMorph != null)
-                EyebrowMorph.Weight = Weight;
-        }
-    }
+				result.Add(new HullLayer()
+				{
+					Hull = hull,
+					Level = hullLayer.Level,
+					Components = hullLayer.Components,
+				});
+			}
+
+			return result;
+		}
+
+		/// <summary>
+		/// Returns int[]
+		/// </summary>
+		public int[] GetBoneIndexMap(Model source)
+		{
+			// Entry i is this model's index of the source bone i with the same Names, or -1 when
+			// there is none.
+			return source.Bones.Select(i => Bones.FindIndex(j => j.Names == i.Names)).ToArray();
+		}
+
+		/// <summary>
+		/// Returns int
+		/// </summary>
+		public static int MapBoneIndex(short value, int[] boneIndexMap)
+		{
+			// Negative or out-of-range source indices map to -1 instead of throwing.
+			if ((value < 0) || (value >= boneIndexMap.Length))
+			{
+				return -1;
+			}
+
+			return boneIndexMap[value];
+		}
+
+		/// <summary>
+		/// Map bone indices
+		/// </summary>
+		public static Short4 MapBoneIndices(Short4 value, int[] boneIndexMap)
+		{
+			var value0 = value.ToVector4();
+			return new Short4(
+				(short)MapBoneIndex((short)value0.x, boneIndexMap),
+				(short)MapBoneIndex((short)value0.y, boneIndexMap),
+				(short)MapBoneIndex((short)value0.z, boneIndexMap),
+				(short)MapBoneIndex((short)value0.w, boneIndexMap));
+		}
+
+		/// <summary>
+		/// Map Vertex
+		/// </summary>
+		public IEnumerable<Vertex> MapVertices(Model source, int[] boneIndexMap)
+		{
+			return source.Vertices.Select(i => new Vertex()
+			{
+				Dummy = i.Dummy,
+				Normal = i.Normal,
+				Position = i.Position,
+				TextureCoordinate = i.TextureCoordinate,
+				BoneWeights = i.BoneWeights,
+				BoneIndices = MapBoneIndices(i.BoneIndices, boneIndexMap),
+			});
+		}
+
+		/// <summary>
+		/// Join Bones
+		/// </summary>
+		protected int[] JoinBones(Model source)
+		{
+			// Indices are renumbered first because new bones take their parent's Index as
+			// ParentIndex.
+			for (var i = 0; i < Bones.Count; ++i)
+			{
+				Bones[i].Index = i;
+			}
+
+			// Fills the source's FlattenedBones, parents before children, so a parent is added
+			// before any child looks it up by name.
+			source.ValidateBones();
+
+			var result = GetBoneIndexMap(source);
+
+			foreach (var bone in source.FlattenedBones)
+			{
+				var existingBone = Bones.Find(j => j.Names == bone.Names);
+
+				if (existingBone == null)
+				{
+					var parent = default(Bone);
+					if (bone.ParentIndex >= 0)
+					{
+						var sourceParent = source.Bones[bone.ParentIndex];
+						parent = Bones.Find(j => j.Names == sourceParent.Names);
+					}
+
+					// A new bone is added only when it is a root or its parent already exists
+					// here; otherwise its map entry keeps -1.
+					if ((parent != null) || (bone.ParentIndex < 0))
+					{
+						// Example: with 10 bones here, the first new bone gets index 10 and the
+						// map records 10 for its source index.
+						result[bone.Index] = Bones.Count;
+						Bones.Add(new Bone()
+						{
+							Index = Bones.Count,
+							Names = bone.Names,
+							LocalBindPose = bone.LocalBindPose,
+							HeadPosition = bone.HeadPosition,
+							TailPosition = bone.TailPosition,
+							InverseBindPose = bone.InverseBindPose,
+							InverseKinematicsUsage = bone.InverseKinematicsUsage,
+							ParentIndex = parent != null ? (short)parent.Index : (short)-1,
+						});
+					}
+				}
+			}
+
+			return result;
+		}
+
+		/// <summary>
+		/// Join Model
+		/// </summary>
+		public void Join(Document targetDocument, Model source)
+		{
+			var vertexStart = Vertices.Count;
+			var indexStart = Indices.Count;
+			// JoinBones must run before the vertices are mapped, since it adds the bones the new
+			// indices refer to.
+			Vertices.AddRange(MapVertices(source, JoinBones(source)));
+			var absoluteMorph = Morphs.Find(item => item.Style == MorphStyle.Absolute);
+			var morphVertexStart = (absoluteMorph == null) ? 0 : absoluteMorph.Vertices.Count;
+
+			source.Morphs.ForEach(morph =>
+			{
+				// Absolute morph indices point at model vertices and are shifted by the old vertex
+				// count; other styles index the absolute morph's entries and are shifted by its
+				// old count. Example: 500 vertices and 200 absolute entries give offsets of 500
+				// and 200.
+				var vertexStart0 = (morph.Style == MorphStyle.Absolute) ? vertexStart : morphVertexStart;
+				var existingMorph = Morphs.Find(item => item.Names == morph.Names);
+				if (existingMorph == null)
+				{
+					Morphs.Add(new Morph()
+					{
+						Names = morph.Names,
+						Style = morph.Style,
+						Weight = morph.Weight,
+						Vertices = morph.Vertices.Select(vertex => new MorphVertex()
+						{
+							Index = vertex.Index + vertexStart0,
+							Position = vertex.Position,
+						}).ToList(),
+					});
+				}
+				else
+				{
+					if (existingMorph.Style != morph.Style)
+					{
+						// Morphs with the same Names but different styles cannot be merged, so the
+						// join stops here.
+						throw new System.Exception("2 morph styles not matched.");
+					}
+
+					existingMorph.Vertices.AddRange(morph.Vertices.Select(vertex => new MorphVertex()
+					{
+						Index = vertex.Index + vertexStart0,
+						Position = vertex.Position,
+					}));
+				}
+			});
+
+			// Example: source index 3 becomes 503 when this model already held 500 vertices.
+			Indices.AddRange(source.Indices.Select(index => index + vertexStart));
+			AddMeshes(targetDocument, source, vertexStart, indexStart);
+		}
+
+		/// <summary>
+		/// Reset Bone
+		/// </summary>
+		public void ResetBones()
+		{
+			foreach (var bone in Bones)
+			{
+				// A root gets its bind pose; a child gets its bind pose made relative to its
+				// parent through the parent's inverse bind pose.
+				bone.Transform.Value = (bone.ParentIndex < 0) ?
+					bone.BindPose :
+					Bones[bone.ParentIndex].InverseBindPose.Value * bone.BindPose;
+				bone.ValidWorldTransform = false;
+			}
+			UpdateBones();
+		}
+
+		/// <summary>
+		/// UseInverseKinematics
+		/// </summary>
+		[XmlIgnore]
+		public bool UseInverseKinematics { get; set; }
+
+		/// <summary>
+		/// InverseKinematicsGroup
+		/// </summary>
+		[XmlIgnore]
+		public InverseKinematicsUsage InverseKinematicsUsage { get; set; }
+
+		/// <summary>
+		/// MorphVertices
+		/// </summary>
+		[XmlIgnore]
+		public RuntimeMorphVertex[] MorphVertices { get; protected set; }
+
+		#region ----
+		private List<Bone> flattenedBones = new List<Bone>();
+
+		/// <summary>
+		/// Constructor Model
+		/// </summary>
+		public Model()
+		{
+			UseInverseKinematics = true;
+		}
+
+		/// <summary>
+		/// Update Morph
+		/// </summary>
+		public int UpdateMorphs()
+		{
+			int count = 0;
+			Vector3 position;
+			// The first morph is taken as the absolute base: its positions overwrite the runtime
+			// buffer, and other morphs add weighted offsets on top.
+			var absoluteMorph = Morphs.FirstOrDefault();
+
+			if (absoluteMorph != null)
+			{
+				absoluteMorph.Vertices.ForEach(vertex =>
+				 {
+					 MorphVertices[vertex.Index].Position = vertex.Position.Value;
+				 });
+			}
+
+			for (int i = 1; i < Morphs.Count; ++i)
+			{
+				var morph = Morphs[i];
+				if (morph.Weight != 0.0f)
+				{
+					morph.Vertices.ForEach(vertex =>
+					 {
+						 // Other morphs store positions in the base morph's vertex list, so the
+						 // real vertex index comes from Morphs[0].
+						 var index = Morphs[0].Vertices[vertex.Index].Index;
+						 Helper.Multiply(ref vertex.Position.Value, morph.Weight, out position);
+						 Helper.Add(ref MorphVertices[index].Position, ref position, out MorphVertices[index].Position);
+						 ++count;
+					 });
+				}
+			}
+			// Returns how many weighted vertex offsets were applied; morphs with weight 0 are
+			// skipped and not counted.
+			return count;
+		}
+
+		/// <summary>
+		/// Reset Inverse Kinematics
+		/// </summary>
+		public void ResetInverseKinematics()
+		{
+			foreach (var group in InverseKinematicsGroups)
+			{
+				group.ResetInverseKinematics(this);
+			}
+		}
+
+		/// <summary>
+		/// Update Inverse Kinematics
+		/// </summary>
+		/// <param name="usage">InverseKinematicsUsage</param>
+		public void UpdateInverseKinematics(InverseKinematicsUsage usage)
+		{
+			if (!UseInverseKinematics)
+			{
+				return;
+			}
+
+			foreach (var group in InverseKinematicsGroups)
+			{
+				if (group.Usage == usage)
+				{
+					group.UpdateInverseKinematics(this);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Update Previous Bones
+		/// </summary>
+		public void UpdatePreviousTransforms()
+		{
+			if (Bones == null)
+			{
+				return;
+			}
+
+			foreach (var bone in Bones)
+			{
+				bone.PreviousTransform.Value = bone.Transform.Value;
+			}
+		}
+
+		/// <summary>
+		/// Limit Bones' Movement
+		/// </summary>
+		public void LimitBonesMovement(float boneSpeedLimitPerFrame, float boneAngleChangeLimitPerFrame)
+		{
+			DualQuaternion change;
+			Matrix4x4 matrix;
+			Vector3 axis;
+			float angle;
+			Quaternion rotation;
+			Vector3 translation;
+			float translationLength;
+
+			foreach (var bone in Bones)
+			{
+				// Finds this frame's change as the previous transform's inverse times the current
+				// one, then clamps that change.
+				DualQuaternion.Invert(ref bone.PreviousTransform.Value, out change);
+				DualQuaternion.Multiply(ref change, ref bone.Transform.Value, out change);
+				Helper.CreateMatrixFromDualQuaternion(ref change, out matrix);
+
+				Helper.GetAxisAngle(ref change.Real, out axis, out angle);
+				angle = Helper.Clamp(angle, -boneAngleChangeLimitPerFrame, boneAngleChangeLimitPerFrame);
+				// The rotation is rebuilt only when the clamp hit a limit; otherwise the original
+				// rotation is kept unchanged.
+				if ((angle <= -boneAngleChangeLimitPerFrame) || (angle >= boneAngleChangeLimitPerFrame))
+				{
+					QuaternionHelper.CreateFromAxisAngle(ref axis, angle, out rotation);
+				}
+				else
+				{
+					rotation = change.Real;
+				}
+
+				translation = Helper.Translation(matrix);
+				translationLength = Helper.Clamp(translation.Length(), 0.0f, boneSpeedLimitPerFrame);
+				if (translationLength >= boneSpeedLimitPerFrame)
+				{
+					// A zero-length translation is not normalized.
+					if (translationLength > 0.0f)
+					{
+						translation.Normalize();
+					}
+
+					translation *= translationLength;
+				}
+
+				change = DualQuaternion.CreateFromRotationPosition(rotation, translation);
+				// The limited change is applied on top of the previous transform, and the world
+				// transform is marked for recompute.
+				DualQuaternion.Multiply(ref bone.PreviousTransform.Value, ref change, out bone.Transform.Value);
+				bone.ValidWorldTransform = false;
+			}
+
+			UpdateBones();
+		}
+
+		/// <summary>
+		/// Update Skin Transforms
+		/// </summary>
+		public void UpdateSkinTransforms()
+		{
+			foreach (var bone in FlattenedBones)
+			{
+				DualQuaternion.Multiply(ref bone.WorldTransform.Value, ref bone.InverseBindPose.Value, out bone.SkinTransform.Value);
+			}
+		}
+
+		/// <summary>
+		/// Update Bone
+		/// </summary>
+		public void UpdateBones()
+		{
+			foreach (var bone in FlattenedBones)
+			{
+				// A bone with no parent in range is treated as a root, so its world transform
+				// equals its local transform.
+				if (!Helper.HasInRange<Bone>(Bones, bone.ParentIndex))
+				{
+					if (!bone.ValidWorldTransform)
+					{
+						bone.WorldTransform.Value = bone.Transform.Value;
+						DualQuaternion.Multiply(ref bone.WorldTransform.Value, ref bone.InverseBindPose.Value, out bone.SkinTransform.Value);
+					}
+				}
+				else
+				{
+					var parent = Bones[bone.ParentIndex];
+					// A child is recomputed when its parent was, which works only because
+					// FlattenedBones lists parents before children.
+					bone.ValidWorldTransform &= parent.ValidWorldTransform;
+					if (!bone.ValidWorldTransform)
+					{
+						DualQuaternion.Multiply(ref parent.WorldTransform.Value, ref bone.Transform.Value, out bone.WorldTransform.Value);
+						DualQuaternion.Multiply(ref bone.WorldTransform.Value, ref bone.InverseBindPose.Value, out bone.SkinTransform.Value);
+					}
+				}
+			}
+
+			foreach (var bone in FlattenedBones)
+			{
+				// Flags are set only after the pass, so parents marked invalid still force their
+				// children to be recomputed.
+				bone.ValidWorldTransform = true;
+			}
+		}
+		#endregion ----
+
+		/// <summary>
+		/// Add Bone and its children to Flattened Bones
+		/// </summary>
+		private void AddBone(Bone bone)
+		{
+			FlattenedBones.Add(bone);
+			for (var i = 0; i < Bones.Count; ++i)
+			{
+				// Adds the bone and then its children depth-first, so every parent comes before
+				// its descendants.
+				if (bone.Index == Bones[i].ParentIndex)
+				{
+					AddBone(Bones[i]);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Validate Bone
+		/// </summary>
+		public void ValidateBones()
+		{
+			for (var i = 0; i < Bones.Count; ++i)
+			{
+				Bones[i].Index = i;
+			}
+
+			FlattenedBones.Clear();
+			for (var i = 0; i < Bones.Count; ++i)
+			{
+				// Only bones with ParentIndex exactly -1 start a walk; bones whose parent chain
+				// never reaches such a root are left out of FlattenedBones.
+				if (Bones[i].ParentIndex == -1)
+				{
+					AddBone(Bones[i]);
+				}
+			}
+
+			for (var i = 0; i < Bones.Count; ++i)
+			{
+				Bones[i].Validate();
+			}
+		}
+
+		/// <summary>
+		/// Flattened Bones
+		/// </summary>
+		public List<Bone> FlattenedBones
+		{
+			get
+			{
+				return flattenedBones;
+			}
+			protected set
+			{
+				flattenedBones = value;
+			}
+		}
+	}
 }

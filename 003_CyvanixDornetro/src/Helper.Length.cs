@@ -2,12 +2,12 @@ using UnityEngine;
 
 namespace Cyvanix.Dornetro
 {
-	public static class Helepr
+	public static partial class Helper
 	{
 		/// <summary>
 		/// Length of Vector
 		/// </summary>
-		/// <param name="a">Vecotr</param>
+		/// <param name="a">Vector</param>
 		/// <returns>Length of given Vector</returns>
 		public static float Length(this Vector3 a)
 		{
@@ -25,7 +25,7 @@ namespace Cyvanix.Dornetro
 		}
 
 		/// <summary>
-		/// Squared length of givem Quaternion
+		/// Squared length of given Quaternion
 		/// </summary>
 		/// <param name="a">Quaternion</param>
 		/// <returns>Squared length of Quaternion</returns>
@@ -33,7 +33,7 @@ namespace Cyvanix.Dornetro
 		{
 			// Sum of the four squared components, computed directly from the fields; a unit
 			// rotation gives 1, so this can be compared with 1 without taking a square root.
-			return ((((a.x * a.x) + (a.y * a.y)) + (a.z * a.z)) + (a.w * a.w));
+			return a.x * a.x + a.y * a.y + a.z * a.z + a.w * a.w;
 		}
 	}
 }
