@@ -169,7 +169,7 @@ namespace Cyvanix.Dornetro
 
         /// <summary>
         /// Initialize may start loads, and only afterwards does the stopwatch begin timing for
-        /// UpdateInfo3.
+        /// FinishUpdateInfo.
         /// </summary>
         void Awake() {
             Initialize();
@@ -316,7 +316,7 @@ namespace Cyvanix.Dornetro
             }
         }
 
-        void LoadSequenceDocument2(string root, string path)
+        void LoadPagedSequenceDocument(string root, string path)
         {
             PagedAssetsHelper.ReadPagedDocument(this, root, path, result =>
             {
@@ -331,7 +331,7 @@ namespace Cyvanix.Dornetro
             ShowLog(string.Format("root:{0} path:{1} paged:{2}", root, path, paged));
             if (paged)
             {
-                LoadSequenceDocument2(root, path);
+                LoadPagedSequenceDocument(root, path);
                 yield break;
             }
             ShowLog("LoadSequenceDocument 0");
@@ -430,25 +430,25 @@ namespace Cyvanix.Dornetro
 
         void UpdateInfo(Document document, string root, string fileName, bool useFileInfo)
         {
-            Do(UpdateInfo2(document, root, fileName, useFileInfo));
+            Do(UpdateInfoRoutine(document, root, fileName, useFileInfo));
         }
 
         /// <summary>
         /// Pass flattens each step so both nested routines yield through this one coroutine, which
         /// keeps Convert running before the log and DocumentUpdated.
         /// </summary>
-        IEnumerator UpdateInfo2(Document document, string root, string fileName, bool useFileInfo) {
+        IEnumerator UpdateInfoRoutine(Document document, string root, string fileName, bool useFileInfo) {
             foreach (var i in DornetroHelper.Pass(Convert(document))) {
                 yield return i;
             }
 
-            foreach (var i in DornetroHelper.Pass(UpdateInfo3(root, fileName, useFileInfo)))
+            foreach (var i in DornetroHelper.Pass(FinishUpdateInfo(root, fileName, useFileInfo)))
             {
                 yield return i;
             }
         }
 
-        IEnumerator UpdateInfo3(string root, string fileName, bool useFileInfo) {
+        IEnumerator FinishUpdateInfo(string root, string fileName, bool useFileInfo) {
             if (!useFileInfo) {
                 stopwatch.Stop();
                 // Indices 0 to 2 are unused placeholders so that the format string can skip them;
