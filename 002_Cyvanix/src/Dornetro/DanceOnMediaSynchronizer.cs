@@ -286,13 +286,13 @@ namespace Cyvanix.Dornetro
                         // のなら Sequence 内時刻が巻き戻ることを示す
                         DanceEndLayoverEnabled
                             && destination.Time >= sequence.RepeatStart
-                            && !MediaReachsMediaOutroSection
+                            && !MediaReachesMediaOutroSection
                         , false);
                 }, false);
             }
         }
 
-        bool MediaReachsMediaOutroSection
+        bool MediaReachesMediaOutroSection
         {
             get
             {

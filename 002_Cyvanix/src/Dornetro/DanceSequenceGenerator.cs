@@ -217,9 +217,9 @@ namespace Cyvanix.Dornetro
 			// Even angles get an offset of 15 (-1 mod 16) and odd ones none, so the index reaching
 			// turnSequences depends on the parity of the starting angle; e.g. old 2, new 2 gives
 			// (15+16)&15 = 15, a null slot.
-			int margain = ((oldAngleIndex & 1) == 0) ? (16 - 1) : (0);
+			int margin = ((oldAngleIndex & 1) == 0) ? (16 - 1) : (0);
 
-			return (margain + distance) & 15;
+			return (margin + distance) & 15;
 		}
 
 		private AnimationNote AddNoteFromSequence(AnimationSequence sequence, int angleIndex)
@@ -677,7 +677,7 @@ namespace Cyvanix.Dornetro
 	{
 		public AnimationSequence Sequence;
 		public Exception Exception;
-		public TimeSpan CompulationTime;
+		public TimeSpan ComputationTime;
 	}
 
 	/// <summary>

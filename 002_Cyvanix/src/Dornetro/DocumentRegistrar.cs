@@ -42,7 +42,7 @@ namespace Cyvanix.Dornetro
                   event Action           awokeActions;
 
         /// <summary>
-        /// Edting state cache.
+        /// Editing state cache.
         /// </summary>
         private    volatile bool awoke;
                    volatile bool loading;
@@ -215,15 +215,15 @@ namespace Cyvanix.Dornetro
         /// <summary>
         /// Retrieves invalid ids from an dependency object.
         /// </summary>
-        /// <param name="depenency">dependency object.</param>
-        public IEnumerable<Guid> InvalidIds(DornetroDocumentDependency depenency)
+        /// <param name="dependency">dependency object.</param>
+        public IEnumerable<Guid> InvalidIds(DornetroDocumentDependency dependency)
         {
             // When the registry is loaded, only dependency ids not listed in Items are returned.
             // Without a registry, every dependency id counts as invalid, and a null list yields an
             // empty sequence.
             if(Available && Items != null)
-                return depenency.DependedDornetroDocuments.Except(Items.Select(i => i.Id));
-            return depenency.DependedDornetroDocuments ?? Enumerable.Empty<Guid>();
+                return dependency.DependedDornetroDocuments.Except(Items.Select(i => i.Id));
+            return dependency.DependedDornetroDocuments ?? Enumerable.Empty<Guid>();
         }
 
         /// <summary>

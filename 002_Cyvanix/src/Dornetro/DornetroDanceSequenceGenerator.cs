@@ -73,13 +73,13 @@ namespace Cyvanix.Dornetro
                             );
                 stopWatch.Stop();
 
-                awaiter.result = new ResultSequence { Sequence = result, CompulationTime = stopWatch.Elapsed };
+                awaiter.result = new ResultSequence { Sequence = result, ComputationTime = stopWatch.Elapsed };
             }
             catch (Exception e)
             {
                 stopWatch.Stop();
 
-                awaiter.result = new ResultSequence { Exception = e, CompulationTime = stopWatch.Elapsed };
+                awaiter.result = new ResultSequence { Exception = e, ComputationTime = stopWatch.Elapsed };
             }
             awaiter.isCompleted = true; // かならず最後に記述する
         }
@@ -95,7 +95,7 @@ namespace Cyvanix.Dornetro
             if (sequence != null)
             {
                 LogFormat("{0} [sec], {1} nodes, (computation {2} [sec]): {3}",
-                    sequence.Duration, sequence.Notes.Count, result.CompulationTime.TotalSeconds,
+                    sequence.Duration, sequence.Notes.Count, result.ComputationTime.TotalSeconds,
                     sequence.Notes.Aggregate(new StringBuilder(), (a, i) => { a.AppendFormat("[{0}]{1}→ ", i.MoveContext, i.Name); return a; }));
 
                 if (PlayOnSequenceGenerated)

@@ -831,7 +831,7 @@ namespace Cyvanix.Dornetro
             LogFormat("corners {0} : {1}", count, s.ToString());
 
             int errors = 0;
-            int canditates = 0;
+            int candidates = 0;
             for (int i = 0; i < vertexCorners.Length; i++)
             {
                 // Only the flagged morph vertices get their normals recomputed. Every other vertex
@@ -840,7 +840,7 @@ namespace Cyvanix.Dornetro
                 {
                     continue;
                 }
-                ++canditates;
+                ++candidates;
 
                 // A vertex with fewer than two corners cannot form a corner pair. It is counted as
                 // an error and left out instead of producing a zero normal.
@@ -855,12 +855,12 @@ namespace Cyvanix.Dornetro
 
             if (errors > 0)
             {
-                Debug.LogErrorFormat("Invalid VertexCorners: {0} error(s) in {1} item(s).", errors, canditates);
+                Debug.LogErrorFormat("Invalid VertexCorners: {0} error(s) in {1} item(s).", errors, candidates);
                 Debug.LogFormat("Meshes: {0}", n);
             }
             else
             {
-                LogFormat("VertexCorners: {0} item(s).", canditates);
+                LogFormat("VertexCorners: {0} item(s).", candidates);
             }
         }
         public static void AddCorners(VertexCorners[] vertices, int a, int b, int c)

@@ -43,13 +43,13 @@ namespace Cyvanix.Dornetro {
       return animation;
     }
 
-    public static Animation ToMorphAnimation(this IEnumerable<Articulation> articlations, float transitionDuration) {
+    public static Animation ToMorphAnimation(this IEnumerable<Articulation> articulations, float transitionDuration) {
       // Zero is accepted despite the message; only negative values throw.
       if (transitionDuration < 0) {
         throw new ArgumentOutOfRangeException("transitionDuration must be greater than zero.");
       }
       // Create animation timeline for morph.
-      var dict = articlations
+      var dict = articulations
         .SelectMany(i => i.MorphWeights)
         .Select(i => i.Morph)
         .Where(i => i != null)
@@ -60,7 +60,7 @@ namespace Cyvanix.Dornetro {
         })
         .ToDictionary(i => i.Name);
       var origin = 0f;
-      foreach (var i in articlations) {
+      foreach (var i in articulations) {
         // A sound shorter than the transition is held for the transition length instead, so every
         // hold lasts at least transitionDuration.
         var duration = Mathf.Max(i.Duration, transitionDuration);

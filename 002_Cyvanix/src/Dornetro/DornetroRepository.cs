@@ -20,7 +20,7 @@ namespace Cyvanix.Dornetro
 		public static string RelativePath { get { return "Assets/Dornetro/Repository"; } }
 
 		//指定したパスがリポジトリ以下の.frenファイルのパスであるか
-		//testExits	: ファイルが存在する必要がある場合はTrue
+		//testExists	: ファイルが存在する必要がある場合はTrue
 		public static bool IsDornetroDocumentOnRepository(string path, bool testExists)
 		{
 			if (path == null) return false;
@@ -33,7 +33,7 @@ namespace Cyvanix.Dornetro
 		}
 
 		//指定したパスがリポジトリディレクトリのパスであるかを取る
-		//testExits	: ディレクトリが存在する必要がある場合はTrue
+		//testExists	: ディレクトリが存在する必要がある場合はTrue
 		public static bool IsRepository(string path, bool testExists)
 		{
 			if (path == null) return false;
