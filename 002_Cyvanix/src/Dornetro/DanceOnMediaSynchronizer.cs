@@ -244,9 +244,9 @@ namespace Cyvanix.Dornetro
         {
             DornetroDanceSequencePlayer._(destination =>
             {
-                var source = destination.DornetroAutomaton;
+                var automaton = destination.DornetroAutomaton;
 
-                source.Automaton.Set("Random", (float)UnityEngine.Random.Range(minValue, maxValue));
+                automaton.Automaton.Set("Random", (float)UnityEngine.Random.Range(minValue, maxValue));
             });
 
         }
@@ -259,12 +259,12 @@ namespace Cyvanix.Dornetro
         {
             DornetroDanceSequencePlayer._(destination =>
             {
-                var source = destination.DornetroAutomaton;
+                var automaton = destination.DornetroAutomaton;
 
-                source.ResetAutomatonBooleanParameter(MediaTrackSection.Intro.ToString());
-                source.ResetAutomatonBooleanParameter(MediaTrackSection.Content.ToString());
-                source.ResetAutomatonBooleanParameter(MediaTrackSection.Outro.ToString());
-                source.SetAutomatonBooleanParameter(Section.ToString());
+                automaton.ResetAutomatonBooleanParameter(MediaTrackSection.Intro.ToString());
+                automaton.ResetAutomatonBooleanParameter(MediaTrackSection.Content.ToString());
+                automaton.ResetAutomatonBooleanParameter(MediaTrackSection.Outro.ToString());
+                automaton.SetAutomatonBooleanParameter(Section.ToString());
             });
 
         }
@@ -330,14 +330,14 @@ namespace Cyvanix.Dornetro
                         UpdateInternal(elapsed);
 
                         // セクションに変化があったなら通知
-                        var o = Section;
+                        var previousSection = Section;
 
                         // A closed media player always counts as Outro, whatever the dance time.
                         Section = source.State == MediaPlayerState.Close
                             ? MediaTrackSection.Outro
                             : SectionFromDanceTime(destination.Time);
 
-                        if (o != Section)
+                        if (previousSection != Section)
                         {
                             OnSectionChanged();
                         }

@@ -403,9 +403,9 @@ namespace Cyvanix.Dornetro
 			resultTranslation = Vector3Helper.Zero;
 			Animation result = null;
 			var minDistance = float.PositiveInfinity;
-			foreach (var animation in sequences)
+			foreach (var sequence in sequences)
 			{
-				var position = animation.Notes[1].Transform.Position;
+				var position = sequence.Notes[1].Transform.Position;
 				position.y = 0;
 
 				float distance;
@@ -414,7 +414,7 @@ namespace Cyvanix.Dornetro
 				if (distance < minDistance)
 				{
 					minDistance = distance;
-					result = animation.Notes[0].Animation;
+					result = sequence.Notes[0].Animation;
 					resultTranslation = position;
 				}
 			}

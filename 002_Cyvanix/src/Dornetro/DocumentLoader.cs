@@ -50,8 +50,8 @@ namespace Cyvanix.Dornetro
 		{
 			var requested = 0;
 			var responded = 0;
-			IEnumerable<System.Guid> g;
-			Document d;
+			IEnumerable<System.Guid> ids;
+			Document cachedDocument;
 
 			if (aspect.Models == null)
 			{
@@ -62,20 +62,20 @@ namespace Cyvanix.Dornetro
 			Compact(aspect.Models);
 
 			// Deferred query; it is re-run by Count and by the loop, over the same Models list.
-			g = aspect.Models
+			ids = aspect.Models
 				.Where(c => c != null && c.Id != Guid.Empty)
 				.Select(c => c.Id);
 
-			requested = g.Count();
+			requested = ids.Count();
 			// The order of result follows arrival, not the order of aspect.Models.
 			var result = new List<global::Cyvanix.Dornetro.Document>(requested);
 
-			foreach (var i in g)
+			foreach (var i in ids)
 			{
-				if (cachedItems.TryGetValue(i, out d))
+				if (cachedItems.TryGetValue(i, out cachedDocument))
 				{
 					responded++;
-					result.Add(d);
+					result.Add(cachedDocument);
 					if (requested == responded)
 					{
 						response(result);
@@ -83,11 +83,11 @@ namespace Cyvanix.Dornetro
 				}
 				else
 				{
-					Load("aspect", i, b =>
+					Load("aspect", i, document =>
 					{
-						cachedItems[b.Id] = b;
+						cachedItems[document.Id] = document;
 						responded++;
-						result.Add(b);
+						result.Add(document);
 						if (requested == responded)
 						{
 							response(result);

@@ -555,14 +555,14 @@ namespace Cyvanix.Dornetro
             {
                 // Keys are case-insensitive, so "Foo" and "foo" share one registrar. The path,
                 // however, uses the folder as first given.
-                var f = folder.ToLowerInvariant();
-                DocumentRegistrar r;
-                if(!registrars.TryGetValue(f, out r))
+                var key = folder.ToLowerInvariant();
+                DocumentRegistrar registrar;
+                if(!registrars.TryGetValue(key, out registrar))
                 {
-                    r = new DocumentRegistrar { PathEvaluator = () => DornetroDocument.DornetroPagedAssetsPath + PagedAssetsHelper.Folder + "/" + folder + "/registry.xml" };
-                    registrars[f] = r;
+                    registrar = new DocumentRegistrar { PathEvaluator = () => DornetroDocument.DornetroPagedAssetsPath + PagedAssetsHelper.Folder + "/" + folder + "/registry.xml" };
+                    registrars[key] = registrar;
                 }
-                return r;
+                return registrar;
             }
         }
 
@@ -576,10 +576,10 @@ namespace Cyvanix.Dornetro
         {
             lock (registrars)
             {
-                var f = folder.ToLowerInvariant();
+                var key = folder.ToLowerInvariant();
                 // Removal only drops the cache entry. Callers holding the old instance keep its
                 // loaded registry.
-                return registrars.Remove(f);
+                return registrars.Remove(key);
             }
         }
         

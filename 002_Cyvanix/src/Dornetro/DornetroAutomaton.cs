@@ -410,8 +410,8 @@ namespace Cyvanix.Dornetro
 		{
 			UnloadAnimations ();
 
-			var States = Automaton.States;
-			var animationIds = States.Select (s => s.AnimationLink).Distinct ().ToList ();
+			var states = Automaton.States;
+			var animationIds = states.Select (s => s.AnimationLink).Distinct ().ToList ();
 			int loading = animationIds.Count, loaded = 0;
 
 			animationIds.ForEach (id => {
@@ -425,9 +425,9 @@ namespace Cyvanix.Dornetro
 					}
 					++loaded;
 
-					for (int i = 0; i < States.Count; ++i) {
-						if (States[i].AnimationLink == id)
-							States[i].Animation = animation;
+					for (int i = 0; i < states.Count; ++i) {
+						if (states[i].AnimationLink == id)
+							states[i].Animation = animation;
 					}
 
 					if (loading == loaded) {

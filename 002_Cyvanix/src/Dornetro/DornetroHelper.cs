@@ -260,30 +260,30 @@ namespace Cyvanix.Dornetro
         /// 任意の型の列挙型2要素を、KeyValuePairに変換して列挙する
         /// </summary>
         /// <typeparam name="T">任意の型</typeparam>
-        /// <param name="s"></param>
+        /// <param name="source"></param>
         /// <returns></returns>
-        public static IEnumerable<KeyValuePair<T, T>> ToKeyValuePairs<T>(this IEnumerable<T> s)
+        public static IEnumerable<KeyValuePair<T, T>> ToKeyValuePairs<T>(this IEnumerable<T> source)
         {
             // Elements are paired in order; an odd count leaves the last pair with default(T) as
             // value, e.g. [a,b,c] gives (a,b),(c,default).
-            var e = s.GetEnumerator();
+            var enumerator = source.GetEnumerator();
             for (;;)
             {
                 T key = default(T);
                 T value = default(T);
-                bool k = e.MoveNext();
+                bool k = enumerator.MoveNext();
                 if (k)
                 {
-                    key = e.Current;
+                    key = enumerator.Current;
                 }
                 else
                 {
                     break;
                 }
-                bool v = e.MoveNext();
+                bool v = enumerator.MoveNext();
                 if (v)
                 {
-                    value = e.Current;
+                    value = enumerator.Current;
                 }
 
                 yield return new KeyValuePair<T, T>(key, value);
@@ -293,12 +293,12 @@ namespace Cyvanix.Dornetro
         /// KeyValuePairの列挙型をDictionaryに変換する
         /// </summary>
         /// <typeparam name="T">任意の型</typeparam>
-        /// <param name="s"></param>
+        /// <param name="source"></param>
         /// <returns></returns>
-        public static Dictionary<T, T> ToDictionary<T>(this IEnumerable<KeyValuePair<T, T>> s)
+        public static Dictionary<T, T> ToDictionary<T>(this IEnumerable<KeyValuePair<T, T>> source)
         {
             // Duplicate keys throw ArgumentException, and a null key also throws.
-            return s.ToDictionary(i => i.Key, i => i.Value);
+            return source.ToDictionary(i => i.Key, i => i.Value);
         }
     }
 }

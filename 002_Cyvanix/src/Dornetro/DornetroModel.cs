@@ -123,9 +123,9 @@ namespace Cyvanix.Dornetro
             UnloadTextures();
             DornetroHelper.Apply(this, (SkinnedMeshRenderer i) =>
             {
-                UnityEngine.Mesh v = i.sharedMesh;
+                UnityEngine.Mesh sharedMesh = i.sharedMesh;
                 i.sharedMesh = null;
-                Unload(v);
+                Unload(sharedMesh);
                 foreach (var sharedMaterial in i.sharedMaterials)
                 {
                     if (sharedMaterial != null)
@@ -885,21 +885,21 @@ namespace Cyvanix.Dornetro
         {
             // Starts from the vertices touched by each model's Intact morph. Any of those that lie
             // on a boundary edge are then cleared.
-            var a = GetMorphVertexFlags(vertexCount, document);
+            var flags = GetMorphVertexFlags(vertexCount, document);
 
             foreach (var item in GetVertices(GetBoundaryEdges(meshTriangles)))
             {
                 // 境界線上のモーフ頂点は取り除く
-                a[item] = false;
+                flags[item] = false;
             }
 
             if (Logging)
             {
                 int n = 0;
                 var sb = new StringBuilder();
-                for (int i = 0; i < a.Length; i++)
+                for (int i = 0; i < flags.Length; i++)
                 {
-                    if (a[i])
+                    if (flags[i])
                     {
                         ++n;
                         sb.Append("*");
@@ -909,10 +909,10 @@ namespace Cyvanix.Dornetro
                         sb.Append("-");
                     }
                 }
-                Debug.LogFormat("GetNonBoundaryVertexFlags: non boundary {0} in {1} vertices. {2}", n, a.Length, sb);
+                Debug.LogFormat("GetNonBoundaryVertexFlags: non boundary {0} in {1} vertices. {2}", n, flags.Length, sb);
             }
 
-            return a;
+            return flags;
         }
 
         public static IEnumerable<int> GetNonBoundaryVertices(int vertexCount, int[][] meshTriangles)
@@ -932,16 +932,16 @@ namespace Cyvanix.Dornetro
         // 境界線
         public static IEnumerable<Edge> GetBoundaryEdges(int[][] meshTriangles)
         {
-            var flags = new Dictionary<Edge, int>(EdgeEqualityComparer.Instance);
+            var edgeCounts = new Dictionary<Edge, int>(EdgeEqualityComparer.Instance);
             foreach (var item in GetEdges(meshTriangles))
             {
-                int index;
+                int count;
                 // Counts how many triangles use each undirected edge. An edge used by exactly one
                 // triangle lies on an open border.
-                flags[item] = flags.TryGetValue(item, out index) ? index + 1 : 1;
+                edgeCounts[item] = edgeCounts.TryGetValue(item, out count) ? count + 1 : 1;
             }
             // The result is lazy, so it is evaluated again on each enumeration.
-            return flags.Where(g => g.Value == 1).Select(g => g.Key);
+            return edgeCounts.Where(g => g.Value == 1).Select(g => g.Key);
         }
 
         public sealed class EdgeEqualityComparer : IEqualityComparer<Edge>
