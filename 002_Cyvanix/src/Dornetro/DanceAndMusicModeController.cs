@@ -30,7 +30,7 @@ GoToDress ( ) ; break ;
 
 public void GoToDress ( )
             {
-                AvatarMover . _ ( i => { const bool b = true ; i . enabled = b ; return b ; } ) ;
+                AvatarMover . _ ( i => i . enabled = true ) ;
  }
 
 /// <summary>
@@ -39,7 +39,7 @@ public void GoToDress ( )
 /// </summary>
 public void GoToDance ( )
             {
-                AvatarMover . _ ( i => { const bool b = false ; i . enabled = b ; return b ; } ) ;
+                AvatarMover . _ ( i => i . enabled = false ) ;
                 AvatarMover . _ ( i =>
           {
               i . gameObject . transform . localPosition = Vector3 . zero ;

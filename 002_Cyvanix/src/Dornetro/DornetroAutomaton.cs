@@ -289,8 +289,7 @@ namespace Cyvanix.Dornetro
 			case AutomatonConditionType.Time:
 				{
 					// Compares against normalized time, so 1 means "after one full loop".
-					var b = NormalizedTime >= c.ValueAsFloat;
-					return b;
+					return NormalizedTime >= c.ValueAsFloat;
 				}
 			case AutomatonConditionType.Boolean:
 				{
@@ -393,11 +392,7 @@ namespace Cyvanix.Dornetro
 			if (!aspectUpdated || !animationLoaded)
 				return;
 			foreach (var model in GetComponentsInChildren<DornetroModel> ()) {
-				model.SkinnedMeshRenderer._(renderer => {
-					bool value = true;
-					renderer.enabled = value;
-					return value;
-				});
+				model.SkinnedMeshRenderer._(renderer => renderer.enabled = true);
 			}
 		}
 		

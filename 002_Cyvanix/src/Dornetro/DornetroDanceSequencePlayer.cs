@@ -93,9 +93,7 @@ namespace Cyvanix.Dornetro
                 }
                 // A null time keeps the current Time, so a new sequence can resume from where the
                 // previous one stopped.
-                time . _ ( t => { var o = t . Value ;
-                Time = o ;
-                return o ; } ) ;
+                time . _ ( t => Time = t . Value ) ;
                 Sequence = sequence ;
                 AnimationsDocument = animationsDocument ;
                 // When the automaton is left running, the sequence is only stored and takes effect

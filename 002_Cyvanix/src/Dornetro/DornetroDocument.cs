@@ -489,9 +489,7 @@ namespace Cyvanix.Dornetro
             {
                 var index = PagedStream.ReadAllBytes(url + "/index.bin");
                 var reader = new DocumentReader();
-                var avatarDocument = reader.Read(ps, index, root);
-
-                return avatarDocument;
+                return reader.Read(ps, index, root);
             }
         }
 

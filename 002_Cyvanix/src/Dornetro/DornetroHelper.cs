@@ -42,8 +42,7 @@ namespace Cyvanix.Dornetro
         {
             while (routine.MoveNext())
             {
-                var value = routine.Current;
-                yield return value;
+                yield return routine.Current;
             }
         }
 
@@ -271,8 +270,7 @@ namespace Cyvanix.Dornetro
             {
                 T key = default(T);
                 T value = default(T);
-                bool k = enumerator.MoveNext();
-                if (k)
+                if (enumerator.MoveNext())
                 {
                     key = enumerator.Current;
                 }
@@ -280,8 +278,7 @@ namespace Cyvanix.Dornetro
                 {
                     break;
                 }
-                bool v = enumerator.MoveNext();
-                if (v)
+                if (enumerator.MoveNext())
                 {
                     value = enumerator.Current;
                 }
