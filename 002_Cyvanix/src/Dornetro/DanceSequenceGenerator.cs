@@ -280,7 +280,7 @@ namespace Cyvanix.Dornetro
 
 		private AnimationSequence CreateSequence(string name, bool errorIfNotFound = true)
 		{
-			var animation = this.document.Animations.Find(item => (item.Name == name));
+			var animation = this.document.Animations.Find(item => item.Name == name);
 			if (animation == null)
 			{
 				if (errorIfNotFound)

@@ -221,7 +221,7 @@ namespace Cyvanix.Dornetro
                             ProgressSlider.value = async.progress;
                         }
 
-                        yield return (new WaitForEndOfFrame());
+                        yield return new WaitForEndOfFrame();
                     }
 
                     if (ProgressPanel != null)
@@ -238,7 +238,7 @@ namespace Cyvanix.Dornetro
             // Covers the synchronous path, where the level only finishes loading on a later frame.
             while (Application.isLoadingLevel)
             {
-                yield return (new WaitForEndOfFrame());
+                yield return new WaitForEndOfFrame();
             }
 
             // A name mismatch means the scene is not in the build, so the entry is disabled and

@@ -50,7 +50,7 @@ namespace Cyvanix.Dornetro
 		{
 			var requested = 0;
 			var responded = 0;
-			IEnumerable<System.Guid> ids;
+			IEnumerable<Guid> ids;
 			Document cachedDocument;
 
 			if (aspect.Models == null)
@@ -68,7 +68,7 @@ namespace Cyvanix.Dornetro
 
 			requested = ids.Count();
 			// The order of result follows arrival, not the order of aspect.Models.
-			var result = new List<global::Cyvanix.Dornetro.Document>(requested);
+			var result = new List<Document>(requested);
 
 			foreach (var i in ids)
 			{

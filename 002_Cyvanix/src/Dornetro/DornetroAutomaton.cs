@@ -108,7 +108,7 @@ namespace Cyvanix.Dornetro
 			if (Random != null)
 				return Speed * ((float)(Random.NextDouble () * 2 - 1) * SpeedDeviationRatio + 1);
 			else
-				return Speed * ((UnityEngine.Random.Range (-1f, 1f)) * SpeedDeviationRatio + 1);
+				return Speed * (UnityEngine.Random.Range (-1f, 1f) * SpeedDeviationRatio + 1);
 		}
 
 		/// <summary>
@@ -242,7 +242,7 @@ namespace Cyvanix.Dornetro
 
 			public bool CanEnter {
 				get {
-					return (!Playing || Transition == null || !Transition.Atomic);
+					return !Playing || Transition == null || !Transition.Atomic;
 				}
 			}
 

@@ -220,7 +220,7 @@ namespace Cyvanix.Dornetro
         /// <returns></returns>
         public static string Join(this IEnumerable<string> source)
         {
-            return source.Aggregate(new System.Text.StringBuilder(), (a, i) => a.Append(i)).ToString();
+            return source.Aggregate(new StringBuilder(), (a, i) => a.Append(i)).ToString();
         }
         public static TResult _<TSource, TResult>(this TSource obj, Func<TSource, TResult> func)
         {
