@@ -213,7 +213,7 @@ namespace Cyvanix.Dornetro
         }
 
         /// <summary>
-        /// Retrieves invalid ids from an dependency object.
+        /// Retrieves invalid ids from a dependency object.
         /// </summary>
         /// <param name="dependency">dependency object.</param>
         public IEnumerable<Guid> InvalidIds(DornetroDocumentDependency dependency)
@@ -257,7 +257,7 @@ namespace Cyvanix.Dornetro
         }
 
         /// <summary>
-        /// Special Dornetro repository on Assets folder. On reciever project, inner assemblies must refer this variable.
+        /// Special Dornetro repository on Assets folder. On receiver project, inner assemblies must refer this variable.
         /// On Dornetro engine project, should not refer to it.
         /// </summary>
         public    static readonly DocumentRegistrar DornetroRepository = new DocumentRegistrar { PathEvaluator = () => Cyvanix.Dornetro.DornetroRepository.RelativePath + "/registry.xml" };
