@@ -740,13 +740,13 @@ namespace Cyvanix.Dornetro
             public readonly List<int> Corners = new List<int>();
             public void GetNormal(Vector3[] vertices, out Vector3 result)
             {
-                Vector3 normal = vertices[Center];
+                Vector3 center = vertices[Center];
                 result = Vector3.zero;
                 // 外積は右ねじ法則により、左回りで計算しないと面が裏向きになる
                 for (int i = 0, n = Corners.Count; i < n; i += 2)
                 {
-                    var a = vertices[Corners[i]] - normal;
-                    var b = vertices[Corners[i + 1]] - normal;
+                    var a = vertices[Corners[i]] - center;
+                    var b = vertices[Corners[i + 1]] - center;
                     a.Normalize();
                     b.Normalize();
                     // Each corner pair adds its face normal, weighted by the angle between the two
