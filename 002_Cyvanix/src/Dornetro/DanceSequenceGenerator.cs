@@ -217,9 +217,9 @@ namespace Cyvanix.Dornetro
 			// Even angles get an offset of 15 (-1 mod 16) and odd ones none, so the index reaching
 			// turnSequences depends on the parity of the starting angle; e.g. old 2, new 2 gives
 			// (15+16)&15 = 15, a null slot.
-			int margain = ((oldAngleIndex & 1) == 0) ? (16 - 1) : (0);
+			int margin = ((oldAngleIndex & 1) == 0) ? (16 - 1) : (0);
 
-			return (margain + distance) & 15;
+			return (margin + distance) & 15;
 		}
 
 		private AnimationNote AddNoteFromSequence(AnimationSequence sequence, int angleIndex)
@@ -280,7 +280,7 @@ namespace Cyvanix.Dornetro
 
 		private AnimationSequence CreateSequence(string name, bool errorIfNotFound = true)
 		{
-			var animation = this.document.Animations.Find(item => (item.Name == name));
+			var animation = this.document.Animations.Find(item => item.Name == name);
 			if (animation == null)
 			{
 				if (errorIfNotFound)
@@ -403,9 +403,9 @@ namespace Cyvanix.Dornetro
 			resultTranslation = Vector3Helper.Zero;
 			Animation result = null;
 			var minDistance = float.PositiveInfinity;
-			foreach (var animation in sequences)
+			foreach (var sequence in sequences)
 			{
-				var position = animation.Notes[1].Transform.Position;
+				var position = sequence.Notes[1].Transform.Position;
 				position.y = 0;
 
 				float distance;
@@ -414,7 +414,7 @@ namespace Cyvanix.Dornetro
 				if (distance < minDistance)
 				{
 					minDistance = distance;
-					result = animation.Notes[0].Animation;
+					result = sequence.Notes[0].Animation;
 					resultTranslation = position;
 				}
 			}
@@ -677,7 +677,7 @@ namespace Cyvanix.Dornetro
 	{
 		public AnimationSequence Sequence;
 		public Exception Exception;
-		public TimeSpan CompulationTime;
+		public TimeSpan ComputationTime;
 	}
 
 	/// <summary>

@@ -108,7 +108,7 @@ namespace Cyvanix.Dornetro
 			if (Random != null)
 				return Speed * ((float)(Random.NextDouble () * 2 - 1) * SpeedDeviationRatio + 1);
 			else
-				return Speed * ((UnityEngine.Random.Range (-1f, 1f)) * SpeedDeviationRatio + 1);
+				return Speed * (UnityEngine.Random.Range (-1f, 1f) * SpeedDeviationRatio + 1);
 		}
 
 		/// <summary>
@@ -242,7 +242,7 @@ namespace Cyvanix.Dornetro
 
 			public bool CanEnter {
 				get {
-					return (!Playing || Transition == null || !Transition.Atomic);
+					return !Playing || Transition == null || !Transition.Atomic;
 				}
 			}
 
@@ -289,8 +289,7 @@ namespace Cyvanix.Dornetro
 			case AutomatonConditionType.Time:
 				{
 					// Compares against normalized time, so 1 means "after one full loop".
-					var b = NormalizedTime >= c.ValueAsFloat;
-					return b;
+					return NormalizedTime >= c.ValueAsFloat;
 				}
 			case AutomatonConditionType.Boolean:
 				{
@@ -393,11 +392,7 @@ namespace Cyvanix.Dornetro
 			if (!aspectUpdated || !animationLoaded)
 				return;
 			foreach (var model in GetComponentsInChildren<DornetroModel> ()) {
-				model.SkinnedMeshRenderer._(renderer => {
-					bool value = true;
-					renderer.enabled = value;
-					return value;
-				});
+				model.SkinnedMeshRenderer._(renderer => renderer.enabled = true);
 			}
 		}
 		
@@ -410,8 +405,8 @@ namespace Cyvanix.Dornetro
 		{
 			UnloadAnimations ();
 
-			var States = Automaton.States;
-			var animationIds = States.Select (s => s.AnimationLink).Distinct ().ToList ();
+			var states = Automaton.States;
+			var animationIds = states.Select (s => s.AnimationLink).Distinct ().ToList ();
 			int loading = animationIds.Count, loaded = 0;
 
 			animationIds.ForEach (id => {
@@ -425,9 +420,9 @@ namespace Cyvanix.Dornetro
 					}
 					++loaded;
 
-					for (int i = 0; i < States.Count; ++i) {
-						if (States[i].AnimationLink == id)
-							States[i].Animation = animation;
+					for (int i = 0; i < states.Count; ++i) {
+						if (states[i].AnimationLink == id)
+							states[i].Animation = animation;
 					}
 
 					if (loading == loaded) {

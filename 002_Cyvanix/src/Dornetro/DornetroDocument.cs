@@ -1,750 +1,682 @@
 using System;
-using System.Collections.Generic;
 using System.Collections;
-using System.Linq;
+using System.Collections.Generic;
+using System.Text;
 using System.IO;
-using System.Xml;
-using System.Xml.Linq;
 using UnityEngine;
+using System.Linq;
+using System.Diagnostics;
 
 namespace Cyvanix.Dornetro
 {
-    /// <summary>
-    /// List of Dornetro Documents.
-    /// </summary>
-    public sealed class DocumentRegistrar
+    [ExecuteInEditMode, AddComponentMenu("Dornetro/DornetroDocument")]
+    public partial class DornetroDocument : MonoBehaviour
     {
         /// <summary>
-        /// Path evaluator.
+        /// Dornetro/Basic のシェーダ。
         /// </summary>
-        public delegate string PathEvaluatorDelegate();
+        [HideInInspector]
+        public Shader defaultShader;
+        /// <summary>
+        /// Dornetro/Unlit のシェーダ。
+        /// </summary>
+        [HideInInspector]
+        public Shader unlitShader;
 
         /// <summary>
-        /// Registry cache.
+        /// Set by LoadAspectFromAsset and LoadAnimationFromAsset and never cleared here, so once
+        /// set every later avatar or sequence load goes through the paged reader instead of a
+        /// single archive.
         /// </summary>
-        private    DocumentRegistry      registry;
+        private bool paged = false;
+
+        Document sequenceDocument;
+        [HideInInspector]
+        public string initialAvatarPath;
+        [HideInInspector]
+        public string sequencePath;
+        [HideInInspector]
+        public float GammaValue = 0.9f;
+
+        public bool Logging;
+
+        public bool UseMorphNormals;
 
         /// <summary>
-        /// Path cache.
+        /// Created in the constructor because the loader needs a reference to this component; being
+        /// readonly, the null check in LoadAspect can only trip if construction itself failed.
         /// </summary>
-        private    string                path;
+        private readonly DocumentLoader loader;
+        private readonly Stopwatch stopwatch = new Stopwatch();
+        private Animation dornetroAnimationForModel;
+        private Texture2D defaultTexture;
+        public bool AutoInvisible = true;
+        public bool AutoVisible = true;
+        Document avatarDocument = Document.CreateEmpty();
+        private readonly RenderingContext context = new RenderingContext();
 
-        public PathEvaluatorDelegate     PathEvaluator;
+        public DornetroPhysics Physics;
 
-        /// <summary>
-        /// False = resources style.
-        /// </summary>
-        public static bool AsynchronousLoadingOnResourcesStyle = true;
+        public DornetroDocument() {
+            this.loader = new DocumentLoader(this);
+        }
 
-        /// <summary>
-        /// Awoke action.
-        /// </summary>
-                  event Action           awokeActions;
+        private Action documentUpdating;
+        public event Action DocumentUpdating
+        {
+            // The events are raised from coroutines and callbacks, so add and remove lock this
+            // instance to keep the delegate combine from racing with a concurrent subscription.
+            add { lock (this) documentUpdating += value; }
+            remove { lock (this) documentUpdating -= value; }
+        }
+        private Action documentUpdated;
+        public event Action DocumentUpdated
+        {
+            add { lock (this) documentUpdated += value; }
+            remove { lock (this) documentUpdated -= value; }
+        }
 
-        /// <summary>
-        /// Edting state cache.
-        /// </summary>
-        private    volatile bool awoke;
-                   volatile bool loading;
+        public Document IntegratedModelDocument
+        {
+            get; protected set;
+        }
 
-        /// <summary>
-        /// Editing sync object.
-        /// </summary>
-        private   RegistryEditor    editor;
 
-        /// <summary>
-        /// Last modified time cache.
-        /// </summary>
-        private    DateTime lastWriteTime = DateTime.MinValue;
-
-        private DocumentRegistrar()
+        public void Start()
         {
         }
 
-        /// <summary>
-        /// Accessor for the registry cache.
-        /// </summary>
-        private    DocumentRegistry Registry
+        public void LoadAspect(AvatarAspect aspect)
         {
-            get
+            // Subscribers are told an update is starting before any work begins; every exit path
+            // below must raise DocumentUpdated so listeners are not left waiting.
+            documentUpdating._(i => i.Invoke());
+
+            Document document = Document.CreateEmpty();
+            Avatar avatar = new Avatar { Aspects = new List<AvatarAspect> { aspect } };
+            if (document.Avatars == null)
             {
-                return registry;
+                document.Avatars = new List<Avatar>(1);
+            }
+            document.Avatars.Clear();
+            document.Avatars.Add(avatar);
+            if (loader == null)
+            {
+                UnityEngine.Debug.LogError("loader is null.");
+                // Early exit still raises DocumentUpdated so the Updating/Updated pair stays
+                // balanced.
+                documentUpdated._(i => i.Invoke());
+                return;
             }
 
-            set
+            StringBuilder log = !this.Logging ? null : new StringBuilder();
+            Stopwatch sw = !this.Logging ? null : new Stopwatch();
+            if (sw != null)
             {
-                registry = value;
+                sw.Start();
             }
-        }
-
-        /// <summary>
-        /// For sub threading.
-        /// </summary>
-        /// <param name="action"></param>
-        private    void SetAwokeAndDo(Action<Exception> action, Exception ex = null)
-        {
-            // The callback is queued before SetAwoke runs. SetAwoke then flushes the queue, so the
-            // callback runs exactly once, after awoke is true and loading is false, and it
-            // receives the load exception.
-            action._(i =>
+            // The callback runs when integration finishes; coordinate conversion must happen
+            // before UpdateInfo so models are built from converted data.
+            AvatarIntegrator.IntegrateModel(this.loader, document, log, ex =>
             {
-                DoAfterAwoke(() => i(ex));
+                if (sw != null)
+                {
+                    sw.Stop();
+                }
+                if (CoordinateHelper.Use)
+                {
+                    CoordinateHelper.ConvertCoordinate(document);
+                }
+
+                if (log != null && log.Length > 0)
+                {
+                    UnityEngine.Debug.Log(log);
+                }
+
+                // Only logs when ex is non-null, so a successful integration falls through to
+                // UpdateInfo.
+                ShowLogException(ex);
+
+                // Published before UpdateInfo, whose DocumentUpdated handlers read it; since
+                // UpdateInfo may run as a coroutine, models may not be rebuilt yet when this is
+                // visible.
+                this.IntegratedModelDocument = document;
+
+                string root = DornetroPagedAssetsUri;
+                this.UpdateInfo(document, root, string.Empty, false);
             });
-            SetAwoke();
         }
-        
-        /// <summary>
-        /// For sub threading.
-        /// </summary>
-        private    void SetAwoke()
+
+        public void LoadAspectFromAsset(Guid id)
         {
-            lock (this)
-            {
-                awoke = true;
-                loading = false;
-                // This runs under the same lock as DoAfterAwoke, so a waiter is either queued
-                // before the flush or runs directly. It is never lost.
-                DoAwokeActions();
+            documentUpdating._(i => i.Invoke());
+
+            paged = true;
+            // The path is passed on directly; initialAvatarPath is not changed.
+            var path = PagedAssetsHelper.GetPath("aspect", id);
+
+            LoadAvatarDocument(path);
+        }
+
+        public void LoadAnimationFromAsset(Guid id)
+        {
+            paged = true;
+            // The path is passed on directly; sequencePath is not changed.
+            var path = PagedAssetsHelper.GetPath("animation", id);
+
+            Do(LoadSequenceDocument(DornetroPagedAssetsUri, path));
+        }
+
+        /// <summary>
+        /// Initialize may start loads, and only afterwards does the stopwatch begin timing for
+        /// FinishUpdateInfo.
+        /// </summary>
+        void Awake() {
+            Initialize();
+            stopwatch.Start();
+        }
+
+        void OnDestroy()
+        {
+            Unload(defaultTexture);
+            defaultTexture = null;
+
+            RemoveModels();
+        }
+
+        /// <summary>
+        /// Destroy is deferred and not allowed in edit mode, where DestroyImmediate is required
+        /// because the component runs under ExecuteInEditMode.
+        /// </summary>
+        static void Unload(UnityEngine.Object item) {
+            if (Application.isPlaying) {
+                UnityEngine.Object.Destroy(item);
+            }
+            else {
+                UnityEngine.Object.DestroyImmediate(item);
             }
         }
 
         /// <summary>
-        /// Do awoke actions.
+        /// Covers both model components found under this object and those tracked in models, then
+        /// empties the list so later calls see no stale entries.
         /// </summary>
-        private    void DoAwokeActions()
-        {
-            // Each callback runs on its own, so one that throws is logged and the rest still run.
-            if (awokeActions != null)
-                foreach (Action action in awokeActions.GetInvocationList())
-                    try
-                    {
-                        action();
-                    }
-                    catch (Exception ex)
-                    {
-                        Debug.LogError(ex);
-                    }
-            // Clearing the queue after the flush means each queued action runs at most once.
-            awokeActions = null;
+        void RemoveModels() {
+            foreach (var model in this.GetComponentsInChildren<DornetroModel>()) {
+                Unload(model);
+            }
+
+            foreach (var model in this.models) {
+                Unload(model);
+            }
+            models.Clear();
         }
-        
-        /// <summary>
-        /// For sub threading.
-        /// </summary>
-        /// <param name="action"></param>
-        public     void DoAfterAwoke(Action action)
+
+        public void Initialize()
         {
-            if(action == null)
+            if (defaultShader == null) {
+                defaultShader = Shader.Find("Dornetro/Basic");
+            }
+            if (defaultShader == null)
+            {
+                UnityEngine.Debug.LogError("Dornetro/Basic shader not found.");
+                // Pauses the editor debugger so a missing shader is noticed; execution continues
+                // with a null shader otherwise.
+                UnityEngine.Debug.DebugBreak();
+            }
+
+            if (unlitShader == null) {
+                unlitShader = Shader.Find("Dornetro/Unlit");
+            }
+            if (unlitShader == null)
+            {
+                UnityEngine.Debug.LogError("Dornetro/Unlit shader not found.");
+                UnityEngine.Debug.DebugBreak();
+            }
+
+            // Loads start from Awake, so a path set in the inspector loads as soon as the
+            // component wakes, in edit mode too.
+            if (!string.IsNullOrEmpty(initialAvatarPath)) {
+                LoadAvatarDocument(initialAvatarPath);
+            }
+            if (!string.IsNullOrEmpty(sequencePath)) {
+                LoadSequence();
+            }
+        }
+
+        void Do(IEnumerator e) {
+            DornetroHelper.Run(this, e);
+        }
+
+        private readonly List<DornetroModel> models = new List<DornetroModel>();
+        public List<DornetroModel> DornetroModels { get { return this.models; } }
+
+        public void ResetBones() {
+            foreach (var i in DornetroModels) {
+                i.ResetBones();
+            }
+        }
+
+        public void ApplyShader()
+        {
+            foreach (var i in DornetroModels) {
+                i.defaultShader = defaultShader;
+                i.unlitShader = unlitShader;
+                i.ApplyShader();
+            }
+        }
+
+        public void ApplyGammaValue()
+        {
+            foreach (var i in DornetroModels)
+            {
+                i.GammaValue = this.GammaValue;
+                i.ApplyGammaValue();
+            }
+        }
+
+        /// <summary>
+        /// previousAnimationTime is applied through the model's setter, while the animation and
+        /// blend amount are assigned directly.
+        /// </summary>
+        public void SetAnimationBlend(Animation previousAnimation, float previousAnimationTime, float amount) {
+            foreach (var i in DornetroModels) {
+                i.dornetroPreviousAnimation = previousAnimation;
+                i.SetPreviousAnimationTime(previousAnimationTime);
+                i.dornetroAnimationBlendAmount = amount;
+            }
+        }
+
+        public void SetAnimation(Animation animation)
+        {
+            dornetroAnimationForModel = animation;
+            if (animation != null) {
+                ShowLog("animation: " + animation.Name);
+            }
+            else {
+                ShowLog("animation: none");
+            }
+            // Setting an animation directly turns off each model's sequencer so the two do not
+            // drive the bones together.
+            DornetroModels.ForEach(i => { i.dornetroAnimation = animation; i.Player.Sequencer.Enabled = false; });
+        }
+
+        public void SetAnimationTime(float time)
+        {
+            foreach (var i in DornetroModels)
+            {
+                i.SetAnimationTime(time);
+            }
+        }
+        public void SetLocalTimeScale(float localTimeScale)
+        {
+            foreach (var i in DornetroModels)
+            {
+                i.LocalTimeScale = localTimeScale;
+            }
+        }
+
+        void LoadPagedSequenceDocument(string root, string path)
+        {
+            PagedAssetsHelper.ReadPagedDocument(this, root, path, result =>
+            {
+                // A missing document sets nothing; one with no animations sets none, as the path
+                // below does.
+                result._(i => SetAnimation(i.Animations.FirstOrDefault()));
+            });
+        }
+
+        IEnumerator LoadSequenceDocument(string root, string path)
+        {
+            ShowLog(string.Format("root:{0} path:{1} paged:{2}", root, path, paged));
+            if (paged)
+            {
+                LoadPagedSequenceDocument(root, path);
+                yield break;
+            }
+            ShowLog("LoadSequenceDocument 0");
+
+
+            if (!root.StartsWith("file://"))
+            {
+                root = "file://" + root;
+            }
+            var www = new UnityEngine.WWW(root + path);
+            yield return www;
+
+            ShowLog("LoadSequenceDocument 1");
+
+            using (www)
+            using (var stream = new MemoryStream(www.bytes))
+            {
+                // The archive is expected to hold index.xml and index.bin at its top level.
+                sequenceDocument = DocumentZip.ReadDocument(stream, "index.xml", "index.bin", root, true);
+            }
+            SetAnimation(sequenceDocument.Animations.FirstOrDefault());
+        }
+
+        public void LoadSequence()
+        {
+            ShowLog("Load Animation");
+            Do(LoadSequenceDocument(DornetroPagedAssetsUri, sequencePath));
+        }
+
+        /// <summary>
+        /// Guid.Empty short-circuits to a null result without touching storage, and the callback is
+        /// always invoked exactly once.
+        /// </summary>
+        public void LoadAnimation(Guid id, Action<Animation> result)
+        {
+            if (id == Guid.Empty)
+            {
+                result(null);
                 return;
-            lock (this)
-            {
-                // An action runs immediately only when awoke is true and loading is false.
-                // Otherwise it waits for the next SetAwoke.
-                if (awoke && !loading)
-                    action();
-                else
-                    awokeActions += action;
             }
-        }
+            var root = DornetroPagedAssetsUri;
+            var path = PagedAssetsHelper.GetPath("animation", id);
 
-        /// <summary>
-        /// True if this style is synchronous style.
-        /// </summary>
-        public static bool IsSynchronousLoading
-        {
-            get
+            PagedAssetsHelper.ReadPagedDocument(this, root, path, document =>
             {
-                // Resources is synchronous only when AsynchronousLoadingOnResourcesStyle is false.
-                // Any other style, StreamingAssets among them, loads through the coroutine, the
-                // only place that reads its file.
-                return DornetroAssetSettingsHelper.Style == AssetStyle.Resources &&
-                       !AsynchronousLoadingOnResourcesStyle;
-            }
-        }
-
-        /// <summary>
-        /// True if this style is Resources style.
-        /// </summary>
-        public static bool        IsResourcesStyle
-        {
-            get
-            {
-                return DornetroAssetSettingsHelper.Style == AssetStyle.Resources;
-            }
-        }
-
-        /// <summary>
-        /// Extension of this style.
-        /// </summary>
-        public static string      InnerExtension
-        {
-            get
-            {
-                // Resources style keeps text assets with a ".bytes" extension. Other styles use
-                // the file name as is.
-                return IsResourcesStyle ? ".bytes" : string.Empty;
-            }
-        }
-
-        /// <summary>
-        /// Prefix path part.
-        /// </summary>
-        public static string      AssetsPath
-        {
-            get
-            {
-                return IsResourcesStyle ? PagedAssetsHelper.ResourcesPath : PagedAssetsHelper.StreamingAssetsPath;
-            }
-        }
-
-        /// <summary>
-        /// Returns true if this registry is ready.
-        /// </summary>
-        public     bool Available
-        {
-            get
-            {
-                // While playing, the registry counts as unavailable until Awake has completed. In
-                // the editor, it depends only on whether Get() succeeds.
-                if(Application.isPlaying && !awoke)
-                    return false;
-                return Get() != null;
-            }
-        }
-
-        /// <summary>
-        /// Retrieves invalid ids from an dependency object.
-        /// </summary>
-        /// <param name="depenency">dependency object.</param>
-        public IEnumerable<Guid> InvalidIds(DornetroDocumentDependency depenency)
-        {
-            // When the registry is loaded, only dependency ids not listed in Items are returned.
-            // Without a registry, every dependency id counts as invalid, and a null list yields an
-            // empty sequence.
-            if(Available && Items != null)
-                return depenency.DependedDornetroDocuments.Except(Items.Select(i => i.Id));
-            return depenency.DependedDornetroDocuments ?? Enumerable.Empty<Guid>();
-        }
-
-        /// <summary>
-        /// Edits registry. Call this function with using-statement.
-        /// </summary>
-        /// <param name="save">False for discard edited registry.</param>
-        public RegistryEditor       Edit(bool save = true)
-        {
-            // Only one editor may be open at a time. A second Edit before Dispose throws.
-            if (editor != null)
-                throw new InvalidOperationException();
-            lock (this)
-                return editor = new RegistryEditor(this, save);
-        }
-
-        /// <summary>
-        /// Ends edit.
-        /// </summary>
-        /// <param name="registry">Sane registry.</param>
-        /// <param name="save">False for discard registry.</param>
-        void EndEdit(DocumentRegistry registry, bool save = true)
-        {
-            lock (this)
-            {
-                // The editor slot is released even when save is false, so a discarded edit still
-                // allows a new Edit.
-                editor = null;
-                if (save)
-                    Save(registry);
-            }
-        }
-
-        /// <summary>
-        /// Special Dornetro repository on Assets folder. On reciever project, inner assemblies must refer this variable.
-        /// On Dornetro engine project, should not refer to it.
-        /// </summary>
-        public    static readonly DocumentRegistrar DornetroRepository = new DocumentRegistrar { PathEvaluator = () => Cyvanix.Dornetro.DornetroRepository.RelativePath + "/registry.xml" };
-
-        /// <summary>
-        /// Items of this registry.
-        /// </summary>
-        public      List<DocumentLink> Items
-        {
-            get
-            {
-                // Null while the registry is missing or failed to load, as Get() gives then.
-                return Get()._(i => i.Items);
-            }
-        }
-
-        /// <summary>
-        /// For sub string only.
-        /// Postponed awake.
-        /// </summary>
-        /// <param name="behaviour"></param>
-        /// <param name="result"></param>
-        public      void Awake(MonoBehaviour behaviour, Action<Exception> result, bool forceReload = false)
-        {
-            lock (this)
-            {
-                // Callers arriving while a load is in progress are queued. They get a null
-                // exception even if that load later fails. A forced reload goes on past an awoken
-                // registrar.
-                if (awoke && !forceReload)
+                if (document == null)
                 {
-                    if (result != null)
-                        result(null);
-                    return;
-                }
-                if (loading)
-                {
-                    if (result != null)
-                        DoAfterAwoke(() => result(null));
-                    return;
-                }
-            }
-            // This check runs outside the lock and needs both awoke and a cached registry. It is
-            // skipped when forceReload is true.
-            if (!forceReload && awoke && Registry != null)
-            {
-                if (result != null)
                     result(null);
-                return;
-            }
+                    return;
+                }
 
-            if (IsSynchronousLoading)
-            {
-                lastWriteTime = DateTime.MinValue;
-                // Synchronous styles read the registry lazily through Get(), so no data is loaded
-                // here: the registrar is only marked awake and the callback is queued to run after
-                // that.
-                SetAwokeAndDo(result);
-                return;
-            }
-
-            // Clearing the cache and setting loading before the coroutine starts makes Available
-            // false and makes DoAfterAwoke queue callers until SetAwoke runs.
-            Registry = null;
-            lastWriteTime = DateTime.MinValue;
-            loading = true;
-            awoke = false;
-            behaviour.Run(LoadRoutine(result));
+                var animation = document.Animations.FirstOrDefault();
+                if (animation != null)
+                {
+                    if (CoordinateHelper.Use)
+                    {
+                        animation = CoordinateHelper.ConvertCoordinate(animation);
+                    }
+                }
+                // Passes null when the document holds no animations; callers must handle that.
+                result(animation);
+            });
         }
 
-        /// <summary>
-        /// Path for WWW class.
-        /// </summary>
-        static string        ForWWW(string path)
+        IEnumerator Load(string root, string path)
         {
-            if (path.StartsWith("jar:"))
-                return path;
-            if (path.StartsWith("file://"))
-                return path;
-            if (path.Contains("://"))
-                return path;
-            return "file://" + path;
-        }
+            documentUpdating._(i => i.Invoke());
 
-        /// <summary>
-        /// A function for loading in sub thread.
-        /// </summary>
-        /// <param name="result"></param>
-        IEnumerator         LoadRoutine(Action<Exception> result)
-        {
-            var path = Path;
-            // Resources style loads the asset in the first frame with no yield; only the WWW
-            // branch actually waits.
-            if (IsResourcesStyle)
+            if (!root.StartsWith("file://"))
             {
-                var textAsset = Resources.Load<TextAsset>(path);
-                if (textAsset == null)
-                    SetAwokeAndDo(result, new FileNotFoundException(path));
-                else
-                    try
-                    {
-                        using (var stream = new MemoryStream(textAsset.bytes))
-                            Registry = DocumentRegistryReader.Read(stream);
-                        SetAwokeAndDo(result);
-                    }
-                    catch (Exception ex)
-                    {
-                        Debug.LogWarning(ex);
-                        SetAwokeAndDo(result, ex);
-                    }
+                root = "file://" + root;
+            }
+            var www = new UnityEngine.WWW(root + path);
+            yield return www;
+
+            Document document;
+            // The whole response is buffered in memory before parsing. A failed read still
+            // completes the pair opened by DocumentUpdating.
+            try
+            {
+                using (www)
+                using (var stream = new MemoryStream(www.bytes))
+                {
+                    document = DocumentZip.Load(stream, root);
+                }
+            }
+            catch (Exception ex)
+            {
+                ShowLogException(ex);
+                documentUpdated._(i => i.Invoke());
                 yield break;
             }
 
-            using (var www = new WWW(ForWWW(path)))
-            {
-                // The coroutine resumes here when the download finishes. A failed download
-                // surfaces as an exception from the read below and is passed to the callback.
-                yield return www;
-                try
-                {
-                    using (var stream = new MemoryStream(www.bytes))
-                        Registry = DocumentRegistryReader.Read(stream);
-                    SetAwokeAndDo(result);
-                }
-                catch (Exception ex)
-                {
-                    Debug.LogWarning(ex);
-                    SetAwokeAndDo(result, ex);
-                }
-            }
+            UpdateInfo(document, root, path, false);
+        }
+
+        void UpdateInfo(Document document, string root, string fileName, bool useFileInfo)
+        {
+            Do(UpdateInfoRoutine(document, root, fileName, useFileInfo));
         }
 
         /// <summary>
-        /// If on playing, returns cache. Otherwise return update cache. 
+        /// Pass flattens each step so both nested routines yield through this one coroutine, which
+        /// keeps Convert running before the log and DocumentUpdated.
         /// </summary>
-        public  DocumentRegistry Get()
-        {
-            lock (this)
-            try
-            {
-                // While playing, Updated is always false, so a cached registry is returned
-                // unchanged. In the editor, the registry is reloaded when the file is newer than
-                // the last read.
-                if (Registry != null && !Updated)
-                    return Registry;
-                // The timestamp is recorded before loading. A write that lands during the load
-                // therefore still counts as newer on the next check.
-                lastWriteTime = LastWriteTime;
-                return Registry = Load();
+        IEnumerator UpdateInfoRoutine(Document document, string root, string fileName, bool useFileInfo) {
+            foreach (var i in DornetroHelper.Pass(Convert(document))) {
+                yield return i;
             }
-            catch (Exception ex)
+
+            foreach (var i in DornetroHelper.Pass(FinishUpdateInfo(root, fileName, useFileInfo)))
             {
-                // Errors are logged and turned into null, so callers such as Items must expect a
-                // null registry.
-                Debug.LogException(ex);
-                return null;
+                yield return i;
             }
         }
 
-        /// <summary>
-        /// Loading.
-        /// </summary>
-        DocumentRegistry Load(bool logErrorIfNotFound = true)
+        IEnumerator FinishUpdateInfo(string root, string fileName, bool useFileInfo) {
+            if (!useFileInfo) {
+                stopwatch.Stop();
+                // Indices 0 to 2 are unused placeholders so that the format string can skip them;
+                // the arguments start at index 3.
+                ShowLog(string.Format(
+                    "path = {3}\r\nfile name = {4}\r\nmodels = {5}\r\nelapsed time = {6} [sec]\r\n",
+                    null, null, null, root, fileName, avatarDocument.Models.Count, stopwatch.Elapsed.TotalSeconds));
+            }
+            else {
+                if (root.StartsWith("file://")) {
+                    root = root.Substring(7);
+                }
+                FileInfo info = null;
+                info = new FileInfo(root + fileName);
+                if (!info.Exists) {
+                    info = null;
+                }
+
+                stopwatch.Stop();
+                ShowLog(string.Format(
+                    "read document file size = {0} bytes\r\nlast write time = {1}\r\npath = {3}\r\nfile name = {4}\r\nmodels = {5}\r\nelapsed time = {6} [sec]",
+                    "N/A", "N/A", null, root, fileName, avatarDocument.Models.Count, stopwatch.Elapsed.TotalSeconds
+                    ));
+            }
+
+            // Raised last, after conversion and logging, completing the pair opened by
+            // DocumentUpdating.
+            documentUpdated._(i => i.Invoke());
+            yield return null;
+        }
+
+        public static Document ReadPagedDocument(string root, string fileName)
         {
-            if (IsResourcesStyle)
-                try
+            var url = root + fileName;
+            // A paged document is a folder holding index.xml, which is read as a stream, and
+            // index.bin, which is read whole.
+            using (var ps = new PagedStream(url + "/index.xml"))
+            {
+                var index = PagedStream.ReadAllBytes(url + "/index.bin");
+                var reader = new DocumentReader();
+                return reader.Read(ps, index, root);
+            }
+        }
+
+        public void LoadAvatarDocument(string fileName) 
+        {
+            try {
+                stopwatch.Reset();
+                stopwatch.Start();
+                documentUpdating._(i => i.Invoke());
+
+                string root;
+
+                // Android packs assets inside the APK, reachable only through a jar: URL and WWW,
+                // so the direct file load below cannot be used there.
+                if (!paged && Application.platform == RuntimePlatform.Android)
                 {
-                    var textAsset = Resources.Load<TextAsset>(Path);
-                    if (textAsset == null)
+                    root = "jar:file://" + Application.dataPath + "!/assets/";
+                    this.Do(this.Load(root, fileName));
+                }
+                else
+                {
+                    root = DornetroPagedAssetsUri;
+
+                    if (paged)
                     {
-                        if(logErrorIfNotFound)
-                            Debug.LogError("Resource not found: " + Path);
-                        // This also clears the cache, so a missing asset is not served from an
-                        // earlier successful read.
-                        return Registry = null;
-                    }
-                    using (var stream = new MemoryStream(textAsset.bytes))
-                        return DocumentRegistryReader.Read(stream);
-                }
-                catch (Exception ex)
-                {
-                    Debug.LogException(ex);
-                    return null;
-                }
-            // For non-Resources styles this returns the current cache unchanged. Data for those
-            // styles comes only from the coroutine or from Save.
-            return Registry;
-        }
+                        PagedAssetsHelper.ReadPagedDocument(this, root, fileName, result =>
+                        {
+                            // A missing document still completes the pair opened by
+                            // DocumentUpdating.
+                            if (result == null)
+                            {
+                                documentUpdated._(i => i.Invoke());
+                                return;
+                            }
+                            if (CoordinateHelper.Use)
+                            {
+                                CoordinateHelper.ConvertCoordinate(result);
+                            }
 
-        /// <summary>
-        /// Saves to settings path.
-        /// </summary>
-        /// <param name="registry"></param>
-        void Save(DocumentRegistry registry)
-        {
-            lock (this)
-                try
-                {
-                    // The cache is replaced even if writing the file fails below. A null registry
-                    // deletes the file.
-                    Registry = registry;
-                    var dir = System.IO.Path.GetDirectoryName(Path);
-                    if (!Directory.Exists(dir))
-                        Directory.CreateDirectory(dir);
-                    if (registry == null)
-                        File.Delete(Path);
+                            this.UpdateInfo(result, root, fileName, false);
+                        });
+                    }
                     else
                     {
-                        registry.Save(Path);
-                        // Recording the new write time stops the next Get() from reloading the
-                        // file that was just written.
-                        lastWriteTime = LastWriteTime;
+                        // Synchronous read straight from the file system; only the default and iOS
+                        // roots reach here in a form that this path can read.
+                        avatarDocument = DocumentZip.Load(root + fileName, root);
+                        this.UpdateInfo(avatarDocument, root, fileName, true);
                     }
                 }
-                catch (Exception ex)
-                {
-                    Debug.LogException(ex);
-                }
+            }
+            catch (Exception ex) {
+                ShowLogException(ex);
+                // A failed load still completes the pair opened by DocumentUpdating.
+                documentUpdated._(i => i.Invoke());
+            }
         }
 
-        /// <summary>
-        /// Path of registry.xml in the active asset folders.
-        /// </summary>
-        public string Path
+        void SaveDornetroDocument()
         {
-            // The evaluator runs once and its result is cached. A null result is not cached, so
-            // the evaluator is called again on the next access.
-            get { return path ?? (PathEvaluator != null ? (path = PathEvaluator()) : null); }
+            try {
+                string tempPath;
+                if (Application.platform == RuntimePlatform.Android)
+                {
+                    tempPath = "/sdcard/MyAvatar.fren";
+                }
+                else
+                {
+                    tempPath = "MyAvatar.fren";
+                }
+                avatarDocument.Name = tempPath;
+                DocumentZip.Save(avatarDocument, tempPath, true);
+                UnityEngine.Debug.Log("Saved " + avatarDocument.Name);
+                ShowLog(string.Format("created Document file size = {0} bytes\nlast write time = {1}",
+                    "N/A", "N/A"));
+            }
+            catch (Exception ex) {
+                // ShowLog always returns true, so the exception is logged here and not thrown.
+                ShowLogException(ex);
+                if (!ShowLog(ex.ToString()))
+                    throw;
+            }
         }
 
-        /// <summary>
-        /// LastWriteTime cache.
-        /// </summary>
-        DateTime LastWriteTime
+
+        static bool ShowLog(string message) {
+            return true;
+        }
+
+        static void ShowLogException(Exception ex) {
+            if (ex != null) {
+                UnityEngine.Debug.LogException(ex);
+            }
+        }
+
+        public static string DornetroPagedAssetsPath
         {
             get
             {
-                // While playing, MaxValue is returned. Updated is short-circuited before it uses
-                // this, and Get() stores it, so cached data is never treated as stale.
-                if (Application.isPlaying)
-                    return DateTime.MaxValue;
-                try
+                if (DocumentRegistrar.IsResourcesStyle)
                 {
-                    return File.GetLastWriteTime(Path);
+                    return "Dornetro/";
                 }
-                catch
+                else
                 {
-                    // Any error reading the file time yields MinValue, which is never newer than a
-                    // recorded time, so no reload is triggered.
-                    return DateTime.MinValue;
+                    switch (Application.platform)
+                    {
+                        case RuntimePlatform.Android:
+                            return "jar:file://" + Application.dataPath + "!/assets/Dornetro/";
+                        case RuntimePlatform.IPhonePlayer:
+                            return Application.dataPath + "/Raw/Dornetro/";
+                        case RuntimePlatform.OSXWebPlayer:
+                        case RuntimePlatform.WindowsWebPlayer:
+                            return Application.absoluteURL.Substring(0, Application.absoluteURL.LastIndexOf('/') + 1) + "StreamingAssets/Dornetro/";
+                        default:
+                            return Application.streamingAssetsPath + "/Dornetro/";
+                    }
                 }
             }
         }
 
-        /// <summary>
-        /// True if registry is old. This function always returns false on playing.
-        /// </summary>
-        public bool               Updated
+        public static string DornetroPagedAssetsUri
         {
             get
             {
-                if (Application.isPlaying)
-                    return false;
-                return lastWriteTime < LastWriteTime;
-            }
-        }
-
-        /// <summary>
-        /// If the registry is old, it's updated and returns true.
-        /// </summary>
-        public bool               Refresh()
-        {
-            if (Updated)
-            {
-                Get();
-                return true;
-            }
-            return false;
-        }
-
-        /// <summary>
-        /// Registrars for paged assets.
-        /// </summary>
-        private static readonly Dictionary<string, DocumentRegistrar> registrars = new Dictionary<string, DocumentRegistrar>();
-
-        /// <summary>
-        /// Returns registrar for paged asset. This method caches registrar instance.
-        /// Assets path is ".../dornetro$assets/folder".
-        /// </summary>
-        /// <param name="folder">Paged assets name.</param>
-        /// <returns>Cached instance or new instance created.</returns>
-        public static DocumentRegistrar DornetroPagedAssets(string folder)
-        {
-            lock (registrars)
-            {
-                // Keys are case-insensitive, so "Foo" and "foo" share one registrar. The path,
-                // however, uses the folder as first given.
-                var f = folder.ToLowerInvariant();
-                DocumentRegistrar r;
-                if(!registrars.TryGetValue(f, out r))
+                if (DocumentRegistrar.IsResourcesStyle)
                 {
-                    r = new DocumentRegistrar { PathEvaluator = () => DornetroDocument.DornetroPagedAssetsPath + PagedAssetsHelper.Folder + "/" + folder + "/registry.xml" };
-                    registrars[f] = r;
+                    return "Dornetro/";
                 }
-                return r;
+                else
+                {
+                    switch (Application.platform)
+                    {
+                        case RuntimePlatform.Android:
+                            return "jar:file://" + Application.dataPath + "!/assets/Dornetro/";
+                        case RuntimePlatform.IPhonePlayer:
+                            return "file://" + Application.dataPath + "/Raw/Dornetro/";
+                        case RuntimePlatform.OSXWebPlayer:
+                        case RuntimePlatform.WindowsWebPlayer:
+                            return Application.absoluteURL.Substring(0, Application.absoluteURL.LastIndexOf('/') + 1) + "StreamingAssets/Dornetro/";
+                        default:
+                            return "file://" + Application.streamingAssetsPath + "/Dornetro/";
+                    }
+                }
             }
+        }
+
+        public void Say(Animation animation, bool immediate = false)
+        {
+            DornetroModels.ForEach(model => model.Say(animation, immediate));
+        }
+
+        public void SetSequence(AnimationSequence sequence, Document animationsDocument)
+        {
+            ResolveAnimations(animationsDocument, sequence);
+            DornetroModels.ForEach(i => i.SetSequence(sequence));
         }
 
         /// <summary>
-        /// Forces unload previous loaded paged assets.
-        /// It is next time to use this instance that the registrar forces loading paged assets information.
+        /// Notes are matched to animations by exact name; an unmatched name or a document without
+        /// animations leaves the note's Animation null.
         /// </summary>
-        /// <param name="folder">Paged assets name.</param>
-        /// <returns>False for not in cache.</returns>
-        public static bool ForceUnloadDornetroPagedAssets(string folder)
+        public static void ResolveAnimations(Document document, AnimationSequence sequence)
         {
-            lock (registrars)
-            {
-                var f = folder.ToLowerInvariant();
-                // Removal only drops the cache entry. Callers holding the old instance keep its
-                // loaded registry.
-                return registrars.Remove(f);
+            if (sequence == null) {
+                throw new ArgumentNullException("sequence");
             }
-        }
-        
-        /// <summary>
-        /// Forces unload all previous loaded paged assets.
-        /// It is next time to use this instance that the registrar forces loading paged assets information.
-        /// </summary>
-        public static void ForceUnloadAllDornetroPagedAssets()
-        {
-            lock (registrars)
-            {
-                registrars.Clear();
+            if (sequence.Notes == null) {
+                throw new ArgumentNullException("sequence.Notes");
             }
-        }
-        
-
-        /// <summary>
-        /// An editor instance for registrar.
-        /// </summary>
-        public sealed class RegistryEditor : IDisposable
-        {
-            private DocumentRegistrar Target;
-            private bool save;
-
-            /// <summary>
-            /// Cached registry of string.
-            /// </summary>
-            public DocumentRegistry Registry;
-
-            /// <summary>
-            /// Constructor for sub string.
-            /// </summary>
-            /// <param name="target"></param>
-            /// <param name="save"></param>
-            public RegistryEditor(DocumentRegistrar target, bool save)
-            {
-                Target = target;
-                this.save = save;
-                // Loading does not log a missing file, and a missing or failed load starts from an
-                // empty registry, so an edit can create the file.
-                Registry = Target.Load(false) ?? new DocumentRegistry { Items = new List<DocumentLink>() };
-            }
-
-            /// <summary>
-            /// End edit.
-            /// </summary>
-            public void Dispose()
-            {
-                // Save and EndEdit happen only here, so the editor must be disposed for the
-                // registrar to accept another Edit.
-                if(Target != null)
-                    Target.EndEdit(Registry, save);
-            }
-        }
-    }
-
-    /// <summary>
-    /// Dornetro asset configurations.
-    /// </summary>
-    public struct DornetroAssetSettings
-    {
-        public AssetStyle Style;
-        public bool       PrefersSynchronousLoading;
-
-        public void Save(string path)
-        {
-            try
-            {
-                Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path));
-                XmlDocument doc = new XmlDocument();
-                XmlElement self = doc.AppendChild("Settings");
-                self.AppendAttribute("AssetStyle", Style.ToString());
-                self.AppendAttribute("PrefersSynchronousLoading", PrefersSynchronousLoading);
-                doc.Save(path);
-            }
-            catch (Exception ex)
-            {
-                Debug.LogWarning(ex);
-            }
-        }
-
-        /// <summary>
-        /// Loads setting from xml source.
-        /// </summary>
-        /// <param name="source">Xml source.</param>
-        public static DornetroAssetSettings Load(byte[] source)
-        {
-            DornetroAssetSettings result = new DornetroAssetSettings();
-            if (source != null)
-                try
-                {
-                    XmlDocument doc = new XmlDocument();
-                    using (var stream = new MemoryStream(source))
-                        doc.Load(stream);
-                    var self = doc["Settings"];
-                    // A missing or unreadable attribute falls back to Resources style and
-                    // asynchronous loading. On any error, the fields already read are kept and the
-                    // rest stay at their defaults.
-                    result.Style = self.Read("AssetStyle", AssetStyle.Resources);
-                    result.PrefersSynchronousLoading = self.ReadBoolean("PrefersSynchronousLoading", false);
+            // Clearing here drops any animation left on a note from an earlier document.
+            if (document.Animations == null) {
+                foreach (var note in sequence.Notes) {
+                    note.Animation = null;
                 }
-                catch (Exception ex)
-                {
-                    Debug.LogWarning(ex);
-                }
-            return result;
-        }
-    }
-
-    /// <summary>
-    /// Helper for dornetro asset configurations.
-    /// </summary>
-    public static class DornetroAssetSettingsHelper
-    {
-        public static readonly string ResourceName = "Dornetro Asset Settings";
-
-        static bool loaded;
-        static DornetroAssetSettings settings;
-
-        public static AssetStyle Style
-        {
-            get
-            {
-                LoadIfNotLoaded();
-                return settings.Style;
+                return;
+            }
+            foreach (var note in sequence.Notes) {
+                note.Animation = document.Animations.Find(item => item.Name == note.Name);
             }
         }
 
-        public static bool      PrefersSynchronousLoading
+        public void RefreshRigidbodies()
         {
-            get
+            if (models != null)
             {
-                LoadIfNotLoaded();
-                return settings.PrefersSynchronousLoading;
-            }
-        }
-
-        public static void      Set(DornetroAssetSettings value)
-        {
-            // Set marks the settings as loaded, so a later first read of Style keeps the value set
-            // here.
-            loaded = true;
-            settings = value;
-        }
-
-        public static DornetroAssetSettings Get()
-        {
-            return settings;
-        }
-
-        static void LoadIfNotLoaded()
-        {
-            if (!loaded)
-            {
-                // The flag is set before loading, so a failed or missing settings asset is tried
-                // only once and the default settings stay in effect.
-                loaded = true;
-                try
-                {
-                    Resources.Load<TextAsset>(ResourceName)._(i => { settings = DornetroAssetSettings.Load(i.bytes); });
-                }
-                catch (Exception ex)
-                {
-                    Debug.LogException(ex);
-                }
+                models.ForEach(i => i.RefreshRigidbodies());
             }
         }
     }

@@ -42,8 +42,7 @@ namespace Cyvanix.Dornetro
         {
             while (routine.MoveNext())
             {
-                var value = routine.Current;
-                yield return value;
+                yield return routine.Current;
             }
         }
 
@@ -221,7 +220,7 @@ namespace Cyvanix.Dornetro
         /// <returns></returns>
         public static string Join(this IEnumerable<string> source)
         {
-            return source.Aggregate(new System.Text.StringBuilder(), (a, i) => a.Append(i)).ToString();
+            return source.Aggregate(new StringBuilder(), (a, i) => a.Append(i)).ToString();
         }
         public static TResult _<TSource, TResult>(this TSource obj, Func<TSource, TResult> func)
         {
@@ -260,30 +259,28 @@ namespace Cyvanix.Dornetro
         /// 任意の型の列挙型2要素を、KeyValuePairに変換して列挙する
         /// </summary>
         /// <typeparam name="T">任意の型</typeparam>
-        /// <param name="s"></param>
+        /// <param name="source"></param>
         /// <returns></returns>
-        public static IEnumerable<KeyValuePair<T, T>> ToKeyValuePairs<T>(this IEnumerable<T> s)
+        public static IEnumerable<KeyValuePair<T, T>> ToKeyValuePairs<T>(this IEnumerable<T> source)
         {
             // Elements are paired in order; an odd count leaves the last pair with default(T) as
             // value, e.g. [a,b,c] gives (a,b),(c,default).
-            var e = s.GetEnumerator();
+            var enumerator = source.GetEnumerator();
             for (;;)
             {
                 T key = default(T);
                 T value = default(T);
-                bool k = e.MoveNext();
-                if (k)
+                if (enumerator.MoveNext())
                 {
-                    key = e.Current;
+                    key = enumerator.Current;
                 }
                 else
                 {
                     break;
                 }
-                bool v = e.MoveNext();
-                if (v)
+                if (enumerator.MoveNext())
                 {
-                    value = e.Current;
+                    value = enumerator.Current;
                 }
 
                 yield return new KeyValuePair<T, T>(key, value);
@@ -293,12 +290,12 @@ namespace Cyvanix.Dornetro
         /// KeyValuePairの列挙型をDictionaryに変換する
         /// </summary>
         /// <typeparam name="T">任意の型</typeparam>
-        /// <param name="s"></param>
+        /// <param name="source"></param>
         /// <returns></returns>
-        public static Dictionary<T, T> ToDictionary<T>(this IEnumerable<KeyValuePair<T, T>> s)
+        public static Dictionary<T, T> ToDictionary<T>(this IEnumerable<KeyValuePair<T, T>> source)
         {
             // Duplicate keys throw ArgumentException, and a null key also throws.
-            return s.ToDictionary(i => i.Key, i => i.Value);
+            return source.ToDictionary(i => i.Key, i => i.Value);
         }
     }
 }
