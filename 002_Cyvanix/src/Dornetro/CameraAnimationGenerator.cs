@@ -214,11 +214,11 @@ namespace Cyvanix.Dornetro
             DornetroHelper._(StrokeChanged, handler => handler());
         }
 
-        public void Update(float elaspedTime)
+        public void Update(float elapsedTime)
         {
             if (this.Camera != null && Enabled)
             {
-                Time += elaspedTime;
+                Time += elapsedTime;
                 // A negative Time also restarts; time past Duration is dropped since NextStroke
                 // resets Time to 0.
                 if (Time < 0f || Time >= Duration)
@@ -230,7 +230,7 @@ namespace Cyvanix.Dornetro
             CameraGoalPosition = Stroke[this.Amount];
         }
 
-        public void UpdateCameraPosition(float elaspedTime)
+        public void UpdateCameraPosition(float elapsedTime)
         {
             var camera = this.Camera;
             if (camera == null)
@@ -246,7 +246,7 @@ namespace Cyvanix.Dornetro
             // Speed rises by at most elapsed*16*scaling per call and is capped in proportion to
             // distance. At 0.016 s and scaling 0.082 the step is about 0.021; at distance 2 the
             // cap is about 0.042.
-            CameraSpeed = Math.Min(distance * elaspedTime * 16 * CameraPointScaling, CameraSpeed + elaspedTime * 16 * CameraPointScaling);
+            CameraSpeed = Math.Min(distance * elapsedTime * 16 * CameraPointScaling, CameraSpeed + elapsedTime * 16 * CameraPointScaling);
 
             var check = new Vector3();
             Helper.Subtract(ref CameraGoalPosition, ref position, out check);
@@ -260,7 +260,7 @@ namespace Cyvanix.Dornetro
             camera.Transform.Position = position;
         }
 
-        public void UpdateTargetPosition(float elaspedTime)
+        public void UpdateTargetPosition(float elapsedTime)
         {
             float distance;
             // Camera must be set; unlike UpdateCameraPosition there is no null check.
@@ -276,7 +276,7 @@ namespace Cyvanix.Dornetro
 
             // Same ramp as the camera position with factor 2 instead of 16, so the gaze moves
             // eight times slower.
-            CameraTargetSpeed = Math.Min(distance * elaspedTime * 2 * CameraPointScaling, CameraTargetSpeed + elaspedTime * 2 * CameraPointScaling);
+            CameraTargetSpeed = Math.Min(distance * elapsedTime * 2 * CameraPointScaling, CameraTargetSpeed + elapsedTime * 2 * CameraPointScaling);
 
             var check = new Vector3();
             Helper.Subtract(ref TargetGoalPosition, ref position, out check);

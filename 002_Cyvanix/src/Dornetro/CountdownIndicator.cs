@@ -15,7 +15,7 @@ namespace Cyvanix.Dornetro
     public float DurationPerSprite = 1.0f ;
 
     public List < Sprite > Sprites ;
-    private float elaspedTime ;
+    private float elapsedTime ;
 
     public UnityEngine.UI.Image Image { get ; protected set ; }
 
@@ -23,7 +23,7 @@ namespace Cyvanix.Dornetro
             {
                 Image = GetComponent < UnityEngine.UI.Image > ( ) ;
                 // An infinite elapsed time marks the countdown as completed until Play is called.
-                elaspedTime = float . PositiveInfinity ;
+                elapsedTime = float . PositiveInfinity ;
                 CurrentIndex = Sprites?.Count ?? 0 ;
                 Refresh ( ) ;
                 Stop ( ) ; }
@@ -42,7 +42,7 @@ namespace Cyvanix.Dornetro
                 if ( DurationPerSprite <= 0.0f )
                 CurrentIndex = Sprites?.Count ?? 0 ;
                 else
-                CurrentIndex = Mathf . FloorToInt ( elaspedTime / DurationPerSprite ) ;
+                CurrentIndex = Mathf . FloorToInt ( elapsedTime / DurationPerSprite ) ;
                 Image . _ ( i => { var o = CurrentSprite ;
                 i . sprite = o ;
                 return o ; } ) ; }
@@ -53,7 +53,7 @@ namespace Cyvanix.Dornetro
                 {
                     return ;
                 }
-                elaspedTime += Time . deltaTime ;
+                elapsedTime += Time . deltaTime ;
                 Refresh ( ) ;
                 if ( IsCompleted )
                 {
@@ -88,13 +88,13 @@ namespace Cyvanix.Dornetro
                 {
                     // With no sprites progress is 1; otherwise 1.5 of 3 seconds gives 0.5, and
                     // before Play the infinite elapsed time makes it infinite.
-                    return Sprites != null && Sprites . Count > 0 ? elaspedTime / TotalDuration : 1.0f ;
+                    return Sprites != null && Sprites . Count > 0 ? elapsedTime / TotalDuration : 1.0f ;
                 }
             }
 
     public IMediaAwaiter < bool > Play ( )
             {
-                elaspedTime = 0.0f ;
+                elapsedTime = 0.0f ;
                 Refresh ( ) ;
                 // With no sprites the countdown is complete at once and the image stays hidden.
                 if ( !IsCompleted )
@@ -112,7 +112,7 @@ namespace Cyvanix.Dornetro
     /// Elapsed time equal to the total counts as completed, so the last sprite is never held past
     /// its own duration.
     /// </summary>
-    public bool IsCompleted { get { return elaspedTime >= TotalDuration ; } }
+    public bool IsCompleted { get { return elapsedTime >= TotalDuration ; } }
 
     public class Awaiter : IMediaAwaiter < bool >
             {
