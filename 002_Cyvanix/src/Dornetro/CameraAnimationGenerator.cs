@@ -248,14 +248,14 @@ namespace Cyvanix.Dornetro
             // cap is about 0.042.
             CameraSpeed = Math.Min(distance * elapsedTime * 16 * CameraPointScaling, CameraSpeed + elapsedTime * 16 * CameraPointScaling);
 
-            var check = new Vector3();
-            Helper.Subtract(ref CameraGoalPosition, ref position, out check);
+            var toGoal = new Vector3();
+            Helper.Subtract(ref CameraGoalPosition, ref position, out toGoal);
 
             // Skips normalizing a zero vector when already at the goal.
-            if (Helepr.LengthSquared(check) > 0)
+            if (Helepr.LengthSquared(toGoal) > 0)
             {
-                check.Normalize();
-                position += check * CameraSpeed;
+                toGoal.Normalize();
+                position += toGoal * CameraSpeed;
             }
             camera.Transform.Position = position;
         }
@@ -278,13 +278,13 @@ namespace Cyvanix.Dornetro
             // eight times slower.
             CameraTargetSpeed = Math.Min(distance * elapsedTime * 2 * CameraPointScaling, CameraTargetSpeed + elapsedTime * 2 * CameraPointScaling);
 
-            var check = new Vector3();
-            Helper.Subtract(ref TargetGoalPosition, ref position, out check);
+            var toGoal = new Vector3();
+            Helper.Subtract(ref TargetGoalPosition, ref position, out toGoal);
 
-            if (Helepr.LengthSquared(check) > 0)
+            if (Helepr.LengthSquared(toGoal) > 0)
             {
-                check.Normalize();
-                position += check * CameraTargetSpeed;
+                toGoal.Normalize();
+                position += toGoal * CameraTargetSpeed;
             }
 
             this.Camera.Target.Value = position;
