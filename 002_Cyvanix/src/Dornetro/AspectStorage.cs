@@ -58,9 +58,9 @@ namespace Cyvanix.Dornetro
 
                 // GetString returns an empty string when the key is absent, so a missing save and
                 // an empty one both take the random path.
-                var StringArray = PlayerPrefs.GetString(Key);
-                if (!String.IsNullOrEmpty(StringArray))
-                    LoadFromXml(StringArray);
+                var savedXml = PlayerPrefs.GetString(Key);
+                if (!String.IsNullOrEmpty(savedXml))
+                    LoadFromXml(savedXml);
                 else
                 if (RandomIfEmpty)
                 {
