@@ -91,25 +91,25 @@ public static class TextureMipmapsHelper {
 	/// </summary>
 	private static void Sample(Color[] colors, int w0, int h0, int w, int h, float sx, float sy, int x, int y, out Color result) {
 		var sum = new Color(0, 0, 0, 0);
-		var sumId = 0f;
+		var sumArea = 0f;
 
-		for (var updatey = y * sy; updatey < y * sy + sy; updatey++) {
-			var dy = Mathf.FloorToInt(updatey);
+		for (var srcY = y * sy; srcY < y * sy + sy; srcY++) {
+			var dy = Mathf.FloorToInt(srcY);
 			if (dy >= h0) {
 				continue;
 			}
-			var ay = (Mathf.Min(updatey + 1, y * sy + sy) - updatey);
+			var ay = (Mathf.Min(srcY + 1, y * sy + sy) - srcY);
 			var yoff = dy * w0;
 
-			for (var updatex = x * sx; updatex < x * sx + sx; updatex++) {
-				var dx = Mathf.FloorToInt(updatex);
+			for (var srcX = x * sx; srcX < x * sx + sx; srcX++) {
+				var dx = Mathf.FloorToInt(srcX);
 				if (dx >= w0) {
 					continue;
 				}
-				var ax = (Mathf.Min(updatex + 1, x * sx + sx) - updatex);
+				var ax = (Mathf.Min(srcX + 1, x * sx + sx) - srcX);
 				var a = ax * ay;
 				var index = dx + yoff;
-				sumId += a;
+				sumArea += a;
 
 				float srcA = 0f;
 				try {
@@ -124,22 +124,22 @@ public static class TextureMipmapsHelper {
 
 		// When the area is fully transparent, invA is 0 and the colour comes out black.
 		var invA = (sum.a > 0) ? 1f / sum.a : 0f;
-		sum.a /= sumId;
+		sum.a /= sumArea;
 
-		for (var updatey = y * sy; updatey < y * sy + sy; updatey++) {
-			var dy = Mathf.FloorToInt(updatey);
+		for (var srcY = y * sy; srcY < y * sy + sy; srcY++) {
+			var dy = Mathf.FloorToInt(srcY);
 			if (dy >= h0) {
 				continue;
 			}
-			var ay = (Mathf.Min(updatey + 1, y * sy + sy) - updatey);
+			var ay = (Mathf.Min(srcY + 1, y * sy + sy) - srcY);
 			var yoff = dy * w0;
 
-			for (var updatex = x * sx; updatex < x * sx + sx; updatex++) {
-				var dx = Mathf.FloorToInt(updatex);
+			for (var srcX = x * sx; srcX < x * sx + sx; srcX++) {
+				var dx = Mathf.FloorToInt(srcX);
 				if (dx >= w0) {
 					continue;
 				}
-				var ax = (Mathf.Min(updatex + 1, x * sx + sx) - updatex);
+				var ax = (Mathf.Min(srcX + 1, x * sx + sx) - srcX);
 				var aa = ax * ay;
 				var index = dx + yoff;
 				var dstA = colors [index].a;
