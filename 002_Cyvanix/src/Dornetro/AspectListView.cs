@@ -150,35 +150,33 @@ namespace Cyvanix.Dornetro
 		/// </summary>
 		private void ItemLocked( DornetroId id )
 		{
-			var _id							=(Guid)id;
-			foreach( var i in Buttons )
+			var guid						=(Guid)id;
+			foreach( var button in Buttons )
 			{
-				var button					=i;
-				void do_( DocumentLink l )
+				void lockIfSameId( DocumentLink l )
 				{
-					if( l.Id==_id )
+					if( l.Id==guid )
 					{
 						button.Locked		=true;
 					}
 				}
-				button.Link._(do_);
+				button.Link._(lockIfSameId);
 			}
 		}
 
 		private void ItemUnlocked( DornetroId id )
 		{
-			var _id							=(Guid)id;
-			foreach( var i in Buttons )
+			var guid						=(Guid)id;
+			foreach( var button in Buttons )
 			{
-				var button					=i;
-				void do_( DocumentLink l )
+				void unlockIfSameId( DocumentLink l )
 				{
-					if( l.Id==_id )
+					if( l.Id==guid )
 					{
 						button.Locked		=false;
 					}
 				}
-				button.Link._(do_);
+				button.Link._(unlockIfSameId);
 			}
 		}
 
