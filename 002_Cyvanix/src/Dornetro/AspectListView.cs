@@ -500,7 +500,7 @@ namespace Cyvanix.Dornetro
 		{
 			for( int i=0; i<aspects.Count; i++ )
 			{
-				var button					=CreateFavoriteButton
+				CreateFavoriteButton
 				(
 					aspect:					aspects[i],
 					action:					action,

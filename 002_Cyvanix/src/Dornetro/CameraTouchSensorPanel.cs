@@ -63,9 +63,7 @@ namespace Cyvanix.Dornetro
             // A setting with no bone name or a radius of zero or less gets no sensor.
             foreach (var setting in AspectCameraController.Settings.Where(s => s.SensorBone != null && s.SensorRadius > 0))
             {
-                // The copy gives each lambda its own setting rather than a shared loop variable.
-                var setting_ = setting;
-                Func<Transform, bool> selector = i => i.name == setting_.SensorBone;
+                Func<Transform, bool> selector = i => i.name == setting.SensorBone;
                 var bone = transforms.FirstOrDefault(selector);
                 // A bone the current avatar lacks gets no sensor either.
                 if (bone == null)
@@ -88,8 +86,8 @@ namespace Cyvanix.Dornetro
                 avatarBodyPartSensor.Setting = setting;
                 Action<SphereCollider> modifier = (collider) =>
                 {
-                    collider.center = setting_.SensorCenter;
-                    collider.radius = setting_.SensorRadius;
+                    collider.center = setting.SensorCenter;
+                    collider.radius = setting.SensorRadius;
                     collider.isTrigger = true;
                 };
 

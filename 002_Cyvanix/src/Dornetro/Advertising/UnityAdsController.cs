@@ -13,8 +13,7 @@ namespace Cyvanix.Dornetro.Advertising {
 		public string Id {
 			get {
 				// The game ID of the platform the app runs on.
-				string result = Application.platform == RuntimePlatform.IPhonePlayer ? IOSAppId : AndroidAppId;
-				return result;
+				return Application.platform == RuntimePlatform.IPhonePlayer ? IOSAppId : AndroidAppId;
 			}
 		}
 
