@@ -18,7 +18,7 @@ namespace Cyvanix.Dornetro
 		/// <param name="document">Document.</param>
 		/// <param name="log">Log.</param>
 		/// <param name="response">Response.</param>
-		public static void IntegrateModel(this global::Cyvanix.Dornetro.DocumentLoader loader, Document document, StringBuilder log, Action<Exception> response)
+		public static void IntegrateModel(this DocumentLoader loader, Document document, StringBuilder log, Action<Exception> response)
 		{
 			// Only the first aspect of the first avatar is integrated; an empty list is logged
 			// rather than thrown.

@@ -75,7 +75,7 @@ namespace Cyvanix.Dornetro.DanceAndMusic
 			AudioSource.Stop();
 			
 			string real = AndroidMediaStore.GetRealPathFromURI(
-				Cyvanix.Dornetro.DanceAndMusic.Android.Uri.CallStatic<AndroidJavaObject>( "parse", item.Uri ) );
+				Android.Uri.CallStatic<AndroidJavaObject>( "parse", item.Uri ) );
 
 			string uri = "file://" + real;
 			Text.text = string.Format( "Play by Unity: {0} / {1}", item.Title, uri );
