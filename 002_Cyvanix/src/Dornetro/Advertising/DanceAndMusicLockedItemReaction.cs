@@ -11,7 +11,7 @@ namespace Cyvanix.Dornetro.Advertising {
 
 		/// <summary>
 		/// With a launcher present, the item unlocks only when BeginShow reports true. The second
-		/// branch unlocks it right away, which this._ seems to run when the launcher is missing.
+		/// branch, which this._ runs when the launcher is missing, unlocks it right away.
 		/// </summary>
 		public override void Click(AspectListView view, AspectButton button) {
 			// Ad cancelled, failed or too short leaves the item locked.

@@ -28,7 +28,7 @@ namespace Cyvanix.Dornetro.Advertising {
         }
 
         public virtual void BeginShow(Action<bool> result) {
-            // this._ seems to skip the call when ProgressRequest is null.
+            // this._ skips the call when ProgressRequest is null.
             this._(ProgressRequest, i => i.Show = true);
         }
 
