@@ -36,10 +36,10 @@ public class ScrollRectEnsureVisible : MonoBehaviour
         if (!scrollRect.vertical) offset.y = 0; // 縦方向不可なら除外
 
         // Content にかかる拡大率を考慮した位置
-        var contentScale = content.rect.size - scrollTransform.rect.size;
+        var scrollRange = content.rect.size - scrollTransform.rect.size;
         // The scrollable range is content size minus viewport size. For example, content 1000 high
         // in a 400 viewport gives 600, so an offset of 150 moves the normalized position by 0.25.
-        var contentOffset = new Vector2(offset.x / contentScale.x, offset.y / contentScale.y);
+        var contentOffset = new Vector2(offset.x / scrollRange.x, offset.y / scrollRange.y);
 
         // 新しい表示位置
         Vector2 pos = scrollRect.normalizedPosition - contentOffset;
