@@ -43,9 +43,9 @@ namespace Cyvanix.Dornetro
                 CurrentIndex = Sprites?.Count ?? 0 ;
                 else
                 CurrentIndex = Mathf . FloorToInt ( elapsedTime / DurationPerSprite ) ;
-                Image . _ ( i => { var o = CurrentSprite ;
-                i . sprite = o ;
-                return o ; } ) ; }
+                Image . _ ( i => { var sprite = CurrentSprite ;
+                i . sprite = sprite ;
+                return sprite ; } ) ; }
 
     void Update ( )
             {

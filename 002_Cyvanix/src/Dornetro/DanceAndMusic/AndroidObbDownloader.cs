@@ -22,7 +22,7 @@ namespace Cyvanix.Dornetro.DanceAndMusic
 		bool alreadyLogged = false;
 		bool downloadStarted = false;
 
-		static void Log( string t ) { Debug.LogFormat( "AndroidObbDownloader: {0}", t ); }
+		static void Log( string message ) { Debug.LogFormat( "AndroidObbDownloader: {0}", message ); }
 		
 		/// <summary>
 		/// Every optional panel starts hidden, and each shows again only in the branch that needs
