@@ -87,7 +87,7 @@ foreach ( var setting in Settings )
                 foreach ( var setting in Settings )
                 {
  // The toggle UI is updated after the component, so both show the same stored value.
- setting . Component . _ ( i => { var b = setting . Enabled ; i . enabled = b ; return b ; } ) ;
+ setting . Component . _ ( i => i . enabled = setting . Enabled ) ;
  setting . Toggle . _ ( i => i . UpdateValue ( setting . Enabled ) ) ;
  }
                 applied = true ; }

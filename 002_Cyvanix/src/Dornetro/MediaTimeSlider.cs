@@ -133,11 +133,9 @@ namespace Cyvanix.Dornetro
 			{
 				p.CurrentItem._(i =>
 				{
-					var max = i.Duration;
 					// The slider range follows the current item's duration, so slider values map
 					// directly to seconds.
-					slider.maxValue = max;
-					return max;
+					slider.maxValue = i.Duration;
 				});
 			});
 
@@ -182,12 +180,7 @@ namespace Cyvanix.Dornetro
 				{
 					i.CurrentPlayer._(player =>
 						{
-							slider._(s =>
-							{
-								var time = player.Time;
-								s.value = time;
-								return time;
-							});
+							slider._(s => s.value = player.Time);
 						});
 				});
 		}

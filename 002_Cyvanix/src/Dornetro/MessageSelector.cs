@@ -16,9 +16,7 @@ namespace Cyvanix.Dornetro
 			image._(i=>{
 				// Picks one sprite at random; the upper bound of Range is exclusive, and an empty
 				// list throws.
-				var value = Messages[Random.Range(0, Messages.Count)];
-				i.sprite = value;
-				return value;
+				i.sprite = Messages[Random.Range(0, Messages.Count)];
 			});
 		}
 

@@ -136,11 +136,7 @@ namespace Cyvanix.Dornetro
 			// A null result keeps whatever sprite is already shown.
 			if(sprite != null)
 			{
-				Thumbnail._(i => {
-					var s = sprite;
-					i.sprite = s;
-					return s;
-				});
+				Thumbnail._(i => i.sprite = sprite);
 			}
 			this.getThumbnailAwaiter = null;
 		}

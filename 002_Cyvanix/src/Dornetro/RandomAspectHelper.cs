@@ -23,7 +23,7 @@ namespace Cyvanix.Dornetro
             // Random keys shuffle the slot groups and the items inside each. A group holding an
             // "empty" item survives only with probability removableItemEquippedRatio (0.25 keeps
             // about one in four); each survivor yields its first non-"empty" item.
-            var result = matches.Select(i => new DPair<double,DocumentLink>(random.NextDouble(), i)).Where(i => !string.IsNullOrEmpty(i.Item.Semantics)).GroupBy(i => i.Item.Semantics.Normalize()).Select(i => new DPair<double, IGrouping<string, DPair<double, DocumentLink>>>(random.NextDouble(), i)).OrderBy(i => i.Order).Select(i => i.Item.OrderBy(j => j.Order)).Where(i => i.FirstOrDefault(j => CsvHelper.DecodeCsvElements(j.Item.Keywords).Contains("empty")) == null || random.NextDouble() < removableItemEquippedRatio).Select(i => i.FirstOrDefault(j => !CsvHelper.DecodeCsvElements(j.Item.Keywords).Contains("empty"))).Where(i => i != null).Aggregate(new { Links = new List<DocumentLink>(), Semantics = new List<string>() }, (x,item) => 
+            return matches.Select(i => new DPair<double,DocumentLink>(random.NextDouble(), i)).Where(i => !string.IsNullOrEmpty(i.Item.Semantics)).GroupBy(i => i.Item.Semantics.Normalize()).Select(i => new DPair<double, IGrouping<string, DPair<double, DocumentLink>>>(random.NextDouble(), i)).OrderBy(i => i.Order).Select(i => i.Item.OrderBy(j => j.Order)).Where(i => i.FirstOrDefault(j => CsvHelper.DecodeCsvElements(j.Item.Keywords).Contains("empty")) == null || random.NextDouble() < removableItemEquippedRatio).Select(i => i.FirstOrDefault(j => !CsvHelper.DecodeCsvElements(j.Item.Keywords).Contains("empty"))).Where(i => i != null).Aggregate(new { Links = new List<DocumentLink>(), Semantics = new List<string>() }, (x,item) => 
                 {
                     var semantics = CsvHelper.DecodeCsvElements(item.Item.Semantics).ToArray();
                     // Earlier groups win; an item sharing any slot with ones already taken is
@@ -40,7 +40,6 @@ namespace Cyvanix.Dornetro
                     }
                     return x;
                 }).Links;
-			return result;
 		}
     }
 }
