@@ -74,7 +74,7 @@ namespace Cyvanix.Dornetro
 		/// </summary>
 		private IEnumerator RefreshThubmailsCoroutine()
 		{
-			var buttons = (PlaylistItemButton[])transform.GetComponentsInChildren<PlaylistItemButton>();
+			var buttons = transform.GetComponentsInChildren<PlaylistItemButton>();
 			for (var i = 0; i < buttons.Length; i++)
 			{
 				if (buttons[i] != null)
