@@ -35,7 +35,7 @@ namespace Cyvanix.Dornetro
 		/// <summary>
 		/// サムネイルを更新するコルーチン。
 		/// </summary>
-		private Coroutine refreshThubmailsCorotuine;
+		private Coroutine refreshThumbnailsCoroutine;
 
 		/// <summary>
 		/// サムネイルを更新しています。
@@ -47,10 +47,10 @@ namespace Cyvanix.Dornetro
 		/// </summary>
 		public void StopRefreshThubmails()
 		{
-			if(refreshThubmailsCorotuine != null)
+			if(refreshThumbnailsCoroutine != null)
 			{
-				StopCoroutine(refreshThubmailsCorotuine);
-				refreshThubmailsCorotuine = null;
+				StopCoroutine(refreshThumbnailsCoroutine);
+				refreshThumbnailsCoroutine = null;
 			}
 		}
 
@@ -65,14 +65,14 @@ namespace Cyvanix.Dornetro
 			{
 				StopRefreshThubmails();
 				refreshingThumbnails = true;
-				refreshThubmailsCorotuine = StartCoroutine(RefreshThubmailsCoroutine());
+				refreshThumbnailsCoroutine = StartCoroutine(RefreshThumbnailsCoroutine());
 			}
 		}
 
 		/// <summary>
 		/// サムネイル更新用のコルーチン。
 		/// </summary>
-		private IEnumerator RefreshThubmailsCoroutine()
+		private IEnumerator RefreshThumbnailsCoroutine()
 		{
 			var buttons = transform.GetComponentsInChildren<PlaylistItemButton>();
 			for (var i = 0; i < buttons.Length; i++)
@@ -85,7 +85,7 @@ namespace Cyvanix.Dornetro
 				// of starting them all at once.
 				yield return new WaitForSeconds(IntervalSecondsPerThumbnail);
 			}
-			refreshThubmailsCorotuine = null;
+			refreshThumbnailsCoroutine = null;
 		}
 
 		/// <summary>
@@ -120,7 +120,7 @@ namespace Cyvanix.Dornetro
 		void OnDisable()
 		{
 			// Deactivating the object stops a running pass, so it runs again when enabled.
-			if (refreshThubmailsCorotuine != null)
+			if (refreshThumbnailsCoroutine != null)
 			{
 				refreshingThumbnails = false;
 			}
@@ -156,12 +156,12 @@ namespace Cyvanix.Dornetro
 				Destroy(transform.GetChild(j).gameObject);
 			}
 			// Read once, because the getter logs every folder on each call.
-			var m = ItemMovable;
+			var movable = ItemMovable;
 			Player.Playlist.Items._(items =>
 			{
 				foreach (var i in items)
 				{
-					CreateButton(i, m);
+					CreateButton(i, movable);
 				}
 			});
 			refreshingThumbnails = false;
