@@ -26,9 +26,9 @@ namespace Cyvanix.Dornetro
 		{
 			// The flag is true while any of the first MouseBottons buttons is held, so holding
 			// resets the timer to zero.
-			var idling = Enumerable.Range (0, MouseBottons).Any (i => Input.GetMouseButton (i));
+			var pressed = Enumerable.Range (0, MouseBottons).Any (i => Input.GetMouseButton (i));
 			var last = IdlingTime;
-			IdlingTime = idling ? 0.0f : IdlingTime + Time.deltaTime;
+			IdlingTime = pressed ? 0.0f : IdlingTime + Time.deltaTime;
 			// Events fire only on crossing Duration: enter once when time reaches it, leave once
 			// when a press drops it back to zero.
 			if (last < Duration && Idling) {
