@@ -202,25 +202,24 @@ namespace Cyvanix.Dornetro {
 			}
 			Transform[] transforms = root.GetComponentsInChildren<Transform>();
 			foreach (RigidBody i in physics.RigidBodies.Where(m=>m.Enabled)) {
-				RigidBody i1 = i;
 				// Only the first transform whose name matches Bone receives the body; later bones
 				// with the same name are skipped.
-				bool Func(Transform p) => p.name == i1.Bone;
-				var target = transforms.Where(Func).FirstOrDefault();
+				bool IsBone(Transform p) => p.name == i.Bone;
+				var target = transforms.Where(IsBone).FirstOrDefault();
 				if (target != null) {
 					var rb = target.gameObject.AddComponent<DornetroRigidBody> ();
 					rb.hideFlags = target.gameObject.hideFlags;
-					rb.RigidBody = i1;
+					rb.RigidBody = i;
 					// Assumes DornetroRigidBody brings a Rigidbody with it; otherwise dyn is null
 					// here.
 					var dyn = rb.GetComponent<Rigidbody> ();
-					dyn.isKinematic = i1.MoveStyle == MoveStyle.Kinematic;
+					dyn.isKinematic = i.MoveStyle == MoveStyle.Kinematic;
 					dyn.mass = i.Mass;
 					dyn.angularDrag = i.AngularDrag;
 					target.gameObject.AddColliders (rb);
 				} else {
 					if(text!=null) {
-						text.AppendFormat ("Rigid body {0}'s target bone {1} is not found.\r\n", i1.Name, i1.Bone);
+						text.AppendFormat ("Rigid body {0}'s target bone {1} is not found.\r\n", i.Name, i.Bone);
 					}
 				}
 			}
@@ -229,11 +228,10 @@ namespace Cyvanix.Dornetro {
 			// the loop above.
 			DornetroRigidBody[] rigidBodies = root.RigidBodies();
 			foreach (Dornetro.Joint j in physics.Joints.Where(p=>p.Enabled)) {
-				Dornetro.Joint j1 = j;
-				bool Func(DornetroRigidBody i) => i.name == j1.BodyA;
-				DornetroRigidBody lhs = rigidBodies.FirstOrDefault(Func);
-				bool Func1(DornetroRigidBody i) => i.name == j1.BodyB;
-				DornetroRigidBody rhs = rigidBodies.FirstOrDefault(Func1);
+				bool IsBodyA(DornetroRigidBody i) => i.name == j.BodyA;
+				DornetroRigidBody lhs = rigidBodies.FirstOrDefault(IsBodyA);
+				bool IsBodyB(DornetroRigidBody i) => i.name == j.BodyB;
+				DornetroRigidBody rhs = rigidBodies.FirstOrDefault(IsBodyB);
 				// A joint is added only when both named bodies exist; AddJoint itself does not
 				// check this.
 				if (lhs != null && rhs != null) {
