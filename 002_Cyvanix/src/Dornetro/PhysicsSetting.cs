@@ -139,19 +139,19 @@ namespace Cyvanix.Dornetro {
 				Remove (rb);
 			}
 			foreach(Component c in root.GetComponentsInChildren( typeof(DornetroJoint))) {
-				var rb = (DornetroJoint)c;
-				if(rb.gameObject!=root) {
-					Remove (rb.gameObject);
+				var joint = (DornetroJoint)c;
+				if(joint.gameObject!=root) {
+					Remove (joint.gameObject);
 				}
 			}
 			foreach(Component c in root.GetComponentsInChildren( typeof(UnityEngine.Joint))) {
-				var rb = (UnityEngine.Joint)c;
-				Remove (rb);
+				var joint = (UnityEngine.Joint)c;
+				Remove (joint);
 			}
 			foreach(Component c in root.GetComponentsInChildren( typeof(UnityEngine.Collider))) {
-				var rb = (UnityEngine.Collider)c;
-				if(rb.gameObject!=root) {
-					Remove (rb.gameObject);
+				var collider = (UnityEngine.Collider)c;
+				if(collider.gameObject!=root) {
+					Remove (collider.gameObject);
 				}
 			}
 			foreach(Component c in root.GetComponentsInChildren( typeof(UnityEngine.Rigidbody))) {
@@ -360,34 +360,34 @@ namespace Cyvanix.Dornetro {
 			}
 		}
 
-		public static void AddCollider(DornetroRigidBody rigidBody, Collider collder)
+		public static void AddCollider(DornetroRigidBody rigidBody, Collider collider)
 		{
 			var newCollider = new GameObject (string.Format("Collider [{0}]",
-				string.IsNullOrEmpty(collder.Name)?rigidBody.gameObject.name:collder.Name));
+				string.IsNullOrEmpty(collider.Name)?rigidBody.gameObject.name:collider.Name));
 			newCollider.hideFlags = rigidBody.gameObject.hideFlags;
 			newCollider.transform.parent = rigidBody.gameObject.transform;
-			newCollider.transform.localPosition = collder.Center;
-			newCollider.transform.localRotation = collder.Rotation;
+			newCollider.transform.localPosition = collider.Center;
+			newCollider.transform.localRotation = collider.Rotation;
 			newCollider.transform.localScale = Vector3.one;
 
-			switch (collder.Shape) {
+			switch (collider.Shape) {
 			case Shape.Box:
 				var box = newCollider.Component<BoxCollider>();
 				box.hideFlags = HideFlags.NotEditable;
-				box.size = collder.Size;
+				box.size = collider.Size;
 				break;
 			case Shape.Sphere:
 				var sphere = newCollider.Component<SphereCollider> ();
 				sphere.hideFlags = HideFlags.NotEditable;
 				// Sphere and capsule radii come from Size.x, and capsule height from Size.y;
 				// Size.z is used only for boxes.
-				sphere.radius = collder.Size.x;
+				sphere.radius = collider.Size.x;
 				break;
 			case Shape.Capsule:
 				var capsule = newCollider.Component<CapsuleCollider> ();
 				capsule.hideFlags = HideFlags.NotEditable;
-				capsule.radius = collder.Size.x;
-				capsule.height = collder.Size.y;
+				capsule.radius = collider.Size.x;
+				capsule.height = collider.Size.y;
 				break;
 			}
 		}
