@@ -14,7 +14,7 @@ namespace Cyvanix.Dornetro
         public Button Button { get; protected set; }
 
 
-        private bool IsActualPlaying
+        private bool IsActuallyPlaying
         {
             get
             {
@@ -32,7 +32,7 @@ namespace Cyvanix.Dornetro
 
             // Pause shows only when the button is enabled and the player is actually playing;
             // otherwise Play.
-            Button.image.sprite = Button.interactable && IsActualPlaying ?  Pause : Play;
+            Button.image.sprite = Button.interactable && IsActuallyPlaying ?  Pause : Play;
 
             Button.gameObject.SetActive(true);
         }
