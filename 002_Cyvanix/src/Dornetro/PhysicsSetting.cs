@@ -163,29 +163,29 @@ namespace Cyvanix.Dornetro {
 		public static void ApplyRagdoll(this GameObject root, bool? ragdollEnabled, bool? stiffEnabled, bool? otherwiseEnabled)
 		{
 			foreach(Component c in root.GetComponentsInChildren( typeof(DornetroRigidBody))) {
-				var d = (DornetroRigidBody)c;
+				var body = (DornetroRigidBody)c;
 				// Semantics is a CSV list; "ragdoll" wins over "stiff". A null flag leaves that
 				// group untouched, true makes it dynamic and wakes it, false makes it kinematic.
-				if(d.RigidBody.Semantics!=null && CsvHelper.DecodeCsvElements (d.RigidBody.Semantics).Contains ("ragdoll")) {
+				if(body.RigidBody.Semantics!=null && CsvHelper.DecodeCsvElements (body.RigidBody.Semantics).Contains ("ragdoll")) {
 					if(ragdollEnabled!=null) {
-						d.GetComponent<Rigidbody> ().isKinematic = !(bool)ragdollEnabled;
+						body.GetComponent<Rigidbody> ().isKinematic = !(bool)ragdollEnabled;
 						if((bool)ragdollEnabled) {
-							d.GetComponent<Rigidbody> ().WakeUp ();
+							body.GetComponent<Rigidbody> ().WakeUp ();
 						}
 					}
 				}
-				else if(d.RigidBody.Semantics!=null && CsvHelper.DecodeCsvElements (d.RigidBody.Semantics).Contains ("stiff")) {
+				else if(body.RigidBody.Semantics!=null && CsvHelper.DecodeCsvElements (body.RigidBody.Semantics).Contains ("stiff")) {
 					if(stiffEnabled!=null) {
-						d.GetComponent<Rigidbody> ().isKinematic = !(bool)stiffEnabled;
+						body.GetComponent<Rigidbody> ().isKinematic = !(bool)stiffEnabled;
 						if((bool)stiffEnabled) {
-							d.GetComponent<Rigidbody> ().WakeUp ();
+							body.GetComponent<Rigidbody> ().WakeUp ();
 						}
 					}
 				} else {
 					if(otherwiseEnabled!=null) {
-						d.GetComponent<Rigidbody> ().isKinematic = !(bool)otherwiseEnabled;
+						body.GetComponent<Rigidbody> ().isKinematic = !(bool)otherwiseEnabled;
 						if((bool)otherwiseEnabled) {
-							d.GetComponent<Rigidbody> ().WakeUp ();
+							body.GetComponent<Rigidbody> ().WakeUp ();
 						}
 					}
 				}
