@@ -139,19 +139,19 @@ namespace Cyvanix.Dornetro {
 				Remove (rb);
 			}
 			foreach(Component c in root.GetComponentsInChildren( typeof(DornetroJoint))) {
-				var rb = (DornetroJoint)c;
-				if(rb.gameObject!=root) {
-					Remove (rb.gameObject);
+				var joint = (DornetroJoint)c;
+				if(joint.gameObject!=root) {
+					Remove (joint.gameObject);
 				}
 			}
 			foreach(Component c in root.GetComponentsInChildren( typeof(UnityEngine.Joint))) {
-				var rb = (UnityEngine.Joint)c;
-				Remove (rb);
+				var joint = (UnityEngine.Joint)c;
+				Remove (joint);
 			}
 			foreach(Component c in root.GetComponentsInChildren( typeof(UnityEngine.Collider))) {
-				var rb = (UnityEngine.Collider)c;
-				if(rb.gameObject!=root) {
-					Remove (rb.gameObject);
+				var collider = (UnityEngine.Collider)c;
+				if(collider.gameObject!=root) {
+					Remove (collider.gameObject);
 				}
 			}
 			foreach(Component c in root.GetComponentsInChildren( typeof(UnityEngine.Rigidbody))) {
@@ -163,29 +163,29 @@ namespace Cyvanix.Dornetro {
 		public static void ApplyRagdoll(this GameObject root, bool? ragdollEnabled, bool? stiffEnabled, bool? otherwiseEnabled)
 		{
 			foreach(Component c in root.GetComponentsInChildren( typeof(DornetroRigidBody))) {
-				var d = (DornetroRigidBody)c;
+				var body = (DornetroRigidBody)c;
 				// Semantics is a CSV list; "ragdoll" wins over "stiff". A null flag leaves that
 				// group untouched, true makes it dynamic and wakes it, false makes it kinematic.
-				if(d.RigidBody.Semantics!=null && CsvHelper.DecodeCsvElements (d.RigidBody.Semantics).Contains ("ragdoll")) {
+				if(body.RigidBody.Semantics!=null && CsvHelper.DecodeCsvElements (body.RigidBody.Semantics).Contains ("ragdoll")) {
 					if(ragdollEnabled!=null) {
-						d.GetComponent<Rigidbody> ().isKinematic = !(bool)ragdollEnabled;
+						body.GetComponent<Rigidbody> ().isKinematic = !(bool)ragdollEnabled;
 						if((bool)ragdollEnabled) {
-							d.GetComponent<Rigidbody> ().WakeUp ();
+							body.GetComponent<Rigidbody> ().WakeUp ();
 						}
 					}
 				}
-				else if(d.RigidBody.Semantics!=null && CsvHelper.DecodeCsvElements (d.RigidBody.Semantics).Contains ("stiff")) {
+				else if(body.RigidBody.Semantics!=null && CsvHelper.DecodeCsvElements (body.RigidBody.Semantics).Contains ("stiff")) {
 					if(stiffEnabled!=null) {
-						d.GetComponent<Rigidbody> ().isKinematic = !(bool)stiffEnabled;
+						body.GetComponent<Rigidbody> ().isKinematic = !(bool)stiffEnabled;
 						if((bool)stiffEnabled) {
-							d.GetComponent<Rigidbody> ().WakeUp ();
+							body.GetComponent<Rigidbody> ().WakeUp ();
 						}
 					}
 				} else {
 					if(otherwiseEnabled!=null) {
-						d.GetComponent<Rigidbody> ().isKinematic = !(bool)otherwiseEnabled;
+						body.GetComponent<Rigidbody> ().isKinematic = !(bool)otherwiseEnabled;
 						if((bool)otherwiseEnabled) {
-							d.GetComponent<Rigidbody> ().WakeUp ();
+							body.GetComponent<Rigidbody> ().WakeUp ();
 						}
 					}
 				}
@@ -202,25 +202,24 @@ namespace Cyvanix.Dornetro {
 			}
 			Transform[] transforms = root.GetComponentsInChildren<Transform>();
 			foreach (RigidBody i in physics.RigidBodies.Where(m=>m.Enabled)) {
-				RigidBody i1 = i;
 				// Only the first transform whose name matches Bone receives the body; later bones
 				// with the same name are skipped.
-				bool Func(Transform p) => p.name == i1.Bone;
-				var target = transforms.Where(Func).FirstOrDefault();
+				bool IsBone(Transform p) => p.name == i.Bone;
+				var target = transforms.Where(IsBone).FirstOrDefault();
 				if (target != null) {
 					var rb = target.gameObject.AddComponent<DornetroRigidBody> ();
 					rb.hideFlags = target.gameObject.hideFlags;
-					rb.RigidBody = i1;
+					rb.RigidBody = i;
 					// Assumes DornetroRigidBody brings a Rigidbody with it; otherwise dyn is null
 					// here.
 					var dyn = rb.GetComponent<Rigidbody> ();
-					dyn.isKinematic = i1.MoveStyle == MoveStyle.Kinematic;
+					dyn.isKinematic = i.MoveStyle == MoveStyle.Kinematic;
 					dyn.mass = i.Mass;
 					dyn.angularDrag = i.AngularDrag;
 					target.gameObject.AddColliders (rb);
 				} else {
 					if(text!=null) {
-						text.AppendFormat ("Rigid body {0}'s target bone {1} is not found.\r\n", i1.Name, i1.Bone);
+						text.AppendFormat ("Rigid body {0}'s target bone {1} is not found.\r\n", i.Name, i.Bone);
 					}
 				}
 			}
@@ -229,11 +228,10 @@ namespace Cyvanix.Dornetro {
 			// the loop above.
 			DornetroRigidBody[] rigidBodies = root.RigidBodies();
 			foreach (Dornetro.Joint j in physics.Joints.Where(p=>p.Enabled)) {
-				Dornetro.Joint j1 = j;
-				bool Func(DornetroRigidBody i) => i.name == j1.BodyA;
-				DornetroRigidBody lhs = rigidBodies.FirstOrDefault(Func);
-				bool Func1(DornetroRigidBody i) => i.name == j1.BodyB;
-				DornetroRigidBody rhs = rigidBodies.FirstOrDefault(Func1);
+				bool IsBodyA(DornetroRigidBody i) => i.name == j.BodyA;
+				DornetroRigidBody lhs = rigidBodies.FirstOrDefault(IsBodyA);
+				bool IsBodyB(DornetroRigidBody i) => i.name == j.BodyB;
+				DornetroRigidBody rhs = rigidBodies.FirstOrDefault(IsBodyB);
 				// A joint is added only when both named bodies exist; AddJoint itself does not
 				// check this.
 				if (lhs != null && rhs != null) {
@@ -362,34 +360,34 @@ namespace Cyvanix.Dornetro {
 			}
 		}
 
-		public static void AddCollider(DornetroRigidBody rigidBody, Collider collder)
+		public static void AddCollider(DornetroRigidBody rigidBody, Collider collider)
 		{
 			var newCollider = new GameObject (string.Format("Collider [{0}]",
-				string.IsNullOrEmpty(collder.Name)?rigidBody.gameObject.name:collder.Name));
+				string.IsNullOrEmpty(collider.Name)?rigidBody.gameObject.name:collider.Name));
 			newCollider.hideFlags = rigidBody.gameObject.hideFlags;
 			newCollider.transform.parent = rigidBody.gameObject.transform;
-			newCollider.transform.localPosition = collder.Center;
-			newCollider.transform.localRotation = collder.Rotation;
+			newCollider.transform.localPosition = collider.Center;
+			newCollider.transform.localRotation = collider.Rotation;
 			newCollider.transform.localScale = Vector3.one;
 
-			switch (collder.Shape) {
+			switch (collider.Shape) {
 			case Shape.Box:
 				var box = newCollider.Component<BoxCollider>();
 				box.hideFlags = HideFlags.NotEditable;
-				box.size = collder.Size;
+				box.size = collider.Size;
 				break;
 			case Shape.Sphere:
 				var sphere = newCollider.Component<SphereCollider> ();
 				sphere.hideFlags = HideFlags.NotEditable;
 				// Sphere and capsule radii come from Size.x, and capsule height from Size.y;
 				// Size.z is used only for boxes.
-				sphere.radius = collder.Size.x;
+				sphere.radius = collider.Size.x;
 				break;
 			case Shape.Capsule:
 				var capsule = newCollider.Component<CapsuleCollider> ();
 				capsule.hideFlags = HideFlags.NotEditable;
-				capsule.radius = collder.Size.x;
-				capsule.height = collder.Size.y;
+				capsule.radius = collider.Size.x;
+				capsule.height = collider.Size.y;
 				break;
 			}
 		}
