@@ -67,9 +67,7 @@ namespace Cyvanix.Dornetro
 							(
 								p=>
 								{
-									var v	=i.enabled;
-									p.enabled=v;
-									return	v;
+									p.enabled=i.enabled;
 								}
 							);
 						}
@@ -82,18 +80,14 @@ namespace Cyvanix.Dornetro
 				(
 					i=>
 					{
-						var v				=false;
-						i.enabled			=v;
-						return				v;
+						i.enabled			=false;
 					}
 				);
 				NamePanel._
 				(
 					i=>
 					{
-						var v				=false;
-						i.enabled			=v;
-						return				v;
+						i.enabled			=false;
 					}
 				);
 			}

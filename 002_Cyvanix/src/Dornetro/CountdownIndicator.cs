@@ -43,9 +43,7 @@ namespace Cyvanix.Dornetro
                 CurrentIndex = Sprites?.Count ?? 0 ;
                 else
                 CurrentIndex = Mathf . FloorToInt ( elapsedTime / DurationPerSprite ) ;
-                Image . _ ( i => { var sprite = CurrentSprite ;
-                i . sprite = sprite ;
-                return sprite ; } ) ; }
+                Image . _ ( i => i . sprite = CurrentSprite ) ; }
 
     void Update ( )
             {
@@ -80,7 +78,7 @@ namespace Cyvanix.Dornetro
 
     public void Stop ( )
             {
-                Image . _ ( i => { const bool b = false ; i . enabled = b ; return b ; } ) ; }
+                Image . _ ( i => i . enabled = false ) ; }
 
     public float Progress
             {
@@ -99,7 +97,7 @@ namespace Cyvanix.Dornetro
                 // With no sprites the countdown is complete at once and the image stays hidden.
                 if ( !IsCompleted )
                 {
-                    Image . _ ( i => { const bool b = true ; i . enabled = b ; return b ; } ) ;
+                    Image . _ ( i => i . enabled = true ) ;
                 }
                 return new Awaiter
                {

@@ -179,11 +179,7 @@ namespace Cyvanix.Dornetro
             {
                 sourceTime = MediaPlayer._(i => i.Time, 0f);
 
-                var time = MediaTimeToDanceTime(sourceTime);
-
-                destination.Time = time;
-
-                return time;
+                destination.Time = MediaTimeToDanceTime(sourceTime);
             });
         }
 
@@ -203,11 +199,7 @@ namespace Cyvanix.Dornetro
                 {
                     source.CurrentPlayer._(sourcePlayer =>
                     {
-                        var time = MediaTimeToDanceTime(sourcePlayer.Time);
-
-                        destination.Time = time;
-                        
-                        return time;
+                        destination.Time = MediaTimeToDanceTime(sourcePlayer.Time);
                     });
 
                     // In Content the sequence drives the pose; outside it the automaton runs and
